@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Members number from 0 in declared order; Unity stores enum fields as integers.
+/// </summary>
+public enum BattleType
+{
+	Siege,
+	Riot,
+	Quest,
+	Event,
+	PVPLeague,
+	PVPClan,
+	Debug,
+	Rush,
+	Raid,
+}

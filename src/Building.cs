@@ -1,0 +1,156 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Map marker for a city; its ring colour, rotation and tax bag follow the city status.
+/// </summary>
+public class Building : MapObject {
+
+    private City CurrentCity;
+    private int CityID;
+    public int BuildingType;
+    public GameObject RootObject;
+    public GameObject BagIcon;
+    private BuildingStatus CurrentStatus;
+    private bool Change;
+    private bool RootStop;
+    private float timer;
+    private float time = 2f;
+    void Start()
+    {
+      
+
+    }
+
+    /// <summary>
+    /// CityID is stored so UpdateInfo can look the city up again from WorldController.
+    /// </summary>
+    public void SetCity(City c)
+    {
+        CurrentCity = c;
+        CityID = (int)c.ID;
+        SetStatus(CurrentCity.Status);
+
+    }
+
+    public void UpdateBuilding()
+    {
+        SetStatus(CurrentCity.Status);
+    }
+
+    public BuildingStatus getStatus()
+    {
+        return CurrentStatus;
+    }
+    public void SetStatus(BuildingStatus status)
+    {
+        CurrentStatus = status;
+        CityCircle c=RootObject.GetComponent<CityCircle>();
+
+        if (c!=null)
+        {
+                switch (status)
+                {
+                    case BuildingStatus.NotAvaliable: c.SetRotation(false); c.SetColor(MapController.Instance.ClosedColor); c.gameObject.SetActive(false); break;
+                    case BuildingStatus.Avaliable   : c.SetRotation(true); c.SetColor(MapController.Instance.AvaliableColor); c.gameObject.SetActive(true); break;
+                    case BuildingStatus.Captured:
+                        {
+                            c.gameObject.SetActive(true);
+                            // A captured city that can still build starts the fade from available
+                            // to captured colour in FixedUpdate, which then stops the rotation.
+                            if (CurrentCity.IsCanBuildMore())
+                            {
+                                // The timer is never reset, so a second capture fade finishes at
+                                // once.
+                                Change = true;
+                                RootStop = true;
+                            }
+                            else
+                            {
+                               
+                                c.SetColor(MapController.Instance.BuildedColor); 
+                            }
+                        }break;
+                    case BuildingStatus.Riot: c.SetRotation(true); c.SetColor(MapController.Instance.AvaliableColor); c.gameObject.SetActive(true); break;
+                }
+  
+        }
+        // The tax bag shows only on captured cities, and only while taxes can be collected.
+        if (CurrentStatus == BuildingStatus.Captured&& (bool)MainController.CanCollectTaxes)
+        {
+            BagIcon.gameObject.SetActive(true);
+        }
+        else
+        {
+            BagIcon.gameObject.SetActive(false);
+        }
+    }
+
+    void FixedUpdate()
+    {
+        if (Change)
+        {
+            
+
+            CityCircle c = RootObject.GetComponent<CityCircle>();
+            
+            if (timer <= time)
+            {
+                timer += Time.deltaTime;
+                // t runs from 0 to 1 over time seconds, so after 1 s of a 2 s fade the colour is
+                // halfway between.
+                float t = timer / time;
+                c.SetColor(Color.Lerp(MapController.Instance.AvaliableColor, MapController.Instance.CapturedColor, t));
+            }
+            else
+            {
+              
+                c.SetRotation(false);
+                Change = false;
+            }
+
+        }
+    }
+
+
+    void UpdateInfo()
+    {
+        CurrentCity = WorldController.Instance.GetCity(CityID);
+    }
+
+    void UpdatePosition()
+    {
+        transform.localPosition = CurrentCity.Position;
+    }
+
+    /*
+     * set selected city
+     * open city window
+     * */
+    public override void OnPress()
+    {
+        if (CurrentCity!=null)
+        {
+        ServerController.Instance.DebugOut(0, "City:" + CurrentCity.Name);        
+        WorldController.Instance.SetCurrentCity(CurrentCity);
+        // Cities not owned open the city window and, if under siege, register the siege. Owned
+        // cities open the buildings window.
+        if (!CurrentCity.Owned)
+        {
+            Interface.Instance.OpenCityWindow();
+            if (CurrentCity.UnderAttack)
+            {
+                OnlineBuffer.SetCityUnderSiege(CurrentCity);
+            }
+        }
+        else
+        {
+            Interface.Instance.OpenBuildingsWindow();
+        }
+        }
+
+
+    }
+
+
+}

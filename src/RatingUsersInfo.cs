@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Holds no fields or behaviour.
+/// </summary>
+public class RatingUsersInfo : MonoBehaviour
+{
+    
+}

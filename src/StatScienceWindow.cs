@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class StatScienceWindow : MonoBehaviour 
+{
+	public StatCard StrSkill;
+	public StatCard AgilSkill;
+	public StatCard WisdomSkill;
+
+	void Start ()
+	{
+		// Subscribed in Start and never removed, so OnServerUpdate also runs after the window is
+		// destroyed. The null check covers that case.
+		ServerController.OnScienceUpdate+=OnServerUpdate;
+	}
+	
+	private void OnServerUpdate()
+	{
+		if (this!=null && gameObject.activeInHierarchy)
+		{
+			UpdateWindow ();
+		}
+
+	}
+
+	void Update () 
+	{
+		
+	}
+	
+	void OnEnable()
+	{
+		UpdateWindow();
+	}
+	
+	private void UpdateWindow()
+	{
+		StrSkill.UpdateInfo();
+		AgilSkill.UpdateInfo();
+		WisdomSkill.UpdateInfo();
+	}
+	
+	public void Close()
+	{
+		Interface.Instance.CloseStatSciece();
+	}
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class UseConfirm : WarningWindow {
+    public Text Message;
+    public Text EffectLabel;
+    public Text StatName;
+    public Image StatIcon;
+
+    /// <summary>
+    /// Turning off auto-hide keeps the window open until a button closes it.
+    /// </summary>
+    void Start()
+    {
+        AutoHide = false;    
+    }
+
+    void Update()
+    {
+       
+    }
+
+    /// <summary>
+    /// The bonus is cut toward zero before display, so 2.9 shows as "+2".
+    /// </summary>
+    public void SetInfo(string n, int statID, float bonus)
+    {
+        Message.text = n;
+        int result =  (int)bonus;        
+        BasicStat current = BalanceController.Instance.GetStat(statID);        
+        string stat_name = TextController.Instance.getText(current.Name);
+        StatName.text = stat_name;
+        EffectLabel.text = "+"+result.ToString();
+
+        Sprite icon = Storage.Instance.GetStatIcon(statID);
+        StatIcon.sprite = icon;
+        StatIcon.SetNativeSize();
+    }
+
+   
+}
