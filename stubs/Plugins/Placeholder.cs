@@ -1,0 +1,2 @@
+// Stand-ins for the game's third-party plug-ins; see README.
+namespace SimpleJSON { }
