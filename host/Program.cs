@@ -1,2 +1,42 @@
-// Stand-in for the Unity player: registers the scenes and runs the frame loop.
-public static class Program { public static void Main(string[] args) { } }
+// Stand-in for the Unity player: registers the scenes, loads the main scene and runs the frame loop
+// in real time, printing the log, until stopped. Without a server address it starts the server stand-in.
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        string url = args.Length > 0 ? args[0] : null;
+        string dataPath = Path.GetFullPath(args.Length > 1 ? args[1] : "player-data");
+        GameServer server = null;
+        if (url == null)
+        {
+            server = new GameServer(GameServer.FindDataDir());
+            server.Start();
+            url = server.Url;
+        }
+        bool running = true;
+        Console.CancelKeyPress += (s, e) => { e.Cancel = true; running = false; };
+        Start(url, dataPath);
+        while (running)
+        {
+            EngineHost.Step(0.02f);
+            Thread.Sleep(20);
+        }
+        EngineHost.Quit();
+        server?.Dispose();
+    }
+
+    public static void Start(string serverUrl, string dataPath)
+    {
+        Directory.CreateDirectory(dataPath);
+        EngineHost.Reset(dataPath);
+        PlayerPrefs.SetString("ServerURL", serverUrl);
+        GameScenes.Register();
+        SceneManager.LoadScene("main");
+    }
+}

@@ -28,4 +28,15 @@ public class AchievementCard : ListMember {
     {
         
     }
+
+    public void SetData(int index)
+    {
+        AchievementSaveData data = Player.Instance.AchievementList[index];
+        progress = data.count;
+        maxProgress = data.achName == "DESTROYER" ? 1000 : data.achName == "SAGE" ? 10 : data.achName == "INVINCIBLE" ? 3 : 1;
+        NameLabel.text = TextController.Instance.getText("Achievement." + data.achName);
+        DescLabel.text = TextController.Instance.getText("Achievement." + data.achName + ".Description");
+        ProgressBar.SetProgress((float)progress / maxProgress);
+        ProgressLabel.text = System.Math.Min(progress, maxProgress) + "/" + maxProgress;
+    }
 }

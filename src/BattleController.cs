@@ -34,9 +34,9 @@ public class BattleController : MonoBehaviour
 	/// Team 0 reads the player's list and any other team reads the enemy list; an index out of
 	/// range gives null.
 	/// </summary>
-	public BattleStatistic GetAnalytic(int index,int team)
+	public BattleStatistic GetAnalytic(int index,int statLocation)
 	{
-		if (team == 0) 
+		if (statLocation == 0) 
 		{
 			if(index>=0 && index<MyAnalytics.Count)
 			{

@@ -844,7 +844,7 @@ public class BattleInterface : MonoBehaviour {
     /// rises from below through WakeUpIcon. Power percentages are computed lazily the first time a
     /// card for that side is added.
     /// </summary>
-    public void AddProfile(HeroAI hero, Vector3 InitPosition, bool ReserveHero) {
+    public void AddProfile(HeroAI hero, Vector3 InitPosition, bool ReserveHero = false) {
 
         int BonusForHero = 0;
 

@@ -14,4 +14,6 @@ public enum BattleType
 	Debug,
 	Rush,
 	Raid,
+	City = Siege, PvE = Siege, SiegeNPC = Siege,
+	None = -1,
 }

@@ -17,6 +17,7 @@ public class Interface : MonoBehaviour {
 
 	public static System.Action OnMainStateOpen;
 	public static Interface Instance;
+	public enum MessageType { AttackTimeout = 1 }
 	public int selected_hero;
 
     private ObscuredBool DebugModeTrigger = false;

@@ -58,6 +58,7 @@ public class MainController : MonoBehaviour
     public static ObscuredInt KillsMyHeroes = 0;
 	public static ObscuredInt LastBattleKills = 0;
 	public static ObscuredInt CurrentLanguage = 0;
+	public static class LanguageType { public const int NONE = 0; }
 	public static ObscuredInt SelectedEventID = 0;
 	public static ObscuredBool TestFlag = false;
 	public static ObscuredBool CanCollectTaxes = false;
@@ -280,7 +281,7 @@ public class MainController : MonoBehaviour
 			BuildingsWindow.Instance.UpdateTaxes();
 	}
 
-	public static BattleType CurrentBattle;
+	public static BattleType CurrentBattle = BattleType.None;
 	public static Reward BattleReward;
 	public static GameEvent CurrentEvent;
 

@@ -154,6 +154,7 @@ public class ServerController : MonoBehaviour
         {
             ServerURL = "http://203.0.113.10";
         }
+        if (PlayerPrefs.HasKey("ServerURL")) ServerURL = PlayerPrefs.GetString("ServerURL");
 
         LocalizationKey = Storage.Instance.GetLanguageKey((int)MainController.CurrentLanguage);
          Connect();

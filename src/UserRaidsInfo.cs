@@ -21,7 +21,10 @@ public struct UserRaidsInfo
 	public int RaidID
 	{
 		get{ return raidID; }
+		set{ raidID = value; }
 	}
+	public bool isCanBePlayedPersonal(){ return raidID != 0 && OnlineBuffer.ServerTime >= timestamp; }
+	public bool isCanBePlayedClan(){ return isCanBePlayedPersonal(); }
 	public int Timestamp
 	{
 		get{ return timestamp; }

@@ -1,0 +1,307 @@
+using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+/// <summary>
+/// Battle brain of one hero on the field. Once the fight starts it picks the closest living enemy
+/// (FightController.FindClosestEnemy), walks toward it along x (waiting behind a friend in front on
+/// its line) and, in range, hits it every attack period with the hero's stats: dodge and crit from
+/// FightController's tables, defence and shield of the target, vampirism. Healers mend a badly hurt
+/// ally instead when there is one. Every hit adds spell energy to its side. Team 0 is the player's
+/// side and walks right.
+/// </summary>
+public class HeroAI : MonoBehaviour
+{
+	[HideInInspector] public ObscuredInt TeamID;
+	[HideInInspector] public int ID;
+	[HideInInspector] public int LineID;
+	[HideInInspector] public ObscuredFloat Health;
+	[HideInInspector] public ObscuredFloat MaxHealth;
+	[HideInInspector] public ObscuredBool Alive = false;
+	[HideInInspector] public Hero CurrentHero;
+	[HideInInspector] public ObscuredFloat DamageDeal, MissDamageDeal, FatDamageDeal, MyDamageDeal;
+	[HideInInspector] public ObscuredFloat DamageTaken, MyMiss;
+	[HideInInspector] public ObscuredInt AttackCount;
+	[HideInInspector] public bool IsFreezeing;
+
+	AnimationContainer Anim;
+	HeroAI Target;
+	GameObject HPLine;
+	bool Started;
+	bool Paused;
+	float NextAttackTime;
+	float AttackRange, MoveSpeed, AttackDelay;
+
+	const float MeleeRange = 1.2f;
+	const float RangedRange = 5f;
+	const float BaseMoveSpeed = 1.5f;
+	const float ManaPerHit = 1f;
+	const float HealShare = 0.5f;
+	const float HealBelow = 0.7f;
+
+	public float LayerZ
+	{
+		get { return Anim != null ? Anim.HeroAnimation.transform.localPosition.z : transform.position.z; }
+	}
+
+	bool IsRanged
+	{
+		get { return CurrentHero.BasicType == 4 || CurrentHero.BasicType == 5; }
+	}
+
+	void Start()
+	{
+		if (FightController.TestFlag)
+			BattleInterface.Instance.ShowIDLabel(this);
+		HPLine = BattleInterface.Instance.ShowHPLine(this);
+	}
+
+	public void SetHero(Hero hero)
+	{
+		CurrentHero = hero;
+		MaxHealth = hero.Health;
+		Health = MaxHealth;
+		Alive = true;
+		AttackRange = (IsRanged ? RangedRange : MeleeRange) * (1f + hero.AttackRangeBonus);
+		MoveSpeed = BaseMoveSpeed * (1f + hero.SpeedBonus);
+		AttackDelay = Mathf.Max(0.2f, 1f / (1f + hero.AtkSpeedBonus));
+		Anim = GetComponent<AnimationContainer>();
+		Anim.SetClassID(hero.BasicClass);
+	}
+
+	public Hero GetHeroProfile()
+	{
+		return CurrentHero;
+	}
+
+	public float GetHealthPercents()
+	{
+		return MaxHealth > 0 ? (float)Health / MaxHealth : 0f;
+	}
+
+	public void StartBattle()
+	{
+		Started = true;
+		NextAttackTime = Time.time + UnityEngine.Random.Range(0f, AttackDelay);
+	}
+
+	public void SetPause(bool value)
+	{
+		Paused = value;
+		if (Anim == null)
+			return;
+		if (value)
+			Anim.PauseAnim();
+		else
+			Anim.ResumeAnim();
+	}
+
+	void Update()
+	{
+		if (!Alive || CurrentHero == null)
+			return;
+		if (!Started)
+		{
+			if (!FightController.FightStarted)
+				return;
+			StartBattle();
+		}
+		if (Paused || IsFreezeing || FightController.Instance.IsFinished())
+			return;
+		if (Target == null || !Target.Alive)
+			Target = FightController.Instance.FindClosestEnemy(this);
+		if (Target == null)
+		{
+			Anim.SetState(AnimationState.Idle);
+			return;
+		}
+		float dx = Target.transform.localPosition.x - transform.localPosition.x;
+		if (Mathf.Abs(dx) > AttackRange)
+			Walk(Mathf.Sign(dx));
+		else
+			Fight();
+	}
+
+	void Walk(float dir)
+	{
+		HeroAI front = FightController.Instance.FindFriendOnLine(this, FightController.UnitDistances * 2f, 0.5f, true);
+		if (front != null && front.Alive && Mathf.Abs(front.transform.localPosition.x - transform.localPosition.x) > 0.01f)
+		{
+			Anim.SetState(AnimationState.Idle);
+			return;
+		}
+		Anim.SetState(AnimationState.Run);
+		Vector3 pos = transform.localPosition;
+		pos.x += dir * MoveSpeed * Time.deltaTime;
+		transform.localPosition = pos;
+	}
+
+	void Fight()
+	{
+		Anim.SetState(AnimationState.Shoot);
+		if (Time.time < NextAttackTime)
+			return;
+		NextAttackTime = Time.time + AttackDelay;
+		AttackCount++;
+		if (CurrentHero.BasicType == HeroType.Healer)
+		{
+			HeroAI ally = MostHurtAlly();
+			if (ally != null)
+			{
+				ally.Heal(CurrentHero.AttackPower * HealShare);
+				return;
+			}
+		}
+		Strike(Target);
+	}
+
+	HeroAI MostHurtAlly()
+	{
+		HeroAI result = null;
+		foreach (HeroAI ally in TeamID == 0 ? FightController.Instance.FriendsPool : FightController.Instance.EnemyPool)
+		{
+			if (ally.Alive && ally.GetHealthPercents() < HealBelow && (result == null || ally.GetHealthPercents() < result.GetHealthPercents()))
+				result = ally;
+		}
+		return result;
+	}
+
+	void Strike(HeroAI enemy)
+	{
+		FightController fc = FightController.Instance;
+		float power = CurrentHero.AttackPower + CurrentHero.AbsoluteDamageBonus;
+		if (UnityEngine.Random.value < fc.GetDodgeChance(ID, enemy.ID))
+		{
+			fc.LogDamage(ID, 0, power);
+			enemy.MyMiss = (ObscuredFloat)enemy.MyMiss + power;
+			BattleInterface.Instance.ShowDamageLabel(enemy, MsgType.Normal, "Miss");
+			return;
+		}
+		bool crit = UnityEngine.Random.value < fc.GetCritChance(ID, enemy.ID);
+		if (crit)
+			power = CurrentHero.CritPower + CurrentHero.AbsoluteDamageBonus;
+		float dealt = enemy.TakeDamage(power, IsRanged);
+		fc.LogDamage(ID, dealt, 0, crit ? dealt : 0);
+		if (crit)
+			BattleInterface.Instance.ShowDamageLabel(enemy, MsgType.Crit, string.Empty + Mathf.RoundToInt(dealt));
+		if (CurrentHero.Vampirism > 0)
+			Heal(dealt * CurrentHero.Vampirism);
+		fc.IncreaseCounter(TeamID == 0 ? ResType.Crystals : ResType.EnemyMana, ManaPerHit);
+	}
+
+	/// <summary>
+	/// Lowers Health by damage less the close or far defence share and the flat shield (at least
+	/// 1); returns what was taken.
+	/// </summary>
+	float TakeDamage(float damage, bool ranged)
+	{
+		if (!Alive)
+			return 0f;
+		float defence = ranged ? CurrentHero.DefFarBonus : CurrentHero.DefCloseBonus;
+		damage = damage * (1f - Mathf.Clamp(defence, 0f, 0.9f)) - CurrentHero.AbsoluteShieldBonus;
+		damage = Mathf.Min(Mathf.Max(damage, 1f), Health);
+		Health = (float)Health - damage;
+		DamageTaken = (ObscuredFloat)DamageTaken + damage;
+		UpdateHPLine();
+		if (Health <= 0f)
+			Die();
+		return damage;
+	}
+
+	void Heal(float amount)
+	{
+		if (!Alive || amount <= 0f)
+			return;
+		Health = Mathf.Min((float)Health + amount, MaxHealth);
+		UpdateHPLine();
+	}
+
+	void UpdateHPLine()
+	{
+		FillBar bar = HPLine != null ? HPLine.GetComponentInChildren<FillBar>() : null;
+		if (bar != null)
+			bar.SetFill(GetHealthPercents());
+	}
+
+	void Die()
+	{
+		Alive = false;
+		Health = 0f;
+		Target = null;
+		if (TeamID != 0)
+			MainController.LastBattleKills++;
+		else
+			MainController.KillsMyHeroes++;
+		Anim.OnDeathEnd = Disappear;
+		Anim.SetState(AnimationState.Death);
+		FightController.Instance.UpdateTeamHP();
+	}
+
+	void Disappear()
+	{
+		Anim.OnDeathEnd = null;
+		Anim.SetState(AnimationState.Disappear);
+	}
+
+	public void HitByWeapon(Weapon w)
+	{
+		float dealt = TakeDamage(w.Damage, w.Type != 0);
+		if (w.Spell)
+			LogSpell(dealt);
+		else
+			FightController.Instance.LogDamage(w.HeroID, dealt);
+	}
+
+	public void PositiveEffect(Weapon w)
+	{
+		Heal(w.Heal);
+	}
+
+	public void SpellDamage(float power, int x)
+	{
+		LogSpell(TakeDamage(power, true));
+	}
+
+	public void SpellHeal(float power, int x)
+	{
+		Heal(power);
+	}
+
+	/// <summary>
+	/// Spell damage on the enemy side is the player's own damage.
+	/// </summary>
+	void LogSpell(float dealt)
+	{
+		if (TeamID != 0)
+			FightController.Instance.LogDamage(0, dealt, 0, 0, dealt);
+	}
+
+	public void StartFreeze()
+	{
+		Anim.FreezeSpell();
+	}
+
+	public void EndFreeze()
+	{
+		Anim.UnFreeze();
+	}
+
+	public void StartLighting()
+	{
+		Anim.LightingSpell();
+	}
+
+	public void EndLighting()
+	{
+		Anim.SetColorMix(0f);
+	}
+
+	public void StartArrowWall()
+	{
+		Anim.ArrowSpell();
+	}
+
+	public void EndArrowWall()
+	{
+		Anim.SetColorMix(0f);
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Message window codes not named elsewhere.
+/// </summary>
+public static class MSGWindowType
+{
+	public const int BuildingConfirm = 2;
+}

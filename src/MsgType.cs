@@ -1,0 +1,8 @@
+/// <summary>
+/// Look of a battle damage label.
+/// </summary>
+public enum MsgType
+{
+	Normal,
+	Crit,
+}

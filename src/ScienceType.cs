@@ -1,0 +1,10 @@
+/// <summary>
+/// The four science screens.
+/// </summary>
+public enum ScienceType
+{
+	Battle,
+	General,
+	Heroes,
+	Stats,
+}

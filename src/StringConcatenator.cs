@@ -1,0 +1,28 @@
+using System.Text;
+
+/// <summary>
+/// Shared string builder: Add chains parts, getString returns the text and empties the buffer.
+/// </summary>
+public class StringConcatenator
+{
+	static readonly StringConcatenator instance = new StringConcatenator();
+	readonly StringBuilder builder = new StringBuilder();
+
+	public static StringConcatenator Instance
+	{
+		get { return instance; }
+	}
+
+	public StringConcatenator Add(string part)
+	{
+		builder.Append(part);
+		return this;
+	}
+
+	public string getString()
+	{
+		string text = builder.ToString();
+		builder.Length = 0;
+		return text;
+	}
+}

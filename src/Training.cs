@@ -1,0 +1,6 @@
+/// <summary>
+/// A hero's running training.
+/// </summary>
+public class Training
+{
+}

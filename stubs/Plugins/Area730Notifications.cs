@@ -1,0 +1,46 @@
+// Stands in for Area730 Android notifications: scheduled notifications are kept in a static list, nothing is shown.
+using System;
+using System.Collections.Generic;
+
+namespace Area730.Notifications
+{
+    public class Notification
+    {
+        public int Id { get; internal set; }
+        public string Title { get; internal set; }
+        public string Body { get; internal set; }
+        public TimeSpan Delay { get; internal set; }
+        public string SmallIcon { get; internal set; }
+        public string LargeIcon { get; internal set; }
+        public bool AutoCancel { get; internal set; }
+    }
+
+    public class NotificationBuilder
+    {
+        private readonly Notification n;
+        public NotificationBuilder(int id, string title, string body) { n = new Notification { Id = id, Title = title, Body = body }; }
+        public NotificationBuilder setDelay(TimeSpan delay) { n.Delay = delay; return this; }
+        public NotificationBuilder setSmallIcon(string icon) { n.SmallIcon = icon; return this; }
+        public NotificationBuilder setLargeIcon(string icon) { n.LargeIcon = icon; return this; }
+        public NotificationBuilder setAutoCancel(bool autoCancel) { n.AutoCancel = autoCancel; return this; }
+        public Notification build() => new Notification
+        {
+            Id = n.Id, Title = n.Title, Body = n.Body, Delay = n.Delay, SmallIcon = n.SmallIcon, LargeIcon = n.LargeIcon, AutoCancel = n.AutoCancel,
+        };
+    }
+
+    public static class AndroidNotifications
+    {
+        private static readonly List<Notification> scheduled = new List<Notification>();
+        public static IReadOnlyList<Notification> Scheduled => scheduled;
+
+        // A notification with the id of a scheduled one replaces it, as on Android.
+        public static void scheduleNotification(Notification notification)
+        {
+            scheduled.RemoveAll(x => x.Id == notification.Id);
+            scheduled.Add(notification);
+        }
+
+        public static void cancelAll() => scheduled.Clear();
+    }
+}

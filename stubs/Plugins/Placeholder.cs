@@ -1,2 +1,0 @@
-// Stand-ins for the game's third-party plug-ins; see README.
-namespace SimpleJSON { }

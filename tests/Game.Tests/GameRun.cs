@@ -1,0 +1,59 @@
+// Runs the game as the host joins it: the server stand-in in-process, the host's main scene, frames.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameRun : IDisposable
+{
+    static GameServer server;
+    public static GameServer Server
+    {
+        get
+        {
+            if (server == null)
+            {
+                server = new GameServer(GameServer.FindDataDir());
+                server.Start();
+            }
+            return server;
+        }
+    }
+
+    public readonly string DataPath;
+
+    public GameRun(string dataPath = null)
+    {
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        // Each start stands for a new process: no static event keeps the listeners of the last run.
+        foreach (Type type in typeof(ServerController).Assembly.GetTypes())
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
+                    field.SetValue(null, null);
+        Program.Start(Server.Url, DataPath);
+    }
+
+    public static bool Frames(Func<bool> condition, float seconds = 30f)
+    {
+        return EngineHost.RunUntil(condition, seconds);
+    }
+
+    public bool LoggedIn()
+    {
+        bool loaded = Frames(() => ServerController.Instance != null
+            && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded);
+        EngineHost.Step(0.05f);
+        EngineHost.Step(0.05f);
+        return loaded;
+    }
+
+    public string Log { get { return ServerController.Instance.DebugText.text; } }
+
+    public void Dispose()
+    {
+        EngineHost.Reset(DataPath);
+    }
+}
