@@ -45,6 +45,26 @@ public class StartTests
     }
 
     [Fact]
+    public void StaleLanguageDownloadsOnlyTheLanguage()
+    {
+        string path;
+        using (GameRun first = new GameRun())
+        {
+            Assert.True(first.LoggedIn());
+            path = first.DataPath;
+            PlayerPrefs.SetString("LocaleVersion", "0");
+            PlayerPrefs.Save();
+        }
+        using (GameRun second = new GameRun(path))
+        {
+            Assert.True(second.LoggedIn());
+            Assert.Contains("Need to download language file", second.Log);
+            Assert.DoesNotContain("need update static", second.Log);
+            Assert.NotEqual("0", PlayerPrefs.GetString("LocaleVersion"));
+        }
+    }
+
+    [Fact]
     public void FakeUserIdLogsInWithoutRegistering()
     {
         using (GameRun run = new GameRun())
