@@ -79,6 +79,8 @@ public static class GameScenes
         {
             bool active = Array.IndexOf(ActivePanels, InterfaceWindows[i, 0]) >= 0;
             Component window = Add(InterfaceWindows[i, 1], active);
+            if (window != null)
+                window.gameObject.AddComponent<CanvasGroup>();
             FieldInfo field = typeof(Interface).GetField(InterfaceWindows[i, 0]);
             if (window != null && field != null)
                 field.SetValue(ui, window.gameObject);

@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
+        public static bool isDebugBuild => true; // the host runs a development player
         public static bool developerConsoleVisible { get; set; }
         static void Write(LogType type, string msg, string stack)
         {
