@@ -1,6 +1,7 @@
 // The game's two scenes as the Unity editor would hold them (scenes are not written): their root
 // objects, and the few serialized values that no blank object can stand for.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -68,13 +69,10 @@ public static class GameScenes
 
     static void BuildMain()
     {
-        Component ui = null, server = null;
+        Dictionary<string, Component> roots = new Dictionary<string, Component>();
         foreach (string name in MainRoots)
-        {
-            Component c = Add(name, true);
-            if (name == "Interface") ui = c;
-            if (name == "ServerController") server = c;
-        }
+            roots[name] = Add(name, true);
+        Component ui = roots["Interface"];
         for (int i = 0; i < InterfaceWindows.GetLength(0); i++)
         {
             bool active = Array.IndexOf(ActivePanels, InterfaceWindows[i, 0]) >= 0;
@@ -85,7 +83,24 @@ public static class GameScenes
             if (window != null && field != null)
                 field.SetValue(ui, window.gameObject);
         }
-        ((ServerController)server).FakeUserIds = ServerController.ServerIds.Off;
+        ((ServerController)roots["ServerController"]).FakeUserIds = ServerController.ServerIds.Off;
+
+        // The map's tile prefabs, one for each hex type of the static data (0..7).
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        MapController map = (MapController)roots["MapController"];
+        for (int i = 0; i < 8; i++)
+        {
+            map.MapHexes.Add(Prefab("Hex" + i, prefabs));
+            map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
+        }
+    }
+
+    static GameObject Prefab(string name, GameObject holder)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(holder.transform);
+        return go;
     }
 
     static void BuildBattle()

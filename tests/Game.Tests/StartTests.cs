@@ -22,6 +22,15 @@ public class StartTests
             Assert.Equal((string)model["gold"], MainStatusPanel.Instance.GoldLabel.text);
             Assert.Equal((string)model["crystals"], MainStatusPanel.Instance.CrystalsLabel.text);
             Assert.True(Interface.Instance.OnlineLoadingScreen == null);
+            Island island = Storage.Instance.GetIsland(WorldController.IslandID);
+            int cities = 0, hexes = 0;
+            foreach (Transform child in MapController.Instance.MapRootObject)
+            {
+                if (child.name.StartsWith("City")) cities++;
+                if (child.name.StartsWith("Hex_")) hexes++;
+            }
+            Assert.Equal(island.GetCityCount(), cities);
+            Assert.Equal(6 * 4, hexes);
         }
     }
 
