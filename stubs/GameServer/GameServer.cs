@@ -183,7 +183,13 @@ public sealed class GameServer : IDisposable
         nextId = Math.Max(nextId, id + 1);
         string text = ReadText("new_player.json");
         var u = new User { Id = id, State = text == null ? new JObject() : JObject.Parse(text) };
-        if (u.State["user_model"] is JObject um && um.ContainsKey("id")) um["id"] = id;
+        u.State.Remove("_doc");
+        if (u.State["user_model"] is JObject um)
+        {
+            if (um.ContainsKey("id")) um["id"] = id;
+            foreach (string key in new[] { "tax_time", "quest_point_time" })
+                if (um.ContainsKey(key)) um[key] = Now;
+        }
         users[id] = u;
         return u;
     }
