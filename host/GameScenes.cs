@@ -2,7 +2,6 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public static class GameScenes
@@ -44,7 +43,7 @@ public static class GameScenes
     };
 
     // Panels that the main screen shows from the start.
-    static readonly string[] ActivePanels = { "StatusPanelMain", "StatusPanel", "BottomPanel" };
+    static readonly string[] ActivePanels = { "StatusPanelMain", "StatusPanel" };
 
     public static void Register()
     {
@@ -52,19 +51,11 @@ public static class GameScenes
         EngineHost.RegisterScene("battle", BuildBattle);
     }
 
-    public static Type GameType(string name)
-    {
-        return typeof(ServerController).Assembly.GetType(name);
-    }
-
     static Component Add(string type, bool active)
     {
-        Type t = GameType(type);
-        if (t == null)
-            return null;
         GameObject go = new GameObject(type);
         go.SetActive(active);
-        return go.AddComponent(t);
+        return go.AddComponent(typeof(ServerController).Assembly.GetType(type, true));
     }
 
     static void BuildMain()
@@ -77,11 +68,8 @@ public static class GameScenes
         {
             bool active = Array.IndexOf(ActivePanels, InterfaceWindows[i, 0]) >= 0;
             Component window = Add(InterfaceWindows[i, 1], active);
-            if (window != null)
-                window.gameObject.AddComponent<CanvasGroup>();
-            FieldInfo field = typeof(Interface).GetField(InterfaceWindows[i, 0]);
-            if (window != null && field != null)
-                field.SetValue(ui, window.gameObject);
+            window.gameObject.AddComponent<CanvasGroup>();
+            typeof(Interface).GetField(InterfaceWindows[i, 0]).SetValue(ui, window.gameObject);
         }
         ((ServerController)roots["ServerController"]).FakeUserIds = ServerController.ServerIds.Off;
 
