@@ -33,7 +33,6 @@ public static class Program
 
     public static void Start(string serverUrl, string dataPath)
     {
-        Directory.CreateDirectory(dataPath);
         EngineHost.Reset(dataPath);
         PlayerPrefs.SetString("ServerURL", serverUrl);
         GameScenes.Register();

@@ -85,10 +85,6 @@ public class BalanceController : MonoBehaviour
 	}
 
 	#region Static-data parsers
-	/// <summary>
-	/// node = { "name": value, ... }; the pack lists are read later by LoadTrainingPacks and
-	/// LoadQuestPointPacks.
-	/// </summary>
 	public void ParseConstants(JSONNode node)
 	{
 		Constants = node;
@@ -110,12 +106,9 @@ public class BalanceController : MonoBehaviour
 
 	int Const(string key, int def)
 	{
-		return Constants != null && Constants[key] != null ? Constants[key].AsInt : def;
+		return Constants[key] != null ? Constants[key].AsInt : def;
 	}
 
-	/// <summary>
-	/// node = [ { "level_from", "level_to", "limit" } ].
-	/// </summary>
 	public void ParseQuestPointLimits(JSONNode node)
 	{
 		QuestPointLimits.Clear();
@@ -123,9 +116,6 @@ public class BalanceController : MonoBehaviour
 			QuestPointLimits.Add(new[] { node[i]["level_from"].AsInt, node[i]["level_to"].AsInt, node[i]["limit"].AsInt });
 	}
 
-	/// <summary>
-	/// node = [ { "id", "min_hours", "max_hours", "k" } ], in period order.
-	/// </summary>
 	public void ParseTaxNode(JSONNode node)
 	{
 		TaxModels.Clear();
@@ -150,11 +140,6 @@ public class BalanceController : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "level_from", "level_to", "difficulty", "personal": [ { "id", "raid_id" (index of the raid here),
-	/// "reward_hp_package", "gold_tax_percent", "user_exp", "magic_dust" } ], "clan": [ { "id",
-	/// "raid_id", "reward_hp_package", "item_level", "item_count" } ] } ].
-	/// </summary>
 	public void ParseRaids(JSONNode node)
 	{
 		RaidsBalance.Clear();
@@ -179,9 +164,6 @@ public class BalanceController : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// From constants "training_packs": [ { "id", "points", "price" } ] (price in crystals).
-	/// </summary>
 	public void LoadTrainingPacks()
 	{
 		TrainingPacks.Clear();
@@ -189,9 +171,6 @@ public class BalanceController : MonoBehaviour
 			TrainingPacks.Add(new TrainingPointPack { ID = p[0], Points = p[1], Price = p[2] });
 	}
 
-	/// <summary>
-	/// From constants "quest_point_packs": [ { "id", "points", "price" } ] (price in crystals).
-	/// </summary>
 	public void LoadQuestPointPacks()
 	{
 		QuestPointPacks.Clear();
@@ -202,10 +181,9 @@ public class BalanceController : MonoBehaviour
 	List<int[]> Packs(string key)
 	{
 		List<int[]> packs = new List<int[]>();
-		JSONNode node = Constants == null ? null : Constants[key];
-		if (node != null)
-			for (int i = 0; i < node.Count; i++)
-				packs.Add(new[] { node[i]["id"].AsInt, node[i]["points"].AsInt, node[i]["price"].AsInt });
+		JSONNode node = Constants[key];
+		for (int i = 0; i < node.Count; i++)
+			packs.Add(new[] { node[i]["id"].AsInt, node[i]["points"].AsInt, node[i]["price"].AsInt });
 		packs.Sort((a, b) => a[0].CompareTo(b[0]));
 		return packs;
 	}
@@ -536,14 +514,6 @@ public class BalanceController : MonoBehaviour
 		return Leagues.TryGetValue(leagueId, out l) ? l : null;
 	}
 
-	public LeagueStat GetLeagueByRating(int rating)
-	{
-		foreach (LeagueStat l in Leagues.Values)
-			if (rating >= l.min_rating && rating <= l.max_rating)
-				return l;
-		return null;
-	}
-
 	public QuestGroup GetQuestGroup(int id)
 	{
 		QuestGroup g;
@@ -580,14 +550,14 @@ public class BalanceController : MonoBehaviour
 	/// </summary>
 	public int GetMaxQuestPoints()
 	{
-		int level = Player.Instance == null ? 1 : (int)Player.Instance.Level;
+		int level = Player.Instance.Level;
 		int limit = 0;
 		foreach (int[] l in QuestPointLimits)
 			if (level >= l[0] && level <= l[1])
 				limit = l[2];
 		if (limit == 0 && QuestPointLimits.Count > 0)
 			limit = QuestPointLimits[QuestPointLimits.Count - 1][2];
-		if (ClanController.Instance != null && ClanController.Instance.ClanID > 0)
+		if (ClanController.Instance.ClanID > 0)
 		{
 			ClanLevelInfo clan = Storage.Instance.GetClanLevel(ClanController.Instance.Level);
 			if (clan != null)
@@ -646,7 +616,7 @@ public class BalanceController : MonoBehaviour
 	/// </summary>
 	public TaxModel GetLastTaxModel()
 	{
-		return TaxModels.Count > 0 ? TaxModels[TaxModels.Count - 1] : new TaxModel { ID = 1, MinHours = 1, MaxHours = 24, K = 1f };
+		return TaxModels[TaxModels.Count - 1];
 	}
 
 	/// <summary>
@@ -678,7 +648,7 @@ public class BalanceController : MonoBehaviour
 		MainController.QuestAvaliable = level >= QuestLevel && cheapest != int.MaxValue && p.QuestPoints >= cheapest;
 		MainController.LeagueAvaliable = level >= LeagueLevel;
 		MainController.ClanAvaliable = level >= ClanLevel;
-		MainController.ClanWarAvaliable = level >= ClanWarLevel && ClanController.Instance != null && ClanController.Instance.ClanID > 0;
+		MainController.ClanWarAvaliable = level >= ClanWarLevel && ClanController.Instance.ClanID > 0;
 
 		int last = OnlineBuffer.Instance.LastTaxTime;
 		float periods = last > 0 ? (OnlineBuffer.ServerTime - last) / (float)TaxPeriod : 0f;
@@ -691,12 +661,6 @@ public class BalanceController : MonoBehaviour
 	{
 		TaskInfo t;
 		return Tasks.TryGetValue(id, out t) ? t : null;
-	}
-
-	public TaskType GetTaskType(int id)
-	{
-		TaskType t;
-		return TaskTypes.TryGetValue(id, out t) ? t : null;
 	}
 
 	/// <summary>

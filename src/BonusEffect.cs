@@ -8,10 +8,6 @@ public class BonusEffect
 	public List<int> EffectIDList = new List<int>();
 	private Dictionary<int, StatNode> Effects = new Dictionary<int, StatNode>();
 
-	public BonusEffect()
-	{
-	}
-
 	/// <summary>
 	/// Adds value to the stat's bonus, creating the node when the stat is new.
 	/// </summary>

@@ -19,16 +19,14 @@ public class BuildingConfirm : WarningWindow
         BuildingInfo info = BalanceController.Instance.GetBuildingInfo(buildingTypeID);
         BuildingPrice price = info.GetPrice();
         NameLabel.text = TextController.Instance.getText(info.Name);
-        GoldLabel.text = price != null ? price.ConditionGold.ToString() : "0";
-        CrystalsLabel.text = price != null ? price.ConditionCrystal.ToString() : "0";
+        GoldLabel.text = price.ConditionGold.ToString();
+        CrystalsLabel.text = price.ConditionCrystal.ToString();
     }
 
     public void Confirm()
     {
         BuildingPrice price = BalanceController.Instance.GetBuildingInfo(TypeID).GetPrice();
         CloseWindow();
-        if (price == null)
-            return;
         if (Player.Instance.Gold < price.ConditionGold)
             Interface.Instance.ShowNeedResource((int)price.ConditionGold - (int)Player.Instance.Gold, ResourceType.Gold);
         else if (Player.Instance.Crystals < price.ConditionCrystal)

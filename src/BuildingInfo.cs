@@ -16,10 +16,6 @@ public class BuildingInfo
 	public ObscuredInt QuestPoints;
 	public ObscuredInt ExpReward;
 
-	public BuildingInfo()
-	{
-	}
-
 	/// <summary>
 	/// Null when the type cannot be bought.
 	/// </summary>

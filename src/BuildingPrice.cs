@@ -7,8 +7,4 @@ public class BuildingPrice
 {
 	public ObscuredInt ConditionGold;
 	public ObscuredInt ConditionCrystal;
-
-	public BuildingPrice()
-	{
-	}
 }

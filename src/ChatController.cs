@@ -42,7 +42,7 @@ public class ChatController : MonoBehaviour
 
     void Poll()
     {
-        if (ServerController.Instance != null && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded && !MainController.InBattle)
+        if (ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded && !MainController.InBattle)
             ServerController.Instance.UpdateChat();
     }
 
@@ -89,7 +89,7 @@ public class ChatController : MonoBehaviour
     public int GetClanCount()
     {
         ClanController clan = ClanController.Instance;
-        return ClanMessages.Count + (clan != null ? clan.InviteList.Count + clan.RequestList.Count : 0);
+        return ClanMessages.Count + clan.InviteList.Count + clan.RequestList.Count;
     }
 
     public ChatMessage GetGlobalMessageAtIndex(int index) { return At(GlobalMessages, index); }
@@ -100,8 +100,6 @@ public class ChatController : MonoBehaviour
         if (index < ClanMessages.Count)
             return At(ClanMessages, index);
         ClanController clan = ClanController.Instance;
-        if (clan == null)
-            return null;
         index -= ClanMessages.Count;
         if (index < clan.InviteList.Count)
             return At(clan.InviteList, index);
@@ -136,9 +134,7 @@ public class ChatController : MonoBehaviour
 
     public void RemoveRequest(ChatMessage message)
     {
-        ClanRequest request = message as ClanRequest;
-        if (request == null)
-            return;
+        ClanRequest request = (ClanRequest)message;
         Handled.Add(Key(request));
         ClanController.Instance.RequestList.Remove(request);
         ClanController.Instance.RequestHash.Remove(request.ID);
@@ -146,9 +142,7 @@ public class ChatController : MonoBehaviour
 
     public void RemoveInvite(ChatMessage message)
     {
-        ClanInvite invite = message as ClanInvite;
-        if (invite == null)
-            return;
+        ClanInvite invite = (ClanInvite)message;
         Handled.Add(Key(invite));
         ClanController.Instance.InviteList.Remove(invite);
         ClanController.Instance.InviteHash.Remove(invite.ID);

@@ -9,35 +9,19 @@ public class ChatMover : MonoBehaviour
     public static ChatMover Instance;
 
     public GameObject ChatWindow;
-    public bool Opened = false;
 
     void Awake()
     {
         Instance = this;
     }
 
-    public void Open()
-    {
-        Opened = true;
-        ChatWindow.SetActive(true);
-    }
-
-    public void Close()
-    {
-        Opened = false;
-        ChatWindow.SetActive(false);
-    }
-
     public void Toggle()
     {
-        if (Opened)
-            Close();
-        else
-            Open();
+        ChatWindow.SetActive(!ChatWindow.activeSelf);
     }
 
     public void FastHide()
     {
-        Close();
+        ChatWindow.SetActive(false);
     }
 }

@@ -36,10 +36,6 @@ public class City
 	public ObscuredInt RevoltTime;
 	public List<CityBuilding> Buildings = new List<CityBuilding>();
 
-	public City()
-	{
-	}
-
 	public int GetMaxBuildings()
 	{
 		return MaxBuildings;

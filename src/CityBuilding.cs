@@ -8,8 +8,4 @@ public class CityBuilding
 	public ObscuredInt ID;
 	public ObscuredInt TypeID;
 	public ObscuredInt UserCityID;
-
-	public CityBuilding()
-	{
-	}
 }

@@ -7,8 +7,4 @@ public class CityInfo
 	public int CityType;
 	public int X;
 	public int Y;
-
-	public CityInfo()
-	{
-	}
 }

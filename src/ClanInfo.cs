@@ -19,8 +19,4 @@ public class ClanInfo
 	public int Glory;
 	public int Regions;
 	public int MembersCount;
-
-	public ClanInfo()
-	{
-	}
 }

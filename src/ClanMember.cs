@@ -6,8 +6,4 @@ public class ClanMember : Member
 	public int ClanID;
 	public int ClanWarWins;
 	public int ClanWarLooses;
-
-	public ClanMember()
-	{
-	}
 }

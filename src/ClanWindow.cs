@@ -67,7 +67,7 @@ public class ClanWindow : MonoBehaviour
     public void SelectMember(int index)
     {
         SelectedMember = ClanController.Instance.getMember(index);
-        MemberButtons.SetActive(SelectedMember != null && !Preview && SelectedMember.PlayerID != ServerController.UserID);
+        MemberButtons.SetActive(!Preview && SelectedMember.PlayerID != ServerController.UserID);
     }
 
     public void HideButtons()
@@ -82,14 +82,12 @@ public class ClanWindow : MonoBehaviour
 
     public void OpenProfile()
     {
-        if (SelectedMember != null)
-            Player.Instance.OpenMemberProfile(SelectedMember.PlayerID);
+        Player.Instance.OpenMemberProfile(SelectedMember.PlayerID);
     }
 
     public void Promote()
     {
         string result;
-        if (SelectedMember == null) return;
         if (ClanController.Instance.CanPromote(SelectedMember, out result))
             Interface.Instance.OpenPromoteWindow();
         else
@@ -98,15 +96,13 @@ public class ClanWindow : MonoBehaviour
 
     public void ConfirmPromote()
     {
-        if (SelectedMember != null)
-            ServerController.Instance.PromoteClanMember(SelectedMember.PlayerID);
+        ServerController.Instance.PromoteClanMember(SelectedMember.PlayerID);
         Interface.Instance.ClosePromoteWindow();
     }
 
     public void Demote()
     {
         string result;
-        if (SelectedMember == null) return;
         if (ClanController.Instance.CanDemote(SelectedMember, out result))
             Interface.Instance.OpenDemoteWindow();
         else
@@ -115,15 +111,13 @@ public class ClanWindow : MonoBehaviour
 
     public void ConfirmDemote()
     {
-        if (SelectedMember != null)
-            ServerController.Instance.DemoteClanMember(SelectedMember.PlayerID);
+        ServerController.Instance.DemoteClanMember(SelectedMember.PlayerID);
         Interface.Instance.CloseDemoteWindow();
     }
 
     public void Kick()
     {
         string result;
-        if (SelectedMember == null) return;
         if (ClanController.Instance.CanKick(SelectedMember, out result))
             ServerController.Instance.KickClanMember(SelectedMember.PlayerID);
         else
@@ -151,7 +145,6 @@ public class ClanWindow : MonoBehaviour
     {
         ClanInfo clan = ClanController.Instance.PreviewClan;
         string result;
-        if (clan == null) return;
         if (!ClanController.Instance.CanJoinThisClan(clan, out result))
             ShowResult(result);
         else if (clan.JoinType == (int)JoinType.Invitations)

@@ -9,10 +9,6 @@ public class ClothBonus
 	public ObscuredFloat BonusValue = 0f;
 	public ObscuredBool InPersent = false;
 
-	public ClothBonus()
-	{
-	}
-
 	public override bool Equals(object obj)
 	{
 		ClothBonus other = obj as ClothBonus;

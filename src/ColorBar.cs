@@ -7,11 +7,9 @@ using UnityEngine.UI;
 public class ColorBar : MonoBehaviour
 {
     public Image bar;
-    public float Value;
 
     public void SetProgress(float value01)
     {
-        Value = Mathf.Clamp(value01, 0f, 1f);
-        bar.fillAmount = Value;
+        bar.fillAmount = Mathf.Clamp01(value01);
     }
 }

@@ -43,7 +43,7 @@ public static class Enums
 		public const int ArrowWall = 4;
 	}
 
-	public enum TextType { HeroSubClass, HeroClass, Stat, Rarity }
+	public enum TextType { HeroSubClass }
 
 	public enum CityType { Village = 1, Town = 2, Castle = 3, Capital = 4 }
 

@@ -9,8 +9,4 @@ public class FightInfo
 	public ObscuredInt defender_id;
 	public ObscuredInt isWin;
 	public ObscuredInt time;
-
-	public FightInfo()
-	{
-	}
 }

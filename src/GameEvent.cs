@@ -22,10 +22,6 @@ public class GameEvent
 	/// </summary>
 	public Vector2 Position = Vector2.zero;
 
-	public GameEvent()
-	{
-	}
-
 	public TypeOfEvent GetEventType()
 	{
 		return Type;

@@ -10,10 +10,6 @@ public class GeneralScienceBranch
 	public ObscuredInt Progress = 0;
 	public IndexedDictionary UpgradeList = new IndexedDictionary();
 
-	public GeneralScienceBranch()
-	{
-	}
-
 	public void AddUpgrade(GeneralUpgrade upgrade)
 	{
 		UpgradeList.Add((int)upgrade.ID, upgrade);

@@ -13,8 +13,4 @@ public class GeneralUpgrade
 	public ObscuredInt NeedLevel;
 	public ObscuredFloat RewardValue;
 	public ObscuredInt RewardID;
-
-	public GeneralUpgrade()
-	{
-	}
 }

@@ -4,8 +4,4 @@
 public class HexInfo
 {
 	public int HexType;
-
-	public HexInfo()
-	{
-	}
 }

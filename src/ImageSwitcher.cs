@@ -8,11 +8,9 @@ using System.Collections.Generic;
 public class ImageSwitcher : MonoBehaviour
 {
     public List<Sprite> Sprites = new List<Sprite>();
-    public int State = -1;
 
     public void SetState(int index)
     {
-        State = index;
         Image image = GetComponent<Image>();
         bool shown = index >= 0 && index < Sprites.Count;
         if (shown)

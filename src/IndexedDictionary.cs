@@ -10,10 +10,6 @@ public class IndexedDictionary : IEnumerable<KeyValuePair<int, object>>
 	private readonly Dictionary<int, object> values = new Dictionary<int, object>();
 	private readonly List<int> keys = new List<int>();
 
-	public IndexedDictionary()
-	{
-	}
-
 	public void Add(int key, object value)
 	{
 		if (!values.ContainsKey(key))

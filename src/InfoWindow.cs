@@ -10,7 +10,6 @@ public class InfoWindow : MonoBehaviour
 
     public Text NameLabel, Description;
     public Image Icon;
-    public Item CurrentItem;
     public int SlotID;
 
     void Awake()
@@ -20,7 +19,6 @@ public class InfoWindow : MonoBehaviour
 
     public void SetData(Item item, int slotID)
     {
-        CurrentItem = item;
         SlotID = slotID;
         NameLabel.text = item.Name;
         Description.text = item.Description;
@@ -29,9 +27,7 @@ public class InfoWindow : MonoBehaviour
 
     public void TakeOff()
     {
-        Image[] slots = UIDRAGGER.Instance.Slots;
-        if (SlotID > 0 && SlotID <= slots.Length)
-            UIDRAGGER.Instance.TakeOff(slots[SlotID - 1].GetComponentInParent<ClothContainer>());
+        UIDRAGGER.Instance.TakeOff(UIDRAGGER.Instance.Slots[SlotID - 1].GetComponentInParent<ClothContainer>());
         Close();
     }
 

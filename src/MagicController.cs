@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Battle spell stats. LoadMagicSkills prepares one entry per battle-science spell once the static
-/// data is in; UpdateMagicSkills recomputes the player's spells from the player's battle science
-/// (before each battle), or with false the opponent's spells for a fight against a player, who
-/// fights with the base spells.
+/// Battle spell stats. LoadMagicSkills gives the player every battle-science spell at its first
+/// level once the static data is in; UpdateMagicSkills recomputes the player's spells from the
+/// battle science (before each battle), or with false the opponent's, who fights with the base spells.
 /// </summary>
 public static class MagicController
 {
@@ -12,26 +11,20 @@ public static class MagicController
 
 	public static void LoadMagicSkills()
 	{
-		BalanceController.PlayerMagic.Clear();
 		BalanceController.EnemyMagic.Clear();
-		MagicLoaded = BalanceController.Instance != null;
-		if (MagicLoaded)
-			foreach (int id in BalanceController.Instance.BattleBranches.Keys)
-				BalanceController.PlayerMagic[id] = BalanceController.MakeMagicStat(id, 1, 1);
+		Fill(BalanceController.PlayerMagic, false);
+		MagicLoaded = true;
 	}
 
 	public static void UpdateMagicSkills(bool forPlayer = true)
 	{
-		if (!MagicLoaded)
-			LoadMagicSkills();
-		if (BalanceController.Instance == null)
-			return;
-		Dictionary<int, MagicSkillStat> table = forPlayer ? BalanceController.PlayerMagic : BalanceController.EnemyMagic;
+		Fill(forPlayer ? BalanceController.PlayerMagic : BalanceController.EnemyMagic, forPlayer);
+	}
+
+	static void Fill(Dictionary<int, MagicSkillStat> table, bool fromScience)
+	{
 		table.Clear();
 		foreach (KeyValuePair<int, BattleScienceBranch> pair in BalanceController.Instance.BattleBranches)
-		{
-			BattleScienceBranch branch = pair.Value;
-			table[pair.Key] = forPlayer ? BalanceController.MakeMagicStat(pair.Key, branch.Level, branch.Choice) : BalanceController.MakeMagicStat(pair.Key, 1, 1);
-		}
+			table[pair.Key] = fromScience ? BalanceController.MakeMagicStat(pair.Key, pair.Value.Level, pair.Value.Choice) : BalanceController.MakeMagicStat(pair.Key, 1, 1);
 	}
 }

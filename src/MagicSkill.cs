@@ -24,8 +24,7 @@ public class MagicSkill : MonoBehaviour
 
     public void Press()
     {
-        MagicSkillStat stat = GetSkillStat();
-        if (stat != null && Fill >= 1f)
-            BattleInterface.Instance.SpellBegin(stat);
+        if (Fill >= 1f)
+            BattleInterface.Instance.SpellBegin(GetSkillStat());
     }
 }

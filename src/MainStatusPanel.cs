@@ -1,36 +1,26 @@
-using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Status bar of the main screen: the player's name, level, glory and resources.
+/// Status bar of the main screen: the status panel's values plus glory and quest points.
 /// </summary>
-public class MainStatusPanel : MonoBehaviour
+public class MainStatusPanel : StatusPanel
 {
-    public static MainStatusPanel Instance;
+    public static new MainStatusPanel Instance;
 
-    public Text NameLabel, LevelLabel, GloryLabel, GoldLabel, CrystalsLabel, DustLabel, QuestPointsLabel;
+    public Text GloryLabel, QuestPointsLabel;
 
     void Awake()
     {
         Instance = this;
     }
 
-    void OnEnable()
+    public override void UpdatePanel()
     {
-        UpdatePanel();
-    }
-
-    public void UpdatePanel()
-    {
+        base.UpdatePanel();
         Player p = Player.Instance;
         if (p == null)
             return;
-        NameLabel.text = p.Name;
-        LevelLabel.text = p.Level.ToString();
         GloryLabel.text = p.Glory.ToString();
-        GoldLabel.text = p.Gold.ToString();
-        CrystalsLabel.text = p.Crystals.ToString();
-        DustLabel.text = p.MagicDust.ToString();
         QuestPointsLabel.text = p.QuestPoints + "/" + Player.MaxQuestPoints;
     }
 }

@@ -17,7 +17,6 @@ public class ManagePanel : MonoBehaviour
 
     public bool ButtonsOpened = false;
     public HeroCard CurrentCard;
-    public ButtonState CurrentState;
 
     void Awake()
     {
@@ -29,7 +28,6 @@ public class ManagePanel : MonoBehaviour
     {
         CancelInvoke("CloseRoot");
         CurrentCard = card;
-        CurrentState = state;
         LevelButton.SetActive(state == ButtonState.NormalLevel);
         ClassButton.SetActive(state == ButtonState.ClassLevel);
         RarityButton.SetActive(state == ButtonState.RarityLevel);

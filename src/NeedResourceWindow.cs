@@ -6,8 +6,6 @@ using UnityEngine.UI;
 public class NeedResourceWindow : WarningWindow
 {
     public Text CountLabel;
-    public ResourceType Type;
-    public int Count;
 
     void Start()
     {
@@ -17,8 +15,6 @@ public class NeedResourceWindow : WarningWindow
     public void SetInfo(string text, int count, ResourceType type)
     {
         SetText(text);
-        Count = count;
-        Type = type;
         CountLabel.text = count.ToString();
     }
 

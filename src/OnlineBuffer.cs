@@ -20,7 +20,7 @@ public class OnlineBuffer : MonoBehaviour
     {
         public ObscuredInt id, level, exp, gold, crystals, magic_dust, quest_points, train_points, train_points_max;
         public ObscuredInt team_slots, faction_id, league_id, trophies, island_id, clan_id;
-        public ObscuredInt sieges_won, battles_won, heroes_consumed, team_stats, team_level, rush_rating;
+        public ObscuredInt sieges_won, team_stats, rush_rating;
         public ObscuredInt GoldStolenWeek, GoldStolenTotal, clanRaidPoints, personalRaidPoints;
         public ObscuredInt RushCooldown, clanLeaveTimestamp, lastWatchVideoTime, lastTaxTime, lastQuestPointTime, lastClanTaxTime;
         public string name = string.Empty;
@@ -31,7 +31,6 @@ public class OnlineBuffer : MonoBehaviour
         public void CleanHeroes()
         {
             team_stats = 0;
-            team_level = 0;
         }
     }
 
@@ -90,11 +89,8 @@ public class OnlineBuffer : MonoBehaviour
         if (siegeCity != null)
             siegeCity.UnderAttack = false;
         siegeCity = null;
-        if (Instance != null)
-        {
-            Instance.EnemyTeam = new List<Hero>();
-            Instance.EnemyStatSum = 0;
-        }
+        Instance.EnemyTeam = new List<Hero>();
+        Instance.EnemyStatSum = 0;
     }
 
     public static DateTime toDateTime(int seconds)
@@ -190,12 +186,6 @@ public class OnlineBuffer : MonoBehaviour
         if (n[key] != null) f = n[key].AsInt;
     }
 
-    static void Try(Action a, string what)
-    {
-        try { a(); }
-        catch (Exception e) { Debug.LogError("OnlineBuffer: " + what + ": " + e); }
-    }
-
     #region Login and user model
     /// <summary>
     /// The whole player state of the login answer ("gamestate"); "rush" is parsed by ParseRushStory.
@@ -212,36 +202,25 @@ public class OnlineBuffer : MonoBehaviour
         JSONNode units = g["units"];
         for (int i = 0; i < units.Count; i++)
             ParseHero(units[i], true);
-        Try(() => ApplyItems(g["items"], true), "items");
-        Try(() => ParseCities(g["cities"]), "cities");
-        Try(() => ParseBuildings(g["user_buildings"]), "buildings");
-        Try(() => { ParseQuests(g["quests"]); ParseQuestGroups(g["quest_groups"]); }, "quests");
-        Try(() => ParseEvents(g["events"]), "events");
-        Try(() => ParseGeneralScience(g["science_common"], false), "science_common");
-        Try(() => ParseStatScience(g["science_skill"], false), "science_skill");
-        Try(() => ParseUnitScience(g["science_unit"], false), "science_unit");
-        Try(() => ParseBattleScience(g["fight_sciences"], false), "fight_sciences");
-        Try(() => { if (g["clan_model"] != null) ParseMyClan(g["clan_model"]); else CleanClanInfo(); }, "clan");
-        Try(() => { if (g["tournament"] != null) ParseTournament(g["tournament"]); }, "tournament");
-        Try(() => { if (g["user_tasks"] != null) ParseUserTasks(g["user_tasks"]); }, "tasks");
-        Try(() =>
-        {
-            if (g["raid_personal"] != null) ParseRaid(g["raid_personal"], true);
-            if (g["raid_clan"] != null) ParseRaid(g["raid_clan"], false);
-        }, "raids");
-        UpdateRushStatic();
+        ApplyItems(g["items"], true);
+        ParseCities(g["cities"]);
+        ParseBuildings(g["user_buildings"]);
+        ParseQuests(g["quests"]);
+        ParseQuestGroups(g["quest_groups"]);
+        ParseEvents(g["events"]);
+        ParseGeneralScience(g["science_common"], false);
+        ParseStatScience(g["science_skill"], false);
+        ParseUnitScience(g["science_unit"], false);
+        ParseBattleScience(g["fight_sciences"], false);
+        if (g["clan_model"] != null) ParseMyClan(g["clan_model"]); else CleanClanInfo();
+        if (g["tournament"] != null) ParseTournament(g["tournament"]);
+        ParseUserTasks(g["user_tasks"]);
+        ParseRaid(g["raid_personal"], true);
+        ParseRaid(g["raid_clan"], false);
+        ServerController.Instance.ParseRushStatic(ServerController.Instance.rushStaticNode);
         p.SortHeroes();
-        if (CurrentUserData.faction_id == 0 && Interface.Instance != null)
+        if (CurrentUserData.faction_id == 0)
             Interface.Instance.OpenFlagWindow();
-    }
-
-    void UpdateRushStatic()
-    {
-        JSONNode node = ServerController.Instance != null ? ServerController.Instance.rushStaticNode : null;
-        if (node != null && node.Count > 0)
-            ServerController.Instance.ParseRushStatic(node);
-        else
-            RushStatic = new StaticRush();
     }
 
     /// <summary>
@@ -249,7 +228,6 @@ public class OnlineBuffer : MonoBehaviour
     /// </summary>
     public void ParseUserModel(JSONNode n, bool login)
     {
-        if (n == null) return;
         UserData d = CurrentUserData;
         int oldLevel = d.level;
         Read(n, "id", ref d.id); Read(n, "level", ref d.level); Read(n, "exp", ref d.exp);
@@ -258,9 +236,8 @@ public class OnlineBuffer : MonoBehaviour
         Read(n, "train_points_max", ref d.train_points_max); Read(n, "team_slots", ref d.team_slots);
         Read(n, "faction_id", ref d.faction_id); Read(n, "league_id", ref d.league_id); Read(n, "trophies", ref d.trophies);
         Read(n, "island_id", ref d.island_id); Read(n, "clan_id", ref d.clan_id);
-        Read(n, "sieges_won", ref d.sieges_won); Read(n, "battles_won", ref d.battles_won);
-        Read(n, "heroes_consumed", ref d.heroes_consumed); Read(n, "team_stats", ref d.team_stats);
-        Read(n, "team_level", ref d.team_level); Read(n, "rush_rating", ref d.rush_rating);
+        Read(n, "sieges_won", ref d.sieges_won); Read(n, "team_stats", ref d.team_stats);
+        Read(n, "rush_rating", ref d.rush_rating);
         Read(n, "rush_gold_grabbed_week", ref d.GoldStolenWeek); Read(n, "rush_gold_grabbed_total", ref d.GoldStolenTotal);
         Read(n, "clan_raid_points", ref d.clanRaidPoints); Read(n, "personal_raid_points", ref d.personalRaidPoints);
         Read(n, "rush_search_time", ref d.RushCooldown); Read(n, "clan_leave_time", ref d.clanLeaveTimestamp);
@@ -336,7 +313,7 @@ public class OnlineBuffer : MonoBehaviour
         h.HirePrice = n["price"].AsInt;
         if (n["name"] != null && ((string)n["name"]).Length > 0)
             h.Name = n["name"];
-        else if (uid >= 0 && h.GetBasicClass() != null)
+        else if (uid >= 0)
             h.Name = h.GetBasicClass().Name;
         if (!toPlayer)
             return h;
@@ -417,9 +394,7 @@ public class OnlineBuffer : MonoBehaviour
     #region Items
     Item AddCopy(JSONNode n, Dictionary<int, Item> target)
     {
-        int idx = n["item_id"].AsInt - 1;
-        if (idx < 0 || idx >= itemsDB.Count) return null;
-        Item it = itemsDB[idx];
+        Item it = itemsDB[n["item_id"].AsInt - 1];
         if (target != null)
         {
             Item copy = new Item { itemID = it.itemID, itemLevel = it.itemLevel, ItemStatID = it.ItemStatID, ItemStatValue = it.ItemStatValue, ico = it.ico, itemNextCraft = it.itemNextCraft, componentID = it.componentID };
@@ -443,7 +418,7 @@ public class OnlineBuffer : MonoBehaviour
         for (int i = 0; i < node.Count; i++)
         {
             Item it = AddCopy(node[i], null);
-            if (it != null && added != null) added.Add(it);
+            if (added != null) added.Add(it);
         }
         List<int> ids = Player.Instance.ItemsIDs;
         ids.Clear();
@@ -546,10 +521,11 @@ public class OnlineBuffer : MonoBehaviour
         Hero h = new Hero(s.UnitLevel, s.BasicClass, s.UnitClass, -1, s.RaidWave);
         h.ID = s.ID;
         Branch br = BalanceController.Instance.getBranch(s.BasicClass);
-        if (br != null) { h.PrimaryStatID = br.primaryStatID; h.SecondaryStatID = br.secondaryStatID; }
+        h.PrimaryStatID = br.primaryStatID;
+        h.SecondaryStatID = br.secondaryStatID;
         h.SetBasicParameters(new int[] { s.SecondaryStat, s.SecondaryStat, s.SecondaryStat, s.SecondaryStat });
-        if (h.PrimaryStatID > 0) h.SetParameter(h.PrimaryStatID, s.PrimaryStat);
-        if (br != null) h.Name = br.Name;
+        h.SetParameter(h.PrimaryStatID, s.PrimaryStat);
+        h.Name = br.Name;
         h.isChoosen = true;
         h.UpdateKooficients();
         return h;
@@ -564,7 +540,6 @@ public class OnlineBuffer : MonoBehaviour
         EnemyTeam = new List<Hero>();
         EnemyStatSum = 0;
         if (waves) NPCWaves = new List<List<Hero>>();
-        if (list == null) return;
         foreach (NPCStat s in list)
         {
             for (int i = 0; i < Mathf.Max(1, (int)s.Count); i++)
@@ -611,7 +586,7 @@ public class OnlineBuffer : MonoBehaviour
     public void SetOnlineProfile(ProfileInfo info)
     {
         OnlineProfile = info;
-        if (info != null && info.data != null && Interface.Instance != null)
+        if (info.data != null)
             Interface.Instance.OpenOtherProfile();
     }
     #endregion
@@ -622,7 +597,6 @@ public class OnlineBuffer : MonoBehaviour
     /// </summary>
     public City ParseCity(JSONNode n)
     {
-        if (n == null) return null;
         City c = Storage.Instance.GetWorldCity(n["city_id"].AsInt);
         if (c == null) return null;
         c.UserCityID = n["id"].AsInt;
@@ -677,10 +651,6 @@ public class OnlineBuffer : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// "events": [{"id" dynamic,"event_id" static,"start_time","performed","x","y"}]; type, names and
-    /// rewards come from the static event.
-    /// </summary>
     public void ParseEvents(JSONNode node)
     {
         List<GameEvent> list = new List<GameEvent>();
@@ -714,10 +684,6 @@ public class OnlineBuffer : MonoBehaviour
         return q;
     }
 
-    /// <summary>
-    /// "quests": the player's quests ({"id" dynamic,"quest_id","in_progress"}).
-    /// Those still in progress at login are finished as lost by ServerController.
-    /// </summary>
     public void ParseQuests(JSONNode node)
     {
         UnfinishedQuests.Clear();
@@ -747,9 +713,6 @@ public class OnlineBuffer : MonoBehaviour
     #endregion
 
     #region Sciences, tasks, tournament
-    /// <summary>
-    /// "science_common": [{"branch_id","progress"}], progress = general upgrades bought in the branch.
-    /// </summary>
     public void ParseGeneralScience(JSONNode node, bool update)
     {
         for (int i = 0; i < node.Count; i++)
@@ -757,9 +720,6 @@ public class OnlineBuffer : MonoBehaviour
         if (update) BalanceController.Instance.UpdateAllSciences();
     }
 
-    /// <summary>
-    /// "science_skill": [{"branch_id","progress"}], progress = stat upgrades bought in the branch.
-    /// </summary>
     public void ParseStatScience(JSONNode node, bool update)
     {
         for (int i = 0; i < node.Count; i++)
@@ -767,10 +727,6 @@ public class OnlineBuffer : MonoBehaviour
         if (update) BalanceController.Instance.UpdateAllSciences();
     }
 
-    /// <summary>
-    /// "science_unit" / "unit_sciences": the skills of the unlocked cards,
-    /// [{"id" dynamic,"branch_id","skill_id","upgraded" (the chosen one of its pair)}].
-    /// </summary>
     public void ParseUnitScience(JSONNode node, bool update)
     {
         for (int i = 0; i < node.Count; i++)
@@ -787,9 +743,6 @@ public class OnlineBuffer : MonoBehaviour
         if (update) BalanceController.Instance.UpdateAllSciences();
     }
 
-    /// <summary>
-    /// "fight_sciences": [{"id" dynamic,"branch_id","level","choice"}].
-    /// </summary>
     public void ParseBattleScience(JSONNode node, bool update)
     {
         for (int i = 0; i < node.Count; i++)
@@ -803,9 +756,6 @@ public class OnlineBuffer : MonoBehaviour
         if (update) BalanceController.Instance.UpdateAllSciences();
     }
 
-    /// <summary>
-    /// "user_tasks": [{"id" dynamic,"task_id","progress","is_rewarded"}].
-    /// </summary>
     public void ParseUserTasks(JSONNode node)
     {
         for (int i = 0; i < node.Count; i++)
@@ -816,7 +766,6 @@ public class OnlineBuffer : MonoBehaviour
             t.DynamicID = n["id"].AsInt;
             t.Progress = n["progress"].AsInt;
             t.IsRewarded = n["is_rewarded"].AsBool;
-            t.ProgressProcent = t.ParameterMax > 0 ? Mathf.Clamp01((float)(int)t.Progress / (int)t.ParameterMax) : 1f;
         }
     }
 
@@ -870,9 +819,6 @@ public class OnlineBuffer : MonoBehaviour
         return d;
     }
 
-    /// <summary>
-    /// "clan_model" of the player's clan, with "members" ({"user_id","name","role",...}).
-    /// </summary>
     public void ParseMyClan(JSONNode n)
     {
         ClanInfo info = ParseClanInfo(n);
@@ -919,10 +865,6 @@ public class OnlineBuffer : MonoBehaviour
         m.Level = n["level"].AsInt;
     }
 
-    /// <summary>
-    /// "clan_invites": [{"id","clan_id","clan_name","user_id","user_name","message","timestamp",
-    /// "clan_trophies","clan_level","clan_regions","join_type","country_id"}].
-    /// </summary>
     public void ParseClanInvites(JSONNode node)
     {
         ClanController.Instance.CleanInvites();
@@ -941,9 +883,6 @@ public class OnlineBuffer : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// "clan_requests": [{"id","user_id","user_name","message","timestamp","trophies","level"}].
-    /// </summary>
     public void ParseClanRequests(JSONNode node)
     {
         ClanController.Instance.CleanRequests();
@@ -956,9 +895,6 @@ public class OnlineBuffer : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// "clan_war_zone": {"regions":[region ids held by the clan]}.
-    /// </summary>
     public void ParseClanWar(JSONNode n)
     {
         int count = n["regions"].Count;
@@ -966,10 +902,6 @@ public class OnlineBuffer : MonoBehaviour
         if (ClanController.Instance.CurrentClan != null) ClanController.Instance.CurrentClan.Regions = count;
     }
 
-    /// <summary>
-    /// "clan_war": {"phase","start_time","glory","clan1","clan2" (clan models with members),
-    /// "clan1_score","clan2_score","clan1_fights","clan2_fights","fights":[{"attacker_id","defender_id","is_win","time"}]}.
-    /// </summary>
     public void ParseMyClanWar(JSONNode n)
     {
         ClanWarController w = ClanWarController.Instance;
@@ -999,7 +931,7 @@ public class OnlineBuffer : MonoBehaviour
         ClanMembers = new Dictionary<int, ClanMember>();
         CurrentUserData.clan_id = 0;
         ClanController.CurrentRank = 1;
-        if (ClanController.Instance != null) ClanController.Instance.UpdateMyClanInfo(new ClanInfo());
+        ClanController.Instance.UpdateMyClanInfo(new ClanInfo());
     }
     #endregion
 
@@ -1013,16 +945,9 @@ public class OnlineBuffer : MonoBehaviour
         u.ClanID = n["clan_id"].AsInt;
         u.ClanName = n["clan_name"] != null ? (string)n["clan_name"] : null;
         u.ClanRole = n["clan_role"].AsInt;
-        u.DynamicID = n["dynamic_id"].AsInt;
-        u.BattleID = n["battle_id"].AsInt;
         return u;
     }
 
-    /// <summary>
-    /// Rush attacks suffered: [{"id","attacker_id","defender_id","gold_stolen","is_win","is_revenged",
-    /// "percents_count","rating_stolen","stars_count","timestamp","attacker","defender" (users),
-    /// "attacker_units","defender_units"}]; kept newest first.
-    /// </summary>
     public void ParseRushStory(JSONNode node)
     {
         List<RushFight> list = new List<RushFight>();
@@ -1050,9 +975,6 @@ public class OnlineBuffer : MonoBehaviour
         RushDefendStory = list;
     }
 
-    /// <summary>
-    /// "members_list": [{"user":{...},"units":[...]}] in wave order; clan selects the clan raid.
-    /// </summary>
     public void ParseRaidsList(JSONNode node, bool clan)
     {
         Dictionary<int, PersonalRaidUser> d = new Dictionary<int, PersonalRaidUser>();
@@ -1069,24 +991,18 @@ public class OnlineBuffer : MonoBehaviour
                 h.isChoosen = true;
                 m.addUnit(h);
             }
-            if (units.Count > 0) m.sortHeores();
+            m.sortHeores();
             d[(int)u.UserID] = m;
         }
         if (clan) RaidsClanMembers = d; else RaidsPersonalMembers = d;
     }
 
-    /// <summary>
-    /// "raid_model": {"id","timestamp" (server time the raid fight opens)}; personal or clan raid.
-    /// </summary>
     public void ParseRaid(JSONNode n, bool personal)
     {
         UserRaidsInfo r = new UserRaidsInfo().setRaidID(n["id"].AsInt).setTimestamp(n["timestamp"].AsInt);
         if (personal) CurrentPersonalRaid = r; else CurrentClanRaid = r;
     }
 
-    /// <summary>
-    /// "npc_list": the raid boss army, NPC records with "wave".
-    /// </summary>
     public void ParseRaidNPC(JSONNode node)
     {
         RaidNPCList = Storage.ParseNPCs(node);

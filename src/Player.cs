@@ -140,14 +140,7 @@ public class Player : MonoBehaviour
     #region Heroes
     public void SortHeroes()
     {
-        try
-        {
-            AllHeroes.Sort((a, b) => ReferenceEquals(a, b) ? 0 : comparer.Compare(a, b));
-        }
-        catch (InvalidOperationException)
-        {
-            AllHeroes.Sort((a, b) => a.isChoosen != b.isChoosen ? (a.isChoosen ? -1 : 1) : a.ID.CompareTo(b.ID));
-        }
+        AllHeroes.Sort((a, b) => ReferenceEquals(a, b) ? 0 : comparer.Compare(a, b));
     }
 
     /// <summary>
@@ -242,14 +235,14 @@ public class Player : MonoBehaviour
     /// </summary>
     public void AddToTeam(Hero hero)
     {
-        if (hero == null || hero.isChoosen || getTeamCount() >= TeamSlots) return;
+        if (hero.isChoosen || getTeamCount() >= TeamSlots) return;
         ServerController.Instance.ToTeam(hero.ID);
         SortHeroes();
     }
 
     public void RemoveFromTeam(Hero hero)
     {
-        if (hero == null || !hero.isChoosen) return;
+        if (!hero.isChoosen) return;
         ServerController.Instance.FromTeam(hero.ID);
         SortHeroes();
     }

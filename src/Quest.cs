@@ -9,7 +9,6 @@ public class Quest
 {
 	public ObscuredInt ID;
 	public ObscuredInt DynamicID;
-	public ObscuredInt GroupID;
 	public string Name = string.Empty;
 	public string Description = string.Empty;
 	public ObscuredInt GoldReward;
@@ -19,8 +18,4 @@ public class Quest
 	public ObscuredInt QuestPoints;
 	public List<NPCStat> NPCList = new List<NPCStat>();
 	public ObscuredBool InProgress = false;
-
-	public Quest()
-	{
-	}
 }

@@ -12,10 +12,6 @@ public class QuestGroup
 	public ObscuredBool Unlocked = true;
 	public IndexedDictionary QuestList = new IndexedDictionary();
 
-	public QuestGroup()
-	{
-	}
-
 	public bool IsUnlocked()
 	{
 		return Unlocked;

@@ -6,8 +6,4 @@ public class RegionBonus
 	public int ClanLevel;
 	public int GoldMin;
 	public int CrystalMin;
-
-	public RegionBonus()
-	{
-	}
 }

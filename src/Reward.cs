@@ -13,8 +13,4 @@ public class Reward
 	public ObscuredInt Reputation = 0;
 	public ObscuredInt PrevMagicDust = 0;
 	public ObscuredInt PrevGlory = 0;
-
-	public Reward()
-	{
-	}
 }

@@ -37,11 +37,7 @@ public class RushController : MonoBehaviour
 
     public int pauseTime
     {
-        get
-        {
-            StaticRush rush = OnlineBuffer.Instance != null ? OnlineBuffer.Instance.RushStatic : null;
-            return rush != null ? (int)rush.condition_time_search : 0;
-        }
+        get { return OnlineBuffer.Instance.RushStatic.condition_time_search; }
     }
 
     public void SetPrice(string cost)
@@ -115,8 +111,6 @@ public class RushController : MonoBehaviour
         foreach (Hero hero in OnlineBuffer.Instance.EnemyTeam)
         {
             BattleIcon icon = Storage.Instance.GetRushHeroMiniIcon(hero.BasicClass);
-            if (icon == null)
-                continue;
             GameObject obj = (GameObject)Instantiate(icon.gameObject, HeroRoot.position, Quaternion.identity);
             obj.transform.SetParent(HeroRoot);
             obj.GetComponent<RushHeroCard>().SetLevel(hero.Level);

@@ -66,8 +66,7 @@ public class RushRatingWindow : MonoBehaviour
     public void OpenProfile()
     {
         closeAdditionalPanel();
-        if (selected != null)
-            Player.Instance.OpenMemberProfile(selected.userID);
+        Player.Instance.OpenMemberProfile(selected.userID);
     }
 
     public void Close()

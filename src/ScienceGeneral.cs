@@ -44,8 +44,6 @@ public class ScienceGeneral : MonoBehaviour
         foreach (ScienceBranch sb in Branches)
         {
             GeneralScienceBranch branch = BalanceController.Instance.GetGeneralBranch(sb.BranchID);
-            if (branch == null)
-                continue;
             sb.Progress = (int)branch.Progress;
             for (int i = 0; i < sb.CardList.Count; i++)
             {
@@ -63,7 +61,7 @@ public class ScienceGeneral : MonoBehaviour
     GeneralUpgrade NextUpgrade()
     {
         GeneralScienceBranch branch = BalanceController.Instance.GetGeneralBranch(SelectedBranch);
-        return branch != null ? branch.GetUpgradeByIndex((int)branch.Progress) : null;
+        return branch.GetUpgradeByIndex((int)branch.Progress);
     }
 
     public void SelectBranch(int branchID)

@@ -15,10 +15,6 @@ public class SkillBranch
 	public BonusEffect TotalEffect = new BonusEffect();
 	public BonusEffect TotalEffectOpponent = new BonusEffect();
 
-	public SkillBranch()
-	{
-	}
-
 	public void AddSkill(SkillUpgrade skill)
 	{
 		SkillList.Add((int)skill.ID, skill);

@@ -14,10 +14,6 @@ public class SkillUpgrade
 	public ObscuredBool Upgraded = false;
 	public BonusEffect Effect = new BonusEffect();
 
-	public SkillUpgrade()
-	{
-	}
-
 	public BonusEffect GetEffect()
 	{
 		return Effect;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 public class SlotWindow : MonoBehaviour
 {
     public Text SlotLabel, GoldLabel, CrystalsLabel;
-    public int SlotSize;
 
     TeamSlot NextSlot()
     {
@@ -16,18 +15,15 @@ public class SlotWindow : MonoBehaviour
 
     public void SetSlotInfo(int slotSize)
     {
-        SlotSize = slotSize;
         SlotLabel.text = slotSize.ToString();
         TeamSlot slot = NextSlot();
-        GoldLabel.text = slot != null ? slot.NeedGold.ToString() : "0";
-        CrystalsLabel.text = slot != null ? slot.NeedCrystals.ToString() : "0";
+        GoldLabel.text = slot.NeedGold.ToString();
+        CrystalsLabel.text = slot.NeedCrystals.ToString();
     }
 
     public void Buy()
     {
         TeamSlot slot = NextSlot();
-        if (slot == null)
-            return;
         if (Player.Instance.Gold < slot.NeedGold)
             Interface.Instance.ShowNeedResource((int)slot.NeedGold - (int)Player.Instance.Gold, ResourceType.Gold);
         else if (Player.Instance.Crystals < slot.NeedCrystals)

@@ -22,8 +22,7 @@ public class StaticContent : MonoBehaviour
         if (show)
         {
             foreach (GameObject obj in hidden)
-                if (obj != null)
-                    obj.SetActive(true);
+                obj.SetActive(true);
             hidden.Clear();
         }
         else if (Shown)

@@ -20,7 +20,7 @@ public class StatusPanel : MonoBehaviour
         UpdatePanel();
     }
 
-    public void UpdatePanel()
+    public virtual void UpdatePanel()
     {
         Player p = Player.Instance;
         if (p == null)

@@ -49,8 +49,6 @@ public class Stock : MonoBehaviour
     public void UpdateWindow()
     {
         stockData offer = CurrentOffer();
-        if (offer == null)
-            return;
         NameLabel.text = TextController.Instance.getText(offer.name.Trim('"'));
         PriceLabel.text = offer.price.ToString();
         GemsLabel.text = offer.gems.ToString();
@@ -65,9 +63,7 @@ public class Stock : MonoBehaviour
     /// </summary>
     public void Buy()
     {
-        stockData offer = CurrentOffer();
-        if (offer != null && ShopController.Instance.ActionItems.Count > 0)
-            ShopController.Instance.BuyItem(ShopController.Instance.GetActionItem(offer.id).packageName);
+        ShopController.Instance.BuyItem(ShopController.Instance.GetActionItem(OnlineBuffer.Instance.LastStock.stockId).packageName);
     }
 
     public void Close()

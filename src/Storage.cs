@@ -59,7 +59,6 @@ public class Storage : MonoBehaviour
 	public Dictionary<int, string> Countries = new Dictionary<int, string>();
 	public Dictionary<int, ClanLevelInfo> ClanLevels = new Dictionary<int, ClanLevelInfo>();
 	public Dictionary<string, int> AdSettings = new Dictionary<string, int>();
-	public List<Item> ItemCatalogue = new List<Item>();
 
 	void Awake()
 	{
@@ -163,13 +162,6 @@ public class Storage : MonoBehaviour
 		return income;
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "description", "last_city_id", "width", "height", "hexes": [ row y:
-	/// [hex type of x] ], "cities": [ { "id", "name",
-	/// "description", "x", "y", "type", "occupation_price", "gold_income", "crystal_income",
-	/// "reward_gold", "reward_crystals", "reward_xp", "max_buildings", "npc": [npc] } ] } ];
-	/// npc = { "id", "basic_class", "level", "class_id", "count", "primary", "secondary", "wave" (optional) }.
-	/// </summary>
 	public void LoadIslands(JSONNode node)
 	{
 		Islands.Clear();
@@ -196,7 +188,7 @@ public class Storage : MonoBehaviour
 				island.AddCity(city);
 				WorldCities[city.ID] = city;
 			}
-			island.LastCityID = n["last_city_id"] != null ? n["last_city_id"].AsInt : cities.Count > 0 ? cities[cities.Count - 1]["id"].AsInt : 0;
+			island.LastCityID = n["last_city_id"].AsInt;
 			island.ConditionCity = island.GetFirstCityID();
 			Islands[island.IslandID] = island;
 			IslandMaps[island.IslandID] = ParseHexes(n["width"].AsInt, n["height"].AsInt, n["hexes"]);
@@ -228,10 +220,6 @@ public class Storage : MonoBehaviour
 		WorldController.Instance.UpdateIslandID();
 	}
 
-	/// <summary>
-	/// node = [ { "id", "type" (TypeOfEvent), "name", "description", "gold", "crystals",
-	/// "exchange_limit" } ].
-	/// </summary>
 	public void ParseStaticEvents(JSONNode node)
 	{
 		StaticEvents.Clear();
@@ -255,14 +243,6 @@ public class Storage : MonoBehaviour
 	#endregion
 
 	#region Heroes
-	/// <summary>
-	/// node = { "classes": [ { "id", "name", "description", "primary_stat", "secondary_stat",
-	/// "required_level", "subclasses": [ { "id", "level", "name", "description", "price",
-	/// "required_level", "atk", "bonus": [[stat id, value]] } ] } ] (subclasses in tree order),
-	/// "rarities": [ { "id", "basic_class" (0 = all), "type", "name", "price", "max_level",
-	/// "bonus": [str, agil, int, speed] } ], "levels": [ { "level", "basic_class" (0 = all),
-	/// "price", "bonus": [str, agil, int, speed] } ] (a level step holds from its level on) }.
-	/// </summary>
 	public void LoadClassTree(JSONNode node)
 	{
 		BC.Branches.Clear();
@@ -326,7 +306,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id", "name", "description" } ], ids 1..N (hero parameter ids).
+	/// Ids 1..N are the hero parameter ids.
 	/// </summary>
 	public void LoadBasicStats(JSONNode node)
 	{
@@ -335,10 +315,6 @@ public class Storage : MonoBehaviour
 			BC.BasicStats[node[i]["id"].AsInt] = new BasicStat(node[i]["id"].AsInt, node[i]["name"], node[i]["description"]);
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "science_id", "training_points", "gold", "crystals", "level",
-	/// "stats": [str, agil, int, speed] } ].
-	/// </summary>
 	public void LoadTrainings(JSONNode node)
 	{
 		BC.Trainings.Clear();
@@ -351,9 +327,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "basic_parameter", "other_parameters" } ].
-	/// </summary>
 	public void LoadTrainingLimits(JSONNode node)
 	{
 		BC.TrainingLimits.Clear();
@@ -362,9 +335,6 @@ public class Storage : MonoBehaviour
 		BC.TrainingLimits.Sort((a, b) => ((int)a.basic_parameter).CompareTo((int)b.basic_parameter));
 	}
 
-	/// <summary>
-	/// node = [ { "rarity", "level_min", "level_max", "stat_min", "stat_max", "k" } ].
-	/// </summary>
 	public void LoadHeroUseStats(JSONNode node)
 	{
 		BC.HeroUseStats.Clear();
@@ -376,9 +346,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "description", "price", "science_id" } ] in list order.
-	/// </summary>
 	public void LoadHireStats(JSONNode node)
 	{
 		BC.HireStats.Clear();
@@ -389,9 +356,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "description" } ].
-	/// </summary>
 	public void LoadFactionStats(JSONNode node)
 	{
 		BC.Factions.Clear();
@@ -400,7 +364,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id", "level", "exp" (total), "gold", "crystals" } ].
+	/// "exp" is the total to reach the level.
 	/// </summary>
 	public void LoadLevelsStats(JSONNode node)
 	{
@@ -413,11 +377,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "description", "min_rating", "max_rating", "reward_1",
-	/// "reward_2", "reward_3", "reward_other", "fight_win", "fight_loose" } ];
-	/// reward = { "gold", "crystals", "exp" }.
-	/// </summary>
 	public void LoadLeagueStats(JSONNode node)
 	{
 		BC.Leagues.Clear();
@@ -439,7 +398,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id", "name", "description" (price description) , "price" (crystals) } ].
+	/// "price" in crystals; "description" describes the price.
 	/// </summary>
 	public void LoadHeroShopBalance(JSONNode node)
 	{
@@ -451,9 +410,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "index" (slot number), "need_level", "need_gold", "need_crystals" } ].
-	/// </summary>
 	public void LoadSlots(JSONNode node)
 	{
 		BC.Slots.Clear();
@@ -466,11 +422,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = { "levels": [ { "level", "bonus_buy", "bonus_sell" } ], "rarity": [ { "rarity",
-	/// "bonus_buy", "bonus_sell" } ], "stats": [ { "id", "stat_sum_min", "stat_sum_max",
-	/// "bonus_buy", "bonus_sell" } ] }.
-	/// </summary>
 	public void LoadSellBonuses(JSONNode node)
 	{
 		BC.SellLevels.Clear();
@@ -496,10 +447,6 @@ public class Storage : MonoBehaviour
 	#endregion
 
 	#region Quests and sciences
-	/// <summary>
-	/// node = [ { "id", "name", "max_reputation", "quests": [ { "id", "name", "description",
-	/// "gold", "crystals", "exp", "reputation", "quest_points", "npc": [npc] } ] } ].
-	/// </summary>
 	public void LoadQuestsGroups(JSONNode node)
 	{
 		BC.QuestGroupList.Clear();
@@ -521,10 +468,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "upgrades": [ { "id", "name", "description", "price",
-	/// "need_level", "value", "reward_id" } ] } ] (upgrades in buying order).
-	/// </summary>
 	public void LoadGeneralScience(JSONNode node)
 	{
 		BC.GeneralBranches.Clear();
@@ -546,8 +489,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id" (stat 1..3), "name", "description", "need_level", "upgrades": [ { "id",
-	/// "stat_id", "bonus", "req_id", "need_level", "price" } ] } ].
+	/// Branch ids are the stats 1..3.
 	/// </summary>
 	public void LoadStatsScience(JSONNode node)
 	{
@@ -566,8 +508,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id" (hero type 1..5), "name", "skills": [ { "id", "name", "description",
-	/// "price", "need_level", "bonus": [[stat id, value]] } ] } ] (skills in pairs).
+	/// Branch ids are the hero types 1..5; skills come in pairs, one choice per card.
 	/// </summary>
 	public void LoadSkillScience(JSONNode node)
 	{
@@ -589,11 +530,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id" (spell 1..4), "name", "need_level", "desc_left_short", "desc_left_long",
-	/// "desc_right_short", "desc_right_long", "skills": [ { "id", "level", "need_level",
-	/// "need_dust", "spell1": [price, damage, targets], "spell2": [...] } ] } ].
-	/// </summary>
 	public void ParseBattleScience(JSONNode node)
 	{
 		foreach (BattleScienceBranch old in BC.BattleBranches.Values)
@@ -625,19 +561,14 @@ public class Storage : MonoBehaviour
 			}
 			BC.BattleBranches[br.BranchID] = br;
 		}
-		BalanceController.EnemyMagic.Clear();
 	}
 	#endregion
 
 	#region Items, clans, shops, tasks, buildings
-	/// <summary>
-	/// node = [ { "id" (1-based; itemsDB index = id - 1), "level", "stat_id", "value", "next" (id
-	/// of the item it crafts into, 0 none), "component" (id it is crafted from, 0 none) } ].
-	/// Becomes OnlineBuffer.itemsDB.
-	/// </summary>
 	public void LoadItems(JSONNode node)
 	{
-		ItemCatalogue = new List<Item>();
+		List<Item> items = OnlineBuffer.Instance.itemsDB;
+		items.Clear();
 		for (int i = 0; i < node.Count; i++)
 		{
 			JSONNode n = node[i];
@@ -647,16 +578,11 @@ public class Storage : MonoBehaviour
 				itemNextCraft = n["next"].AsInt - 1, componentID = n["component"].AsInt - 1
 			};
 			item.ico = Pick(ItemIcons, item.itemID + 1);
-			ItemCatalogue.Add(item);
+			items.Add(item);
 		}
-		ItemCatalogue.Sort((a, b) => a.itemID.CompareTo(b.itemID));
-		OnlineBuffer.Instance.itemsDB.Clear();
-		OnlineBuffer.Instance.itemsDB.AddRange(ItemCatalogue);
+		items.Sort((a, b) => a.itemID.CompareTo(b.itemID));
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name" } ].
-	/// </summary>
 	public void ParseCountries(JSONNode node)
 	{
 		Countries.Clear();
@@ -664,10 +590,6 @@ public class Storage : MonoBehaviour
 			Countries[node[i]["id"].AsInt] = node[i]["name"];
 	}
 
-	/// <summary>
-	/// node = [ { "level", "exp_limit", "max_members", "coleader_count", "bonus_training_points",
-	/// "quest_point_limit", "tax_bonus_leader", "tax_bonus_coleader", "tax_bonus_member" } ].
-	/// </summary>
 	public void ParseClanLevels(JSONNode node)
 	{
 		ClanLevels.Clear();
@@ -691,10 +613,6 @@ public class Storage : MonoBehaviour
 		return ClanLevels.TryGetValue(level, out l) ? l : null;
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "cost", "drop": [ { "id_from", "id_to", "count_from",
-	/// "count_to", "level_from", "level_to", "item_level" } ] } ] in chest order.
-	/// </summary>
 	public void LoadChestShopBalance(JSONNode node)
 	{
 		BC.ChestShopInfo.Clear();
@@ -715,10 +633,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "condition_level", "condition_task_id", "type_id", "parameter_max",
-	/// "reward_gold", "reward_exp", "reward_crystals" } ].
-	/// </summary>
 	public void LoadTaskBalance(JSONNode node)
 	{
 		BC.Tasks.Clear();
@@ -735,9 +649,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = [ { "id", "name", "description" } ].
-	/// </summary>
 	public void LoadTaskTypes(JSONNode node)
 	{
 		BC.TaskTypes.Clear();
@@ -746,8 +657,7 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// node = [ { "id", "name", "gold", "crystals" (price; both 0 = not for sale), "gold_reward",
-	/// "crystal_reward", "training_points", "dust_reward", "quest_points", "exp_reward" } ].
+	/// "gold" and "crystals" are the price; both 0 = not for sale.
 	/// </summary>
 	public void LoadBuildings(JSONNode node)
 	{
@@ -767,11 +677,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = { "width", "height", "hexes": [ row y: [hex type of x] ], "cities": [ { "id",
-	/// "type", "x", "y" } ], "regions": [ { "id", "name", "description", "is_default",
-	/// "bonuses": [ { "clan_level", "gold_min", "crystal_min" } ] } ] }.
-	/// </summary>
 	public void ParseClanWars(JSONNode node)
 	{
 		ClanWarMap = ParseHexes(node["width"].AsInt, node["height"].AsInt, node["hexes"]);
@@ -806,8 +711,7 @@ public class Storage : MonoBehaviour
 	HashSet<string> Inapps = new HashSet<string>();
 
 	/// <summary>
-	/// node = [ ProductVO nodes: { "id", "gems", "gold", "training_points", "quest_points",
-	/// "magic_dust", "package_id", "gold_tax_hour" } ]; a product is handed to the shop once.
+	/// A product is handed to the shop once (static data is parsed at every connect).
 	/// </summary>
 	public void LoadInapps(JSONNode node)
 	{
@@ -820,9 +724,6 @@ public class Storage : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// node = { "name": number } (e.g. "video_cooldown" in seconds).
-	/// </summary>
 	public void LoadAdwareData(JSONNode node)
 	{
 		AdSettings.Clear();

@@ -5,13 +5,8 @@ using System.Text;
 /// </summary>
 public class StringConcatenator
 {
-	static readonly StringConcatenator instance = new StringConcatenator();
+	public static readonly StringConcatenator Instance = new StringConcatenator();
 	readonly StringBuilder builder = new StringBuilder();
-
-	public static StringConcatenator Instance
-	{
-		get { return instance; }
-	}
 
 	public StringConcatenator Add(string part)
 	{

@@ -43,25 +43,12 @@ public class TextController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Typed lookup, e.g. the name of a subclass by its id; null when the id is unknown.
+	/// Typed lookup: the name of a subclass by its id; null when the id is unknown.
 	/// </summary>
 	public string getText(Enums.TextType type, int id)
 	{
-		switch (type)
-		{
-			case Enums.TextType.HeroSubClass:
-				SubClass sub = BalanceController.Instance.FindSubClass(id);
-				return sub == null ? null : getText(sub.ClassName);
-			case Enums.TextType.HeroClass:
-				Branch br = BalanceController.Instance.getBranch(id);
-				return br == null ? null : getText(br.Name);
-			case Enums.TextType.Stat:
-				BasicStat st = BalanceController.Instance.GetStat(id);
-				return st == null ? null : getText(st.Name);
-			case Enums.TextType.Rarity:
-				return getRarityText(id);
-		}
-		return null;
+		SubClass sub = BalanceController.Instance.FindSubClass(id);
+		return sub == null ? null : getText(sub.ClassName);
 	}
 
 	public string getRarityText(int rarity)
@@ -105,12 +92,9 @@ public class TextController : MonoBehaviour
 		Dictionary<string, string> phrases = new Dictionary<string, string>();
 		foreach (string key in node.Keys)
 			phrases[key] = node[key];
-		if (phrases.Count == 0)
-			return;
 		Phrases = phrases;
-		if (Player.Instance != null && Player.Instance.AllHeroes != null)
-			foreach (Hero hero in Player.Instance.AllHeroes)
-				hero.UpdateName();
+		foreach (Hero hero in Player.Instance.AllHeroes)
+			hero.UpdateName();
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Training rules. A training is open when its required general upgrade is bought. AddTraining
@@ -27,13 +28,10 @@ public class TrainingController : MonoBehaviour
     /// </summary>
     public bool IsTrainingsAvaliable()
     {
-        for (int id = 1; id < 100; id++)
+        foreach (KeyValuePair<int, TrainingStats> training in BalanceController.Instance.Trainings)
         {
-            TrainingStats stats = BalanceController.Instance.GetTrainingStats(id);
-            if (stats == null)
-                break;
             string message;
-            if (IsTrainingUnlocked(id) && CanPay(stats, out message))
+            if (IsTrainingUnlocked(training.Key) && CanPay(training.Value, out message))
                 return true;
         }
         return false;

@@ -19,11 +19,8 @@ public class UserPanelList : MonoBehaviour
             Destroy(old);
         cards.Clear();
         Dictionary<int, PersonalRaidUser> members = isClan ? OnlineBuffer.Instance.RaidsClanMembers : OnlineBuffer.Instance.RaidsPersonalMembers;
-        PersonalRaidUser user = null;
-        foreach (PersonalRaidUser member in members.Values)
-            if ((int)member.User.UserID == userID)
-                user = member;
-        if (user == null)
+        PersonalRaidUser user;
+        if (!members.TryGetValue(userID, out user))
             return;
         UserName.text = user.User.UserName;
         foreach (Hero hero in user.GetAllUnits())

@@ -9,13 +9,9 @@ public class VictoryWindow : MonoBehaviour
 {
     public Text TitleLabel, TypeLabel, GoldLabel, CrystalsLabel, ExpLabel, GloryLabel, DustLabel;
     public GameObject WinState, LooseState;
-    public BattleType CurrentType;
-    public bool IsWin;
 
     public void SetWindowType(BattleType type, bool isWin)
     {
-        CurrentType = type;
-        IsWin = isWin;
         WinState.SetActive(isWin);
         LooseState.SetActive(!isWin);
         TitleLabel.text = TextController.Instance.getText(isWin ? "Label_Victory" : "Label_Defeat");

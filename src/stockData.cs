@@ -19,8 +19,4 @@ public class stockData
 	public int heroSecondaryStatMax;
 	public int heroUnitRarenessId;
 	public int heroLevel;
-
-	public stockData()
-	{
-	}
 }

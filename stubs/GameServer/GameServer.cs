@@ -1,14 +1,15 @@
 // Stand-in for the game's server: serves static/locale data and answers the client's POSTed commands on 127.0.0.1.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -17,33 +18,30 @@ public sealed class GameServer : IDisposable
     public sealed class User
     {
         public int Id;
-        public string AuthKey = "";
         public JObject State;
     }
 
     // A handler throws this to answer {"status":"error","id":Id}.
     public sealed class GameError : Exception { public readonly string Id; public GameError(string id) : base("error " + id) { Id = id; } }
 
-    public const string DefaultLanguage = "en";
+    const string DefaultLanguage = "en";
     readonly string dataDir;
     readonly object sync = new object();
     readonly Dictionary<int, User> users = new Dictionary<int, User>();
     readonly Dictionary<string, int> serviceIds = new Dictionary<string, int>();
-    readonly Dictionary<string, Func<Dictionary<string, string>, JToken>> open;
-    readonly Dictionary<string, Func<User, Dictionary<string, string>, JToken>> commands;
+    readonly Dictionary<string, Func<NameValueCollection, JToken>> open;
+    readonly Dictionary<string, Func<User, NameValueCollection, JToken>> commands;
     HttpListener listener;
     int nextId = 1;
 
     public string Url { get; private set; }
-    public TextWriter Log { get; set; } = Console.Out;
-    public Func<long> Clock { get; set; } = () => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-    public int Now => (int)Clock();
+    int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
     public GameServer(string dataDir)
     {
         this.dataDir = Path.GetFullPath(dataDir);
         // Commands that need no logged-in user.
-        open = new Dictionary<string, Func<Dictionary<string, string>, JToken>>
+        open = new Dictionary<string, Func<NameValueCollection, JToken>>
         {
             ["hi"] = Hi,
             ["register"] = f => Registered(NewUser(0)),
@@ -53,12 +51,12 @@ public sealed class GameServer : IDisposable
             ["login_windows"] = f => Login(ServiceUser("windows_id", f)),
             ["user_log_console"] = f =>
             {
-                Log?.WriteLine($"client log {Str(f, "type")} (user {Str(f, "user_id")}): {Str(f, "message")}");
+                Console.WriteLine($"client log {Str(f, "type")} (user {Str(f, "user_id")}): {Str(f, "message")}");
                 return Ok();
             },
         };
         // Commands of a known user (user_id); the state changes here, the answer is read from it.
-        commands = new Dictionary<string, Func<User, Dictionary<string, string>, JToken>>
+        commands = new Dictionary<string, Func<User, NameValueCollection, JToken>>
         {
             ["ping"] = (u, f) => Ok(new JProperty("timestamp", Now)),
         };
@@ -72,7 +70,7 @@ public sealed class GameServer : IDisposable
         throw new DirectoryNotFoundException("no data/static.json above " + AppContext.BaseDirectory);
     }
 
-    public int Start(int port = 0)
+    public void Start(int port = 0)
     {
         if (port == 0)
         {
@@ -86,24 +84,18 @@ public sealed class GameServer : IDisposable
         listener.Prefixes.Add(Url + "/");
         listener.Start();
         Task.Run(Loop);
-        return port;
     }
 
-    public void Dispose()
-    {
-        try { listener?.Close(); } catch (ObjectDisposedException) { }
-        listener = null;
-    }
+    public void Dispose() => listener?.Close();
 
     public User FindUser(int id) { lock (sync) return users.TryGetValue(id, out var u) ? u : null; }
 
     async Task Loop()
     {
-        var l = listener;
-        while (l != null && l.IsListening)
+        while (listener.IsListening)
         {
             HttpListenerContext ctx;
-            try { ctx = await l.GetContextAsync(); }
+            try { ctx = await listener.GetContextAsync(); }
             catch (Exception) { return; }
             _ = Task.Run(() => Serve(ctx));
         }
@@ -111,37 +103,26 @@ public sealed class GameServer : IDisposable
 
     void Serve(HttpListenerContext ctx)
     {
-        var rq = ctx.Request;
         var rs = ctx.Response;
         try
         {
-            int code = 200;
-            byte[] body;
-            string path = rq.Url.AbsolutePath;
-            if (rq.HttpMethod == "POST")
-            {
-                string text;
-                using (var r = new StreamReader(rq.InputStream, Encoding.UTF8)) text = r.ReadToEnd();
-                body = Encoding.UTF8.GetBytes(Answer(ParseForm(text)));
-            }
-            else if (rq.HttpMethod == "GET" && path == "/bin/static.json")
-                body = ReadData("static.json");
-            else if (rq.HttpMethod == "GET" && path.StartsWith("/bin/locale/") && path.EndsWith(".json"))
-                body = ReadData(Path.Combine("locale", LocaleFile(path.Substring(12, path.Length - 17))));
-            else
-                body = null;
-            if (body == null) { code = 404; body = Array.Empty<byte>(); }
-            rs.StatusCode = code;
+            string path = ctx.Request.Url.AbsolutePath;
+            byte[] body = ctx.Request.HttpMethod == "POST" ? Encoding.UTF8.GetBytes(Answer(HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream).ReadToEnd())))
+                : path == "/bin/static.json" ? ReadData("static.json")
+                : path.StartsWith("/bin/locale/") && path.EndsWith(".json") ? ReadData(Path.Combine("locale", LocaleFile(path[12..^5])))
+                : null;
+            rs.StatusCode = body == null ? 404 : 200;
+            body ??= [];
             rs.ContentType = "application/json; charset=utf-8";
             rs.ContentLength64 = body.Length;
             rs.OutputStream.Write(body, 0, body.Length);
         }
-        catch (Exception e) { Log?.WriteLine("server: " + e.Message); }
-        finally { try { rs.Close(); } catch (Exception) { } }
+        catch (Exception e) { Console.WriteLine("server: " + e.Message); }
+        finally { rs.Close(); }
     }
 
     // Answers one POSTed form with compact JSON.
-    public string Answer(Dictionary<string, string> form)
+    string Answer(NameValueCollection form)
     {
         string cmd = Str(form, "cmd_id");
         JToken answer;
@@ -155,15 +136,14 @@ public sealed class GameServer : IDisposable
             }
         }
         catch (GameError e) { answer = Error(e.Id); }
-        catch (Exception e) { Log?.WriteLine($"server: {cmd}: {e}"); answer = Error("000"); }
+        catch (Exception e) { Console.WriteLine($"server: {cmd}: {e}"); answer = Error("000"); }
         return answer.ToString(Formatting.None);
     }
 
-    JToken Hi(Dictionary<string, string> f)
+    JToken Hi(NameValueCollection f)
     {
         string sv = Header(ReadText("static.json"), "static_version");
         string lv = Header(ReadText(Path.Combine("locale", LocaleFile(DefaultLanguage))), "locale_version");
-        if (sv == null || lv == null) return Error("105");
         if (Str(f, "static_version") != sv) return Error("102");
         if (Str(f, "locale_version") != lv) return Error("104");
         return Ok(new JProperty("timestamp", Now));
@@ -173,71 +153,44 @@ public sealed class GameServer : IDisposable
 
     JToken Login(User u)
     {
-        u.AuthKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-        return new JObject { ["timestamp"] = Now, ["auth_key"] = u.AuthKey, ["gamestate"] = u.State };
+        string authKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
+        return new JObject { ["timestamp"] = Now, ["auth_key"] = authKey, ["gamestate"] = u.State };
     }
 
     User NewUser(int id)
     {
         if (id == 0) id = nextId;
         nextId = Math.Max(nextId, id + 1);
-        string text = ReadText("new_player.json");
-        var u = new User { Id = id, State = text == null ? new JObject() : JObject.Parse(text) };
+        var u = new User { Id = id, State = JObject.Parse(ReadText("new_player.json")) };
         u.State.Remove("_doc");
-        if (u.State["user_model"] is JObject um)
-        {
-            if (um.ContainsKey("id")) um["id"] = id;
-            foreach (string key in new[] { "tax_time", "quest_point_time" })
-                if (um.ContainsKey(key)) um[key] = Now;
-        }
+        var um = u.State["user_model"];
+        um["id"] = id;
+        um["tax_time"] = um["quest_point_time"] = Now;
         users[id] = u;
         return u;
     }
 
     // A game-service id (android_id / windows_id) names one user; an unknown one gets a new user.
-    User ServiceUser(string key, Dictionary<string, string> f)
+    User ServiceUser(string key, NameValueCollection f)
     {
         string sid = key + ":" + Str(f, key);
         if (!serviceIds.TryGetValue(sid, out int id) || !users.ContainsKey(id)) serviceIds[sid] = id = NewUser(0).Id;
         return users[id];
     }
 
-    string LocaleFile(string key)
-    {
-        bool plain = key.Length > 0 && key.All(ch => char.IsLetterOrDigit(ch) || ch == '_' || ch == '-');
-        if (plain && File.Exists(Path.Combine(dataDir, "locale", key + ".json"))) return key + ".json";
-        if (File.Exists(Path.Combine(dataDir, "locale", DefaultLanguage + ".json"))) return DefaultLanguage + ".json";
-        var d = new DirectoryInfo(Path.Combine(dataDir, "locale"));
-        return d.Exists ? d.GetFiles("*.json").Select(x => x.Name).OrderBy(x => x, StringComparer.Ordinal).FirstOrDefault() ?? "none" : "none";
-    }
+    // A key without a file (none is set before the static data names the languages) gets the default language.
+    string LocaleFile(string key) => File.Exists(Path.Combine(dataDir, "locale", key + ".json")) ? key + ".json" : DefaultLanguage + ".json";
 
-    byte[] ReadData(string rel) { string p = Path.Combine(dataDir, rel); return File.Exists(p) ? File.ReadAllBytes(p) : null; }
-    string ReadText(string rel) { string p = Path.Combine(dataDir, rel); return File.Exists(p) ? File.ReadAllText(p) : null; }
+    byte[] ReadData(string rel) => File.ReadAllBytes(Path.Combine(dataDir, rel));
+    string ReadText(string rel) => File.ReadAllText(Path.Combine(dataDir, rel));
 
     // The client reads a version as the first key of a file: text up to the first comma, closed with '}'.
-    static string Header(string text, string key)
-    {
-        int i = text == null ? -1 : text.IndexOf(',');
-        if (i < 0) return null;
-        try { return (string)JObject.Parse(text.Substring(0, i) + "}")[key]; } catch (Exception) { return null; }
-    }
+    static string Header(string text, string key) => (string)JObject.Parse(text[..text.IndexOf(',')] + "}")[key];
 
-    public static Dictionary<string, string> ParseForm(string text)
-    {
-        var form = new Dictionary<string, string>();
-        foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
-        {
-            int i = pair.IndexOf('=');
-            string k = WebUtility.UrlDecode(i < 0 ? pair : pair.Substring(0, i));
-            form[k] = WebUtility.UrlDecode(i < 0 ? "" : pair.Substring(i + 1));
-        }
-        return form;
-    }
-
-    public static string Str(Dictionary<string, string> f, string key) => f.TryGetValue(key, out var v) ? v : "";
-    public static int Int(Dictionary<string, string> f, string key) => int.TryParse(Str(f, key), out int v) ? v : 0;
-    public static JObject Ok(params JProperty[] more) { var o = new JObject { ["status"] = "ok" }; foreach (var p in more) o.Add(p); return o; }
-    public static JObject Error(string id) => new JObject { ["status"] = "error", ["id"] = id };
+    static string Str(NameValueCollection f, string key) => f[key] ?? "";
+    static int Int(NameValueCollection f, string key) => int.TryParse(f[key], out int v) ? v : 0;
+    static JObject Ok(params JProperty[] more) { var o = new JObject { ["status"] = "ok" }; foreach (var p in more) o.Add(p); return o; }
+    static JObject Error(string id) => new JObject { ["status"] = "error", ["id"] = id };
 
     public static void Main(string[] args)
     {

@@ -6,8 +6,6 @@ namespace AdvancedInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method, AllowMultiple = true)]
     public class GroupAttribute : Attribute
     {
-        public GroupAttribute(string name, bool expandable = true) { Name = name; Expandable = expandable; }
-        public string Name { get; }
-        public bool Expandable { get; }
+        public GroupAttribute(string name, bool expandable = true) { }
     }
 }

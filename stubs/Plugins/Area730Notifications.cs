@@ -10,23 +10,18 @@ namespace Area730.Notifications
         public string Title { get; internal set; }
         public string Body { get; internal set; }
         public TimeSpan Delay { get; internal set; }
-        public string SmallIcon { get; internal set; }
-        public string LargeIcon { get; internal set; }
-        public bool AutoCancel { get; internal set; }
     }
 
+    // Icons and auto-cancel only change how Android draws a notification.
     public class NotificationBuilder
     {
         private readonly Notification n;
         public NotificationBuilder(int id, string title, string body) { n = new Notification { Id = id, Title = title, Body = body }; }
         public NotificationBuilder setDelay(TimeSpan delay) { n.Delay = delay; return this; }
-        public NotificationBuilder setSmallIcon(string icon) { n.SmallIcon = icon; return this; }
-        public NotificationBuilder setLargeIcon(string icon) { n.LargeIcon = icon; return this; }
-        public NotificationBuilder setAutoCancel(bool autoCancel) { n.AutoCancel = autoCancel; return this; }
-        public Notification build() => new Notification
-        {
-            Id = n.Id, Title = n.Title, Body = n.Body, Delay = n.Delay, SmallIcon = n.SmallIcon, LargeIcon = n.LargeIcon, AutoCancel = n.AutoCancel,
-        };
+        public NotificationBuilder setSmallIcon(string icon) => this;
+        public NotificationBuilder setLargeIcon(string icon) => this;
+        public NotificationBuilder setAutoCancel(bool autoCancel) => this;
+        public Notification build() => n;
     }
 
     public static class AndroidNotifications

@@ -1,6 +1,5 @@
-// Stands in for Google Play Games: sign-in is not available, so achievements stay as recorded locally (locked).
+// Stands in for Google Play Games: sign-in is not available, so every achievement reads as locked.
 using System;
-using System.Collections.Generic;
 
 namespace GooglePlayGames.BasicApi { internal static class NamespaceMarker { } }
 
@@ -8,27 +7,13 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform
     {
-        private static PlayGamesPlatform instance;
-        private readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
-
-        public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
+        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
         public static PlayGamesPlatform Activate() => Instance;
 
-        public bool IsAuthenticated() => false;
-
         // Without a signed-in player no server metadata exists: an id reads as a locked, non-incremental achievement.
-        public Achievement GetAchievement(string achievementId)
-        {
-            if (achievementId == null) return null;
-            if (!achievements.TryGetValue(achievementId, out var a))
-                achievements[achievementId] = a = new Achievement(achievementId);
-            return a;
-        }
+        public Achievement GetAchievement(string achievementId) => new Achievement(achievementId);
 
-        public void IncrementAchievement(string achievementId, int steps, Action<bool> callback)
-        {
-            callback?.Invoke(IsAuthenticated());
-        }
+        public void IncrementAchievement(string achievementId, int steps, Action<bool> callback) => callback(false);
     }
 }
 
@@ -37,7 +22,6 @@ public class Achievement
 {
     public Achievement(string id) { Id = id; }
     public string Id { get; }
-    public bool IsIncremental { get; }
-    public bool IsUnlocked { get; }
-    public override string ToString() => "[Achievement] id=" + Id + ", unlocked=" + IsUnlocked;
+    public bool IsIncremental => false;
+    public bool IsUnlocked => false;
 }

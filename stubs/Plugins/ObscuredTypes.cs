@@ -15,9 +15,10 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static float Float(int bits) => BitConverter.Int32BitsToSingle(bits);
     }
 
-    // A default struct has key 0 and hidden 0, which decodes to the plain default value.
+    // A default struct has key 0 and hidden 0, which decodes to the plain default value. Equality compares the
+    // plain values, as two copies of one value hold different keys.
     [Serializable]
-    public struct ObscuredInt : IEquatable<ObscuredInt>, IComparable<ObscuredInt>, IComparable, IFormattable
+    public struct ObscuredInt
     {
         private int key, hidden;
         private ObscuredInt(int value) { key = ObscuredKey.New(); hidden = value ^ key; }
@@ -25,54 +26,40 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
         public static implicit operator int(ObscuredInt value) => value.Plain;
         public static ObscuredInt operator ++(ObscuredInt v) => new ObscuredInt(v.Plain + 1);
-        public static ObscuredInt operator --(ObscuredInt v) => new ObscuredInt(v.Plain - 1);
-        public bool Equals(ObscuredInt other) => Plain == other.Plain;
-        public override bool Equals(object obj) => obj is ObscuredInt o && Equals(o);
+        public override bool Equals(object obj) => obj is ObscuredInt o && Plain == o.Plain;
         public override int GetHashCode() => Plain.GetHashCode();
         public int CompareTo(ObscuredInt other) => Plain.CompareTo(other.Plain);
-        public int CompareTo(object obj) => obj is ObscuredInt o ? CompareTo(o) : Plain.CompareTo(obj);
         public override string ToString() => Plain.ToString();
-        public string ToString(string format) => Plain.ToString(format);
-        public string ToString(string format, IFormatProvider provider) => Plain.ToString(format, provider);
     }
 
     [Serializable]
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>, IComparable<ObscuredFloat>, IComparable, IFormattable
+    public struct ObscuredFloat
     {
         private int key, hidden;
         private ObscuredFloat(float value) { key = ObscuredKey.New(); hidden = ObscuredKey.Bits(value) ^ key; }
         private float Plain => ObscuredKey.Float(hidden ^ key);
         public static implicit operator ObscuredFloat(float value) => new ObscuredFloat(value);
         public static implicit operator float(ObscuredFloat value) => value.Plain;
-        public static ObscuredFloat operator ++(ObscuredFloat v) => new ObscuredFloat(v.Plain + 1f);
-        public static ObscuredFloat operator --(ObscuredFloat v) => new ObscuredFloat(v.Plain - 1f);
-        public bool Equals(ObscuredFloat other) => Plain.Equals(other.Plain);
-        public override bool Equals(object obj) => obj is ObscuredFloat o && Equals(o);
+        public override bool Equals(object obj) => obj is ObscuredFloat o && Plain.Equals(o.Plain);
         public override int GetHashCode() => Plain.GetHashCode();
-        public int CompareTo(ObscuredFloat other) => Plain.CompareTo(other.Plain);
-        public int CompareTo(object obj) => obj is ObscuredFloat o ? CompareTo(o) : Plain.CompareTo(obj);
         public override string ToString() => Plain.ToString();
-        public string ToString(string format) => Plain.ToString(format);
-        public string ToString(string format, IFormatProvider provider) => Plain.ToString(format, provider);
     }
 
     [Serializable]
-    public struct ObscuredBool : IEquatable<ObscuredBool>
+    public struct ObscuredBool
     {
         private int key, hidden;
         private ObscuredBool(bool value) { key = ObscuredKey.New(); hidden = (value ? 1 : 0) ^ key; }
         private bool Plain => (hidden ^ key) != 0;
         public static implicit operator ObscuredBool(bool value) => new ObscuredBool(value);
         public static implicit operator bool(ObscuredBool value) => value.Plain;
-        public bool Equals(ObscuredBool other) => Plain == other.Plain;
-        public override bool Equals(object obj) => obj is ObscuredBool o && Equals(o);
+        public override bool Equals(object obj) => obj is ObscuredBool o && Plain == o.Plain;
         public override int GetHashCode() => Plain.GetHashCode();
-        public override string ToString() => Plain.ToString();
     }
 
     // A class, as in the toolkit: a null reference (the default) reads as a null string.
     [Serializable]
-    public sealed class ObscuredString : IEquatable<ObscuredString>, IComparable<ObscuredString>
+    public sealed class ObscuredString
     {
         private readonly char key;
         private readonly char[] hidden;
@@ -93,16 +80,13 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         }
         public static implicit operator ObscuredString(string value) => value == null ? null : new ObscuredString(value);
         public static implicit operator string(ObscuredString value) => value?.Plain;
-        public int Length => hidden.Length;
-        public bool Equals(ObscuredString other) => other is not null && Plain == other.Plain;
-        public override bool Equals(object obj) => obj is ObscuredString o && Equals(o);
+        public override bool Equals(object obj) => obj is ObscuredString o && Plain == o.Plain;
         public override int GetHashCode() => Plain.GetHashCode();
-        public int CompareTo(ObscuredString other) => string.CompareOrdinal(Plain, other?.Plain);
         public override string ToString() => Plain;
     }
 
     [Serializable]
-    public struct ObscuredVector2 : IEquatable<ObscuredVector2>
+    public struct ObscuredVector2
     {
         private int key, hx, hy;
         private ObscuredVector2(Vector2 v) { key = ObscuredKey.New(); hx = ObscuredKey.Bits(v.x) ^ key; hy = ObscuredKey.Bits(v.y) ^ key; }
@@ -110,14 +94,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public float y => ObscuredKey.Float(hy ^ key);
         public static implicit operator ObscuredVector2(Vector2 value) => new ObscuredVector2(value);
         public static implicit operator Vector2(ObscuredVector2 value) => new Vector2(value.x, value.y);
-        public bool Equals(ObscuredVector2 other) => x.Equals(other.x) && y.Equals(other.y);
-        public override bool Equals(object obj) => obj is ObscuredVector2 o && Equals(o);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => ((Vector2)this).ToString();
+        public override bool Equals(object obj) => obj is ObscuredVector2 o && (Vector2)this == (Vector2)o;
+        public override int GetHashCode() => ((Vector2)this).GetHashCode();
     }
 
     [Serializable]
-    public struct ObscuredVector3 : IEquatable<ObscuredVector3>
+    public struct ObscuredVector3
     {
         private int key, hx, hy, hz;
         private ObscuredVector3(Vector3 v)
@@ -125,14 +107,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             key = ObscuredKey.New();
             hx = ObscuredKey.Bits(v.x) ^ key; hy = ObscuredKey.Bits(v.y) ^ key; hz = ObscuredKey.Bits(v.z) ^ key;
         }
-        private float X => ObscuredKey.Float(hx ^ key);
-        private float Y => ObscuredKey.Float(hy ^ key);
-        private float Z => ObscuredKey.Float(hz ^ key);
         public static implicit operator ObscuredVector3(Vector3 value) => new ObscuredVector3(value);
-        public static implicit operator Vector3(ObscuredVector3 value) => new Vector3(value.X, value.Y, value.Z);
-        public bool Equals(ObscuredVector3 other) => X.Equals(other.X) && Y.Equals(other.Y) && Z.Equals(other.Z);
-        public override bool Equals(object obj) => obj is ObscuredVector3 o && Equals(o);
-        public override int GetHashCode() => HashCode.Combine(X, Y, Z);
-        public override string ToString() => ((Vector3)this).ToString();
+        public static implicit operator Vector3(ObscuredVector3 value) => new Vector3(ObscuredKey.Float(value.hx ^ value.key), ObscuredKey.Float(value.hy ^ value.key), ObscuredKey.Float(value.hz ^ value.key));
+        public override bool Equals(object obj) => obj is ObscuredVector3 o && (Vector3)this == (Vector3)o;
+        public override int GetHashCode() => ((Vector3)this).GetHashCode();
     }
 }

@@ -14,11 +14,7 @@ namespace demo.backend
             using var aes = Aes.Create();
             aes.Key = Key;
             aes.GenerateIV();
-            byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText ?? ""), aes.IV);
-            byte[] result = new byte[aes.IV.Length + cipher.Length];
-            aes.IV.CopyTo(result, 0);
-            cipher.CopyTo(result, aes.IV.Length);
-            return result;
+            return [.. aes.IV, .. aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), aes.IV)];
         }
 
         public string Decrypt(byte[] data)
@@ -26,9 +22,7 @@ namespace demo.backend
             using var aes = Aes.Create();
             aes.Key = Key;
             int ivLength = aes.BlockSize / 8;
-            if (data == null || data.Length < 2 * ivLength) throw new CryptographicException("Cipher text too short.");
-            byte[] iv = data.AsSpan(0, ivLength).ToArray();
-            return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(ivLength), iv));
+            return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(ivLength), data.AsSpan(0, ivLength)));
         }
     }
 }

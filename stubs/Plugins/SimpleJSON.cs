@@ -1,4 +1,4 @@
-// Stands in for SimpleJSON (old Bunny83 API) as a thin layer over Newtonsoft's JToken.
+// Stands in for SimpleJSON (old Bunny83 API) as a thin layer over Newtonsoft's JToken; the scripts only read.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,91 +15,58 @@ namespace SimpleJSON
         public static JSONNode Parse(string aJSON) => JSONNode.Parse(aJSON);
     }
 
-    // A node wraps a JToken; a node without one is a missing key (old JSONLazyCreator): it compares
-    // equal to null and becomes real in its parent when a value is set on it.
+    // A node wraps a JToken; a node without one is a missing key (old JSONLazyCreator): it compares equal to null.
     public class JSONNode : IEnumerable<JSONNode>
     {
         internal JToken token;
-        private JSONNode lazyParent;
-        private string lazyKey;
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
-        internal static JSONNode Wrap(JToken t) => t switch
-        {
-            JArray => new JSONArray { token = t },
-            JObject => new JSONObject { token = t },
-            _ => new JSONData { token = t },
-        };
-        private static JSONNode Missing(JSONNode parent, string key) => new JSONNode { lazyParent = parent, lazyKey = key };
+        internal static JSONNode Wrap(JToken t) => t is JArray ? new JSONArray { token = t } : new JSONNode { token = t };
 
         public static JSONNode Parse(string aJSON)
         {
-            if (string.IsNullOrWhiteSpace(aJSON)) return Missing(null, null);
+            if (string.IsNullOrWhiteSpace(aJSON)) return new JSONNode();
             try
             {
                 using var reader = new JsonTextReader(new StringReader(aJSON)) { DateParseHandling = DateParseHandling.None };
-                var t = JToken.ReadFrom(reader);
-                while (reader.Read()) if (reader.TokenType != JsonToken.Comment) throw new JsonReaderException("Additional text after the JSON value.");
-                return Wrap(t);
+                return Wrap(JToken.ReadFrom(reader));
             }
             catch (JsonReaderException e)
             {
-                if (aJSON.IndexOfAny(new[] { '{', '[' }) < 0) return Missing(null, null);
+                if (aJSON.IndexOfAny(new[] { '{', '[' }) < 0) return new JSONNode();
                 throw new Exception("JSON Parse: " + e.Message, e);
             }
         }
 
-        private bool IsNullish => token == null || token.Type == JTokenType.Null;
-
-        public virtual JSONNode this[string aKey]
+        public JSONNode this[string aKey]
         {
             get
             {
                 var v = (token as JObject)?.Property(aKey)?.Value;
-                return v == null ? Missing(this, aKey) : Wrap(v);
-            }
-            set
-            {
-                var o = Container<JObject>();
-                o[aKey] = Token(value);
+                return v == null ? new JSONNode() : Wrap(v);
             }
         }
 
-        public virtual JSONNode this[int aIndex]
+        public JSONNode this[int aIndex]
         {
             get
             {
-                if (token is JArray a) return aIndex >= 0 && aIndex < a.Count ? Wrap(a[aIndex]) : Missing(this, null);
+                if (token is JArray a && aIndex >= 0 && aIndex < a.Count) return Wrap(a[aIndex]);
                 if (token is JObject o && aIndex >= 0 && aIndex < o.Count) return Wrap(((JProperty)o.Children().ElementAt(aIndex)).Value);
-                return Missing(this, null);
-            }
-            set
-            {
-                if (token is JObject o && aIndex >= 0 && aIndex < o.Count) { ((JProperty)o.Children().ElementAt(aIndex)).Value = Token(value); return; }
-                var a = Container<JArray>();
-                if (aIndex >= 0 && aIndex < a.Count) a[aIndex] = Token(value); else a.Add(Token(value));
+                return new JSONNode();
             }
         }
 
         public int Count => token switch { JArray a => a.Count, JObject o => o.Count, _ => 0 };
 
-        public virtual string Value
+        public string Value => token switch
         {
-            get
-            {
-                if (token == null) return "";
-                if (token is JValue v)
-                    return v.Type switch
-                    {
-                        JTokenType.Null => "null",
-                        JTokenType.Boolean => (bool)v.Value ? "true" : "false",
-                        JTokenType.Float when v.Value is double d => d.ToString("R", Inv),
-                        _ => Convert.ToString(v.Value, Inv),
-                    };
-                return "";
-            }
-            set => SetLeaf(new JValue(value));
-        }
+            JValue { Type: JTokenType.Null } => "null",
+            JValue { Type: JTokenType.Boolean } v => (bool)v.Value ? "true" : "false",
+            JValue { Value: double d } => d.ToString("R", Inv),
+            JValue v => Convert.ToString(v.Value, Inv),
+            _ => "",
+        };
 
         public int AsInt
         {
@@ -110,32 +77,9 @@ namespace SimpleJSON
                 if (double.TryParse(s, NumberStyles.Float, Inv, out double d) && d >= int.MinValue && d <= int.MaxValue) return (int)d;
                 return 0;
             }
-            set => SetLeaf(new JValue(value));
         }
 
-        public long AsLong
-        {
-            get
-            {
-                string s = Value;
-                if (long.TryParse(s, NumberStyles.Integer, Inv, out long l)) return l;
-                if (double.TryParse(s, NumberStyles.Float, Inv, out double d) && d >= long.MinValue && d <= long.MaxValue) return (long)d;
-                return 0;
-            }
-            set => SetLeaf(new JValue(value));
-        }
-
-        public double AsDouble
-        {
-            get => double.TryParse(Value, NumberStyles.Float, Inv, out double d) ? d : 0.0;
-            set => SetLeaf(new JValue(value));
-        }
-
-        public float AsFloat
-        {
-            get => (float)AsDouble;
-            set => SetLeaf(new JValue(value));
-        }
+        public float AsFloat => double.TryParse(Value, NumberStyles.Float, Inv, out double d) ? (float)d : 0f;
 
         public bool AsBool
         {
@@ -145,49 +89,18 @@ namespace SimpleJSON
                 if (bool.TryParse(s, out bool b)) return b;
                 return double.TryParse(s, NumberStyles.Float, Inv, out double d) && d != 0;
             }
-            set => SetLeaf(new JValue(value));
         }
 
         public JSONArray AsArray => this as JSONArray;
-        public JSONClass AsObject => this as JSONClass;
 
         public IEnumerable<string> Keys => token is JObject o ? o.Properties().Select(p => p.Name).ToList() : Enumerable.Empty<string>();
-        public IEnumerable<JSONNode> Childs => token switch
+        public IEnumerator<JSONNode> GetEnumerator() => (token switch
         {
             JArray a => a.Select(Wrap).ToList(),
             JObject o => o.Properties().Select(p => Wrap(p.Value)).ToList(),
-            _ => Enumerable.Empty<JSONNode>(),
-        };
-        public IEnumerable<JSONNode> Children => Childs;
-        public IEnumerator<JSONNode> GetEnumerator() => Childs.GetEnumerator();
+            _ => new List<JSONNode>(),
+        }).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public virtual void Add(string aKey, JSONNode aItem)
-        {
-            if (token is JArray || (aKey == null && token is not JObject)) Container<JArray>().Add(Token(aItem));
-            else Container<JObject>()[aKey ?? Guid.NewGuid().ToString()] = Token(aItem);
-        }
-        public virtual void Add(JSONNode aItem) => Add(null, aItem);
-
-        public virtual JSONNode Remove(string aKey)
-        {
-            var p = (token as JObject)?.Property(aKey);
-            if (p == null) return null;
-            p.Remove();
-            return Wrap(p.Value);
-        }
-        public virtual JSONNode Remove(int aIndex)
-        {
-            var t = token switch
-            {
-                JArray a when aIndex >= 0 && aIndex < a.Count => a[aIndex],
-                JObject o when aIndex >= 0 && aIndex < o.Count => ((JProperty)o.Children().ElementAt(aIndex)).Value,
-                _ => null,
-            };
-            if (t == null) return null;
-            if (t.Parent is JProperty jp) jp.Remove(); else t.Remove();
-            return Wrap(t);
-        }
 
         public override string ToString()
         {
@@ -195,12 +108,10 @@ namespace SimpleJSON
             if (token.Type == JTokenType.String) return JsonConvert.ToString((string)token);
             return token.ToString(Formatting.None);
         }
-        public virtual string ToString(string aPrefix) => ToString();
 
         public static implicit operator string(JSONNode d) => d == null ? null : d.Value;
-        public static implicit operator JSONNode(string s) => s == null ? null : new JSONData { token = new JValue(s) };
-        public static implicit operator KeyValuePair<string, JSONNode>(JSONNode n) => new KeyValuePair<string, JSONNode>((n?.token?.Parent as JProperty)?.Name, n);
 
+        private bool IsNullish => token == null || token.Type == JTokenType.Null;
         public static bool operator ==(JSONNode a, object b)
         {
             if (ReferenceEquals(a, b)) return true;
@@ -212,57 +123,7 @@ namespace SimpleJSON
         public static bool operator !=(JSONNode a, object b) => !(a == b);
         public override bool Equals(object obj) => this == obj;
         public override int GetHashCode() => token == null ? 0 : System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(token);
-
-        private static JToken Token(JSONNode n) => n?.token ?? JValue.CreateNull();
-
-        // Makes this node a container of type T (creating it in a missing parent slot if needed).
-        private T Container<T>() where T : JContainer, new()
-        {
-            if (token is T c) return c;
-            if (token != null) throw new InvalidOperationException("JSON node is not a " + typeof(T).Name);
-            var made = new T();
-            Attach(made);
-            return made;
-        }
-
-        private void SetLeaf(JValue v)
-        {
-            if (token is JValue old) { old.Value = v.Value; return; }
-            if (token == null) Attach(v);
-            else { if (token.Parent != null) token.Replace(v); token = v; }
-        }
-
-        private void Attach(JToken t)
-        {
-            if (lazyParent is not null)
-            {
-                if (lazyKey == null) lazyParent.Container<JArray>().Add(t);
-                else lazyParent.Container<JObject>()[lazyKey] = t;
-                lazyParent = null;
-            }
-            token = t;
-        }
     }
 
-    public class JSONData : JSONNode
-    {
-        public JSONData() { }
-        public JSONData(string aData) { token = new JValue(aData); }
-        public JSONData(int aData) { token = new JValue(aData); }
-        public JSONData(float aData) { token = new JValue(aData); }
-        public JSONData(double aData) { token = new JValue(aData); }
-        public JSONData(bool aData) { token = new JValue(aData); }
-    }
-
-    public class JSONArray : JSONNode
-    {
-        public JSONArray() { token = new JArray(); }
-    }
-
-    public class JSONClass : JSONNode
-    {
-        public JSONClass() { token = new JObject(); }
-    }
-
-    public class JSONObject : JSONClass { }
+    public class JSONArray : JSONNode { }
 }

@@ -1,6 +1,5 @@
 // Stands in for the Spine runtime and spine-unity: holds animation state on the frame loop, draws nothing.
 using System.Collections.Generic;
-using System.Text;
 
 namespace Spine
 {
@@ -8,9 +7,9 @@ namespace Spine
     {
         internal readonly string name;
         internal readonly bool loop;
-        internal float time, endTime;
-        internal TrackEntry(string name, bool loop, float endTime) { this.name = name; this.loop = loop; this.endTime = endTime; }
-        public override string ToString() => name ?? "<none>";
+        internal float time;
+        internal TrackEntry(string name, bool loop) { this.name = name; this.loop = loop; }
+        public override string ToString() => name;
     }
 
     // Spine 3.0-3.4 style state: Complete fires each time a track passes the end of its animation
@@ -19,7 +18,7 @@ namespace Spine
     {
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
         // Placeholder animations carry no skeleton data, so every clip lasts this long.
-        public static float DefaultDuration = 1f;
+        const float Duration = 1f;
 
         public event CompleteDelegate Complete;
         public float TimeScale { get; set; } = 1f;
@@ -28,12 +27,12 @@ namespace Spine
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             while (tracks.Count <= trackIndex) tracks.Add(null);
-            return tracks[trackIndex] = new TrackEntry(animationName, loop, DefaultDuration);
+            return tracks[trackIndex] = new TrackEntry(animationName, loop);
         }
 
-        public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
+        internal TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
         public void ClearTracks() => tracks.Clear();
-        public void ClearTrack(int trackIndex) { if (trackIndex < tracks.Count) tracks[trackIndex] = null; }
+        internal void ClearTrack(int trackIndex) { if (trackIndex < tracks.Count) tracks[trackIndex] = null; }
 
         public void Update(float delta)
         {
@@ -42,24 +41,12 @@ namespace Spine
             for (int i = 0; i < tracks.Count; i++)
             {
                 var e = tracks[i];
-                if (e == null || e.endTime <= 0f) continue;
+                if (e == null) continue;
                 float last = e.time;
                 e.time += delta;
-                bool done = e.loop ? (int)(e.time / e.endTime) > (int)(last / e.endTime) : last < e.endTime && e.time >= e.endTime;
-                if (done) Complete?.Invoke(this, i, (int)(e.time / e.endTime));
+                bool done = e.loop ? (int)(e.time / Duration) > (int)(last / Duration) : last < Duration && e.time >= Duration;
+                if (done) Complete?.Invoke(this, i, (int)(e.time / Duration));
             }
-        }
-
-        public override string ToString()
-        {
-            var sb = new StringBuilder();
-            foreach (var e in tracks)
-            {
-                if (e == null) continue;
-                if (sb.Length > 0) sb.Append(", ");
-                sb.Append(e.ToString());
-            }
-            return sb.Length == 0 ? "<none>" : sb.ToString();
         }
     }
 
@@ -75,8 +62,7 @@ namespace Spine.Unity
 {
     public class SkeletonRenderer : UnityEngine.MonoBehaviour
     {
-        [System.NonSerialized] private Skeleton _skeleton;
-        public Skeleton skeleton => _skeleton ??= new Skeleton();
+        public Skeleton skeleton { get; } = new Skeleton();
     }
 
     public class SkeletonAnimation : SkeletonRenderer
@@ -84,7 +70,7 @@ namespace Spine.Unity
         [UnityEngine.SerializeField] protected string _animationName;
         public bool loop;
         public float timeScale = 1f;
-        [System.NonSerialized] private AnimationState _state;
+        private AnimationState _state;
 
         public AnimationState state
         {
@@ -113,10 +99,8 @@ namespace Spine.Unity
             }
         }
 
-        public virtual void Awake() { _ = state; }
-
         // Also called directly by the scripts; a disabled component is only skipped by the frame loop.
-        public virtual void Update() => state.Update(UnityEngine.Time.deltaTime * timeScale);
+        public void Update() => state.Update(UnityEngine.Time.deltaTime * timeScale);
     }
 }
 

@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         public static void Reset(string persistentDataPath) => Engine.Reset(persistentDataPath);
-        public static void RegisterScene(string name, Action build) { if (!Engine.sceneBuilders.ContainsKey(name)) Engine.sceneOrder.Add(name); Engine.sceneBuilders[name] = build; }
+        public static void RegisterScene(string name, Action build) => Engine.sceneBuilders[name] = build;
         public static void Step(float deltaTime) => Engine.Step(deltaTime);
         public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
         public static void Quit() => Engine.Quit();
@@ -44,30 +44,27 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
         static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<(Object obj, float at)> delayedDestroy = new List<(Object, float)>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Inv> invokes = new List<Inv>();
         class Inv { public MonoBehaviour owner; public string name; public float at, rate; public int frame; public bool dead; }
 
         internal static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        internal static readonly List<string> sceneOrder = new List<string>();
         internal static readonly List<string> loadedScenes = new List<string>();
         internal static string activeScene, buildingScene;
         internal static List<Component> deferred;
-        internal static float levelLoadTime;
         static int frame;
-        static bool inFrame, inEof, inFixed, quitRequested, quitDone;
+        static bool inFrame, inEof, quitRequested, quitDone;
         static float fixedAcc;
 
         // ---------- host ----------
         internal static void Reset(string path)
         {
             deferred = null; buildingScene = null;
-            foreach (var g in objects.ToArray()) if (g.m_transform.m_parent == null) { try { DestroyNow(g); } catch (Exception e) { Debug.LogException(e); } }
-            objects.Clear(); components.Clear(); pendingDestroy.Clear(); delayedDestroy.Clear(); coroutines.Clear(); invokes.Clear();
-            loadedScenes.Clear(); activeScene = null; levelLoadTime = 0;
-            frame = 0; inFrame = inEof = inFixed = quitRequested = quitDone = false; fixedAcc = 0;
-            Time.Reset(); Application.isPlaying = true;
+            foreach (var g in objects.ToArray()) if (g.m_transform.m_parent == null) DestroyNow(g);
+            objects.Clear(); components.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear();
+            loadedScenes.Clear(); activeScene = null;
+            frame = 0; inFrame = inEof = quitRequested = quitDone = false; fixedAcc = 0;
+            Time.Reset();
             Directory.CreateDirectory(path);
             Application.persistentDataPath = path;
             PlayerPrefs.Load();
@@ -76,7 +73,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             frame++;
-            Time.frameCount = frame; Time.unscaledDeltaTime = dt; Time.unscaledTime += dt; Time.realtimeSinceStartup += dt;
+            Time.realtimeSinceStartup += dt;
             Time.deltaTime = dt * Time.timeScale; Time.time += Time.deltaTime;
             inFrame = true;
             try
@@ -89,8 +86,8 @@ namespace UnityEngine
                     fixedAcc += Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
                     while (fixedAcc >= Time.fixedDeltaTime - 1e-6f)
                     {
-                        fixedAcc -= Time.fixedDeltaTime; Time.fixedTime += Time.fixedDeltaTime; Time.deltaTime = Time.fixedDeltaTime;
-                        inFixed = true; Pass("FixedUpdate"); RunCoroutines(false); inFixed = false;
+                        fixedAcc -= Time.fixedDeltaTime; Time.deltaTime = Time.fixedDeltaTime;
+                        Pass("FixedUpdate");
                     }
                     Time.deltaTime = frameDelta;
                 }
@@ -101,7 +98,7 @@ namespace UnityEngine
                 inEof = true; RunCoroutines(true); inEof = false;
                 ProcessDestroys();
             }
-            finally { inFrame = inEof = inFixed = false; }
+            finally { inFrame = inEof = false; }
             if (quitRequested) Quit();
         }
 
@@ -112,8 +109,6 @@ namespace UnityEngine
             if (quitDone) return;
             quitDone = true;
             Broadcast("OnApplicationQuit", null);
-            Application.isPlaying = false;
-            Application.RaiseQuitting();
         }
 
         internal static void Broadcast(string msg, object arg)
@@ -127,7 +122,7 @@ namespace UnityEngine
         internal static MethodInfo Msg(Type t, string name)
         {
             if (s_msg.TryGetValue((t, name), out var m)) return m;
-            int n = name == "OnApplicationPause" || name == "OnApplicationFocus" ? 1 : 0;
+            int n = name == "OnApplicationPause" ? 1 : 0;
             for (var x = t; m == null && x != null && x != typeof(Component) && x != typeof(Object); x = x.BaseType)
                 foreach (var mi in x.GetMethods(All))
                     if (mi.Name == name && !mi.IsAbstract && !mi.IsGenericMethodDefinition && mi.GetParameters().Length == n) { m = mi; break; }
@@ -140,7 +135,7 @@ namespace UnityEngine
             try
             {
                 var r = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (r is IEnumerator e && c is MonoBehaviour mb && name == "Start") StartCoroutine(mb, e, null);
+                if (r is IEnumerator e && c is MonoBehaviour mb && name == "Start") StartCoroutine(mb, e);
             }
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
         }
@@ -164,13 +159,14 @@ namespace UnityEngine
             return arg == null ? zero ?? one : one ?? zero;
         }
 
-        internal static void SendMessage(IList<GameObject> gos, string name, object value, SendMessageOptions options)
+        internal static void SendMessageUpwards(GameObject g, string name, object value)
         {
             bool any = false;
-            foreach (var g in gos.ToArray())
+            var gos = new List<GameObject>(); for (var t = g.m_transform; t != null; t = t.m_parent) gos.Add(t.m_go);
+            foreach (var x in gos)
             {
-                if (!g.Alive || !g.activeInHierarchy) continue;
-                foreach (var c in g.m_components.ToArray())
+                if (!x.activeInHierarchy) continue;
+                foreach (var c in x.m_components.ToArray())
                 {
                     if (c.m_destroyed || c is not MonoBehaviour) continue;
                     var m = FindMethod(c.GetType(), name, value, false);
@@ -180,7 +176,7 @@ namespace UnityEngine
                     catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
                 }
             }
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+            if (!any) Debug.LogError("SendMessage " + name + " has no receiver!");
         }
 
         // ---------- objects & life cycle ----------
@@ -203,12 +199,10 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject g, Type type, bool fill)
         {
-            if (g.m_destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             if (typeof(Transform).IsAssignableFrom(type)) return g.m_transform;
             if (!CanAdd(type)) { Debug.LogError("AddComponent asking for invalid type " + type); return null; }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (r != null && !g.m_components.Any(c => !c.m_destroyed && r.IsInstanceOfType(c)) && CanAdd(r)) AddComponent(g, r, fill);
+                if (!g.m_components.Any(c => !c.m_destroyed && rc.m_Type0.IsInstanceOfType(c)) && CanAdd(rc.m_Type0)) AddComponent(g, rc.m_Type0, fill);
             var c = Create(g, type);
             Attach(g, c);
             if (deferred != null) { deferred.Add(c); return c; }
@@ -223,7 +217,6 @@ namespace UnityEngine
             {
                 Component c;
                 try { c = (Component)Activator.CreateInstance(type, true); }
-                catch (MissingMethodException) { c = (Component)RuntimeHelpers.GetUninitializedObject(type); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); c = (Component)RuntimeHelpers.GetUninitializedObject(type); }
                 c.m_go = g;
                 return c;
@@ -274,22 +267,19 @@ namespace UnityEngine
             foreach (var c in x.m_components.ToArray())
             {
                 Disable(c);
-                if (c is MonoBehaviour mb) StopCoroutines(mb, _ => true);
+                if (c is MonoBehaviour mb) StopCoroutines(mb);
             }
         }, true);
 
         // ---------- destroy ----------
-        internal static void Destroy(Object o, float t)
+        internal static void Destroy(Object o)
         {
             if ((object)o == null) return;
             if (o is Transform) { Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); return; }
-            if (t > 0) delayedDestroy.Add((o, Time.time + t));
-            else if (!pendingDestroy.Contains(o)) pendingDestroy.Add(o);
+            if (!pendingDestroy.Contains(o)) pendingDestroy.Add(o);
         }
         static void ProcessDestroys()
         {
-            for (int i = delayedDestroy.Count - 1; i >= 0; i--)
-                if (Time.time >= delayedDestroy[i].at) { var o = delayedDestroy[i].obj; delayedDestroy.RemoveAt(i); if (!pendingDestroy.Contains(o)) pendingDestroy.Add(o); }
             while (pendingDestroy.Count > 0)
             {
                 var a = pendingDestroy.ToArray(); pendingDestroy.Clear();
@@ -324,30 +314,25 @@ namespace UnityEngine
             if (c.m_destroyed) return;
             if (c.m_awoken) Send(c, "OnDestroy", null);
             c.m_destroyed = true;
-            if (c is MonoBehaviour mb) { StopCoroutines(mb, _ => true); CancelInvoke(mb, null); }
+            if (c is MonoBehaviour mb) { StopCoroutines(mb); CancelInvoke(mb, null); }
         }
 
         internal static void DontDestroyOnLoad(Object o)
         {
             var g = o as GameObject ?? (o as Component)?.m_go;
             if (g == null) return;
-            var r = g.m_transform.root.m_go;
-            r.m_ddol = true; r.m_scene = DdolScene;
+            g.m_transform.root.m_go.m_scene = DdolScene;
         }
 
         // ---------- scenes ----------
-        internal static int SceneIndex(string n) => sceneOrder.IndexOf(n);
-
         internal static void LoadScene(string name, LoadSceneMode mode)
         {
             if (name == null || !sceneBuilders.TryGetValue(name, out var build))
             { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
             if (mode == LoadSceneMode.Single)
             {
-                foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_transform.m_parent == null && !g.m_ddol) DestroyNow(g);
-                var old = loadedScenes.ToArray(); loadedScenes.Clear();
-                foreach (var s in old) SceneManager.RaiseUnloaded(s);
-                levelLoadTime = Time.time;
+                foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_transform.m_parent == null && g.m_scene != DdolScene) DestroyNow(g);
+                loadedScenes.Clear();
             }
             loadedScenes.Add(name);
             if (mode == LoadSceneMode.Single || activeScene == null) activeScene = name;
@@ -363,7 +348,6 @@ namespace UnityEngine
             if (deferred != null) { deferred.AddRange(list); return; }
             foreach (var c in list) if (!c.m_destroyed && c.m_go.activeInHierarchy) Awake(c);
             foreach (var c in list) Enable(c);
-            SceneManager.RaiseLoaded(name, mode);
         }
 
         internal static bool UnloadScene(string name)
@@ -372,35 +356,25 @@ namespace UnityEngine
             foreach (var g in objects.ToArray()) if (!g.m_destroyed && g.m_transform.m_parent == null && g.m_scene == name) DestroyNow(g);
             loadedScenes.Remove(name);
             if (activeScene == name) activeScene = loadedScenes.FirstOrDefault();
-            SceneManager.RaiseUnloaded(name);
             return true;
         }
 
         // ---------- coroutines ----------
-        const int KFrame = 0, KSeconds = 1, KEof = 2, KFixed = 3, KCustom = 4, KAsync = 5, KCo = 6;
-
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
-            if (e == null) throw new NullReferenceException("routine is null");
             if (owner.m_destroyed || !owner.m_go.activeInHierarchy)
             { Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!"); return null; }
-            var co = new Coroutine { owner = owner, root = e, method = method };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(e);
             coroutines.Add(co);
             Advance(co);
             return co;
         }
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var co in coroutines.ToArray()) if (co.owner == (object)owner && !co.done && match(co)) Finish(co);
+            foreach (var co in coroutines.ToArray()) if (co.owner == (object)owner) Finish(co);
         }
-        static void Finish(Coroutine co)
-        {
-            if (co.done) return;
-            co.done = true;
-            coroutines.Remove(co);
-            if (co.waiters != null) foreach (var w in co.waiters.ToArray()) if (!w.done && w.kind == KCo && w.wait == co) Advance(w);
-        }
+        static void Finish(Coroutine co) { co.done = true; coroutines.Remove(co); }
         static void Advance(Coroutine co)
         {
             while (!co.done)
@@ -411,37 +385,24 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); Finish(co); return; }
                 if (co.done) return;
                 if (!moved) { co.stack.Pop(); if (co.stack.Count == 0) { Finish(co); return; } continue; }
-                var y = top.Current;
-                co.yieldFrame = frame; co.wait = y; co.kind = KFrame;
-                switch (y)
-                {
-                    case WaitForSeconds w: co.kind = KSeconds; co.until = Time.time + w.m_Seconds; return;
-                    case WaitForEndOfFrame _: co.kind = KEof; co.eofFrame = inFrame && !inEof ? frame : frame + 1; return;
-                    case WaitForFixedUpdate _: co.kind = KFixed; return;
-                    case Coroutine c2:
-                        if (!c2.done) { co.kind = KCo; (c2.waiters ??= new List<Coroutine>()).Add(co); }
-                        return;
-                    case CustomYieldInstruction _: co.kind = KCustom; return;
-                    case AsyncOperation _: co.kind = KAsync; return;
-                    case IEnumerator sub: co.stack.Push(sub); continue;
-                    default: return;
-                }
+                co.yieldFrame = frame; co.wait = top.Current;
+                if (co.wait is WaitForSeconds w) co.until = Time.time + w.m_Seconds;
+                else if (co.wait is WaitForEndOfFrame) co.eofFrame = inFrame && !inEof ? frame : frame + 1;
+                else if (co.wait is IEnumerator sub) { co.stack.Push(sub); continue; }
+                return;
             }
         }
         static bool Ready(Coroutine co, bool eof)
         {
-            if (eof) return co.kind == KEof && frame >= co.eofFrame;
-            if (inFixed) return co.kind == KFixed && frame > co.yieldFrame;
-            if (frame <= co.yieldFrame) return false;
-            switch (co.kind)
+            if (co.wait is WaitForEndOfFrame) return eof && frame >= co.eofFrame;
+            if (eof || frame <= co.yieldFrame) return false;
+            return co.wait switch
             {
-                case KFrame: return true;
-                case KSeconds: return Time.time >= co.until;
-                case KCustom: try { return !((CustomYieldInstruction)co.wait).keepWaiting; } catch (Exception e) { Debug.LogException(e); return true; }
-                case KAsync: return ((AsyncOperation)co.wait).isDone;
-                case KCo: return ((Coroutine)co.wait).done;
-                default: return false;
-            }
+                WaitForSeconds _ => Time.time >= co.until,
+                WWW w => w.isDone,
+                AsyncOperation a => a.isDone,
+                _ => true,
+            };
         }
         static void RunCoroutines(bool eof)
         {
@@ -464,7 +425,6 @@ namespace UnityEngine
             foreach (var i in invokes) if (i.owner == (object)mb && (name == null || i.name == name)) i.dead = true;
             invokes.RemoveAll(i => i.dead);
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => !i.dead && i.owner == (object)mb && (name == null || i.name == name));
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
@@ -489,14 +449,9 @@ namespace UnityEngine
         }
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         static bool IsPlainSerializable(Type t) =>
-            t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t != typeof(string)
+            t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
             && t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
         static bool IsGameScript(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Object).Assembly && t.Assembly.GetName().Name != "Plugins";
-
-        internal static object NewPlain(Type t)
-        {
-            try { return Activator.CreateInstance(t, true); } catch (Exception) { return RuntimeHelpers.GetUninitializedObject(t); }
-        }
 
         static void Fill(Component c)
         {
@@ -509,9 +464,7 @@ namespace UnityEngine
             foreach (var f in t.GetFields(All))
             {
                 if (!IsSerialized(f, true) || f.FieldType.IsValueType || f.GetValue(target) != null) continue;
-                object v;
-                try { v = MakeFor(owner, f.FieldType, f.Name, plainDepth); }
-                catch (Exception e) { Debug.LogWarning("could not fill " + t.Name + "." + f.Name + ": " + e.Message); continue; }
+                var v = MakeFor(owner, f.FieldType, f.Name, plainDepth);
                 if (v != null) f.SetValue(target, v);
             }
         }
@@ -531,8 +484,8 @@ namespace UnityEngine
                     return AddComponent(Blank(owner, name, true), F, true);
                 }
                 if (F.IsAbstract || F == typeof(Object)) return null;
-                var a = (Object)NewPlain(F);
-                a.name = name; a.m_placeholder = true;
+                var a = (Object)Activator.CreateInstance(F);
+                a.name = name;
                 return a;
             }
             if (plainDepth < MaxFillDepth && IsPlainSerializable(F) && F.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) is ConstructorInfo ci)
@@ -552,7 +505,8 @@ namespace UnityEngine
         }
         static Component FindExisting(Component owner, Type F)
         {
-            foreach (var c in owner.m_go.GetComponentsInChildren(F, true)) if (c != owner && !c.m_go.m_blank) return c;
+            var inChildren = new List<Component>(); owner.m_go.Collect(F, true, inChildren);
+            foreach (var c in inChildren) if (c != owner && !c.m_go.m_blank) return c;
             Component blank = null;
             foreach (var c in components)
                 if (!c.m_destroyed && c != owner && F.IsInstanceOfType(c)) { if (!c.m_go.m_blank) return c; blank ??= c; }
@@ -560,17 +514,10 @@ namespace UnityEngine
         }
 
         // ---------- Instantiate ----------
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Vector3? pos, Quaternion? rot)
         {
             if ((object)original == null || !original) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is not GameObject && original is not Component)
-            {
-                var a = (Object)NewPlain(original.GetType());
-                CopyFields(original, a, original.GetType(), new Dictionary<Object, Object>(), true);
-                a.name = original.name + "(Clone)"; a.m_placeholder = original.m_placeholder;
-                return a;
-            }
-            var srcRoot = original as GameObject ?? ((Component)original).m_go;
+            var srcRoot = (GameObject)original;
             var map = new Dictionary<Object, Object>();
             var pairs = new List<(Component src, Component dst)>();
             var cloneRoot = CloneTree(srcRoot, map, pairs);
@@ -579,7 +526,6 @@ namespace UnityEngine
             var t = cloneRoot.m_transform;
             bool act = cloneRoot.m_activeSelf;
             cloneRoot.m_activeSelf = false;
-            if (parent != null) t.SetParent(parent, pos.HasValue || worldStays);
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
             foreach (var (_, d) in pairs) components.Add(d);
             if (deferred != null) deferred.AddRange(pairs.Select(p => p.dst).Where(c => c is not Transform));
@@ -588,13 +534,13 @@ namespace UnityEngine
         }
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var g = new GameObject(src.name, true) { m_activeSelf = src.m_activeSelf, m_blank = src.m_blank, m_blankDepth = src.m_blankDepth, tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name, true) { m_activeSelf = src.m_activeSelf, m_blank = src.m_blank, m_blankDepth = src.m_blankDepth, tag = src.tag };
             var st = src.m_transform;
             var prev = s_constructing; s_constructing = g;
             try { g.m_transform = new RectTransform(); } finally { s_constructing = prev; }
             var t = g.m_transform; t.m_go = g; g.m_components.Add(t);
             t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
-            if (st is RectTransform sr && t is RectTransform dr) { dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot; dr.sizeDelta = sr.sizeDelta; }
+            ((RectTransform)t).sizeDelta = ((RectTransform)st).sizeDelta;
             g.m_scene = buildingScene ?? activeScene;
             objects.Add(g);
             map[src] = g; map[st] = t;
@@ -624,7 +570,6 @@ namespace UnityEngine
                 {
                     if (f.IsStatic || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!eng && !IsSerialized(f, false)) continue;
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (CopyValue(f.GetValue(src), f.FieldType, map, 0, out var v)) f.SetValue(dst, v);
                 }
             }
@@ -638,7 +583,7 @@ namespace UnityEngine
             if (v is Array arr)
             {
                 var et = arr.GetType().GetElementType();
-                if (typeof(Delegate).IsAssignableFrom(et) || arr.Rank != 1) return false;
+                if (arr.Rank != 1) return false;
                 var na = Array.CreateInstance(et, arr.Length);
                 for (int i = 0; i < arr.Length; i++) { CopyValue(arr.GetValue(i), et, map, depth + 1, out var e); na.SetValue(e, i); }
                 r = na; return true;
@@ -647,13 +592,12 @@ namespace UnityEngine
             if (IsList(vt))
             {
                 var et = vt.GetGenericArguments()[0];
-                if (typeof(Delegate).IsAssignableFrom(et)) return false;
                 var nl = (IList)Activator.CreateInstance(vt);
                 foreach (var x in (IList)v) { CopyValue(x, et, map, depth + 1, out var e); nl.Add(e); }
                 r = nl; return true;
             }
             if (vt.IsValueType) return true;
-            if (depth < 8 && vt.IsDefined(typeof(SerializableAttribute), false) && !(vt.Namespace ?? "").StartsWith("System") && !typeof(Delegate).IsAssignableFrom(vt))
+            if (depth < 8 && IsPlainSerializable(vt))
             {
                 object n;
                 try { n = Activator.CreateInstance(vt, true); } catch (Exception) { n = s_clone.Invoke(v, null); }

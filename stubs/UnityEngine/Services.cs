@@ -9,7 +9,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
@@ -26,7 +25,6 @@ namespace UnityEngine
     {
         sealed class LocalUser : ILocalUser
         {
-            public string userName => "";
             public string id => "";
             public bool authenticated => false;
             public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
@@ -41,10 +39,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Pending }
+    public enum InitializationFailureReason { NoProductsAvailable }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending }
 
     public interface IPurchasingModule { }
     public interface IStoreExtension { }
@@ -74,12 +72,10 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
+        internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
         ConfigurationBuilder() { }
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
-        public HashSet<ProductDefinition> products => new HashSet<ProductDefinition>(m_Products);
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type) => AddProducts(new[] { new ProductDefinition(id, type) });
         public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
         {
             foreach (var p in products)
@@ -90,52 +86,34 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId ?? id; this.type = type; }
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
+        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; }
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public override bool Equals(object obj) => obj is ProductDefinition d && d.id == id;
-        public override int GetHashCode() => id?.GetHashCode() ?? 0;
     }
 
     // The editor's fake store prices every product this way.
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-        {
-            localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
-        }
-        public string localizedPriceString { get; }
-        public string localizedTitle { get; }
-        public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
+        public string localizedPriceString => "$0.01";
+        public string isoCurrencyCode => "USD";
+        public decimal localizedPrice => 0.01m;
     }
 
     public class Product
     {
-        internal Product(ProductDefinition definition)
-        {
-            this.definition = definition;
-            metadata = new ProductMetadata("$0.01", "Fake title for " + definition.id, "Fake description", "USD", 0.01m);
-        }
+        internal Product(ProductDefinition definition) { this.definition = definition; }
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; }
+        public ProductMetadata metadata { get; } = new ProductMetadata();
         public bool availableToPurchase => true;
-        public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
         public override string ToString() => definition.id;
     }
 
     public class ProductCollection
     {
-        readonly Product[] m_All;
-        internal ProductCollection(Product[] all) { m_All = all; }
-        public Product[] all => m_All;
-        public Product WithID(string id) => Array.Find(m_All, p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => Array.Find(m_All, p => p.definition.storeSpecificId == id);
+        internal ProductCollection(Product[] all) { this.all = all; }
+        public Product[] all { get; }
+        public Product WithID(string id) => Array.Find(all, p => p.definition.id == id);
     }
 
     public class PurchaseEventArgs
@@ -151,7 +129,7 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var defs = new List<ProductDefinition>(builder.products);
+            var defs = builder.m_Products;
             if (defs.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
             var store = new Store(listener, new ProductCollection(defs.ConvertAll(d => new Product(d)).ToArray()));
             listener.OnInitialized(store, store);
@@ -167,8 +145,6 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                if (product == null) return;
-                if (products.WithID(product.definition.id) != product) { m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable); return; }
                 if (m_Pending.Contains(product.definition.id)) { m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending); return; }
                 if (!TestPaidPurchases) { m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); return; }
 
@@ -177,7 +153,6 @@ namespace UnityEngine.Purchasing
                     ["orderId"] = "GPA." + tx, ["productId"] = product.definition.storeSpecificId,
                     ["purchaseTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["purchaseState"] = 0, ["purchaseToken"] = tx }, s_Json);
                 string payload = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = json, ["signature"] = "" }, s_Json);
-                product.transactionID = tx;
                 product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = tx, ["Payload"] = payload }, s_Json);
                 if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) m_Pending.Add(product.definition.id);
             }
@@ -213,7 +188,7 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok }
 
     public static class Analytics
     {

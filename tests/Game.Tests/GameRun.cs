@@ -36,15 +36,10 @@ public sealed class GameRun : IDisposable
         Program.Start(Server.Url, DataPath);
     }
 
-    public static bool Frames(Func<bool> condition, float seconds = 30f)
-    {
-        return EngineHost.RunUntil(condition, seconds);
-    }
-
     public bool LoggedIn()
     {
-        bool loaded = Frames(() => ServerController.Instance != null
-            && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded);
+        bool loaded = EngineHost.RunUntil(() => ServerController.Instance != null
+            && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded, 30f);
         EngineHost.Step(0.05f);
         EngineHost.Step(0.05f);
         return loaded;
