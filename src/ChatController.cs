@@ -66,16 +66,8 @@ public class ChatController : MonoBehaviour
         {
             JSONNode n = node[i];
             ChatMessage m = new ChatMessage();
-            m.type = n["type"].AsInt;
-            m.userID = n["user_id"].AsInt;
-            m.userName = n["user_name"];
-            m.clanID = n["clan_id"].AsInt;
-            m.ClanName = n["clan_name"];
+            OnlineBuffer.ReadMessage(m, n, n["type"].AsInt);
             m.ClanRank = n["clan_role"].AsInt;
-            m.message = n["message"];
-            m.sendTime = n["timestamp"].AsInt % 86400;
-            m.Glory = n["trophies"].AsInt;
-            m.Level = n["level"].AsInt;
             if (n["league_id"].AsInt > 0)
                 m.leadgueID = n["league_id"].AsInt;
             list.Add(m);

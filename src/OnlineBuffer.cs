@@ -852,7 +852,7 @@ public class OnlineBuffer : MonoBehaviour
     public void ParseClanList(JSONNode node) { ClanList = ParseClans(node); }
     public void ParseClanSearch(JSONNode node) { ClanSearchList = ParseClans(node); }
 
-    static void ReadMessage(ChatMessage m, JSONNode n, int type)
+    public static void ReadMessage(ChatMessage m, JSONNode n, int type)
     {
         m.type = type;
         m.userID = n["user_id"].AsInt;
