@@ -1,6 +1,8 @@
 // Stand-in for the Unity player: registers the scenes, loads the main scene and runs the frame loop
 // in real time, printing the log, until stopped. Without a server address it starts the server stand-in.
+// Lines read from standard input are the player's presses (Presses), run between frames.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -21,9 +23,16 @@ public static class Program
         }
         bool running = true;
         Console.CancelKeyPress += (s, e) => { e.Cancel = true; running = false; };
+        var typed = new BlockingCollection<string>();
+        new Thread(() => { for (string line; (line = Console.ReadLine()) != null;) typed.Add(line); }) { IsBackground = true }.Start();
         Start(url, dataPath);
         while (running)
         {
+            while (typed.TryTake(out string line))
+            {
+                string shown = Presses.Run(line);
+                if (shown != null) Console.WriteLine(shown);
+            }
             EngineHost.Step(0.02f);
             Thread.Sleep(20);
         }

@@ -18,6 +18,8 @@ namespace UnityEngine
         public static void Step(float deltaTime) => Engine.Step(deltaTime);
         public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
         public static void Quit() => Engine.Quit();
+        // The live components of a type on active objects, in the order they were made (a list's cards in list order).
+        public static List<Component> ActiveObjects(Type type) => Engine.components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c) && c.m_go.activeInHierarchy).ToList();
         public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float deltaTime = 0.05f)
         {
             var sw = Stopwatch.StartNew();
