@@ -1,10 +1,13 @@
 // Stand-in for the game's server: serves static/locale data and answers the client's POSTed commands on 127.0.0.1.
+// The commands of each part of the game live in a file of their own (partial class), marked [Command("cmd_id")].
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -13,7 +16,7 @@ using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
     public sealed class User
     {
@@ -23,6 +26,10 @@ public sealed class GameServer : IDisposable
 
     // A handler throws this to answer {"status":"error","id":Id}.
     public sealed class GameError : Exception { public readonly string Id; public GameError(string id) : base("error " + id) { Id = id; } }
+
+    // Marks a method (User, NameValueCollection) -> JToken as the answer to these commands of a known user.
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class Command : Attribute { public readonly string[] Ids; public Command(params string[] ids) { Ids = ids; } }
 
     const string DefaultLanguage = "en";
     readonly string dataDir;
@@ -60,7 +67,27 @@ public sealed class GameServer : IDisposable
         {
             ["ping"] = (u, f) => Ok(new JProperty("timestamp", Now)),
         };
+        foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            foreach (string id in m.GetCustomAttribute<Command>()?.Ids ?? [])
+                commands[id] = m.CreateDelegate<Func<User, NameValueCollection, JToken>>(this);
     }
+
+    // The static data (data/static.json) that the client holds too.
+    JObject staticData;
+    JObject Static => staticData ??= JObject.Parse(ReadText("static.json"));
+    // The row of a static table with this id.
+    JObject Row(string table, int id) => Static[table].Children<JObject>().FirstOrDefault(r => (int)r["id"] == id);
+
+    static JObject Model(User u) => (JObject)u.State["user_model"];
+    // Takes an amount of a user_model resource (gold, crystals, magic_dust, quest_points, train_points...), or refuses with the error given.
+    static void Spend(User u, string resource, int amount, string error)
+    {
+        if (amount > (int)Model(u)[resource]) throw new GameError(error);
+        Model(u)[resource] = (int)Model(u)[resource] - amount;
+    }
+    static void Give(User u, string resource, int amount) => Model(u)[resource] = (int)Model(u)[resource] + amount;
+    // An answer holding the user's model and the given parts.
+    static JObject WithModel(User u, params JProperty[] more) { var o = Ok(more); o["user_model"] = Model(u); return o; }
 
     public static string FindDataDir()
     {
