@@ -15,6 +15,7 @@ public static class GameScenes
         "ClothContainer", "Interface", "ServerController", "MainController", "LoaderController",
         "GameServiceController", "ShopController", "AdsController", "FlurryController", "WorldController",
         "ClanController", "ClanWarController", "QuestController", "GatePanel", "HeroPanel", "BattleController",
+        "ChatAdditionalSystem",
     };
 
     // Window objects that Interface opens through its GameObject fields: field name, script it holds.
@@ -40,6 +41,8 @@ public static class GameScenes
         { "RushSelecterWindow", "RushSelectWndow" }, { "RushRatingWindow", "RushRatingWindow" },
         { "InventoryWindow", "Inventory" }, { "ItemsWindow", "ItemObjectsController" },
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
+        { "ClanSearchWindow", "ClanListWindow" }, { "ClanStatsWindow", "ClanListWindow" },
+        { "ClanEditWindow", "ClanEditWindow" }, { "ClanWarListWindow", "ClanWarListWindow" },
     };
 
     // Panels that the main screen shows from the start.
@@ -82,6 +85,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildSocial((Interface)ui, map, prefabs);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -96,5 +100,46 @@ public static class GameScenes
         Add("BattleStorage", true);
         Add("BattleInterface", true);
         Add("FightController", true);
+    }
+
+    // J21-J23: the chat on the main screen, its three lists with their card prefabs; the clan top
+    // list; the clan-war map's island with its tile art; message window 1.
+    static void BuildSocial(Interface ui, MapController map, GameObject prefabs)
+    {
+        ui.Chat = (ChatMover)Add("ChatMover", true);
+        GameObject chat = ui.Chat.ChatWindow = new GameObject("ChatWindow");
+        chat.transform.SetParent(ui.Chat.transform);
+        chat.SetActive(false);
+        ChatWindow window = chat.AddComponent<ChatWindow>();
+        window.generalList = ChatList(chat, prefabs, true, false);
+        window.localList = ChatList(chat, prefabs, false, true);
+        window.clanList = ChatList(chat, prefabs, false, false);
+
+        ui.ClanStatsWindow.GetComponent<ClanListWindow>().TopList = true;
+        GameObject island = new GameObject("ClanWarIsland");
+        island.transform.SetParent(ui.ClanWarMapWindow.transform);
+        island.AddComponent<ClanWarIsland>();
+        foreach (GameObject hex in map.ClanHexes)
+            hex.AddComponent<UnityEngine.UI.Image>().sprite = new Sprite();
+
+        WarningWindow message = (WarningWindow)Add("WarningWindow", false);
+        message.gameObject.AddComponent<CanvasGroup>();
+        message.Code = 1;
+        (ui.MessageWindows ??= new List<WarningWindow>()).Add(message);
+    }
+
+    static ChatList ChatList(GameObject window, GameObject prefabs, bool general, bool country)
+    {
+        GameObject go = new GameObject(general ? "GeneralList" : country ? "CountryList" : "ClanList");
+        go.transform.SetParent(window.transform);
+        ChatList list = go.AddComponent<ChatList>();
+        GameObject card = Prefab("ChatCard", prefabs);
+        ChatCard chatCard = card.AddComponent<ChatCard>();
+        card.AddComponent<ButtonState>();
+        card.AddComponent<UnityEngine.UI.Image>();
+        chatCard.isGeneral = list.isGeneral = general;
+        chatCard.isCountryChat = list.isCountryChat = country;
+        list.CardPrefab = card;
+        return list;
     }
 }

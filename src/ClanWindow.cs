@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Collections.Generic;
 
 /// <summary>
 /// Clan window: the own clan, or in preview mode another clan, with its members (rank order).
@@ -10,13 +9,9 @@ using System.Collections.Generic;
 /// </summary>
 public class ClanWindow : MonoBehaviour
 {
-    public Text NameLabel, DescLabel, LevelLabel, GloryLabel, MembersLabel;
-    public GameObject MemberCardPrefab;
-    public Transform MemberRoot;
-    public float CardOffset = 1f;
+    public Text NameLabel, DescLabel, LevelLabel, GloryLabel, MembersLabel, MemberList;
     public GameObject MemberButtons, JoinButton, LeaveButton;
     public ClanMember SelectedMember;
-    List<GameObject> cards = new List<GameObject>();
 
     void OnEnable()
     {
@@ -39,9 +34,7 @@ public class ClanWindow : MonoBehaviour
         ClanController clans = ClanController.Instance;
         ClanInfo clan = Preview ? clans.PreviewClan : clans.CurrentClan;
         HideButtons();
-        foreach (GameObject old in cards)
-            Destroy(old);
-        cards.Clear();
+        MemberList.text = string.Empty;
         if (clan == null)
             return;
         NameLabel.text = clan.Name;
@@ -54,13 +47,7 @@ public class ClanWindow : MonoBehaviour
         for (int i = 0; i < clans.GetMemberCount(); i++)
         {
             ClanMember member = clans.getMember(i);
-            GameObject obj = (GameObject)Instantiate(MemberCardPrefab, MemberRoot.position - new Vector3(0, CardOffset * i, 0), Quaternion.identity);
-            obj.transform.SetParent(MemberRoot);
-            obj.SetActive(true);
-            obj.GetComponent<Text>().text = clans.getClanRankName(member.Rank) + " " + member.Name + " " + member.Rating;
-            int index = i;
-            obj.GetComponent<Button>().onClick.AddListener(() => SelectMember(index));
-            cards.Add(obj);
+            MemberList.text += i + ". " + clans.getClanRankName(member.Rank) + " " + member.Name + " " + member.Rating + "\n";
         }
     }
 
