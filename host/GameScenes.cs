@@ -103,7 +103,8 @@ public static class GameScenes
     }
 
     // J21-J23: the chat on the main screen, its three lists with their card prefabs; the clan top
-    // list; the clan-war map's island with its tile art; message window 1.
+    // list; the clan-war map's island with its tile art; the battle panel's five result marks;
+    // message window 1.
     static void BuildSocial(Interface ui, MapController map, GameObject prefabs)
     {
         ui.Chat = (ChatMover)Add("ChatMover", true);
@@ -121,6 +122,15 @@ public static class GameScenes
         island.AddComponent<ClanWarIsland>();
         foreach (GameObject hex in map.ClanHexes)
             hex.AddComponent<UnityEngine.UI.Image>().sprite = new Sprite();
+
+        BattlePanel panel = ui.BattlePanel.GetComponent<BattlePanel>();
+        for (int i = panel.MarkList.Count; i < 5; i++)
+        {
+            GameObject mark = new GameObject("Mark" + i);
+            mark.transform.SetParent(panel.transform);
+            mark.AddComponent<UnityEngine.UI.Image>();
+            panel.MarkList.Add(mark.AddComponent<ImageSwitcher>());
+        }
 
         WarningWindow message = (WarningWindow)Add("WarningWindow", false);
         message.gameObject.AddComponent<CanvasGroup>();

@@ -51,8 +51,10 @@ public class ChatMemberList : MemberList
 		}
 		if (removed == null)
 			return;
+		// Kept hidden at the end for reuse: the shared action panel may sit under it.
 		CardList.Remove(removed);
-		Destroy(removed.gameObject);
+		removed.gameObject.SetActive(false);
+		CardList.Add(removed);
 		if (ListCount > 0)
 			ListCount--;
 		foreach (ListMember card in CardList)

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// J21 clans, J22 clan war, J23 chat: the player through the game's windows, other users through the server's commands.
+public class SocialTests
+{
+    static JObject Send(int user, string cmd, params object[] fields)
+    {
+        Dictionary<string, string> form = new Dictionary<string, string> { ["cmd_id"] = cmd, ["user_id"] = user.ToString() };
+        for (int i = 0; i < fields.Length; i += 2)
+            form[(string)fields[i]] = fields[i + 1].ToString();
+        using (HttpClient http = new HttpClient())
+            return JObject.Parse(http.PostAsync(GameRun.Server.Url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
+    }
+
+    // Another user; with a join type he founds the clan "C<id>x" of that type.
+    static int Other(int joinType = 0)
+    {
+        int id = (int)Send(0, "register")["user_id"];
+        if (joinType > 0)
+            Send(id, "clan_create", "name", "C" + id + "x", "join_type", joinType);
+        return id;
+    }
+
+    static JToken Model(int user) { return GameRun.Server.FindUser(user).State["user_model"]; }
+    static T Window<T>() where T : Component { return (T)EngineHost.ActiveObjects(typeof(T))[0]; }
+    static bool Wait(Func<bool> done) { return EngineHost.RunUntil(done, 20f); }
+    static bool Answered(string cmd) { return Wait(() => ServerController.Instance.IsCommandReady(cmd)); }
+    static string Shown { get { return Window<WarningWindow>().userInfoLabel.text; } }
+
+    // A card pressed once its list has shown it.
+    static void Press(ChatList list, ListMember card)
+    {
+        EngineHost.Step(0.05f);
+        list.Select(card);
+    }
+
+    static ClanWindow Found(string name, int joinType)
+    {
+        Interface.Instance.OpenMyClan();
+        Interface.Instance.ShowClanEditor();
+        ClanEditWindow editor = Window<ClanEditWindow>();
+        editor.SetName(name);
+        editor.SetJoinType(joinType);
+        editor.Save();
+        Assert.True(Wait(() => ClanController.Joined));
+        return Window<ClanWindow>();
+    }
+
+    // The clan window of another user's clan, found by the clan search.
+    static ClanWindow Preview(int leader)
+    {
+        Interface.Instance.OpenMyClan();
+        ClanListWindow search = Window<ClanListWindow>();
+        search.Search("c" + leader + "X");
+        Assert.True(Wait(() => search.ClanList.text.StartsWith("0. C" + leader + "x ")));
+        search.Open(0);
+        ClanWindow clan = Window<ClanWindow>();
+        Assert.True(Wait(() => clan.NameLabel.text == "C" + leader + "x" && clan.MemberList.text.Contains("Leader")));
+        return clan;
+    }
+
+    [Fact]
+    public void FoundAndEditAClan()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID;
+            ClanWindow clan = Found("Wolves " + me, 2);
+            Assert.Equal("Wolves " + me, clan.NameLabel.text);
+            Assert.Equal("0. Leader Newcomer 0\n", clan.MemberList.text);
+            Assert.Equal("30", StatusPanel.Instance.CrystalsLabel.text);
+            Assert.Equal(30, (int)Model(me)["crystals"]);
+            Interface.Instance.ShowClanEditor();
+            Window<ClanEditWindow>().SetDescription("We fight");
+            Window<ClanEditWindow>().Save();
+            Assert.True(Wait(() => clan.DescLabel.text == "We fight"));
+            Assert.Equal(2, (int)GameRun.Server.FindUser(me).State["clan_model"]["join_type"]);
+        }
+    }
+
+    // A name of 3 to 20 letters that no clan has, and the price in crystals.
+    [Fact]
+    public void FoundingNeedsAFreeNameAndTheCrystals()
+    {
+        int other = Other(1);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID;
+            Interface.Instance.ShowClanEditor();
+            ClanEditWindow editor = Window<ClanEditWindow>();
+            foreach (string name in new[] { "ab", "C" + other + "x" })
+            {
+                editor.SetName(name);
+                editor.Save();
+                Assert.True(Answered("clan_create"));
+                Assert.Equal(50, (int)Model(me)["crystals"]);
+            }
+            Model(me)["crystals"] = 19;
+            editor.SetName("Bears " + me);
+            editor.Save();
+            Assert.True(Answered("clan_create"));
+            Assert.Contains("Not Enought Crystals", run.Log);
+            Assert.False(ClanController.Joined);
+        }
+    }
+
+    // Another user's open clan is searched, shown, joined and left; entering again waits out the cooldown.
+    [Fact]
+    public void SearchJoinAndLeaveAClan()
+    {
+        int leader = Other(1);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            ClanWindow clan = Preview(leader);
+            clan.Join();
+            Assert.True(Wait(() => clan.MemberList.text.Contains("1. Member")));
+            Assert.Equal("C" + leader + "x", ClanController.Instance.ClanName);
+            clan.Leave();
+            clan.ConfirmLeave();
+            Assert.True(Wait(() => !ClanController.Joined));
+            Assert.Equal(0, (int)Model(ServerController.UserID)["clan_id"]);
+            Preview(leader).Join();
+            Assert.True(Answered("clan_join"));
+            Assert.StartsWith("You can join a clan again in", Shown);
+            Assert.False(ClanController.Joined);
+        }
+    }
+
+    // Open clans are entered at once, clans by request get a request that the leader answers, closed clans refuse.
+    [Fact]
+    public void JoinTypesOpenByRequestClosed()
+    {
+        int byRequest = Other(2), closed = Other(3);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID;
+            Preview(closed).Join();
+            Assert.Equal("This clan is closed.", Shown);
+            Assert.Equal("294", (string)Send(me, "clan_request_send", "target_clan_id", Model(closed)["clan_id"])["id"]);
+            Assert.Equal("294", (string)Send(me, "clan_join", "clan_id", Model(byRequest)["clan_id"])["id"]);
+            Preview(byRequest).Join();
+            Assert.True(Answered("clan_request_send"));
+            JToken request = Send(byRequest, "clan_request_get")["clan_requests"].Single();
+            Assert.Equal(me, (int)request["user_id"]);
+            Send(byRequest, "clan_request_accept", "clan_request_id", request["id"]);
+            Assert.Equal((int)Model(byRequest)["clan_id"], (int)Model(me)["clan_id"]);
+        }
+    }
+
+    // A rank acts on lower ranks only: the leader promotes, demotes and kicks a member, never himself; an elder
+    // may not touch the leader.
+    [Fact]
+    public void RanksDecidePromoteDemoteAndKick()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID, other = Other();
+            ClanWindow clan = Found("Lions " + me, 1);
+            Send(other, "clan_join", "clan_id", ClanController.Instance.ClanID);
+            ServerController.Instance.GetClanMembers(ClanController.Instance.ClanID);
+            Assert.True(Wait(() => clan.MemberList.text.Contains("1. Member")));
+            clan.SelectMember(1);
+            clan.Promote();
+            clan.ConfirmPromote();
+            Assert.True(Wait(() => clan.MemberList.text.Contains("1. Elder")));
+            Assert.Equal("292", (string)Send(other, "clan_member_kick", "clan_member_id", me)["id"]);
+            clan.SelectMember(1);
+            clan.Demote();
+            clan.ConfirmDemote();
+            Assert.True(Wait(() => clan.MemberList.text.Contains("1. Member")));
+            clan.SelectMember(0);
+            Assert.False(clan.MemberButtons.activeSelf);
+            clan.Kick();
+            Assert.Equal("Only a higher rank can expel this member.", Shown);
+            clan.Promote();
+            Assert.Equal("Only a higher rank can promote this member.", Shown);
+            clan.SelectMember(1);
+            clan.Kick();
+            Assert.True(Wait(() => clan.MembersLabel.text == "1"));
+            Assert.Equal(0, (int)Model(other)["clan_id"]);
+        }
+    }
+
+    // A leader's invite reaches the player's clan chat, where its card accepts it; the player, made an elder,
+    // accepts a request on its card and invites a user from his general chat line.
+    [Fact]
+    public void InvitesAndRequestsAnsweredOnChatCards()
+    {
+        int leader = Other(1), asker = Other(), guest = Other();
+        Send(guest, "chat_global_send", "message", "guest " + guest);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID;
+            Send(leader, "clan_invite_send", "target_user_id", me, "message", "Come");
+            ChatMover.Instance.Toggle();
+            ChatWindow chat = Window<ChatWindow>();
+            chat.EnableClanChat();
+            Assert.True(Wait(() => ClanController.Instance.InviteList.Count == 1));
+            chat.EnableClanChat();
+            ChatCard card = (ChatCard)chat.clanList.CardList[0];
+            Assert.Equal("Come", card.message.text);
+            Press(chat.clanList, card);
+            chat.clanList.AcceptRequest();
+            Assert.True(Wait(() => ClanController.Joined));
+
+            Send(leader, "clan_member_promote", "clan_member_id", me);
+            Send(asker, "clan_request_send", "target_clan_id", ClanController.Instance.ClanID, "message", "Let me in");
+            Assert.True(Wait(() => ClanController.Instance.RequestList.Count == 1));
+            chat.EnableClanChat();
+            card = (ChatCard)chat.clanList.CardList.Last(c => c.gameObject.activeSelf);
+            Assert.Equal("Let me in", card.message.text);
+            Press(chat.clanList, card);
+            chat.clanList.AcceptRequest();
+            Assert.True(Answered("clan_request_accept"));
+            Assert.Equal(ClanController.Instance.ClanID, (int)Model(asker)["clan_id"]);
+
+            chat.EnableGeneralChat();
+            Press(chat.generalList, chat.generalList.CardList.First(c => ((ChatCard)c).message.text == "guest " + guest));
+            chat.generalList.InviteRequest();
+            Assert.True(Answered("clan_invite_send"));
+            Assert.Equal(ClanController.Instance.ClanID, (int)Send(guest, "clan_invite_get")["clan_invites"][0]["clan_id"]);
+        }
+    }
+
+    // The general, country and clan lists show every user's lines; a line goes to the list shown.
+    [Fact]
+    public void ChatListsShowEveryUsersMessages()
+    {
+        int other = Other(1);
+        Send(other, "chat_global_send", "message", "hello from " + other);
+        Send(other, "chat_locale_send", "locale", "en", "message", "hallo " + other);
+        Send(other, "chat_clan_send", "message", "clan line " + other);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            ChatMover.Instance.Toggle();
+            ChatWindow chat = Window<ChatWindow>();
+            Func<ChatList, IEnumerable<string>> lines = list => list.CardList.Where(c => c.gameObject.activeSelf).Select(c => ((ChatCard)c).message.text);
+            Assert.True(Wait(() => lines(chat.localList).Contains("hallo " + other)));
+            chat.EnableGeneralChat();
+            Assert.False(chat.localList.gameObject.activeSelf);
+            Assert.True(Wait(() => lines(chat.generalList).Contains("hello from " + other)));
+            chat.EnterLine("hi " + other);
+            Assert.True(Wait(() => lines(chat.generalList).Contains("hi " + other)));
+            Preview(other).Join();
+            Assert.True(Wait(() => ClanController.Joined));
+            Interface.Instance.CloseClanWindow();
+            chat.EnableClanChat();
+            chat.EnterLine("me too");
+            Assert.True(Wait(() => lines(chat.clanList).SequenceEqual(new[] { "clan line " + other, "me too" })));
+        }
+    }
+
+    // The leader starts a war and collects the clan's income; another clan's leader starts one and they meet;
+    // the war list finds the enemy to fight.
+    [Fact]
+    public void ClanWarMeetsAnotherClanAndPaysIncome()
+    {
+        ClanWarIsland.MapLoaded = false;
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID, enemy = Other(1);
+            Found("Hawks " + me, 1);
+            Interface.Instance.PressClanWar();
+            ClanWarMap map = Window<ClanWarMap>();
+            Assert.True(Answered("clan_war_update"));
+            Assert.Equal("Waiting for the clan war", map.ClanWarStatus.text);
+            Assert.Equal("110/day", map.IncomeGoldDay.text);
+            map.Collect();
+            Assert.True(Wait(() => StatusPanel.Instance.GoldLabel.text == "1110"));
+            map.Collect();
+            Assert.True(ServerController.Instance.IsCommandReady("clan_war_tax"));
+            Assert.Equal("294", (string)Send(me, "clan_war_tax")["id"]);
+            map.StartWar();
+            Assert.True(Wait(() => map.ClanWarStatus.text == "Waiting for the clan"));
+            Send(enemy, "clan_war_join");
+            Assert.True(Wait(() => map.CountLabel.text == "0:0" && map.Clan2Name.text == "C" + enemy + "x"));
+            Assert.Equal(CastleStatus.UnderAttack, EngineHost.ActiveObjects(typeof(ClanBuilding)).Cast<ClanBuilding>().Single(b => b.CityID == 2).getStatus());
+            Interface.Instance.PressClanWar();
+            ClanWarListWindow list = Window<ClanWarListWindow>();
+            Assert.Equal("Hawks " + me + " 0:0 C" + enemy + "x", list.ScoreLabel.text);
+            list.Fight();
+            Assert.True(Wait(() => Interface.Instance.BattlePanel.activeSelf));
+            Assert.Equal(enemy, (int)OnlineBuffer.Instance.CurrentEnemy.UserID);
+        }
+    }
+
+    // Each enemy once a war; a won fight scores for the attacker's clan and pays, a lost one scores for the other;
+    // the income's rank bonus: leader 10%, member 2%.
+    [Fact]
+    public void WarFightsScoreAndIncomeFollowsRank()
+    {
+        int leader = Other(1), enemy = Other(1), member = Other();
+        Send(member, "clan_join", "clan_id", Model(leader)["clan_id"]);
+        Send(leader, "clan_war_join");
+        Send(enemy, "clan_war_join");
+        JObject fight = Send(leader, "clan_war_fight_search");
+        Assert.Equal(enemy, (int)fight["opponent_model"]["id"]);
+        Assert.Equal(4, fight["opponent_model"]["units"].Count());
+        Assert.Equal(1050, (int)Send(leader, "clan_war_fight_finish", "opponent_user_id", enemy, "is_win", 1)["user_model"]["gold"]);
+        Assert.Equal("296", (string)Send(leader, "clan_war_fight_search")["id"]);
+        JToken war = Send(enemy, "clan_war_fight_finish", "opponent_user_id", member, "is_win", 0)["clan_war"];
+        Assert.Equal(new[] { 2, 0, 1, 1 }, new[] { "clan1_score", "clan2_score", "clan1_fights", "clan2_fights" }.Select(k => (int)war[k]));
+        Assert.Equal(1050 + 110, (int)Send(leader, "clan_war_tax")["user_model"]["gold"]);
+        Assert.Equal(1000 + 102, (int)Send(member, "clan_war_tax")["user_model"]["gold"]);
+    }
+}
