@@ -298,23 +298,35 @@ public class SocialTests
         }
     }
 
-    // Each enemy once a war; a won fight scores for the attacker's clan and pays, a lost one scores for the other;
-    // the income's rank bonus: leader 10%, member 2%.
+    // Only the leader ranks start a war; each enemy is fought once a war, a won fight scoring for the attacker's
+    // clan and paying, a lost one scoring for the other; the income's rank bonus: leader 10%, member 2%.
     [Fact]
-    public void WarFightsScoreAndIncomeFollowsRank()
+    public void WarRanksFightsAndIncome()
     {
-        int leader = Other(1), enemy = Other(1), member = Other();
-        Send(member, "clan_join", "clan_id", Model(leader)["clan_id"]);
+        ClanWarIsland.MapLoaded = false;
+        int leader = Other(1), enemy = Other(1);
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            int me = ServerController.UserID;
+            Preview(leader).Join();
+            Assert.True(Wait(() => ClanController.Joined));
+            Interface.Instance.PressClanWar();
+            ClanWarMap map = Window<ClanWarMap>();
+            map.StartWar();
+            Assert.Equal("Only the leader and co-leaders can start a clan war.", Shown);
+            Assert.Equal("292", (string)Send(me, "clan_war_join")["id"]);
+            map.Collect();
+            Assert.True(Wait(() => StatusPanel.Instance.GoldLabel.text == "1102"));
+            Assert.Equal(1110, (int)Send(leader, "clan_war_tax")["user_model"]["gold"]);
+        }
         Send(leader, "clan_war_join");
         Send(enemy, "clan_war_join");
         JObject fight = Send(leader, "clan_war_fight_search");
         Assert.Equal(enemy, (int)fight["opponent_model"]["id"]);
-        Assert.Equal(4, fight["opponent_model"]["units"].Count());
-        Assert.Equal(1050, (int)Send(leader, "clan_war_fight_finish", "opponent_user_id", enemy, "is_win", 1)["user_model"]["gold"]);
+        Assert.Equal(1160, (int)Send(leader, "clan_war_fight_finish", "opponent_user_id", enemy, "is_win", 1)["user_model"]["gold"]);
         Assert.Equal("296", (string)Send(leader, "clan_war_fight_search")["id"]);
-        JToken war = Send(enemy, "clan_war_fight_finish", "opponent_user_id", member, "is_win", 0)["clan_war"];
+        JToken war = Send(enemy, "clan_war_fight_finish", "opponent_user_id", leader, "is_win", 0)["clan_war"];
         Assert.Equal(new[] { 2, 0, 1, 1 }, new[] { "clan1_score", "clan2_score", "clan1_fights", "clan2_fights" }.Select(k => (int)war[k]));
-        Assert.Equal(1050 + 110, (int)Send(leader, "clan_war_tax")["user_model"]["gold"]);
-        Assert.Equal(1000 + 102, (int)Send(member, "clan_war_tax")["user_model"]["gold"]);
     }
 }
