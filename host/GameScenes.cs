@@ -2,7 +2,9 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -40,6 +42,7 @@ public static class GameScenes
         { "RushSelecterWindow", "RushSelectWndow" }, { "RushRatingWindow", "RushRatingWindow" },
         { "InventoryWindow", "Inventory" }, { "ItemsWindow", "ItemObjectsController" },
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
+        { "ResultWindow", "VictoryWindow" },
     };
 
     // Panels that the main screen shows from the start.
@@ -82,6 +85,45 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+
+        // The gate's animator: the closing clip ends by calling startBattle, the opening one resetAlpha.
+        // It runs in unscaled time, since the battle opens with the time stopped.
+        GatePanel gate = (GatePanel)roots["GatePanel"];
+        Animator gateAnimator = gate.gameObject.AddComponent<Animator>();
+        gateAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
+        gateAnimator.TriggerEvents["close"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "startBattle") };
+        gateAnimator.TriggerEvents["open"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "resetAlpha") };
+        typeof(GatePanel).GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gate, gateAnimator);
+
+        // The battle hero: its skeleton and, on a child, the body whose contacts bring the blows. One for every basic class.
+        GameObject hero = Prefab("Hero", prefabs);
+        hero.AddComponent<AnimationContainer>();
+        hero.AddComponent<HeroAI>();
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(hero.transform);
+        body.AddComponent<BoxCollider2D>();
+        body.AddComponent<PhysicsDetector>();
+        Storage storage = (Storage)roots["Storage"];
+        for (int i = 0; i < 10; i++)
+            storage.BattleAnimations.Add(hero);
+
+        // The card prefabs of the lists, each holding the card script that the list's code casts to.
+        Card<QuestWindow, FractionCard>(ui, prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab = Prefab("ReportCard", prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab.AddComponent<ReportCard>();
+        ((Interface)ui).LevelUpPrefab = Prefab("LevelWindow", prefabs);
+        ((Interface)ui).LevelUpPrefab.AddComponent<LevelWindow>();
+    }
+
+    // Sets the card prefab of the list in the window that Interface holds.
+    static void Card<TList, TCard>(Component ui, GameObject holder) where TList : MemberList where TCard : ListMember
+    {
+        GameObject card = Prefab(typeof(TCard).Name, holder);
+        card.AddComponent<Image>();
+        card.AddComponent<TCard>();
+        foreach (FieldInfo field in typeof(Interface).GetFields())
+            if (field.GetValue(ui) is GameObject window && window.GetComponent<TList>() is TList list)
+                list.CardPrefab = card;
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -93,8 +135,87 @@ public static class GameScenes
 
     static void BuildBattle()
     {
-        Add("BattleStorage", true);
-        Add("BattleInterface", true);
-        Add("FightController", true);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        BattleStorage storage = (BattleStorage)Add("BattleStorage", true);
+        // Weapons by the names HeroAI sends; a blow hits one hero of its lane, a healing spell every friend it touches.
+        foreach (string name in new[] { "Sword", "Arrow", "Heal" })
+        {
+            GameObject weapon = Prefab(name, prefabs);
+            Weapon w = name == "Heal" ? weapon.AddComponent<SpellPhysics>() : weapon.AddComponent<Weapon>();
+            w.Type = 1;
+            if (w is SpellPhysics heal) heal.SpellType = 1;
+            weapon.AddComponent<BoxCollider2D>();
+            weapon.AddComponent<AutoDestroy>().DestroyTime = 1;
+            storage.WeaponList.Add(weapon);
+        }
+        // The spells by id, each with its effect script.
+        Type[] effects = { typeof(FireBall), typeof(IceSpell), typeof(Lighting), typeof(ArrowWall) };
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject spell = Prefab(effects[id - 1].Name, prefabs);
+            spell.AddComponent<MagicSpell>().SpellID = id;
+            spell.AddComponent(effects[id - 1]);
+            storage.SpellList.Add(spell);
+        }
+        for (int i = 0; i < 2; i++)
+            storage.MusicList.Add(Prefab("Music" + i, prefabs));
+        foreach (GameObject music in storage.MusicList)
+            music.AddComponent<AudioSource>();
+        foreach (List<Sprite> icons in new[] { storage.SkillIcons1, storage.SkillIcons2, storage.SkillIcons3, storage.SkillIcons4 })
+            icons.AddRange(new[] { new Sprite(), new Sprite() });
+
+        // FightController starts before the interface, which reads its counters.
+        // The eight places of each side: 1-3 in front on lines 0-2, 4-6 behind them, 7-8 at the back.
+        FightController fight = (FightController)Add("FightController", true);
+        float[] lineY = { -3f, -1.5f, 0f };
+        for (int slot = 0; slot < 8; slot++)
+        {
+            foreach (List<BattlePosition> side in new[] { fight.LeftPositions, fight.RightPositions })
+            {
+                BattlePosition position = new GameObject("Position" + (slot + 1)).AddComponent<BattlePosition>();
+                position.Line = slot % 3;
+                float x = 2f + 1.5f * (slot / 3);
+                position.transform.position = new Vector3(side == fight.LeftPositions ? -x : x, lineY[position.Line], 0f);
+                position.transform.SetParent(fight.transform);
+                side.Add(position);
+            }
+        }
+
+        BattleInterface ui = (BattleInterface)Add("BattleInterface", true);
+        ui.FriendProfilePrefab = ProfilePrefab("FriendProfile", prefabs);
+        ui.EnemyProfilePrefab = ProfilePrefab("EnemyProfile", prefabs);
+        ui.HealthLinePrefab = Prefab("HealthLine", prefabs);
+        ui.HealthLinePrefab.AddComponent<SpriteRenderer>();
+        ui.HealthLinePrefab.AddComponent<FillBar>();
+        ui.InfoLabelPrefab = Prefab("InfoLabel", prefabs);
+        ui.MissLabel = Prefab("MissLabel", prefabs);
+        foreach (GameObject label in new[] { ui.InfoLabelPrefab, ui.MissLabel })
+        {
+            label.AddComponent<Text>();
+            label.AddComponent<DamageLabel>();
+        }
+        // The spell buttons, one for each spell id.
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject button = new GameObject("Skill" + id);
+            button.transform.SetParent(ui.transform);
+            button.AddComponent<Image>();
+            button.AddComponent<MagicSkill>().ID = id;
+            ui.SkillList.Add(button.GetComponent<MagicSkill>());
+        }
+        ui.RaidController.RootMyTeam = new GameObject("RaidMyTeam");
+        ui.RaidController.RootEnemyTeam = new GameObject("RaidEnemyTeam");
+    }
+
+    static GameObject ProfilePrefab(string name, GameObject holder)
+    {
+        GameObject profile = Prefab(name, holder);
+        BattleProfile card = profile.AddComponent<BattleProfile>();
+        for (int i = 0; i < 6; i++)
+            card.Stars.Add(new GameObject("Star" + i));
+        foreach (GameObject star in card.Stars)
+            star.transform.SetParent(profile.transform);
+        return profile;
     }
 }

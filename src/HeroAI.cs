@@ -4,10 +4,12 @@ using CodeStage.AntiCheat.ObscuredTypes;
 /// <summary>
 /// Battle brain of one hero on the field. Once the fight starts it picks the closest living enemy
 /// (FightController.FindClosestEnemy), walks toward it along x (waiting behind a friend in front on
-/// its line) and, in range, hits it every attack period with the hero's stats: dodge and crit from
-/// FightController's tables, defence and shield of the target, vampirism. Healers mend a badly hurt
-/// ally instead when there is one. Every hit adds spell energy to its side. Team 0 is the player's
-/// side and walks right.
+/// its line) and, in range, plays its attack clip: each time the clip ends (OnShootStart) it sends a
+/// weapon from BattleStorage at the target (a sword lands on it, an arrow flies to it). The weapon's
+/// contact reaches the target's PhysicsDetector, which calls HitByWeapon: dodge and crit from
+/// FightController's tables, defence and shield of the target, vampirism. Healers send a healing
+/// spell weapon to a badly hurt ally instead when there is one. Every hit adds spell energy to the
+/// attacker's side. Team 0 is the player's side and walks right.
 /// </summary>
 public class HeroAI : MonoBehaviour
 {
@@ -28,8 +30,7 @@ public class HeroAI : MonoBehaviour
 	GameObject HPLine;
 	bool Started;
 	bool Paused;
-	float NextAttackTime;
-	float AttackRange, MoveSpeed, AttackDelay;
+	float AttackRange, MoveSpeed;
 
 	const float MeleeRange = 1.2f;
 	const float RangedRange = 5f;
@@ -37,6 +38,7 @@ public class HeroAI : MonoBehaviour
 	const float ManaPerHit = 1f;
 	const float HealShare = 0.5f;
 	const float HealBelow = 0.7f;
+	const float ArrowSpeed = 10f;
 
 	public float LayerZ
 	{
@@ -63,9 +65,11 @@ public class HeroAI : MonoBehaviour
 		Alive = true;
 		AttackRange = (IsRanged ? RangedRange : MeleeRange) * (1f + hero.AttackRangeBonus);
 		MoveSpeed = BaseMoveSpeed * (1f + hero.SpeedBonus);
-		AttackDelay = Mathf.Max(0.2f, 1f / (1f + hero.AtkSpeedBonus));
 		Anim = GetComponent<AnimationContainer>();
 		Anim.SetClassID(hero.BasicClass);
+		Anim.OnShootStart = Attack;
+		// Attack speed plays the attack clip faster.
+		Anim.HeroAnimation.timeScale = 1f + hero.AtkSpeedBonus;
 	}
 
 	public Hero GetHeroProfile()
@@ -81,7 +85,6 @@ public class HeroAI : MonoBehaviour
 	public void StartBattle()
 	{
 		Started = true;
-		NextAttackTime = Time.time + UnityEngine.Random.Range(0f, AttackDelay);
 	}
 
 	public void SetPause(bool value)
@@ -138,20 +141,43 @@ public class HeroAI : MonoBehaviour
 	void Fight()
 	{
 		Anim.SetState(AnimationState.Shoot);
-		if (Time.time < NextAttackTime)
+	}
+
+	/// <summary>
+	/// The end of an attack clip: the blow goes out at the target still in reach.
+	/// </summary>
+	void Attack()
+	{
+		if (!Alive || Paused || IsFreezeing || Target == null || !Target.Alive || FightController.Instance.IsFinished())
 			return;
-		NextAttackTime = Time.time + AttackDelay;
 		AttackCount++;
 		if (CurrentHero.BasicType == HeroType.Healer)
 		{
 			HeroAI ally = MostHurtAlly();
 			if (ally != null)
 			{
-				ally.Heal(CurrentHero.AttackPower * HealShare);
+				Launch("Heal", ally, 0f, CurrentHero.AttackPower * HealShare);
 				return;
 			}
 		}
-		Strike(Target);
+		Launch(IsRanged ? "Arrow" : "Sword", Target, CurrentHero.AttackPower + CurrentHero.AbsoluteDamageBonus, 0f);
+	}
+
+	void Launch(string weapon, HeroAI target, float damage, float heal)
+	{
+		Vector3 to = target.transform.localPosition;
+		Vector3 from = IsRanged && heal <= 0f ? transform.localPosition : to;
+		GameObject obj = (GameObject)Instantiate(BattleStorage.Instance.GetWeapon(weapon), from, Quaternion.identity);
+		obj.transform.SetParent(FightController.Instance.AnimationParent);
+		obj.transform.localPosition = from;
+		Weapon w = obj.GetComponent<Weapon>();
+		w.SetOwner(TeamID, ID);
+		WeaponStat stat = new WeaponStat(damage);
+		stat.LineID = target.LineID;
+		stat.SetHeal(heal);
+		w.SetStats(stat);
+		if (from != to)
+			obj.transform.localPositionTo((to - from).magnitude / ArrowSpeed, to);
 	}
 
 	HeroAI MostHurtAlly()
@@ -165,27 +191,30 @@ public class HeroAI : MonoBehaviour
 		return result;
 	}
 
-	void Strike(HeroAI enemy)
+	/// <summary>
+	/// A blow of the hero with this battle id: it may be dodged (agility) or land as a crit
+	/// (intellect), by FightController's tables.
+	/// </summary>
+	void Struck(HeroAI attacker, float power)
 	{
 		FightController fc = FightController.Instance;
-		float power = CurrentHero.AttackPower + CurrentHero.AbsoluteDamageBonus;
-		if (UnityEngine.Random.value < fc.GetDodgeChance(ID, enemy.ID))
+		if (UnityEngine.Random.value < fc.GetDodgeChance(attacker.ID, ID))
 		{
-			fc.LogDamage(ID, 0, power);
-			enemy.MyMiss = (ObscuredFloat)enemy.MyMiss + power;
-			BattleInterface.Instance.ShowDamageLabel(enemy, MsgType.Normal, "Miss");
+			fc.LogDamage(attacker.ID, 0, power);
+			MyMiss = (ObscuredFloat)MyMiss + power;
+			BattleInterface.Instance.ShowDamageLabel(this, MsgType.Normal, "Miss");
 			return;
 		}
-		bool crit = UnityEngine.Random.value < fc.GetCritChance(ID, enemy.ID);
+		bool crit = UnityEngine.Random.value < fc.GetCritChance(attacker.ID, ID);
 		if (crit)
-			power = CurrentHero.CritPower + CurrentHero.AbsoluteDamageBonus;
-		float dealt = enemy.TakeDamage(power, IsRanged);
-		fc.LogDamage(ID, dealt, 0, crit ? dealt : 0);
+			power = attacker.CurrentHero.CritPower + attacker.CurrentHero.AbsoluteDamageBonus;
+		float dealt = TakeDamage(power, attacker.IsRanged);
+		fc.LogDamage(attacker.ID, dealt, 0, crit ? dealt : 0);
 		if (crit)
-			BattleInterface.Instance.ShowDamageLabel(enemy, MsgType.Crit, string.Empty + Mathf.RoundToInt(dealt));
-		if (CurrentHero.Vampirism > 0)
-			Heal(dealt * CurrentHero.Vampirism);
-		fc.IncreaseCounter(TeamID == 0 ? ResType.Crystals : ResType.EnemyMana, ManaPerHit);
+			BattleInterface.Instance.ShowDamageLabel(this, MsgType.Crit, string.Empty + Mathf.RoundToInt(dealt));
+		if (attacker.CurrentHero.Vampirism > 0)
+			attacker.Heal(dealt * attacker.CurrentHero.Vampirism);
+		fc.IncreaseCounter(attacker.TeamID == 0 ? ResType.Crystals : ResType.EnemyMana, ManaPerHit);
 	}
 
 	/// <summary>
@@ -244,11 +273,11 @@ public class HeroAI : MonoBehaviour
 
 	public void HitByWeapon(Weapon w)
 	{
-		float dealt = TakeDamage(w.Damage, w.Type != 0);
-		if (w.Spell)
-			LogSpell(dealt);
+		HeroAI attacker = w.Spell ? null : FightController.Instance.GetHero(w.HeroID);
+		if (attacker != null)
+			Struck(attacker, w.Damage);
 		else
-			FightController.Instance.LogDamage(w.HeroID, dealt);
+			LogSpell(TakeDamage(w.Damage, true));
 	}
 
 	public void PositiveEffect(Weapon w)

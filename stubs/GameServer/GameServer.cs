@@ -86,6 +86,13 @@ public sealed partial class GameServer : IDisposable
         Model(u)[resource] = (int)Model(u)[resource] - amount;
     }
     static void Give(User u, string resource, int amount) => Model(u)[resource] = (int)Model(u)[resource] + amount;
+    // Experience, and the levels of the exp_level table that it reaches.
+    void AddExp(User u, int exp)
+    {
+        Give(u, "exp", exp);
+        foreach (JObject row in Static["exp_level"].Children<JObject>())
+            if ((int)Model(u)["exp"] >= (int)row["exp"] && (int)row["level"] > (int)Model(u)["level"]) Model(u)["level"] = (int)row["level"];
+    }
     // An answer holding the user's model and the given parts.
     static JObject WithModel(User u, params JProperty[] more) { var o = Ok(more); o["user_model"] = Model(u); return o; }
 

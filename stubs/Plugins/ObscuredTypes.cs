@@ -55,6 +55,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator bool(ObscuredBool value) => value.Plain;
         public override bool Equals(object obj) => obj is ObscuredBool o && Plain == o.Plain;
         public override int GetHashCode() => Plain.GetHashCode();
+        public override string ToString() => Plain.ToString();
     }
 
     // A class, as in the toolkit: a null reference (the default) reads as a null string.

@@ -61,6 +61,8 @@ namespace UnityEngine
             finally { m_done = true; }
         }
 
+        internal static bool Pending { get { lock (s_pending) return s_pending.Exists(t => !t.IsCompleted); } }
+
         internal static void WaitPending(int ms)
         {
             Task[] a;

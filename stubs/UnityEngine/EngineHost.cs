@@ -20,6 +20,14 @@ namespace UnityEngine
         public static void Quit() => Engine.Quit();
         // The live components of a type on active objects, in the order they were made (a list's cards in list order).
         public static List<Component> ActiveObjects(Type type) => Engine.components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c) && c.m_go.activeInHierarchy).ToList();
+        // Runs frames until no request is on its way and the answers have reached their callbacks.
+        public static bool Settle(float timeoutSeconds = 10f)
+        {
+            bool done = RunUntil(() => !WWW.Pending, timeoutSeconds);
+            Step(0.05f);
+            Step(0.05f);
+            return done;
+        }
         public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float deltaTime = 0.05f)
         {
             var sw = Stopwatch.StartNew();
@@ -63,7 +71,7 @@ namespace UnityEngine
         {
             deferred = null; buildingScene = null;
             foreach (var g in objects.ToArray()) if (g.m_transform.m_parent == null) DestroyNow(g);
-            objects.Clear(); components.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear();
+            objects.Clear(); components.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); animationEvents.Clear(); touching.Clear();
             loadedScenes.Clear(); activeScene = null;
             frame = 0; inFrame = inEof = quitRequested = quitDone = false; fixedAcc = 0;
             Time.Reset();
@@ -90,11 +98,13 @@ namespace UnityEngine
                     {
                         fixedAcc -= Time.fixedDeltaTime; Time.deltaTime = Time.fixedDeltaTime;
                         Pass("FixedUpdate");
+                        Contacts();
                     }
                     Time.deltaTime = frameDelta;
                 }
                 Pass("Update");
                 RunInvokes();
+                RunAnimationEvents();
                 RunCoroutines(false);
                 Pass("LateUpdate");
                 inEof = true; RunCoroutines(true); inEof = false;
@@ -440,6 +450,59 @@ namespace UnityEngine
                 catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
             }
             invokes.RemoveAll(i => i.dead);
+        }
+
+        // ---------- animation events ----------
+        class AnimEvent { public Animator owner; public float at; public bool unscaled; public string function; }
+        static readonly List<AnimEvent> animationEvents = new List<AnimEvent>();
+        internal static void AddAnimationEvent(Animator a, float delay, string function)
+        {
+            bool unscaled = a.updateMode == AnimatorUpdateMode.UnscaledTime;
+            animationEvents.Add(new AnimEvent { owner = a, unscaled = unscaled, function = function, at = (unscaled ? Time.realtimeSinceStartup : Time.time) + delay });
+        }
+        static void RunAnimationEvents()
+        {
+            foreach (var e in animationEvents.ToArray())
+            {
+                if (e.owner.m_destroyed) { animationEvents.Remove(e); continue; }
+                if ((e.unscaled ? Time.realtimeSinceStartup : Time.time) < e.at || !e.owner.m_go.activeInHierarchy) continue;
+                animationEvents.Remove(e);
+                SendToScripts(e.owner.m_go, e.function, null);
+            }
+        }
+        static void SendToScripts(GameObject g, string name, object arg)
+        {
+            foreach (var c in g.m_components.ToArray())
+            {
+                if (c.m_destroyed || c is not MonoBehaviour) continue;
+                var m = FindMethod(c.GetType(), name, arg, false);
+                try { m?.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+            }
+        }
+
+        // ---------- 2D trigger contacts ----------
+        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+        static void Contacts()
+        {
+            var cs = components.OfType<Collider2D>().Where(c => !c.m_destroyed && c.enabled && c.m_go.activeInHierarchy).ToList();
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < cs.Count; i++)
+                for (int j = i + 1; j < cs.Count; j++)
+                {
+                    Collider2D a = cs[i], b = cs[j];
+                    if (a.m_go == b.m_go || !Overlap(a.transform, b.transform)) continue;
+                    now.Add((a, b));
+                    if (touching.Contains((a, b))) continue;
+                    if (!a.m_destroyed && a.m_go.activeInHierarchy) SendToScripts(a.m_go, "OnTriggerEnter2D", b);
+                    if (!b.m_destroyed && b.m_go.activeInHierarchy) SendToScripts(b.m_go, "OnTriggerEnter2D", a);
+                }
+            touching = now;
+        }
+        static bool Overlap(Transform a, Transform b)
+        {
+            Vector3 pa = a.position, pb = b.position, sa = a.lossyScale, sb = b.lossyScale;
+            return Math.Abs(pa.x - pb.x) <= (Math.Abs(sa.x) + Math.Abs(sb.x)) * 0.5f && Math.Abs(pa.y - pb.y) <= (Math.Abs(sa.y) + Math.Abs(sb.y)) * 0.5f;
         }
 
         // ---------- serialized fields ----------

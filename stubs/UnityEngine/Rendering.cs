@@ -108,13 +108,20 @@ namespace UnityEngine
         }
     }
 
-    // Animation and audio: nothing is animated or played.
-    public enum AnimatorUpdateMode { UnscaledTime }
+    // Animation and audio: nothing is drawn or played. An animator keeps only its clips' animation events.
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     public sealed class Animator : Behaviour
     {
         public AnimatorUpdateMode updateMode { get; set; }
-        public void SetTrigger(string name) { }
+        // The scene's animator controller, as far as scripts see it: for each trigger, the clip's
+        // animation events (seconds after the trigger, method called on this object's scripts).
+        public readonly Dictionary<string, List<KeyValuePair<float, string>>> TriggerEvents = new Dictionary<string, List<KeyValuePair<float, string>>>();
+        public void SetTrigger(string name)
+        {
+            if (TriggerEvents.TryGetValue(name, out var events))
+                foreach (var e in events) Engine.AddAnimationEvent(this, e.Key, e.Value);
+        }
     }
 
     public sealed class AudioSource : Behaviour
@@ -123,7 +130,8 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
     }
 
-    // 2D physics: nothing is simulated, so no trigger or collision message is ever sent.
+    // 2D physics: no bodies are simulated. A collider is Unity's default 1 x 1 box at its object's position
+    // (scaled); when two start to overlap, both objects' scripts get OnTriggerEnter2D once (Engine.Contacts).
     public class Collider2D : Behaviour { }
     public sealed class BoxCollider2D : Collider2D { }
     public class Collision2D

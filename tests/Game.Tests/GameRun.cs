@@ -47,6 +47,12 @@ public sealed class GameRun : IDisposable
 
     public string Log { get { return ServerController.Instance.DebugText.text; } }
 
+    // Runs frames through a battle: until its scene has opened and the main scene is back.
+    public static bool FightToEnd(float timeout = 120f)
+    {
+        return EngineHost.RunUntil(() => MainController.InBattle, 20f) && EngineHost.RunUntil(() => !MainController.InBattle, timeout);
+    }
+
     public void Dispose()
     {
         EngineHost.Reset(DataPath);
