@@ -43,6 +43,10 @@ public class Stock : MonoBehaviour
     public void Open()
     {
         Interface.Instance.OpenSharesWindow();
+    }
+
+    void OnEnable()
+    {
         UpdateWindow();
     }
 

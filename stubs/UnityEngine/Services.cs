@@ -126,6 +126,9 @@ namespace UnityEngine.Purchasing
     {
         // Set only by tests: when true a purchase is paid (ProcessPurchase gets a receipt); otherwise every purchase fails.
         public static bool TestPaidPurchases;
+        // The store signs a paid purchase's data (SHA1withRSA, as Google Play does); a server checks it with this public key.
+        static readonly System.Security.Cryptography.RSA s_Key = System.Security.Cryptography.RSA.Create(2048);
+        public static byte[] TestStoreKey => s_Key.ExportSubjectPublicKeyInfo();
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -152,7 +155,8 @@ namespace UnityEngine.Purchasing
                 string json = JsonSerializer.Serialize(new Dictionary<string, object> {
                     ["orderId"] = "GPA." + tx, ["productId"] = product.definition.storeSpecificId,
                     ["purchaseTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["purchaseState"] = 0, ["purchaseToken"] = tx }, s_Json);
-                string payload = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = json, ["signature"] = "" }, s_Json);
+                string payload = JsonSerializer.Serialize(new Dictionary<string, string> { ["json"] = json, ["signature"] = Convert.ToBase64String(s_Key.SignData(System.Text.Encoding.UTF8.GetBytes(json),
+                    System.Security.Cryptography.HashAlgorithmName.SHA1, System.Security.Cryptography.RSASignaturePadding.Pkcs1)) }, s_Json);
                 product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> { ["Store"] = "GooglePlay", ["TransactionID"] = tx, ["Payload"] = payload }, s_Json);
                 if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) m_Pending.Add(product.definition.id);
             }
