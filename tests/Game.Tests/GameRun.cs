@@ -28,10 +28,10 @@ public sealed class GameRun : IDisposable
     public GameRun(string dataPath = null)
     {
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        // Each start stands for a new process: no static event keeps the listeners of the last run.
+        // Each start stands for a new process: no static event or store connection is kept from the last run.
         foreach (Type type in typeof(ServerController).Assembly.GetTypes())
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
+                if ((typeof(Delegate).IsAssignableFrom(field.FieldType) || field.FieldType.IsInterface) && !field.IsLiteral && !field.IsInitOnly)
                     field.SetValue(null, null);
         Program.Start(Server.Url, DataPath);
     }

@@ -1,0 +1,173 @@
+using System;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// J29 shops, J32 ad reward, J35 daily tasks: the player's presses, the server's answers, what the windows show.
+public class ShopTests
+{
+    static JObject Model => (JObject)GameRun.Server.FindUser(ServerController.UserID).State["user_model"];
+
+    // What the player sees of a member, as the host prints it.
+    static string See(string member)
+    {
+        string shown = Presses.Run(member);
+        return shown.Substring(shown.IndexOf(" = ") + 3).Trim('"');
+    }
+
+    static void Press(string line) => Assert.Null(Presses.Run(line));
+
+    static void Wait(Func<bool> done) => Assert.True(EngineHost.RunUntil(done, 20f));
+
+    [Fact]
+    public void RealMoneyPacksAreRefusedUnpaidAndGrantedWhenTheStorePays()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenResourceShop");
+            Press("ResourceWindow.SetCrystalTab");
+            Assert.Equal("100", See("ResourceCard.AmountLabel"));
+            Press("ResourceCard.PressBuy");
+            Assert.Contains("Need mobile platform to buy", run.Log);
+            Press("ShopController.BuyItem gems_100");
+            Assert.Contains("PurchasingUnavailable", run.Log);
+            ServerController.Instance.buyItem("{\"productId\":\"gems_100\"}", "{\"signature\":\"\"}");
+            Wait(() => run.Log.Contains("\"id\":\"269\""));
+            Assert.Equal(50, (int)Model["crystals"]);
+
+            UnityPurchasing.TestPaidPurchases = true;
+            GameRun.Server.StoreKey = UnityPurchasing.TestStoreKey;
+            try
+            {
+                Press("ShopController.BuyItem gems_100");
+                Wait(() => See("StatusPanel.CrystalsLabel") == "150");
+                Press("ResourceWindow.Close");
+                Press("Interface.OpenSharesWindow");
+                Assert.Equal("Starter offer", See("Stock.NameLabel"));
+                Press("Stock.Buy");
+                Wait(() => !OnlineBuffer.StockAvaliable);
+                Assert.Equal(250, (int)Model["crystals"]);
+                Assert.Equal(5, Player.Instance.AllHeroes.Count);
+                Assert.Null(Model["stock"]);
+                Assert.Equal("inactive", See("Interface.SharesWindow"));
+            }
+            finally
+            {
+                UnityPurchasing.TestPaidPurchases = false;
+                GameRun.Server.StoreKey = null;
+            }
+        }
+    }
+
+    [Fact]
+    public void PremiumHeroIsPaidInCrystalsAndRevealed()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenHeroShop");
+            Press("HeroShop.TitanRecruit");
+            Assert.Equal("100", See("NeedResourceWindow.CountLabel"));
+            Assert.DoesNotContain("unit_create_donate", run.Log);
+            Press("NeedResourceWindow.CloseWindow");
+            Press("PrimeHeroCard[0].GoldRecruit");
+            Wait(() => See("ChestAnimController.revardInfo").EndsWith("Lvl"));
+            Hero hero = Player.Instance.AllHeroes.Find(h => h.ID == 5);
+            Assert.Equal(hero.Strength.ToString(), See("ChestAnimController.strength"));
+            Assert.Equal(150, Math.Max(hero.Strength, Math.Max(hero.Agility, hero.Intellect)));
+            Assert.Equal(0, (int)Model["crystals"]);
+            ServerController.Instance.StartPremiumPurchase(1);
+            Wait(() => run.Log.Contains("\"id\":\"204\""));
+            Assert.Equal(5, ((JArray)GameRun.Server.FindUser(ServerController.UserID).State["units"]).Count);
+        }
+    }
+
+    [Fact]
+    public void PointPacksAndTeamSlotsArePaidAndRefusedAsPriced()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenQuestShop");
+            Assert.Equal("12", See("QuestPointCard[1].PriceLabel"));
+            Press("QuestPointCard[1].Press");
+            Wait(() => Player.Instance.QuestPoints == 40);
+            Press("QuestShop.Close");
+            Press("Interface.OpenTrainingShop");
+            Press("TrainingPointCard[1].Press");
+            Wait(() => OnlineBuffer.Instance.CurrentUserData.train_points == 40);
+            Assert.Equal(26, (int)Model["crystals"]);
+            Press("TrainingPointCard[2].Press");
+            Assert.Equal("9", See("NeedResourceWindow.CountLabel"));
+            Press("Interface.OpenBuySlot 4");
+            Assert.Equal("500", See("SlotWindow.GoldLabel"));
+            Press("SlotWindow.Buy");
+            Wait(() => Player.Instance.TeamSlots == 4);
+            Assert.Equal(500, (int)Model["gold"]);
+            Press("Interface.OpenBuySlot 5");
+            Press("SlotWindow.Buy");
+            Assert.Equal("1000", See("NeedResourceWindow.CountLabel"));
+            ServerController.Instance.BuyTeamSlot();
+            Wait(() => run.Log.Contains("\"id\":\"211\""));
+            Assert.Equal(4, (int)Model["team_slots"]);
+        }
+    }
+
+    [Fact]
+    public void VideoRewardIsPaidOncePerInterval()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenQuestShop");
+            Press("QuestShop.ShowVideo");
+            Wait(() => Player.Instance.QuestPoints == 15);
+            Assert.InRange(OnlineBuffer.ServerTime - (int)Model["video_time"], 0, 2);
+            Press("QuestShop.ShowVideo");
+            Assert.Equal("active", See("WarningWindow.gameObject"));
+            Assert.Equal(TextController.Instance.getText("Label_AdError"), See("WarningWindow.userInfoLabel"));
+            ServerController.Instance.GetVideoReward();
+            Wait(() => run.Log.Contains("\"id\":\"213\""));
+            Assert.Equal(15, (int)Model["quest_points"]);
+        }
+    }
+
+    [Fact]
+    public void CompletedTaskIsClaimedOnceAndAnOpenOneIsNot()
+    {
+        string path;
+        using (GameRun first = new GameRun())
+        {
+            Assert.True(first.LoggedIn());
+            Assert.Contains("Step16:OK", first.Log);
+            path = first.DataPath;
+            Press("Interface.OpenTaskWindow");
+            Assert.Equal("count 3", See("TaskWindow.CardList"));
+            Press("Interface.OpenHeroShop");
+            Press("HeroShop.GoldRecruit");
+            Wait(() => Player.Instance.AllHeroes.Count == 5);
+        }
+        using (GameRun second = new GameRun(path))
+        {
+            Assert.True(second.LoggedIn());
+            Press("Interface.OpenTaskWindow");
+            Assert.Equal("Task_Hire", See("TaskCard[0].NameLabel"));
+            Assert.Equal("1/1", See("TaskCard[0].ProgressLabel"));
+            Assert.Equal("inactive", See("TaskCard[1].ClaimButton"));
+            Press("TaskCard[1].Claim");
+            Assert.DoesNotContain("task_reward", second.Log);
+            Press("TaskCard[0].Claim");
+            Wait(() => BalanceController.Instance.TaskList.Count == 2);
+            Assert.Equal("1100", See("StatusPanel.GoldLabel"));
+            Assert.Equal(5, (int)Model["crystals"]);
+            Assert.Equal("Task_Quests", See("TaskCard[0].NameLabel"));
+            ServerController.Instance.CollectTaskReward(5);
+            Wait(() => second.Log.Contains("\"id\":\"212\""));
+            ServerController.Instance.CollectTaskReward(1);
+            Wait(() => second.Log.Split("\"id\":\"212\"").Length == 3);
+            Assert.Equal(1100, (int)Model["gold"]);
+        }
+    }
+}
