@@ -19,8 +19,8 @@ public sealed partial class GameServer
     {
         string data = Encoding.UTF8.GetString(Convert.FromBase64String(Str(f, "signed_data")));
         string signature = (string)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(Str(f, "receipt"))))["signature"];
-        using RSA rsa = RSA.Create();
         if (StoreKey == null) throw new GameError("269");
+        using RSA rsa = RSA.Create();
         rsa.ImportSubjectPublicKeyInfo(StoreKey, out _);
         if (!rsa.VerifyData(Encoding.UTF8.GetBytes(data), Convert.FromBase64String(signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1))
             throw new GameError("269");
