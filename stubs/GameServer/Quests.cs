@@ -61,7 +61,10 @@ public sealed partial class GameServer
             AddExp(u, (int)quest["exp"]);
             var rep = u.State["quest_groups"].Children<JObject>().First(g => (int)g["quest_group_id"] == (int)group["id"]);
             rep["reputation"] = Math.Min((int)group["max_reputation"], (int)rep["reputation"] + (int)quest["reputation"]);
+            CountTask(u, 1);
         }
-        return Quests(u);
+        JObject answer = Quests(u);
+        answer["user_tasks"] = u.State["user_tasks"];
+        return answer;
     }
 }
