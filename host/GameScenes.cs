@@ -2,7 +2,9 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -82,6 +84,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildPlayer(roots, prefabs);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -96,5 +99,48 @@ public static class GameScenes
         Add("BattleStorage", true);
         Add("BattleInterface", true);
         Add("FightController", true);
+    }
+
+    // The profile's achievement card and its six team cards, the ten flags, the random names of a new player, the
+    // tutorial's step windows, the console with its command line, the help pages, the message window 1.
+    static void BuildPlayer(Dictionary<string, Component> roots, GameObject prefabs)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        ProfileWindow profile = ui.PlayerWindow.GetComponent<ProfileWindow>();
+        profile.CardPrefab = Prefab("AchievementCard", prefabs);
+        profile.CardPrefab.AddComponent<AchievementCard>();
+        for (int i = 0; i < 6; i++)
+            profile.HeroesList.Add(Prefab("HeroProfileCard" + i, profile.gameObject).AddComponent<HeroProfileCard>());
+        FlagWindow flags = ui.FlagWindow.GetComponent<FlagWindow>();
+        for (int i = 1; i <= 10; i++)
+            flags.ButtonList.Add(Prefab("Flag" + i, flags.gameObject).AddComponent<Button>());
+        ServerController server = (ServerController)roots["ServerController"];
+        server.RandomNames = new[] { "Aldric", "Brenna", "Cedric", "Darya" };
+        server.ConsoleWindow = new GameObject("ConsoleWindow");
+        server.ConsoleWindow.SetActive(false);
+        server.ConsoleWindow.AddComponent<DebugScript>();
+        for (int i = 1; i <= ((TutorialController)roots["TutorialController"]).LastStep; i++)
+        {
+            GameObject step = Prefab("Tutorial" + i, roots["TutorialController"].gameObject);
+            step.SetActive(false);
+            step.AddComponent<TutorialWindow>().Code = i;
+        }
+        ui.MessageWindows ??= new List<WarningWindow>();
+        if (ui.GetMessageWindow(1) == null)
+        {
+            WarningWindow message = (WarningWindow)Add("WarningWindow", false);
+            message.Code = 1;
+            message.gameObject.AddComponent<CanvasGroup>();
+            ui.MessageWindows.Add(message);
+        }
+        HelpWindow help = (HelpWindow)Add("HelpWindow", true);
+        help.gameObject.AddComponent<Image>();
+        var pages = (List<HelpWindow.translateData>)typeof(HelpWindow).GetField("dataForTranslate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(help);
+        foreach (string key in new[] { "Help_Resources", "Help_Heroes" })
+        {
+            GameObject page = Prefab(key, help.gameObject);
+            page.SetActive(false);
+            pages.Add(new HelpWindow.translateData { Name = key, key = key, wordCount = 2, infoWindows = page.AddComponent<Text>() });
+        }
     }
 }

@@ -1,5 +1,6 @@
 // The player's presses, typed: `Type.Method args` calls a script's public method as a button's OnClick
-// would, `Type.Member` prints what the player sees of it; `Type[i]` names the i-th active object holding Type.
+// would, `Type.Member` prints what the player sees of it; `Type[i]` names the i-th active object holding Type;
+// a key's name alone (`Escape`) presses that key.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ public static class Presses
         if (words.Count == 0) return null;
         string head = words[0];
         int dot = head.IndexOf('.');
+        if (dot < 0 && Enum.TryParse(head, out KeyCode key) && !char.IsDigit(head[0])) { EngineHost.PressKey(key); return null; }
         if (dot < 0) return "no member named in '" + head + "'";
         Match target = Target.Match(head.Substring(0, dot));
         Type type = target.Success ? ScriptType(target.Groups[1].Value) : null;

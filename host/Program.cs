@@ -26,7 +26,7 @@ public static class Program
         var typed = new BlockingCollection<string>();
         new Thread(() => { for (string line; (line = Console.ReadLine()) != null;) typed.Add(line); }) { IsBackground = true }.Start();
         Start(url, dataPath);
-        while (running)
+        while (running && !EngineHost.HasQuit)
         {
             while (typed.TryTake(out string line))
             {

@@ -313,6 +313,7 @@ public class MainController : MonoBehaviour
 	public void ShowBattleReward()
 	{
 		if (BattleResult == 1) {
+			GameServiceController._instance.manager.CountVictory(CurrentBattle);
 			Interface.Instance.ShowWinWindow(CurrentBattle, BattleReward);
 			if (CurrentBattle == BattleType.City || CurrentBattle == BattleType.Riot)
 				SoundController.Instance.PlaySound("VictoryCity");

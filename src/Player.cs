@@ -36,7 +36,21 @@ public class Player : MonoBehaviour
     public ObscuredInt PlayerID;
     public List<Hero> AllHeroes = new List<Hero>();
     public List<int> ItemsIDs = new List<int>();
-    public List<AchievementSaveData> AchievementList = new List<AchievementSaveData>();
+
+    /// <summary>
+    /// The achievements that AchievementManager has counted, as saved under persistentDataPath.
+    /// </summary>
+    public List<AchievementSaveData> AchievementList
+    {
+        get
+        {
+            List<AchievementSaveData> list = new List<AchievementSaveData>();
+            foreach (AchievmentType type in Enum.GetValues(typeof(AchievmentType)))
+                if (System.IO.File.Exists(Application.persistentDataPath + "/" + type))
+                    list.Add(JsonUtility.FromJson<AchievementSaveData>(System.IO.File.ReadAllText(Application.persistentDataPath + "/" + type)));
+            return list;
+        }
+    }
     public int rewardItem = -1;
     static readonly HeroComparer comparer = new HeroComparer();
 
@@ -127,7 +141,6 @@ public class Player : MonoBehaviour
     {
         AllHeroes = new List<Hero>();
         ItemsIDs.Clear();
-        AchievementList.Clear();
         rewardItem = -1;
         PlayerID = 0;
         FractionID = 0;

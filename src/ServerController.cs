@@ -1339,6 +1339,8 @@ public class ServerController : MonoBehaviour
         SetCommandFlag("user_set_name", false);
         if (!CheckError(result))
         {
+            Player.Instance.Name = UserName;
+            OnlineBuffer.Instance.InvokeUpdate();
         }
     }
 

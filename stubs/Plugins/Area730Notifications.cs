@@ -1,4 +1,4 @@
-// Stands in for Area730 Android notifications: scheduled notifications are kept in a static list, nothing is shown.
+// Stands in for Area730 Android notifications: scheduled notifications are kept in a static list and logged, nothing is shown.
 using System;
 using System.Collections.Generic;
 
@@ -34,6 +34,7 @@ namespace Area730.Notifications
         {
             scheduled.RemoveAll(x => x.Id == notification.Id);
             scheduled.Add(notification);
+            Console.WriteLine($"notification {notification.Id} in {notification.Delay}: {notification.Title}: {notification.Body}");
         }
 
         public static void cancelAll() => scheduled.Clear();

@@ -18,6 +18,9 @@ namespace UnityEngine
         public static void Step(float deltaTime) => Engine.Step(deltaTime);
         public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused);
         public static void Quit() => Engine.Quit();
+        public static bool HasQuit => Engine.quitDone;
+        // A key pressed by the player: Input.GetKeyDown reads it during the next frame.
+        public static void PressKey(KeyCode key) => Input.s_pressed.Add(key);
         // The live components of a type on active objects, in the order they were made (a list's cards in list order).
         public static List<Component> ActiveObjects(Type type) => Engine.components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c) && c.m_go.activeInHierarchy).ToList();
         public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float deltaTime = 0.05f)
@@ -55,7 +58,8 @@ namespace UnityEngine
         internal static string activeScene, buildingScene;
         internal static List<Component> deferred;
         static int frame;
-        static bool inFrame, inEof, quitRequested, quitDone;
+        static bool inFrame, inEof, quitRequested;
+        internal static bool quitDone;
         static float fixedAcc;
 
         // ---------- host ----------
@@ -93,6 +97,8 @@ namespace UnityEngine
                     }
                     Time.deltaTime = frameDelta;
                 }
+                Input.s_down = Input.s_pressed.ToArray();
+                Input.s_pressed.Clear();
                 Pass("Update");
                 RunInvokes();
                 RunCoroutines(false);

@@ -64,7 +64,9 @@ namespace UnityEngine
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
+        internal static readonly List<KeyCode> s_pressed = new List<KeyCode>();
+        internal static KeyCode[] s_down = Array.Empty<KeyCode>();
+        public static bool GetKeyDown(KeyCode key) => Array.IndexOf(s_down, key) >= 0;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
     }

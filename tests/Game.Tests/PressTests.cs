@@ -9,6 +9,7 @@ public class PressTests
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
+            Assert.Null(Presses.Run("Interface.CloseFlagWindow"));
             Assert.Equal("MainStatusPanel.GoldLabel = \"" + MainStatusPanel.Instance.GoldLabel.text + "\"", Presses.Run("MainStatusPanel.GoldLabel"));
             Assert.Null(Presses.Run("Interface.OpenSettingWindow"));
             Assert.Equal("SettingWindow.gameObject = active", Presses.Run("SettingWindow.gameObject"));
