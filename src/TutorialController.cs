@@ -21,11 +21,8 @@ public class TutorialController : MonoBehaviour
             Instance = this;
         // A tutorial left unfinished resumes; a battle step resumes at the step that opens it.
         int saved = PlayerPrefs.GetInt("TutorialProgress", 0);
-        if (saved > 0 && saved <= LastStep)
-        {
-            Step = (saved == 5 || saved == 6) ? 4 : (saved == 13 ? 12 : saved);
-            InProgress = true;
-        }
+        InProgress = saved > 0 && saved <= LastStep;
+        Step = !InProgress ? 0 : (saved == 5 || saved == 6) ? 4 : (saved == 13 ? 12 : saved);
     }
 
     void Start()
