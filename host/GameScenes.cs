@@ -2,7 +2,10 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -12,7 +15,7 @@ public static class GameScenes
         "OnlineBuffer", "Player", "Storage", "BalanceController", "TextController", "SoundController",
         "StaticContent", "MapController", "LeagueController", "ChatController", "RushController",
         "ScienceController", "TrainingController", "TutorialController", "UIDRAGGER", "ManagePanel",
-        "ClothContainer", "Interface", "ServerController", "MainController", "LoaderController",
+        "Interface", "ServerController", "MainController", "LoaderController",
         "GameServiceController", "ShopController", "AdsController", "FlurryController", "WorldController",
         "ClanController", "ClanWarController", "QuestController", "GatePanel", "HeroPanel", "BattleController",
     };
@@ -82,6 +85,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildItems(roots);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -96,5 +100,96 @@ public static class GameScenes
         Add("BattleStorage", true);
         Add("BattleInterface", true);
         Add("FightController", true);
+    }
+
+    // J26-J28: inventory (item and hero card prefabs, a card group for each of the two item levels,
+    // four hero slots, help and info panels, a filter for each item stat of the data), craft window
+    // (three slots for each level, four craft slots, the craftable list's card), chest shop (a row of
+    // five chest cards showing the two chests, three drop labels each, the reward window), and the
+    // message windows 1 (warning) and 5 (too little of a resource).
+    static void BuildItems(Dictionary<string, Component> roots)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        Transform prefabs = new GameObject("ItemPrefabs").transform;
+        prefabs.gameObject.SetActive(false);
+
+        Inventory inv = ui.InventoryWindow.GetComponent<Inventory>();
+        InventoryItems items = Part<InventoryItems>(inv.transform);
+        items.CardPrefab = Slot(prefabs, typeof(ListMember), typeof(Image)).gameObject;
+        Array.Fill(items.CountData, "");
+        items.HelpPanel = Part<ItemsHelpWindow>(inv.transform, false).gameObject;
+        inv.ClothInfoPanel = Part<InfoWindow>(inv.transform, false).gameObject;
+        Part<ProfileItems>(inv.transform).CardPrefab = Part<MiniProfile>(prefabs, true, typeof(ListMember)).gameObject;
+        Transform groups = Part<Transform>(inv.transform);
+        inv.ItemLevels = new ItemsCreatePlace[2];
+        for (int i = 0; i < inv.ItemLevels.Length; i++)
+            (inv.ItemLevels[i] = Part<ItemsCreatePlace>(groups, true, typeof(LayoutElement))).FixedSize.AddRange(new[] { 160, 320, 480 });
+        for (int i = 0; i < 4; i++)
+            inv.ClothContainers.Add(Part<ClothContainer>(inv.transform));
+        ((UIDRAGGER)roots["UIDRAGGER"]).Slots = inv.ClothContainers.Select(c => c.Icon = Part<Image>(c.transform)).ToArray();
+        foreach (int stat in new[] { 1, 2, 8 })
+        {
+            SkillFilter filter = Part<SkillFilter>(inv.transform);
+            filter.SkillID = stat;
+            items.SkillFilterButtons.Add(filter.gameObject);
+        }
+
+        ItemObjectsController craft = ui.ItemsWindow.GetComponent<ItemObjectsController>();
+        groups = Part<Transform>(craft.transform);
+        craft.itemLevels = new ItemLevelController[2];
+        for (int i = 0; i < craft.itemLevels.Length; i++)
+        {
+            ItemLevelController level = craft.itemLevels[i] = Part<ItemLevelController>(groups);
+            level.items = Enumerable.Range(0, 3).Select(n => Slot(level.transform)).ToArray();
+            typeof(ItemLevelController).GetField("sizeConst", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, new[] { 160 });
+        }
+        craft.itemCraft = Part<ItemCraft>(craft.transform);
+        craft.itemCraft.slots = Enumerable.Range(0, 4).Select(n => Slot(craft.itemCraft.transform)).ToArray();
+        (craft.rightScroll = Part<RightScroll>(craft.transform)).prefab = Part<RightPanelItem>(prefabs).gameObject;
+
+        ResourceWindow shop = ui.ResorceShopWindow.GetComponent<ResourceWindow>();
+        ChestShop chests = Part<ChestShop>(shop.transform);
+        shop.ChestPanel = chests.gameObject;
+        chests.itemRewardWindow = Part<ChestRewardController>(chests.transform, false).gameObject;
+        chests.itemRewardWindow.GetComponent<ChestRewardController>().itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
+        chests.chestsTransforms = new RectTransform[5];
+        for (int i = 0; i < chests.chestsTransforms.Length; i++)
+        {
+            ChestCard card = Part<ChestCard>(chests.transform);
+            card.id = i % 2;
+            card.transform.localPosition = new Vector3(200 * (i + 1), 0, 0);
+            chests.chestsTransforms[i] = (RectTransform)card.transform;
+            card.itemsFromChest = Enumerable.Range(0, 3).Select(n => Part<ItemsFromChest>(card.transform, false)).ToArray();
+            foreach (ItemsFromChest drop in card.itemsFromChest)
+                drop.ItemLevels = new[] { Part<Text>(drop.transform), Part<Text>(drop.transform) };
+        }
+
+        ui.MessageWindows ??= new List<WarningWindow>();
+        foreach (string window in new[] { "WarningWindow", "NeedResourceWindow" })
+        {
+            WarningWindow message = (WarningWindow)Add(window, false);
+            message.gameObject.AddComponent<CanvasGroup>();
+            message.Code = window == "WarningWindow" ? 1 : 5;
+            ui.MessageWindows.Add(message);
+        }
+    }
+
+    // A new object under parent holding the given components, then T.
+    static T Part<T>(Transform parent, bool active = true, params Type[] with) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        foreach (Type type in with)
+            go.AddComponent(type);
+        return go.AddComponent<T>();
+    }
+
+    // An item slot whose count label sits on a badge of its own, as the code hides the badge.
+    static ItemSlot Slot(Transform parent, params Type[] with)
+    {
+        ItemSlot slot = Part<ItemSlot>(parent, true, with);
+        slot.Count = Part<Text>(Part<Transform>(slot.transform));
+        return slot;
     }
 }

@@ -91,10 +91,10 @@ public class UIDRAGGER : MonoBehaviour
         data.heroID = profile.HeroID;
         data.heroSlot = GetSlotID(target);
         OnlineBuffer.Instance.ClothAtUnit[clothID] = item;
-        target.SetCloth(item.ico, clothID, item);
+        InventoryItems.Instance.SetClothBonuses(item.ItemStatID, profile.MyHero, item.ItemStatValue, item.ItemStatID > 7, true, item);
         if (item.ItemCell != null)
             item.ItemCell.SetCountCloth(false);
-        InventoryItems.Instance.SetClothBonuses(item.ItemStatID, profile.MyHero, item.ItemStatValue, item.ItemStatID > 7, true, item);
+        profile.SetHero(profile.MyHero, profile.MyHero.RareLevel > 3);
     }
 
     /// <summary>
@@ -115,10 +115,9 @@ public class UIDRAGGER : MonoBehaviour
         }
         OnlineBuffer.Instance.ClothAtUnit.Remove(container.ServerID);
         MiniProfile profile = CurrentProfile();
-        if (profile != null)
-            InventoryItems.Instance.SetClothBonuses(item.ItemStatID, profile.MyHero, item.ItemStatValue, item.ItemStatID > 7, false, item);
+        InventoryItems.Instance.SetClothBonuses(item.ItemStatID, profile.MyHero, item.ItemStatValue, item.ItemStatID > 7, false, item);
         if (item.ItemCell != null)
             item.ItemCell.SetCountCloth(true);
-        container.ClearCloth();
+        profile.SetHero(profile.MyHero, profile.MyHero.RareLevel > 3);
     }
 }

@@ -32,6 +32,8 @@ namespace Spine
 
         internal TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
         public void ClearTracks() => tracks.Clear();
+        // As Spine's: the animations of the tracks, comma-separated, "<none>" when there is none.
+        public override string ToString() { var names = string.Join(", ", tracks.FindAll(t => t != null)); return names.Length > 0 ? names : "<none>"; }
         internal void ClearTrack(int trackIndex) { if (trackIndex < tracks.Count) tracks[trackIndex] = null; }
 
         public void Update(float delta)
