@@ -146,12 +146,15 @@ public static class GameScenes
         craft.itemCraft = Part<ItemCraft>(craft.transform);
         craft.itemCraft.slots = Enumerable.Range(0, 4).Select(n => Slot(craft.itemCraft.transform)).ToArray();
         (craft.rightScroll = Part<RightScroll>(craft.transform)).prefab = Part<RightPanelItem>(prefabs).gameObject;
+        craft.craftedWindow = Part<Transform>(craft.transform, false).gameObject;
 
         ResourceWindow shop = ui.ResorceShopWindow.GetComponent<ResourceWindow>();
         ChestShop chests = Part<ChestShop>(shop.transform);
         shop.ChestPanel = chests.gameObject;
-        chests.itemRewardWindow = Part<ChestRewardController>(chests.transform, false).gameObject;
-        chests.itemRewardWindow.GetComponent<ChestRewardController>().itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
+        ChestRewardController reward = Part<ChestRewardController>(chests.transform, false);
+        chests.itemRewardWindow = reward.gameObject;
+        reward.itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
+        reward.rewardPanel = Part<Transform>(reward.transform, false).gameObject;
         chests.chestsTransforms = new RectTransform[5];
         for (int i = 0; i < chests.chestsTransforms.Length; i++)
         {
