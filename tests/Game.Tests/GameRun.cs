@@ -36,12 +36,18 @@ public sealed class GameRun : IDisposable
         Program.Start(Server.Url, DataPath);
     }
 
-    public bool LoggedIn()
+    // A new player meets the faction choice first; tests of other jobs close it, as a player past it.
+    public bool LoggedIn(bool keepFlagWindow = false)
     {
         bool loaded = EngineHost.RunUntil(() => ServerController.Instance != null
             && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded, 30f);
         EngineHost.Step(0.05f);
         EngineHost.Step(0.05f);
+        if (!keepFlagWindow && Interface.Instance.FlagWindow.activeSelf)
+        {
+            Interface.Instance.CloseFlagWindow();
+            EngineHost.Step(0.05f);
+        }
         return loaded;
     }
 

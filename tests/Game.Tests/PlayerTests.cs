@@ -17,7 +17,7 @@ public class PlayerTests
         int other;
         using (GameRun first = new GameRun())
         {
-            Assert.True(first.LoggedIn());
+            Assert.True(first.LoggedIn(true));
             other = ServerController.UserID;
             Interface.Instance.FlagWindow.GetComponent<FlagWindow>().Next();
             Until(() => Player.Instance.Name != "");
@@ -25,7 +25,7 @@ public class PlayerTests
         }
         using (GameRun run = new GameRun())
         {
-            Assert.True(run.LoggedIn());
+            Assert.True(run.LoggedIn(true));
             Assert.True(Interface.Instance.FlagWindow.activeSelf);
             Interface.Instance.OpenMyProfile();
             ProfileWindow profile = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
@@ -157,7 +157,7 @@ public class PlayerTests
         string path;
         using (GameRun run = new GameRun())
         {
-            Assert.True(run.LoggedIn());
+            Assert.True(run.LoggedIn(true));
             Interface.Instance.FlagWindow.GetComponent<FlagWindow>().Next();
             TutorialWindow shown() => (TutorialWindow)EngineHost.ActiveObjects(typeof(TutorialWindow)).Single();
             Assert.Equal("Welcome, Ruler! Your realm needs heroes.", shown().MessageText.text);
