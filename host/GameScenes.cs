@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -82,6 +83,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildHeroes((Interface)ui);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -96,5 +98,48 @@ public static class GameScenes
         Add("BattleStorage", true);
         Add("BattleInterface", true);
         Add("FightController", true);
+    }
+
+    // Heroes: the hire list's card prefab, the cards that the hero windows index, the training
+    // buttons (ids 1..24, six a tab) and the message windows by code.
+    static void BuildHeroes(Interface ui)
+    {
+        GameObject prefab = new GameObject("HireCard");
+        prefab.SetActive(false);
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<HireCard>();
+        ui.HireWindow.GetComponent<HireWindow>().CardPrefab = prefab;
+        ui.HireResultWindow.GetComponent<HireResultWindow>().CardArray = Cards<HireHeroCard>(ui.HireResultWindow, 4).ToArray();
+        ui.TeamWindow.GetComponent<TeamManager>().TeamList = Cards<CardHeroTeam>(ui.TeamWindow, 6);
+        ui.ClassWindow.GetComponent<ClassWindow>().CardList = Cards<ClassCard>(ui.ClassWindow, 2);
+        TrainingWindow training = ui.TrainingWindow.GetComponent<TrainingWindow>();
+        GameObject[] tabs = { training.EasyTrainings = Prefab("Easy", ui.TrainingWindow), training.MediumTrainings = Prefab("Medium", ui.TrainingWindow),
+            training.HardTrainings = Prefab("Hard", ui.TrainingWindow), training.UltraTrainings = Prefab("Ultra", ui.TrainingWindow) };
+        for (int id = 1; id <= 24; id++)
+        {
+            TrainingButton button = Cards<TrainingButton>(tabs[(id - 1) / 6], 1)[0];
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Button>();
+            button.TrainingID = id;
+            training.ButtonList.Add(button);
+        }
+        ui.MessageWindows ??= new List<WarningWindow>();
+        Type[] messages = { typeof(WarningWindow), null, typeof(PurchaseConfirm), typeof(UseConfirm), typeof(NeedResourceWindow), null, typeof(UpRarityMessage) };
+        for (int code = 1; code <= messages.Length; code++)
+        {
+            if (messages[code - 1] == null) continue;
+            WarningWindow window = (WarningWindow)Add(messages[code - 1].Name, false);
+            window.Code = code;
+            window.gameObject.AddComponent<CanvasGroup>();
+            ui.MessageWindows.Add(window);
+        }
+    }
+
+    static List<T> Cards<T>(GameObject parent, int count) where T : Component
+    {
+        List<T> cards = new List<T>();
+        for (int i = 0; i < count; i++)
+            cards.Add(Prefab(typeof(T).Name + i, parent).AddComponent<T>());
+        return cards;
     }
 }
