@@ -58,8 +58,7 @@ public class TeamManager : MonoBehaviour {
         // This first call runs before PageNumber is reset, so it draws whatever page was open last
         // time.
         UpdateWindow();
-        // Setting -1 and calling Next lands on page 0 when there are several pages; with one page
-        // Next changes nothing, so PageNumber stays -1 until Prev is used.
+        // Setting -1 and calling Next lands on page 0.
         PageNumber = -1;
         Next();
     }
@@ -392,8 +391,8 @@ public class TeamManager : MonoBehaviour {
     {
         CloseButtons();
         int size = Player.Instance.getHeroesCount();
-        // With one page, Next does nothing beyond closing the buttons.
-        if (PageCount > 1)
+        // With one page, Next only leaves the -1 set by OnEnable for page 0.
+        if (PageCount > 1 || PageNumber < 0)
         {
             if (PageNumber + 1 < PageCount)
             {
