@@ -247,9 +247,13 @@ public class Player : MonoBehaviour
         SortHeroes();
     }
 
+    /// <summary>
+    /// Drops a sold or consumed hero; the windows showing the roster hear OnProfileChanged.
+    /// </summary>
     public void removeHero(int id)
     {
         AllHeroes.RemoveAll(h => h.ID == id);
+        if (MainController.OnProfileChanged != null) MainController.OnProfileChanged();
     }
     #endregion
 }
