@@ -124,11 +124,10 @@ public static class GameScenes
             training.ButtonList.Add(button);
         }
         ui.MessageWindows ??= new List<WarningWindow>();
-        Type[] messages = { typeof(WarningWindow), null, typeof(PurchaseConfirm), typeof(UseConfirm), typeof(NeedResourceWindow), null, typeof(UpRarityMessage) };
-        for (int code = 1; code <= messages.Length; code++)
+        foreach ((int code, Type type) in new[] { (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)),
+            (5, typeof(NeedResourceWindow)), (7, typeof(UpRarityMessage)) })
         {
-            if (messages[code - 1] == null) continue;
-            WarningWindow window = (WarningWindow)Add(messages[code - 1].Name, false);
+            WarningWindow window = (WarningWindow)Add(type.Name, false);
             window.Code = code;
             window.gameObject.AddComponent<CanvasGroup>();
             ui.MessageWindows.Add(window);

@@ -1,5 +1,7 @@
 // Stand-in for the game's server, heroes: hire (scout search/select/abandon), team, level, rarity,
 // class, training, consume and sell, each answered from the user's units and data/static.json.
+// A hire location's pool (unit_generation_search[].pool): the class and rarity ids a hero is drawn
+// from and the ranges of its primary, secondary and other stats; its price is units_sell's bonus_buy.
 // Refusals the client only logs: 210 gold short, 211 training points short, 212 team full.
 using System;
 using System.Collections.Specialized;
