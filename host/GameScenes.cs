@@ -47,6 +47,13 @@ public static class GameScenes
         { "TaskWindow", "TaskWindow" },
     };
 
+    // The message windows that Interface shows by their codes (Interface.MessageWindows): code, script.
+    static readonly (int, Type)[] MessageWindows =
+    {
+        (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
+        (7, typeof(UpRarityMessage)),
+    };
+
     // Panels that the main screen shows from the start.
     static readonly string[] ActivePanels = { "StatusPanelMain", "StatusPanel" };
 
@@ -75,6 +82,14 @@ public static class GameScenes
             Component window = Add(InterfaceWindows[i, 1], active);
             window.gameObject.AddComponent<CanvasGroup>();
             typeof(Interface).GetField(InterfaceWindows[i, 0]).SetValue(ui, window.gameObject);
+        }
+        ((Interface)ui).MessageWindows = new List<WarningWindow>();
+        foreach ((int code, Type type) in MessageWindows)
+        {
+            WarningWindow message = (WarningWindow)Add(type.Name, false);
+            message.Code = code;
+            message.gameObject.AddComponent<CanvasGroup>();
+            ((Interface)ui).MessageWindows.Add(message);
         }
         ((ServerController)roots["ServerController"]).FakeUserIds = ServerController.ServerIds.Off;
 
@@ -118,6 +133,7 @@ public static class GameScenes
         BuildShops((Interface)ui);
         BuildPlayer(roots, prefabs);
         BuildItems(roots);
+        BuildHeroes((Interface)ui);
     }
 
     // Sets the card prefab of the list in the window that Interface holds.
@@ -237,14 +253,6 @@ public static class GameScenes
     {
         GameObject prefabs = new GameObject("ShopPrefabs");
         prefabs.SetActive(false);
-        face.MessageWindows ??= new List<WarningWindow>();
-        foreach (var (code, type) in new[] { (1, "WarningWindow"), (5, "NeedResourceWindow") })
-        {
-            WarningWindow window = (WarningWindow)Add(type, false);
-            window.gameObject.AddComponent<CanvasGroup>();
-            window.Code = code;
-            face.MessageWindows.Add(window);
-        }
 
         ResourceWindow shop = face.ResorceShopWindow.GetComponent<ResourceWindow>();
         PackageShop packages = Child<PackageShop>(shop, "PackagePanel");
@@ -317,14 +325,6 @@ public static class GameScenes
             GameObject step = Prefab("Tutorial" + i, roots["TutorialController"].gameObject);
             step.SetActive(false);
             step.AddComponent<TutorialWindow>().Code = i;
-        }
-        ui.MessageWindows ??= new List<WarningWindow>();
-        if (ui.GetMessageWindow(1) == null)
-        {
-            WarningWindow message = (WarningWindow)Add("WarningWindow", false);
-            message.Code = 1;
-            message.gameObject.AddComponent<CanvasGroup>();
-            ui.MessageWindows.Add(message);
         }
         HelpWindow help = (HelpWindow)Add("HelpWindow", true);
         help.gameObject.AddComponent<Image>();
@@ -401,15 +401,6 @@ public static class GameScenes
             foreach (ItemsFromChest drop in card.itemsFromChest)
                 drop.ItemLevels = new[] { Part<Text>(drop.transform), Part<Text>(drop.transform) };
         }
-
-        ui.MessageWindows ??= new List<WarningWindow>();
-        foreach (string window in new[] { "WarningWindow", "NeedResourceWindow" })
-        {
-            WarningWindow message = (WarningWindow)Add(window, false);
-            message.gameObject.AddComponent<CanvasGroup>();
-            message.Code = window == "WarningWindow" ? 1 : 5;
-            ui.MessageWindows.Add(message);
-        }
     }
 
     // A new object under parent holding the given components, then T.
@@ -429,5 +420,38 @@ public static class GameScenes
         ItemSlot slot = Part<ItemSlot>(parent, true, with);
         slot.Count = Part<Text>(Part<Transform>(slot.transform));
         return slot;
+    }
+
+    // Heroes: the hire list's card prefab, the cards that the hero windows index, the training
+    // buttons (ids 1..24, six a tab) and the message windows by code.
+    static void BuildHeroes(Interface ui)
+    {
+        GameObject prefab = new GameObject("HireCard");
+        prefab.SetActive(false);
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<HireCard>();
+        ui.HireWindow.GetComponent<HireWindow>().CardPrefab = prefab;
+        ui.HireResultWindow.GetComponent<HireResultWindow>().CardArray = Cards<HireHeroCard>(ui.HireResultWindow, 4).ToArray();
+        ui.TeamWindow.GetComponent<TeamManager>().TeamList = Cards<CardHeroTeam>(ui.TeamWindow, 6);
+        ui.ClassWindow.GetComponent<ClassWindow>().CardList = Cards<ClassCard>(ui.ClassWindow, 2);
+        TrainingWindow training = ui.TrainingWindow.GetComponent<TrainingWindow>();
+        GameObject[] tabs = { training.EasyTrainings = Prefab("Easy", ui.TrainingWindow), training.MediumTrainings = Prefab("Medium", ui.TrainingWindow),
+            training.HardTrainings = Prefab("Hard", ui.TrainingWindow), training.UltraTrainings = Prefab("Ultra", ui.TrainingWindow) };
+        for (int id = 1; id <= 24; id++)
+        {
+            TrainingButton button = Cards<TrainingButton>(tabs[(id - 1) / 6], 1)[0];
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Button>();
+            button.TrainingID = id;
+            training.ButtonList.Add(button);
+        }
+    }
+
+    static List<T> Cards<T>(GameObject parent, int count) where T : Component
+    {
+        List<T> cards = new List<T>();
+        for (int i = 0; i < count; i++)
+            cards.Add(Prefab(typeof(T).Name + i, parent).AddComponent<T>());
+        return cards;
     }
 }
