@@ -43,6 +43,8 @@ public static class GameScenes
         { "InventoryWindow", "Inventory" }, { "ItemsWindow", "ItemObjectsController" },
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
         { "ResultWindow", "VictoryWindow" },
+        { "LeagueStartWindow", "LeagueStartWindow" }, { "LeagueListWindow", "LeagueListWindow" },
+        { "LeagueRewardWindow", "LeagueRewardWindow" },
     };
 
     // Panels that the main screen shows from the start.
@@ -113,6 +115,7 @@ public static class GameScenes
         ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab.AddComponent<ReportCard>();
         ((Interface)ui).LevelUpPrefab = Prefab("LevelWindow", prefabs);
         ((Interface)ui).LevelUpPrefab.AddComponent<LevelWindow>();
+        BuildPvp((Interface)ui, (RushController)roots["RushController"], prefabs);
     }
 
     // Sets the card prefab of the list in the window that Interface holds.
@@ -217,5 +220,45 @@ public static class GameScenes
         foreach (GameObject star in card.Stars)
             star.transform.SetParent(profile.transform);
         return profile;
+    }
+
+    // Player against player: the marks that the league windows index, the cards of the rating, rush and
+    // history lists, and the message windows by code (1 text, 5 a missing resource, 10 revenge locked, 11 no gold).
+    static void BuildPvp(Interface ui, RushController rush, GameObject prefabs)
+    {
+        BattlePanel panel = ui.BattlePanel.GetComponent<BattlePanel>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject mark = Prefab("Mark" + i, panel.gameObject);
+            mark.AddComponent<Image>();
+            panel.MarkList.Add(mark.AddComponent<ImageSwitcher>());
+        }
+        // One mark for each three leagues (divisions).
+        AllLeaguesWindow leagues = ui.LeagueAllWindow.GetComponent<AllLeaguesWindow>();
+        for (int id = 1; id <= 2; id++)
+        {
+            LeagueMark mark = Prefab("LeagueMark" + id, leagues.gameObject).AddComponent<LeagueMark>();
+            mark.LeagueBasicID = id;
+            leagues.MarkList.Add(mark);
+        }
+        ui.RatingWindow.GetComponent<RatingWindow>().CardPrefab = Prefab("RatingCard", prefabs);
+        ui.RatingWindow.GetComponent<RatingWindow>().CardPrefab.AddComponent<RatingCard>();
+        ui.RushRatingWindow.GetComponent<RushRatingWindow>().CardPrefab = Prefab("RushRatingCard", prefabs);
+        ui.RushRatingWindow.GetComponent<RushRatingWindow>().CardPrefab.AddComponent<RushRatingCard>();
+        // An attack's card shows up to three stars.
+        RushSelectWndow select = ui.RushSelecterWindow.GetComponent<RushSelectWndow>();
+        select.CardRevenge = Prefab("RushCard", prefabs);
+        RushCard card = select.CardRevenge.AddComponent<RushCard>();
+        for (int i = 0; i < 3; i++)
+            card.Stars.Add(Prefab("Star" + i, select.CardRevenge));
+        select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
+        foreach (int code in new[] { 1, 5, 10, 11 })
+        {
+            GameObject window = new GameObject("Message" + code);
+            window.SetActive(false);
+            WarningWindow message = code == 5 ? window.AddComponent<NeedResourceWindow>() : window.AddComponent<WarningWindow>();
+            message.Code = code;
+            ui.MessageWindows.Add(message);
+        }
     }
 }

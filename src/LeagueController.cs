@@ -52,7 +52,7 @@ public class LeagueController : MonoBehaviour
         List<JSONNode> members = new List<JSONNode>();
         for (int i = 0; i < node["members"].Count; i++)
             members.Add(node["members"][i]);
-        members.Sort((a, b) => b["rating"].AsInt.CompareTo(a["rating"].AsInt));
+        members.Sort((a, b) => b["rating"].AsInt != a["rating"].AsInt ? b["rating"].AsInt.CompareTo(a["rating"].AsInt) : a["user_id"].AsInt.CompareTo(b["user_id"].AsInt));
         MemberRanking.Clear();
         foreach (JSONNode m in members)
             MemberRanking.Add(m["user_id"].AsInt);

@@ -28,6 +28,7 @@ public class RatingCard : MonoBehaviour {
     public void OnPress()
     {
         Debug.Log("press");
+        RatingWindow.Instance.SelectedMember = gameObject;
         if (RatingWindow.Instance.additionalPanel.activeSelf == true)
         {
             RatingWindow.Instance.closeAdditionalPanel();
