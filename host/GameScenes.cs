@@ -17,6 +17,7 @@ public static class GameScenes
         "ClothContainer", "Interface", "ServerController", "MainController", "LoaderController",
         "GameServiceController", "ShopController", "AdsController", "FlurryController", "WorldController",
         "ClanController", "ClanWarController", "QuestController", "GatePanel", "HeroPanel", "BattleController",
+        "InventoryItems",
     };
 
     // Window objects that Interface opens through its GameObject fields: field name, script it holds.
@@ -252,10 +253,12 @@ public static class GameScenes
         for (int i = 0; i < 3; i++)
             card.Stars.Add(Prefab("Star" + i, select.CardRevenge));
         select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
+        ui.MessageWindows ??= new List<WarningWindow>();
         foreach (int code in new[] { 1, 5, 10, 11 })
         {
             GameObject window = new GameObject("Message" + code);
             window.SetActive(false);
+            window.AddComponent<CanvasGroup>();
             WarningWindow message = code == 5 ? window.AddComponent<NeedResourceWindow>() : window.AddComponent<WarningWindow>();
             message.Code = code;
             ui.MessageWindows.Add(message);
