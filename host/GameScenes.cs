@@ -242,10 +242,17 @@ public static class GameScenes
             mark.LeagueBasicID = id;
             leagues.MarkList.Add(mark);
         }
-        ui.RatingWindow.GetComponent<RatingWindow>().CardPrefab = Prefab("RatingCard", prefabs);
-        ui.RatingWindow.GetComponent<RatingWindow>().CardPrefab.AddComponent<RatingCard>();
-        ui.RushRatingWindow.GetComponent<RushRatingWindow>().CardPrefab = Prefab("RushRatingCard", prefabs);
-        ui.RushRatingWindow.GetComponent<RushRatingWindow>().CardPrefab.AddComponent<RushRatingCard>();
+        // The rating lists' cards, and the popup under a pressed card, hidden until then.
+        RatingWindow rating = ui.RatingWindow.GetComponent<RatingWindow>();
+        rating.CardPrefab = Prefab("RatingCard", prefabs);
+        rating.CardPrefab.AddComponent<RatingCard>();
+        rating.additionalPanel = Prefab("Popup", rating.gameObject);
+        rating.additionalPanel.SetActive(false);
+        RushRatingWindow rushRating = ui.RushRatingWindow.GetComponent<RushRatingWindow>();
+        rushRating.CardPrefab = Prefab("RushRatingCard", prefabs);
+        rushRating.CardPrefab.AddComponent<RushRatingCard>();
+        rushRating.additionalPanel = Prefab("Popup", rushRating.gameObject);
+        rushRating.additionalPanel.SetActive(false);
         // An attack's card shows up to three stars.
         RushSelectWndow select = ui.RushSelecterWindow.GetComponent<RushSelectWndow>();
         select.CardRevenge = Prefab("RushCard", prefabs);
