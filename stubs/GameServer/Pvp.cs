@@ -83,7 +83,7 @@ public sealed partial class GameServer
     JToken JoinTournament(User u, NameValueCollection f)
     {
         var t = Tournament(u);
-        if ((int)t["state"] != 0 || !Team(u).Any()) throw new GameError("000");
+        if ((int)t["state"] != 0) throw new GameError("000");
         t["state"] = 2;
         t["league_id"] = Model(u)["league_id"];
         t["battles_left"] = TournamentBattles;
