@@ -45,13 +45,15 @@ public static class GameScenes
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
         { "ResultWindow", "VictoryWindow" },
         { "TaskWindow", "TaskWindow" },
+        { "LeagueStartWindow", "LeagueStartWindow" }, { "LeagueListWindow", "LeagueListWindow" },
+        { "LeagueRewardWindow", "LeagueRewardWindow" },
     };
 
     // The message windows that Interface shows by their codes (Interface.MessageWindows): code, script.
     static readonly (int, Type)[] MessageWindows =
     {
         (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
-        (7, typeof(UpRarityMessage)),
+        (7, typeof(UpRarityMessage)), (10, typeof(WarningWindow)), (11, typeof(WarningWindow)),
     };
 
     // Panels that the main screen shows from the start.
@@ -134,6 +136,10 @@ public static class GameScenes
         BuildPlayer(roots, prefabs);
         BuildItems(roots);
         BuildHeroes((Interface)ui);
+        BuildPvp((Interface)ui, (RushController)roots["RushController"], prefabs);
+        // The item rules for an opponent's items before any inventory opens; made after the inventory's own,
+        // so that a press on the open inventory reaches that one.
+        Add("InventoryItems", true);
     }
 
     // Sets the card prefab of the list in the window that Interface holds.
@@ -453,5 +459,43 @@ public static class GameScenes
         for (int i = 0; i < count; i++)
             cards.Add(Prefab(typeof(T).Name + i, parent).AddComponent<T>());
         return cards;
+    }
+    // Player against player: the marks that the league windows index, the cards of the rating, rush and
+    // history lists.
+    static void BuildPvp(Interface ui, RushController rush, GameObject prefabs)
+    {
+        BattlePanel panel = ui.BattlePanel.GetComponent<BattlePanel>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject mark = Prefab("Mark" + i, panel.gameObject);
+            mark.AddComponent<Image>();
+            panel.MarkList.Add(mark.AddComponent<ImageSwitcher>());
+        }
+        // One mark for each three leagues (divisions).
+        AllLeaguesWindow leagues = ui.LeagueAllWindow.GetComponent<AllLeaguesWindow>();
+        for (int id = 1; id <= 2; id++)
+        {
+            LeagueMark mark = Prefab("LeagueMark" + id, leagues.gameObject).AddComponent<LeagueMark>();
+            mark.LeagueBasicID = id;
+            leagues.MarkList.Add(mark);
+        }
+        // The rating lists' cards, and the popup under a pressed card, hidden until then.
+        RatingWindow rating = ui.RatingWindow.GetComponent<RatingWindow>();
+        rating.CardPrefab = Prefab("RatingCard", prefabs);
+        rating.CardPrefab.AddComponent<RatingCard>();
+        rating.additionalPanel = Prefab("Popup", rating.gameObject);
+        rating.additionalPanel.SetActive(false);
+        RushRatingWindow rushRating = ui.RushRatingWindow.GetComponent<RushRatingWindow>();
+        rushRating.CardPrefab = Prefab("RushRatingCard", prefabs);
+        rushRating.CardPrefab.AddComponent<RushRatingCard>();
+        rushRating.additionalPanel = Prefab("Popup", rushRating.gameObject);
+        rushRating.additionalPanel.SetActive(false);
+        // An attack's card shows up to three stars.
+        RushSelectWndow select = ui.RushSelecterWindow.GetComponent<RushSelectWndow>();
+        select.CardRevenge = Prefab("RushCard", prefabs);
+        RushCard card = select.CardRevenge.AddComponent<RushCard>();
+        for (int i = 0; i < 3; i++)
+            card.Stars.Add(Prefab("Star" + i, select.CardRevenge));
+        select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
     }
 }
