@@ -347,9 +347,8 @@ public sealed partial class GameServer
     {
         var (w, enemy) = Enemy(u);
         User e = Members(enemy).FirstOrDefault(e => !w["fights"].Any(x => (int)x["attacker_id"] == u.Id && (int)x["defender_id"] == e.Id)) ?? throw new GameError("296");
-        JObject opponent = (JObject)Model(e).DeepClone();
-        opponent["units"] = e.State["units"];
-        return WithModel(u, new JProperty("opponent_model", opponent), new JProperty("items", new JArray(e.State["items"].Where(i => (int)i["user_unit_id"] > 0))));
+        JObject opponent = Opponent(e);
+        return WithModel(u, new JProperty("opponent_model", opponent), new JProperty("items", opponent["items"]));
     }
 
     // Records the fight; a win pays the league's fight reward and the clan-war experience.
@@ -365,7 +364,7 @@ public sealed partial class GameServer
             JToken reward = Row("leagues", (int)Model(u)["league_id"])["fight_win"];
             Give(u, "gold", (int)reward["gold"]);
             Give(u, "crystals", (int)reward["crystals"]);
-            Give(u, "exp", (int)Static["constants"]["clan_war_win_player_exp"]);
+            AddExp(u, (int)Static["constants"]["clan_war_win_player_exp"]);
         }
         return WithModel(u, WarModel(w), new JProperty("clan_model", ClanModel(MyClan(u))));
     }

@@ -28,24 +28,36 @@ public sealed class GameRun : IDisposable
     public GameRun(string dataPath = null)
     {
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        // Each start stands for a new process: no static event keeps the listeners of the last run.
+        // Each start stands for a new process: no static event or store connection is kept from the last run.
         foreach (Type type in typeof(ServerController).Assembly.GetTypes())
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsLiteral && !field.IsInitOnly)
+                if ((typeof(Delegate).IsAssignableFrom(field.FieldType) || field.FieldType.IsInterface) && !field.IsLiteral && !field.IsInitOnly)
                     field.SetValue(null, null);
         Program.Start(Server.Url, DataPath);
     }
 
-    public bool LoggedIn()
+    // A new player meets the faction choice first; tests of other jobs close it, as a player past it.
+    public bool LoggedIn(bool keepFlagWindow = false)
     {
         bool loaded = EngineHost.RunUntil(() => ServerController.Instance != null
             && ServerController.Instance.getLoginStatus() == ServerController.LoginState.Loaded, 30f);
         EngineHost.Step(0.05f);
         EngineHost.Step(0.05f);
+        if (!keepFlagWindow && Interface.Instance.FlagWindow.activeSelf)
+        {
+            Interface.Instance.CloseFlagWindow();
+            EngineHost.Step(0.05f);
+        }
         return loaded;
     }
 
     public string Log { get { return ServerController.Instance.DebugText.text; } }
+
+    // Runs frames through a battle: until its scene has opened and the main scene is back.
+    public static bool FightToEnd(float timeout = 120f)
+    {
+        return EngineHost.RunUntil(() => MainController.InBattle, 20f) && EngineHost.RunUntil(() => !MainController.InBattle, timeout);
+    }
 
     public void Dispose()
     {

@@ -74,7 +74,7 @@ public class SocialTests
             int me = ServerController.UserID;
             ClanWindow clan = Found("Wolves " + me, 2);
             Assert.Equal("Wolves " + me, clan.NameLabel.text);
-            Assert.Equal("0. Leader Newcomer 0\n", clan.MemberList.text);
+            Assert.Equal("0. Leader Player 0\n", clan.MemberList.text);
             Assert.Equal("30", StatusPanel.Instance.CrystalsLabel.text);
             Assert.Equal(30, (int)Model(me)["crystals"]);
             Interface.Instance.ShowClanEditor();
@@ -264,7 +264,7 @@ public class SocialTests
     }
 
     // The leader starts a war and collects the clan's income; another clan's leader starts one and they meet;
-    // the war list finds the enemy to fight.
+    // the war list finds the enemy, the battle is fought and scored.
     [Fact]
     public void ClanWarMeetsAnotherClanAndPaysIncome()
     {
@@ -295,6 +295,14 @@ public class SocialTests
             list.Fight();
             Assert.True(Wait(() => Interface.Instance.BattlePanel.activeSelf));
             Assert.Equal(enemy, (int)OnlineBuffer.Instance.CurrentEnemy.UserID);
+            Interface.Instance.BattlePanel.GetComponent<BattlePanel>().ToBattle();
+            Assert.True(GameRun.FightToEnd());
+            EngineHost.Settle();
+            bool won = MainController.BattleResult == 1;
+            Assert.Equal(won ? 1 : 0, ClanWarController.Instance.Clan1Score);
+            Assert.Equal(won ? 0 : 1, ClanWarController.Instance.Clan2Score);
+            Assert.Equal(1, ClanWarController.Instance.PlayerBattlesCount);
+            Assert.Equal(won ? 1160 : 1110, (int)Model(me)["gold"]);
         }
     }
 
