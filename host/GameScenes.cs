@@ -82,6 +82,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildWorld(ui, map, prefabs);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -89,6 +90,38 @@ public static class GameScenes
         GameObject go = new GameObject(name);
         go.transform.SetParent(holder.transform);
         return go;
+    }
+
+    // The world's scene values: its message windows by code, the city marker prefab with its press
+    // trigger, a card for each building type in the buildings window, the map's zoom on the map's objects.
+    static void BuildWorld(Component ui, MapController map, GameObject prefabs)
+    {
+        ((Interface)ui).MessageWindows ??= new List<WarningWindow>();
+        foreach ((int code, string type) in new[] { (1, "WarningWindow"), ((int)Enums.WindowCode.NextIslandMessage, "NextIslandMessage"),
+            (5, "NeedResourceWindow"), (MSGWindowType.BuildingConfirm, "BuildingConfirm"), (9, "WarningWindow") })
+        {
+            WarningWindow window = (WarningWindow)Add(type, false);
+            window.Code = code;
+            window.gameObject.AddComponent<CanvasGroup>();
+            ((Interface)ui).MessageWindows.Add(window);
+        }
+        map.CityPrefab = Prefab("City", prefabs);
+        map.CityPrefab.AddComponent<Building>();
+        Prefab("Trigger", map.CityPrefab).AddComponent<MapTrigger>();
+        BuildingsWindow buildings = ((Interface)ui).BuildingsWindow.GetComponent<BuildingsWindow>();
+        buildings.panel = Prefab("Cards", buildings.gameObject).AddComponent<BuildingsPanel>();
+        buildings.panel.cardList = new List<BuildingCard>();
+        for (int id = 1; id <= 3; id++)
+        {
+            BuildingCard card = Prefab("Card" + id, buildings.panel.gameObject).AddComponent<BuildingCard>();
+            card.TypeID = id;
+            buildings.panel.cardList.Add(card);
+        }
+        MapScale scale = (MapScale)Add("MapScale", true);
+        map.MapScroll = scale.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+        scale.ScrollObject = map.ScrollObject = Prefab("Scroll", map.gameObject);
+        scale.MapObject = Prefab("Map", map.ScrollObject);
+        map.MapRootObject = scale.MapObject.transform;
     }
 
     static void BuildBattle()

@@ -26,6 +26,7 @@ public class EventObject : MapObject
         {
             MainController.SelectedEventID = EventID;
             MainController.CurrentEvent = CurrentEvent;
+            ServerController.Instance.GetSiegeEnemy(EventID);
             Interface.Instance.OpenBattleEventWindow();
         }
     }

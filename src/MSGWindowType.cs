@@ -3,5 +3,5 @@
 /// </summary>
 public static class MSGWindowType
 {
-	public const int BuildingConfirm = 2;
+	public const int BuildingConfirm = 6;
 }

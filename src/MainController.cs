@@ -175,6 +175,7 @@ public class MainController : MonoBehaviour
 	public void OnLogin()
 	{
         Interface.Instance.CloseServerLoading();
+		ServerController.Instance.UpdateEvent();
 	}
 
 	public void OpenMainScene()

@@ -1,13 +1,13 @@
 using UnityEngine.UI;
 
 /// <summary>
-/// Status bar of the main screen: the status panel's values plus glory and quest points.
+/// Status bar of the main screen: the status panel's values plus glory, quest points and the taxes ready.
 /// </summary>
 public class MainStatusPanel : StatusPanel
 {
     public static new MainStatusPanel Instance;
 
-    public Text GloryLabel, QuestPointsLabel;
+    public Text GloryLabel, QuestPointsLabel, TaxesLabel;
 
     void Awake()
     {
@@ -22,5 +22,6 @@ public class MainStatusPanel : StatusPanel
             return;
         GloryLabel.text = p.Glory.ToString();
         QuestPointsLabel.text = p.QuestPoints + "/" + Player.MaxQuestPoints;
+        TaxesLabel.text = ((int)MainController.CurrentTaxesAmount).ToString();
     }
 }

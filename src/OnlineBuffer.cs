@@ -600,10 +600,10 @@ public class OnlineBuffer : MonoBehaviour
         City c = Storage.Instance.GetWorldCity(n["city_id"].AsInt);
         if (c == null) return null;
         c.UserCityID = n["id"].AsInt;
-        c.Owned = n["captured"].AsBool;
-        c.UnderAttack = n["under_attack"].AsBool;
         c.RevoltTime = n["revolt_time"].AsInt;
-        c.UnderRevolt = c.Owned && c.RevoltTime > 0;
+        c.UnderRevolt = n["captured"].AsBool && c.RevoltTime > 0;
+        c.Owned = n["captured"].AsBool && !c.UnderRevolt;
+        c.UnderAttack = n["under_attack"].AsBool;
         c.Status = c.UnderRevolt ? BuildingStatus.Riot : c.Owned ? BuildingStatus.Captured : BuildingStatus.Avaliable;
         userCities[c.UserCityID] = c;
         RefreshIsland();
@@ -618,8 +618,9 @@ public class OnlineBuffer : MonoBehaviour
     }
 
     /// <summary>
-    /// City states of the current island in map order: owned cities are captured (or in revolt), the
-    /// city after the last owned one and every city the server listed are open, the rest closed.
+    /// City states of the current island in map order: owned cities are captured, a captured city in
+    /// revolt is not owned until the revolt is put down; the city after the last captured one and every
+    /// city the server listed are open, the rest closed.
     /// </summary>
     void RefreshIsland()
     {
@@ -629,9 +630,10 @@ public class OnlineBuffer : MonoBehaviour
         foreach (KeyValuePair<int, object> p in isl.CityList)
         {
             City c = (City)p.Value;
-            if (c.Owned) c.Status = c.UnderRevolt ? BuildingStatus.Riot : BuildingStatus.Captured;
+            if (c.UnderRevolt) c.Status = BuildingStatus.Riot;
+            else if (c.Owned) c.Status = BuildingStatus.Captured;
             else c.Status = prevOwned || c.UserCityID > 0 ? BuildingStatus.Avaliable : BuildingStatus.NotAvaliable;
-            prevOwned = c.Owned;
+            prevOwned = c.Owned || c.UnderRevolt;
         }
         isl.GetIncome();
     }

@@ -152,13 +152,19 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gold per hour of all captured cities.
+	/// Gold per hour of all captured cities and of their buildings.
 	/// </summary>
 	public int GetTotalIncome()
 	{
 		int income = 0;
 		foreach (Island island in Islands.Values)
+		{
 			income += island.GetIncome();
+			foreach (KeyValuePair<int, object> p in island.CityList)
+				if (((City)p.Value).Status == BuildingStatus.Captured)
+					foreach (CityBuilding b in ((City)p.Value).Buildings)
+						income += BC.GetBuildingInfo(b.TypeID).GoldReward;
+		}
 		return income;
 	}
 
