@@ -136,8 +136,9 @@ public sealed partial class GameServer
                 if (city == null) continue;
                 city["revolt_time"] = Now;
             }
+            int id = NextId(events);
             last?.Remove();
-            events.Add(new JObject { ["id"] = NextId(events), ["event_id"] = data["id"], ["start_time"] = Now, ["performed"] = 0, ["x"] = 0, ["y"] = 0 });
+            events.Add(new JObject { ["id"] = id, ["event_id"] = data["id"], ["start_time"] = Now, ["performed"] = 0, ["x"] = 0, ["y"] = 0 });
         }
         return Ok(new JProperty("cities", List(u, "cities")), new JProperty("events", events));
     }

@@ -1,0 +1,257 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// J3 taxes, J17 map and islands, J18 city capture, J19 buildings, J20 map events.
+public class WorldTests
+{
+    static string Press(string line) => Presses.Run(line);
+    static bool Until(Func<bool> done) => EngineHost.RunUntil(done, 10f);
+    static JObject State => GameRun.Server.FindUser(ServerController.UserID).State;
+    static JObject Model => (JObject)State["user_model"];
+    static JArray Cities => (JArray)State["cities"];
+    static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    static JObject City(int id, int captured) => new JObject { ["id"] = id, ["city_id"] = id, ["captured"] = captured, ["under_attack"] = 0, ["revolt_time"] = 0 };
+    static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Step(0.05f); }
+
+    // The same player starts the game again on the same data, with the server state changed in between.
+    static void Restart(ref GameRun run)
+    {
+        run.Dispose();
+        run = new GameRun(run.DataPath);
+        Assert.True(run.LoggedIn());
+    }
+
+    [Fact]
+    public void MapPressesOpenCityBuildingsAndEventWindowsAndZoom()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Assert.Null(Press("MapTrigger[1].OnPress"));
+            Assert.Equal("CityBattleWindow.CityName = \"MILLBROOK\"", Press("CityBattleWindow.CityName"));
+            Press("CityBattleWindow.Close");
+            Press("Building[0].OnPress");
+            Assert.Equal("BuildingsWindow.CityName = \"Oakford\"", Press("BuildingsWindow.CityName"));
+            Press("BuildingsWindow.CloseThisWindow");
+            Assert.True(Until(() => EngineHost.ActiveObjects(typeof(EventObject)).Count == 2));
+            Press("EventObject[0].OnPress");
+            Assert.Equal("TradingWindow.gameObject = active", Press("TradingWindow.gameObject"));
+            Press("TradingWindow.CloseWindow");
+            Press("MapScale.ToSuperMiniMap");
+            Frames(20);
+            Assert.Equal(0.3f, MapController.Scale);
+            Assert.Equal("MapScale.MapObject.transform.localScale.x = 0.3", Press("MapScale.MapObject.transform.localScale.x"));
+        }
+    }
+
+    [Fact]
+    public void HoldingEveryCityOpensTheNextIsland()
+    {
+        GameRun run = new GameRun();
+        try
+        {
+            Assert.True(run.LoggedIn());
+            MapController.Instance.NextIsland();
+            Assert.True(Until(() => run.Log.Contains("\"id\":\"221\"")));
+            Cities.Clear();
+            for (int id = 1; id <= 4; id++) Cities.Add(City(id, 1));
+            ((JArray)State["events"]).Add(new JObject { ["id"] = 9, ["event_id"] = 3, ["start_time"] = Now, ["performed"] = 1 });
+            Restart(ref run);
+            Assert.True(Until(() => Press("NextIslandMessage.gameObject").EndsWith(" active")));
+            Press("NextIslandMessage.Go");
+            Assert.True(Until(() => WorldController.IslandID == 2));
+            Assert.Equal(2, (int)Model["island_id"]);
+            Assert.Equal(new[] { "City5", "City6", "City7" }, MapController.Instance.MapRootObject.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("City")));
+        }
+        finally { run.Dispose(); }
+    }
+
+    [Fact]
+    public void CityAttackIsPaidAndAnUnfinishedOneIsLostAtTheNextStart()
+    {
+        GameRun run = new GameRun();
+        try
+        {
+            Assert.True(run.LoggedIn());
+            Press("Building[1].OnPress");
+            Assert.Equal("CityBattleWindow.AttackPriceLabel = \"200\"", Press("CityBattleWindow.AttackPriceLabel"));
+            Press("CityBattleWindow.Attack");
+            Assert.True(Until(() => MainController.CurrentBattle == BattleType.Siege));
+            Assert.Equal(800, (int)Model["gold"]);
+            Assert.Equal(1, (int)Cities[1]["under_attack"]);
+            // A new process: no battle is running; the player now lacks gold for another attack.
+            MainController.CurrentBattle = BattleType.None;
+            Model["gold"] = 150;
+            Restart(ref run);
+            Assert.True(Until(() => (int)Cities[1]["under_attack"] == 0));
+            Assert.Equal(0, (int)Cities[1]["captured"]);
+            Press("Building[1].OnPress");
+            Press("CityBattleWindow.Attack");
+            Assert.Equal("NeedResourceWindow.CountLabel = \"50\"", Press("NeedResourceWindow.CountLabel"));
+            Frames(10);
+            Assert.Equal(150, (int)Model["gold"]);
+            Assert.Equal(0, (int)Cities[1]["under_attack"]);
+        }
+        finally { run.Dispose(); }
+    }
+
+    [Fact]
+    public void TaxesAccrueAndAreCollectedAfterTheCooldown()
+    {
+        GameRun run = new GameRun();
+        try
+        {
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenTaxesWindow");
+            Press("TaxesWindow.Collect");
+            Assert.Equal("WarningWindow.userInfoLabel = \"" + TextController.Instance.getText("msg.taxes.wait") + "\"", Press("WarningWindow.userInfoLabel"));
+            Model["tax_time"] = Now - 3600;
+            Restart(ref run);
+            Assert.True(Until(() => Press("MainStatusPanel.TaxesLabel") == "MainStatusPanel.TaxesLabel = \"120\""));
+            Press("Building[0].OnPress");
+            Press("BuildingsWindow.Collect");
+            Press("TaxesWindow.Collect");
+            Assert.True(Until(() => Player.Instance.Gold == 1120));
+            Assert.Equal("TaxesWindow.AmountLabel = \"0\"", Press("TaxesWindow.AmountLabel"));
+            Assert.InRange(Now - (int)Model["tax_time"], 0, 5);
+        }
+        finally { run.Dispose(); }
+    }
+
+    // Taxes: income x periods x the period's k, at most the longest period's whole span; a science raises it.
+    [Fact]
+    public void TaxesFollowTheTaxModelUpToTheCapAndTheCooldown()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            foreach ((int hours, int science, int gold) in new[] { (1, 0, 120), (6, 0, 540), (30, 0, 1440), (1, 1, 132) })
+            {
+                int before = Player.Instance.Gold;
+                Model["tax_time"] = Now - hours * 3600;
+                State["science_common"] = new JArray(new JObject { ["branch_id"] = 2, ["progress"] = science });
+                ServerController.Instance.CollectTaxes();
+                Assert.True(Until(() => Player.Instance.Gold != before));
+                Assert.Equal(gold, Player.Instance.Gold - before);
+            }
+            ServerController.Instance.CollectTaxes();
+            Assert.True(Until(() => run.Log.Contains("\"id\":\"220\"")));
+        }
+    }
+
+    [Fact]
+    public void BuildingIsPaidAppearsAndRaisesTheIncome()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Building[0].OnPress");
+            Press("BuildingCard[0].Build");
+            Assert.Equal("BuildingConfirm.GoldLabel = \"300\"", Press("BuildingConfirm.GoldLabel"));
+            Press("BuildingConfirm.Confirm");
+            Assert.True(Until(() => BuildingsWindow.Instance.collectedText.text == "1/1"));
+            Assert.Equal(700, (int)Model["gold"]);
+            Assert.Equal("BuildingCard[0].bottomConstructed = active", Press("BuildingCard[0].bottomConstructed"));
+            MainController.Instance.UpdateTaxes();
+            Assert.Equal(170f, (float)MainController.TaxesPerHour);
+            Press("BuildingCard[1].Build");
+            Assert.Equal("no active BuildingConfirm", Press("BuildingConfirm.gameObject"));
+        }
+    }
+
+    // A building costs its gold or crystals, gives its one-off rewards; too little is refused before sending;
+    // Next and Prev walk the held cities that have room.
+    [Fact]
+    public void BuildingPricesRewardsAndCityWalk()
+    {
+        GameRun run = new GameRun();
+        try
+        {
+            Assert.True(run.LoggedIn());
+            Cities.Add(City(2, 1));
+            Cities.Add(City(3, 1));
+            ((JArray)State["events"]).Add(new JObject { ["id"] = 9, ["event_id"] = 3, ["start_time"] = Now, ["performed"] = 1 });
+            Model["gold"] = 100;
+            Restart(ref run);
+            Press("Building[2].OnPress");
+            Press("BuildingsWindow.Prev");
+            Assert.Equal("BuildingsWindow.CityName = \"Millbrook\"", Press("BuildingsWindow.CityName"));
+            Press("BuildingsWindow.Next");
+            Assert.Equal("BuildingsWindow.collectedText = \"0/2\"", Press("BuildingsWindow.collectedText"));
+            Press("BuildingCard[0].Build");
+            Press("BuildingConfirm.Confirm");
+            Assert.Equal("NeedResourceWindow.CountLabel = \"200\"", Press("NeedResourceWindow.CountLabel"));
+            Press("BuildingCard[2].Build");
+            Press("BuildingConfirm.Confirm");
+            Assert.True(Until(() => BuildingsWindow.Instance.collectedText.text == "1/2"));
+            Assert.Equal(new[] { 100, 31, 105, 12, 10 }, new[] { "gold", "crystals", "magic_dust", "quest_points", "exp" }.Select(k => (int)Model[k]));
+        }
+        finally { run.Dispose(); }
+    }
+
+    [Fact]
+    public void TraderSwapsGoldForCrystalsWithinItsLimitOnce()
+    {
+        GameRun run = new GameRun();
+        try
+        {
+            Assert.True(run.LoggedIn());
+            Model["gold"] = 9000;
+            Restart(ref run);
+            Assert.True(Until(() => EngineHost.ActiveObjects(typeof(EventObject)).Count == 2));
+            Press("EventObject[0].OnPress");
+            Assert.Equal("TradingWindow.SourceMax = \"5000\"", Press("TradingWindow.SourceMax"));
+            Press("TradingWindow.ExchangeSlider.set_value 9");
+            Press("TradingWindow.OnSliderChange");
+            Assert.Equal("TradingWindow.ResultLabel = \"5\"", Press("TradingWindow.ResultLabel"));
+            Press("TradingWindow.PressExchange");
+            Assert.True(Until(() => Player.Instance.Crystals == 55));
+            Assert.Equal(4000, (int)Model["gold"]);
+            Assert.Equal("no active TradingWindow", Press("TradingWindow.gameObject"));
+            ServerController.Instance.ExchangeGoldToCrystals(MainController.CurrentEvent.DynamicID, 1000);
+            Assert.True(Until(() => run.Log.Contains("\"id\":\"224\"")));
+            Assert.Equal(4000, (int)Model["gold"]);
+        }
+        finally { run.Dispose(); }
+    }
+
+    [Fact]
+    public void SiegeEventLoadsItsArmyIntoTheEventWindow()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Assert.True(Until(() => EngineHost.ActiveObjects(typeof(EventObject)).Count == 2));
+            Press("EventObject[1].OnPress");
+            Assert.True(Until(() => OnlineBuffer.Instance.EventNPCList != null && OnlineBuffer.Instance.EnemyTeam.Count == 3));
+            Assert.Equal("EventWindow.RewardGold = \"300\"", Press("EventWindow.RewardGold"));
+        }
+    }
+
+    // Each event comes back once its period has passed; a revolt rises in the last city held but the first.
+    [Fact]
+    public void EventsRenewAfterTheirPeriodAndRevoltsTakeACity()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Assert.True(Until(() => ((JArray)State["events"]).Count == 2 && WorldController.Instance.EventList.Count == 2));
+            int[] ids = WorldController.Instance.EventList.Select(e => (int)e.DynamicID).ToArray();
+            State["events"][0]["start_time"] = Now - 299;
+            State["events"][1]["start_time"] = Now - 600;
+            Cities.Add(City(2, 1));
+            ServerController.Instance.UpdateEvent();
+            Assert.True(Until(() => WorldController.Instance.EventList.Count == 3));
+            Assert.Equal(new[] { ids[0], ids[1] + 1, ids[1] + 2 }, WorldController.Instance.EventList.Select(e => (int)e.DynamicID));
+            Assert.Equal((int)State["events"][2]["start_time"], (int)Cities[1]["revolt_time"]);
+            City millbrook = Storage.Instance.GetWorldCity(2);
+            Assert.Equal(BuildingStatus.Riot, millbrook.Status);
+            Assert.False(millbrook.Owned);
+            Press("Building[1].OnPress");
+            Assert.Equal("CityBattleWindow.SiegeButton = active", Press("CityBattleWindow.SiegeButton"));
+        }
+    }
+}
