@@ -2,7 +2,9 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -40,6 +42,8 @@ public static class GameScenes
         { "RushSelecterWindow", "RushSelectWndow" }, { "RushRatingWindow", "RushRatingWindow" },
         { "InventoryWindow", "Inventory" }, { "ItemsWindow", "ItemObjectsController" },
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
+        { "ResultWindow", "VictoryWindow" },
+        { "TaskWindow", "TaskWindow" },
     };
 
     // Panels that the main screen shows from the start.
@@ -82,7 +86,47 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+
+        // The gate's animator: the closing clip ends by calling startBattle, the opening one resetAlpha.
+        // It runs in unscaled time, since the battle opens with the time stopped.
+        GatePanel gate = (GatePanel)roots["GatePanel"];
+        Animator gateAnimator = gate.gameObject.AddComponent<Animator>();
+        gateAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
+        gateAnimator.TriggerEvents["close"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "startBattle") };
+        gateAnimator.TriggerEvents["open"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "resetAlpha") };
+        typeof(GatePanel).GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gate, gateAnimator);
+
+        // The battle hero: its skeleton and, on a child, the body whose contacts bring the blows. One for every basic class.
+        GameObject hero = Prefab("Hero", prefabs);
+        hero.AddComponent<AnimationContainer>();
+        hero.AddComponent<HeroAI>();
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(hero.transform);
+        body.AddComponent<BoxCollider2D>();
+        body.AddComponent<PhysicsDetector>();
+        Storage storage = (Storage)roots["Storage"];
+        for (int i = 0; i < 10; i++)
+            storage.BattleAnimations.Add(hero);
+
+        // The card prefabs of the lists, each holding the card script that the list's code casts to.
+        Card<QuestWindow, FractionCard>(ui, prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab = Prefab("ReportCard", prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab.AddComponent<ReportCard>();
+        ((Interface)ui).LevelUpPrefab = Prefab("LevelWindow", prefabs);
+        ((Interface)ui).LevelUpPrefab.AddComponent<LevelWindow>();
+        BuildShops((Interface)ui);
         BuildWorld(ui, map, prefabs);
+    }
+
+    // Sets the card prefab of the list in the window that Interface holds.
+    static void Card<TList, TCard>(Component ui, GameObject holder) where TList : MemberList where TCard : ListMember
+    {
+        GameObject card = Prefab(typeof(TCard).Name, holder);
+        card.AddComponent<Image>();
+        card.AddComponent<TCard>();
+        foreach (FieldInfo field in typeof(Interface).GetFields())
+            if (field.GetValue(ui) is GameObject window && window.GetComponent<TList>() is TList list)
+                list.CardPrefab = card;
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -97,8 +141,8 @@ public static class GameScenes
     static void BuildWorld(Component ui, MapController map, GameObject prefabs)
     {
         ((Interface)ui).MessageWindows ??= new List<WarningWindow>();
-        foreach ((int code, string type) in new[] { (1, "WarningWindow"), ((int)Enums.WindowCode.NextIslandMessage, "NextIslandMessage"),
-            (5, "NeedResourceWindow"), (MSGWindowType.BuildingConfirm, "BuildingConfirm"), (9, "WarningWindow") })
+        foreach ((int code, string type) in new[] { ((int)Enums.WindowCode.NextIslandMessage, "NextIslandMessage"),
+            (MSGWindowType.BuildingConfirm, "BuildingConfirm"), (9, "WarningWindow") })
         {
             WarningWindow window = (WarningWindow)Add(type, false);
             window.Code = code;
@@ -126,8 +170,157 @@ public static class GameScenes
 
     static void BuildBattle()
     {
-        Add("BattleStorage", true);
-        Add("BattleInterface", true);
-        Add("FightController", true);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        BattleStorage storage = (BattleStorage)Add("BattleStorage", true);
+        // Weapons by the names HeroAI sends; a blow hits one hero of its lane, a healing spell every friend it touches.
+        foreach (string name in new[] { "Sword", "Arrow", "Heal" })
+        {
+            GameObject weapon = Prefab(name, prefabs);
+            Weapon w = name == "Heal" ? weapon.AddComponent<SpellPhysics>() : weapon.AddComponent<Weapon>();
+            w.Type = 1;
+            if (w is SpellPhysics heal) heal.SpellType = 1;
+            weapon.AddComponent<BoxCollider2D>();
+            weapon.AddComponent<AutoDestroy>().DestroyTime = 1;
+            storage.WeaponList.Add(weapon);
+        }
+        // The spells by id, each with its effect script.
+        Type[] effects = { typeof(FireBall), typeof(IceSpell), typeof(Lighting), typeof(ArrowWall) };
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject spell = Prefab(effects[id - 1].Name, prefabs);
+            spell.AddComponent<MagicSpell>().SpellID = id;
+            spell.AddComponent(effects[id - 1]);
+            storage.SpellList.Add(spell);
+        }
+        for (int i = 0; i < 2; i++)
+            storage.MusicList.Add(Prefab("Music" + i, prefabs));
+        foreach (GameObject music in storage.MusicList)
+            music.AddComponent<AudioSource>();
+        foreach (List<Sprite> icons in new[] { storage.SkillIcons1, storage.SkillIcons2, storage.SkillIcons3, storage.SkillIcons4 })
+            icons.AddRange(new[] { new Sprite(), new Sprite() });
+
+        // FightController starts before the interface, which reads its counters.
+        // The eight places of each side: 1-3 in front on lines 0-2, 4-6 behind them, 7-8 at the back.
+        FightController fight = (FightController)Add("FightController", true);
+        float[] lineY = { -3f, -1.5f, 0f };
+        for (int slot = 0; slot < 8; slot++)
+        {
+            foreach (List<BattlePosition> side in new[] { fight.LeftPositions, fight.RightPositions })
+            {
+                BattlePosition position = new GameObject("Position" + (slot + 1)).AddComponent<BattlePosition>();
+                position.Line = slot % 3;
+                float x = 2f + 1.5f * (slot / 3);
+                position.transform.position = new Vector3(side == fight.LeftPositions ? -x : x, lineY[position.Line], 0f);
+                position.transform.SetParent(fight.transform);
+                side.Add(position);
+            }
+        }
+
+        BattleInterface ui = (BattleInterface)Add("BattleInterface", true);
+        ui.FriendProfilePrefab = ProfilePrefab("FriendProfile", prefabs);
+        ui.EnemyProfilePrefab = ProfilePrefab("EnemyProfile", prefabs);
+        ui.HealthLinePrefab = Prefab("HealthLine", prefabs);
+        ui.HealthLinePrefab.AddComponent<SpriteRenderer>();
+        ui.HealthLinePrefab.AddComponent<FillBar>();
+        ui.InfoLabelPrefab = Prefab("InfoLabel", prefabs);
+        ui.MissLabel = Prefab("MissLabel", prefabs);
+        foreach (GameObject label in new[] { ui.InfoLabelPrefab, ui.MissLabel })
+        {
+            label.AddComponent<Text>();
+            label.AddComponent<DamageLabel>();
+        }
+        // The spell buttons, one for each spell id.
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject button = new GameObject("Skill" + id);
+            button.transform.SetParent(ui.transform);
+            button.AddComponent<Image>();
+            button.AddComponent<MagicSkill>().ID = id;
+            ui.SkillList.Add(button.GetComponent<MagicSkill>());
+        }
+        ui.RaidController.RootMyTeam = new GameObject("RaidMyTeam");
+        ui.RaidController.RootEnemyTeam = new GameObject("RaidEnemyTeam");
+    }
+
+    static GameObject ProfilePrefab(string name, GameObject holder)
+    {
+        GameObject profile = Prefab(name, holder);
+        BattleProfile card = profile.AddComponent<BattleProfile>();
+        for (int i = 0; i < 6; i++)
+            card.Stars.Add(new GameObject("Star" + i));
+        foreach (GameObject star in card.Stars)
+            star.transform.SetParent(profile.transform);
+        return profile;
+    }
+
+    static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.AddComponent<T>();
+    }
+
+    // The shops and the task window: message windows 1 and 5, the card prefab or cards of each
+    // list, the premium hero carousel and its reveal.
+    static void BuildShops(Interface face)
+    {
+        GameObject prefabs = new GameObject("ShopPrefabs");
+        prefabs.SetActive(false);
+        face.MessageWindows ??= new List<WarningWindow>();
+        foreach (var (code, type) in new[] { (1, "WarningWindow"), (5, "NeedResourceWindow") })
+        {
+            WarningWindow window = (WarningWindow)Add(type, false);
+            window.gameObject.AddComponent<CanvasGroup>();
+            window.Code = code;
+            face.MessageWindows.Add(window);
+        }
+
+        ResourceWindow shop = face.ResorceShopWindow.GetComponent<ResourceWindow>();
+        PackageShop packages = Child<PackageShop>(shop, "PackagePanel");
+        packages.CardPrefab = Prefab("PackageCard", prefabs);
+        packages.CardPrefab.AddComponent<PackageCard>();
+        shop.PackagePanel = packages.gameObject;
+        ResourceShop gold = Child<ResourceShop>(shop, "GoldPanel"), crystals = Child<ResourceShop>(shop, "CrystalPanel");
+        crystals.Crystals = true;
+        gold.CardPrefab = crystals.CardPrefab = Prefab("ResourceCard", prefabs);
+        gold.CardPrefab.AddComponent<ResourceCard>();
+        shop.GoldPanel = gold.gameObject;
+        shop.CrystalPanel = crystals.gameObject;
+
+        PrimeHeroShop prime = face.HeroShopWindow.AddComponent<PrimeHeroShop>();
+        prime.heroPrize = Child<PremiumHeroPrizeController>(prime, "Carousel");
+        prime.heroPrize.heroes = new RectTransform[10];
+        for (int i = 0; i < 10; i++)
+        {
+            prime.heroPrize.heroes[i] = (RectTransform)Prefab("Hero" + i, prime.heroPrize.gameObject).transform;
+            prime.heroPrize.heroes[i].localPosition = new Vector3(60 * i, 0, 0);
+        }
+        prime.heroPrize.heroCards = new PrimeHeroCard[2];
+        for (int i = 0; i < 2; i++)
+        {
+            prime.heroPrize.heroCards[i] = Child<PrimeHeroCard>(prime, "PrimeHero" + (i + 1));
+            prime.heroPrize.heroCards[i].index = i + 1;
+            prime.heroPrize.heroCards[i].attributes = new Text[3];
+            for (int j = 0; j < 3; j++)
+                prime.heroPrize.heroCards[i].attributes[j] = Child<Text>(prime.heroPrize.heroCards[i], "Stat" + j);
+        }
+        ChestAnimController reveal = Child<ChestAnimController>(prime.heroPrize, "HeroUnlockWindow");
+        reveal.cardSprites = new Sprite[10];
+        prime.heroPrize.heroUnlockWindow = reveal.gameObject;
+        reveal.gameObject.SetActive(false);
+
+        QuestShop quests = face.QuestShopWindow.GetComponent<QuestShop>();
+        TrainingPointShop training = face.TrainingShopWindow.GetComponent<TrainingPointShop>();
+        for (int i = 0; i < 3; i++)
+        {
+            quests.CardList.Add(Child<QuestPointCard>(quests, "QuestPack" + i));
+            training.CardList.Add(Child<TrainingPointCard>(training, "TrainingPack" + i));
+        }
+
+        // The task window is saved active: it wakes with the scene and hides itself.
+        face.TaskWindow.GetComponent<TaskWindow>().CardPrefab = Prefab("TaskCard", prefabs);
+        face.TaskWindow.GetComponent<TaskWindow>().CardPrefab.AddComponent<TaskCard>();
+        face.TaskWindow.SetActive(true);
     }
 }

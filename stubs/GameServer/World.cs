@@ -16,12 +16,6 @@ public sealed partial class GameServer
     static JObject UserCity(User u, int id) => Find(List(u, "cities"), "id", id) ?? throw new GameError("1");
     static bool Holds(JObject city) => (int)city["captured"] == 1 && (int)city["revolt_time"] == 0;
 
-    void GiveExp(User u, int exp)
-    {
-        Give(u, "exp", exp);
-        Model(u)["level"] = Static["exp_level"].Where(r => (int)r["exp"] <= (int)Model(u)["exp"]).Max(r => (int)r["level"]);
-    }
-
     // Gold a tax period brings: the held cities' income and their buildings' gold, raised by the tax science (branch 2).
     int TaxIncome(User u)
     {
@@ -91,9 +85,10 @@ public sealed partial class GameServer
             Give(u, "gold", (int)data["reward_gold"]);
             Give(u, "crystals", (int)data["reward_crystals"]);
             Give(u, "sieges_won", 1);
-            GiveExp(u, (int)data["reward_xp"]);
+            AddExp(u, (int)data["reward_xp"]);
+            CountTask(u, 2);
         }
-        return WithModel(u, new JProperty("user_city_model", city));
+        return WithModel(u, new JProperty("user_city_model", city), new JProperty("user_tasks", u.State["user_tasks"]));
     }
 
     // A held city takes one building of a type, up to its max_buildings; the price is paid, what the building
@@ -112,7 +107,7 @@ public sealed partial class GameServer
         Give(u, "train_points", (int)data["training_points"]);
         Give(u, "magic_dust", (int)data["dust_reward"]);
         Give(u, "quest_points", (int)data["quest_points"]);
-        GiveExp(u, (int)data["exp_reward"]);
+        AddExp(u, (int)data["exp_reward"]);
         List(u, "user_buildings").Add(new JObject { ["id"] = NextId(List(u, "user_buildings")), ["building_id"] = data["id"], ["user_city_id"] = city["id"] });
         return WithModel(u, new JProperty("user_buildings", List(u, "user_buildings")));
     }
