@@ -207,6 +207,7 @@ public class MainController : MonoBehaviour
 		}
 
 		OnlineBuffer.Instance.InvokeUpdate();
+		ServerController.Instance.UpdateEvent();
 
 		// Tutorial steps 6 and 13 advance when the main scene reopens. The level-up window is
 		// suppressed during the tutorial, and LevelChanged stays set until it has been shown once.

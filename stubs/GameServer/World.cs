@@ -113,7 +113,8 @@ public sealed partial class GameServer
     }
 
     // Each event type comes back once its period has passed since its last one began; a revolt rises in the
-    // last city held on the island (never the first), or goes on in the city already in revolt.
+    // last city held on the island (never the first), or goes on in the city already in revolt; with no such
+    // city it passes by (performed).
     [Command("event_update")]
     JToken UpdateEvents(User u, NameValueCollection f)
     {
@@ -128,12 +129,11 @@ public sealed partial class GameServer
                 var held = List(u, "cities").Children<JObject>().Where(c => (int)c["captured"] == 1
                     && Row("islands", (int)Model(u)["island_id"])["cities"].Any(s => (int)s["id"] == (int)c["city_id"])).Skip(1).ToList();
                 city = held.FirstOrDefault(c => (int)c["revolt_time"] > 0) ?? held.LastOrDefault();
-                if (city == null) continue;
-                city["revolt_time"] = Now;
+                if (city != null) city["revolt_time"] = Now;
             }
             int id = NextId(events);
             last?.Remove();
-            events.Add(new JObject { ["id"] = id, ["event_id"] = data["id"], ["start_time"] = Now, ["performed"] = 0, ["x"] = 0, ["y"] = 0 });
+            events.Add(new JObject { ["id"] = id, ["event_id"] = data["id"], ["start_time"] = Now, ["performed"] = (int)data["type"] == 2 && city == null ? 1 : 0, ["x"] = 0, ["y"] = 0 });
         }
         return Ok(new JProperty("cities", List(u, "cities")), new JProperty("events", events));
     }

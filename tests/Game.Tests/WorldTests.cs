@@ -58,7 +58,6 @@ public class WorldTests
             Assert.True(Until(() => run.Log.Contains("\"id\":\"221\"")));
             Cities.Clear();
             for (int id = 1; id <= 4; id++) Cities.Add(City(id, 1));
-            ((JArray)State["events"]).Add(new JObject { ["id"] = 9, ["event_id"] = 3, ["start_time"] = Now, ["performed"] = 1 });
             Restart(ref run);
             Assert.True(Until(() => Press("NextIslandMessage.gameObject").EndsWith(" active")));
             Press("NextIslandMessage.Go");
@@ -96,6 +95,37 @@ public class WorldTests
             Assert.Equal(0, (int)Cities[1]["under_attack"]);
         }
         finally { run.Dispose(); }
+    }
+
+    [Fact]
+    public void WonSiegeMakesTheCityThePlayersAndALostOneLeavesIt()
+    {
+        using (GameRun run = new GameRun())
+        {
+            Assert.True(run.LoggedIn());
+            Press("Building[1].OnPress");
+            Press("CityBattleWindow.Attack");
+            Assert.True(GameRun.FightToEnd());
+            EngineHost.Settle();
+            Assert.Equal(1, (int)MainController.BattleResult);
+            Assert.Equal(new[] { 1, 0 }, new[] { (int)Cities[1]["captured"], (int)Cities[1]["under_attack"] });
+            Assert.Equal(new[] { 1100, 52, 40 }, new[] { "gold", "crystals", "exp" }.Select(k => (int)Model[k]));
+            Assert.Equal("CityResultWindow.GoldLabel = \"300\"", Press("CityResultWindow.GoldLabel"));
+            Press("CityResultWindow.Close");
+            Assert.Equal(200, Storage.Instance.GetTotalIncome());
+            Press("Building[1].OnPress");
+            Assert.Equal("BuildingsWindow.CityName = \"Millbrook\"", Press("BuildingsWindow.CityName"));
+            Press("BuildingsWindow.CloseThisWindow");
+            Storage.Instance.GetWorldCity(3).NPCList = Storage.Instance.GetWorldCity(7).NPCList;
+            Press("Building[2].OnPress");
+            Press("CityBattleWindow.Attack");
+            Assert.True(GameRun.FightToEnd());
+            EngineHost.Settle();
+            Assert.Equal(0, (int)MainController.BattleResult);
+            Assert.Equal(new[] { 0, 0 }, new[] { (int)Cities[2]["captured"], (int)Cities[2]["under_attack"] });
+            Assert.Equal(800, (int)Model["gold"]);
+            Assert.Equal("CityResultWindow.GoldLabel = \"0\"", Press("CityResultWindow.GoldLabel"));
+        }
     }
 
     [Fact]
@@ -173,7 +203,6 @@ public class WorldTests
             Assert.True(run.LoggedIn());
             Cities.Add(City(2, 1));
             Cities.Add(City(3, 1));
-            ((JArray)State["events"]).Add(new JObject { ["id"] = 9, ["event_id"] = 3, ["start_time"] = Now, ["performed"] = 1 });
             Model["gold"] = 100;
             Restart(ref run);
             Press("Building[2].OnPress");
@@ -219,39 +248,57 @@ public class WorldTests
     }
 
     [Fact]
-    public void SiegeEventLoadsItsArmyIntoTheEventWindow()
+    public void SiegeEventFightsItsArmyForTheReward()
     {
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
             Assert.True(Until(() => EngineHost.ActiveObjects(typeof(EventObject)).Count == 2));
             Press("EventObject[1].OnPress");
-            Assert.True(Until(() => OnlineBuffer.Instance.EventNPCList != null && OnlineBuffer.Instance.EnemyTeam.Count == 3));
+            Assert.True(Until(() => OnlineBuffer.Instance.EventNPCList != null && OnlineBuffer.Instance.EnemyTeam.Count == 2));
             Assert.Equal("EventWindow.RewardGold = \"300\"", Press("EventWindow.RewardGold"));
+            Press("EventWindow.Attack");
+            Assert.True(GameRun.FightToEnd());
+            EngineHost.Settle();
+            Assert.Equal(1, (int)MainController.BattleResult);
+            Assert.Equal(new[] { 1300, 52 }, new[] { "gold", "crystals" }.Select(k => (int)Model[k]));
+            Assert.Equal(1, (int)State["events"][1]["performed"]);
+            Assert.Equal(0, EngineHost.ActiveObjects(typeof(EventObject)).Count(e => ((EventObject)e).Type == TypeOfEvent.Siege));
         }
     }
 
-    // Each event comes back once its period has passed; a revolt rises in the last city held but the first.
+    // Each event comes back once its period has passed; a revolt rises in the last city held but the first
+    // and is put down in battle.
     [Fact]
-    public void EventsRenewAfterTheirPeriodAndRevoltsTakeACity()
+    public void EventsRenewAfterTheirPeriodAndRevoltsArePutDown()
     {
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
-            Assert.True(Until(() => ((JArray)State["events"]).Count == 2 && WorldController.Instance.EventList.Count == 2));
+            Assert.True(Until(() => WorldController.Instance.EventList.Count == 3));
             int[] ids = WorldController.Instance.EventList.Select(e => (int)e.DynamicID).ToArray();
-            State["events"][0]["start_time"] = Now - 299;
+            JObject revolt = (JObject)State["events"][2];
+            Assert.Equal(1, (int)revolt["performed"]);
+            State["events"][0]["start_time"] = Now - 200;
             State["events"][1]["start_time"] = Now - 600;
+            revolt["start_time"] = Now - 120;
             Cities.Add(City(2, 1));
             ServerController.Instance.UpdateEvent();
-            Assert.True(Until(() => WorldController.Instance.EventList.Count == 3));
-            Assert.Equal(new[] { ids[0], ids[1] + 1, ids[1] + 2 }, WorldController.Instance.EventList.Select(e => (int)e.DynamicID));
-            Assert.Equal((int)State["events"][2]["start_time"], (int)Cities[1]["revolt_time"]);
+            Assert.True(Until(() => WorldController.Instance.EventList[1].DynamicID != ids[1]));
+            Assert.Equal(new[] { ids[0], ids[2] + 1, ids[2] + 2 }, WorldController.Instance.EventList.Select(e => (int)e.DynamicID));
+            revolt = (JObject)State["events"][2];
+            Assert.Equal(0, (int)revolt["performed"]);
+            Assert.Equal((int)revolt["start_time"], (int)Cities[1]["revolt_time"]);
             City millbrook = Storage.Instance.GetWorldCity(2);
             Assert.Equal(BuildingStatus.Riot, millbrook.Status);
             Assert.False(millbrook.Owned);
             Press("Building[1].OnPress");
             Assert.Equal("CityBattleWindow.SiegeButton = active", Press("CityBattleWindow.SiegeButton"));
+            Press("CityBattleWindow.Attack");
+            Assert.True(GameRun.FightToEnd());
+            Assert.True(Until(() => millbrook.Status == BuildingStatus.Captured));
+            Assert.Equal(1, (int)revolt["performed"]);
+            Assert.Equal(1080, (int)Model["gold"]);
         }
     }
 }
