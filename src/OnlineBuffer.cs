@@ -622,7 +622,7 @@ public class OnlineBuffer : MonoBehaviour
     /// revolt is not owned until the revolt is put down; the city after the last captured one and every
     /// city the server listed are open, the rest closed.
     /// </summary>
-    void RefreshIsland()
+    public void RefreshIsland()
     {
         Island isl = Storage.Instance.GetIsland(WorldController.IslandID);
         if (isl == null) return;

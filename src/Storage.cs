@@ -215,14 +215,13 @@ public class Storage : MonoBehaviour
 
 	/// <summary>
 	/// Prepares the island of WorldController.IslandID for the map: its hex layout (IslandMap)
-	/// and its captured-city count; the city states are the game state's (OnlineBuffer).
+	/// and the states of its cities from the game state (OnlineBuffer.RefreshIsland).
 	/// </summary>
 	public void ParseMap()
 	{
 		CurrentIsland = GetIsland(WorldController.IslandID);
 		IslandMaps.TryGetValue(WorldController.IslandID, out IslandMap);
-		if (CurrentIsland != null)
-			CurrentIsland.GetIncome();
+		OnlineBuffer.Instance.RefreshIsland();
 		WorldController.Instance.UpdateIslandID();
 	}
 

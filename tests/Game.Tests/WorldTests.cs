@@ -64,6 +64,8 @@ public class WorldTests
             Assert.True(Until(() => WorldController.IslandID == 2));
             Assert.Equal(2, (int)Model["island_id"]);
             Assert.Equal(new[] { "City5", "City6", "City7" }, MapController.Instance.MapRootObject.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("City")));
+            Press("Building[0].OnPress");
+            Assert.Equal("CityBattleWindow.SiegeButton = active", Press("CityBattleWindow.SiegeButton"));
         }
         finally { run.Dispose(); }
     }
