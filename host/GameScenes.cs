@@ -2,6 +2,7 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,7 +15,7 @@ public static class GameScenes
         "OnlineBuffer", "Player", "Storage", "BalanceController", "TextController", "SoundController",
         "StaticContent", "MapController", "LeagueController", "ChatController", "RushController",
         "ScienceController", "TrainingController", "TutorialController", "UIDRAGGER", "ManagePanel",
-        "ClothContainer", "Interface", "ServerController", "MainController", "LoaderController",
+        "Interface", "ServerController", "MainController", "LoaderController",
         "GameServiceController", "ShopController", "AdsController", "FlurryController", "WorldController",
         "ClanController", "ClanWarController", "QuestController", "GatePanel", "HeroPanel", "BattleController",
     };
@@ -115,6 +116,8 @@ public static class GameScenes
         ((Interface)ui).LevelUpPrefab = Prefab("LevelWindow", prefabs);
         ((Interface)ui).LevelUpPrefab.AddComponent<LevelWindow>();
         BuildShops((Interface)ui);
+        BuildPlayer(roots, prefabs);
+        BuildItems(roots);
         BuildWorld(ui, map, prefabs);
     }
 
@@ -322,5 +325,142 @@ public static class GameScenes
         face.TaskWindow.GetComponent<TaskWindow>().CardPrefab = Prefab("TaskCard", prefabs);
         face.TaskWindow.GetComponent<TaskWindow>().CardPrefab.AddComponent<TaskCard>();
         face.TaskWindow.SetActive(true);
+    }
+
+    // The profile's achievement card and its six team cards, the ten flags, the random names of a new player, the
+    // tutorial's step windows, the console with its command line, the help pages, the message window 1.
+    static void BuildPlayer(Dictionary<string, Component> roots, GameObject prefabs)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        ProfileWindow profile = ui.PlayerWindow.GetComponent<ProfileWindow>();
+        profile.CardPrefab = Prefab("AchievementCard", prefabs);
+        profile.CardPrefab.AddComponent<AchievementCard>();
+        for (int i = 0; i < 6; i++)
+            profile.HeroesList.Add(Prefab("HeroProfileCard" + i, profile.gameObject).AddComponent<HeroProfileCard>());
+        FlagWindow flags = ui.FlagWindow.GetComponent<FlagWindow>();
+        for (int i = 1; i <= 10; i++)
+            flags.ButtonList.Add(Prefab("Flag" + i, flags.gameObject).AddComponent<Button>());
+        ServerController server = (ServerController)roots["ServerController"];
+        server.RandomNames = new[] { "Aldric", "Brenna", "Cedric", "Darya" };
+        server.ConsoleWindow = new GameObject("ConsoleWindow");
+        server.ConsoleWindow.SetActive(false);
+        server.ConsoleWindow.AddComponent<DebugScript>();
+        for (int i = 1; i <= ((TutorialController)roots["TutorialController"]).LastStep; i++)
+        {
+            GameObject step = Prefab("Tutorial" + i, roots["TutorialController"].gameObject);
+            step.SetActive(false);
+            step.AddComponent<TutorialWindow>().Code = i;
+        }
+        ui.MessageWindows ??= new List<WarningWindow>();
+        if (ui.GetMessageWindow(1) == null)
+        {
+            WarningWindow message = (WarningWindow)Add("WarningWindow", false);
+            message.Code = 1;
+            message.gameObject.AddComponent<CanvasGroup>();
+            ui.MessageWindows.Add(message);
+        }
+        HelpWindow help = (HelpWindow)Add("HelpWindow", true);
+        help.gameObject.AddComponent<Image>();
+        var pages = (List<HelpWindow.translateData>)typeof(HelpWindow).GetField("dataForTranslate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(help);
+        foreach (string key in new[] { "Help_Resources", "Help_Heroes" })
+        {
+            GameObject page = Prefab(key, help.gameObject);
+            page.SetActive(false);
+            pages.Add(new HelpWindow.translateData { Name = key, key = key, wordCount = 2, infoWindows = page.AddComponent<Text>() });
+        }
+    }
+
+    // J26-J28: inventory (item and hero card prefabs, a card group for each of the two item levels,
+    // four hero slots, help and info panels, a filter for each item stat of the data), craft window
+    // (three slots for each level, four craft slots, the craftable list's card), chest shop (a row of
+    // five chest cards showing the two chests, three drop labels each, the reward window), and the
+    // message windows 1 (warning) and 5 (too little of a resource).
+    static void BuildItems(Dictionary<string, Component> roots)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        Transform prefabs = new GameObject("ItemPrefabs").transform;
+        prefabs.gameObject.SetActive(false);
+
+        Inventory inv = ui.InventoryWindow.GetComponent<Inventory>();
+        InventoryItems items = Part<InventoryItems>(inv.transform);
+        items.CardPrefab = Slot(prefabs, typeof(ListMember), typeof(Image)).gameObject;
+        Array.Fill(items.CountData, "");
+        items.HelpPanel = Part<ItemsHelpWindow>(inv.transform, false).gameObject;
+        inv.ClothInfoPanel = Part<InfoWindow>(inv.transform, false).gameObject;
+        Part<ProfileItems>(inv.transform).CardPrefab = Part<MiniProfile>(prefabs, true, typeof(ListMember)).gameObject;
+        Transform groups = Part<Transform>(inv.transform);
+        inv.ItemLevels = new ItemsCreatePlace[2];
+        for (int i = 0; i < inv.ItemLevels.Length; i++)
+            (inv.ItemLevels[i] = Part<ItemsCreatePlace>(groups, true, typeof(LayoutElement))).FixedSize.AddRange(new[] { 160, 320, 480 });
+        for (int i = 0; i < 4; i++)
+            inv.ClothContainers.Add(Part<ClothContainer>(inv.transform));
+        ((UIDRAGGER)roots["UIDRAGGER"]).Slots = inv.ClothContainers.Select(c => c.Icon = Part<Image>(c.transform)).ToArray();
+        foreach (int stat in new[] { 1, 2, 8 })
+        {
+            SkillFilter filter = Part<SkillFilter>(inv.transform);
+            filter.SkillID = stat;
+            items.SkillFilterButtons.Add(filter.gameObject);
+        }
+
+        ItemObjectsController craft = ui.ItemsWindow.GetComponent<ItemObjectsController>();
+        groups = Part<Transform>(craft.transform);
+        craft.itemLevels = new ItemLevelController[2];
+        for (int i = 0; i < craft.itemLevels.Length; i++)
+        {
+            ItemLevelController level = craft.itemLevels[i] = Part<ItemLevelController>(groups);
+            level.items = Enumerable.Range(0, 3).Select(n => Slot(level.transform)).ToArray();
+            typeof(ItemLevelController).GetField("sizeConst", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, new[] { 160 });
+        }
+        craft.itemCraft = Part<ItemCraft>(craft.transform);
+        craft.itemCraft.slots = Enumerable.Range(0, 4).Select(n => Slot(craft.itemCraft.transform)).ToArray();
+        (craft.rightScroll = Part<RightScroll>(craft.transform)).prefab = Part<RightPanelItem>(prefabs).gameObject;
+        craft.craftedWindow = Part<Transform>(craft.transform, false).gameObject;
+
+        ResourceWindow shop = ui.ResorceShopWindow.GetComponent<ResourceWindow>();
+        ChestShop chests = Part<ChestShop>(shop.transform);
+        shop.ChestPanel = chests.gameObject;
+        ChestRewardController reward = Part<ChestRewardController>(chests.transform, false);
+        chests.itemRewardWindow = reward.gameObject;
+        reward.itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
+        reward.rewardPanel = Part<Transform>(reward.transform, false).gameObject;
+        chests.chestsTransforms = new RectTransform[5];
+        for (int i = 0; i < chests.chestsTransforms.Length; i++)
+        {
+            ChestCard card = Part<ChestCard>(chests.transform);
+            card.id = i % 2;
+            card.transform.localPosition = new Vector3(200 * (i + 1), 0, 0);
+            chests.chestsTransforms[i] = (RectTransform)card.transform;
+            card.itemsFromChest = Enumerable.Range(0, 3).Select(n => Part<ItemsFromChest>(card.transform, false)).ToArray();
+            foreach (ItemsFromChest drop in card.itemsFromChest)
+                drop.ItemLevels = new[] { Part<Text>(drop.transform), Part<Text>(drop.transform) };
+        }
+
+        ui.MessageWindows ??= new List<WarningWindow>();
+        foreach (string window in new[] { "WarningWindow", "NeedResourceWindow" })
+        {
+            WarningWindow message = (WarningWindow)Add(window, false);
+            message.gameObject.AddComponent<CanvasGroup>();
+            message.Code = window == "WarningWindow" ? 1 : 5;
+            ui.MessageWindows.Add(message);
+        }
+    }
+
+    // A new object under parent holding the given components, then T.
+    static T Part<T>(Transform parent, bool active = true, params Type[] with) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        foreach (Type type in with)
+            go.AddComponent(type);
+        return go.AddComponent<T>();
+    }
+
+    // An item slot whose count label sits on a badge of its own, as the code hides the badge.
+    static ItemSlot Slot(Transform parent, params Type[] with)
+    {
+        ItemSlot slot = Part<ItemSlot>(parent, true, with);
+        slot.Count = Part<Text>(Part<Transform>(slot.transform));
+        return slot;
     }
 }

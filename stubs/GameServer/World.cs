@@ -12,14 +12,13 @@ public sealed partial class GameServer
     static JArray List(User u, string key) => (JArray)u.State[key];
     static JObject Find(JArray list, string key, int value) => list.Children<JObject>().FirstOrDefault(o => (int)o[key] == value);
     static int NextId(JArray list) => list.Children<JObject>().Select(o => (int)o["id"]).DefaultIfEmpty(0).Max() + 1;
-    JObject StaticCity(int id) => Static["islands"].SelectMany(i => i["cities"]).Cast<JObject>().FirstOrDefault(c => (int)c["id"] == id) ?? throw new GameError("1");
     static JObject UserCity(User u, int id) => Find(List(u, "cities"), "id", id) ?? throw new GameError("1");
     static bool Holds(JObject city) => (int)city["captured"] == 1 && (int)city["revolt_time"] == 0;
 
     // Gold a tax period brings: the held cities' income and their buildings' gold, raised by the tax science (branch 2).
     int TaxIncome(User u)
     {
-        double income = List(u, "cities").Children<JObject>().Where(Holds).Sum(c => (int)StaticCity((int)c["city_id"])["gold_income"]
+        double income = List(u, "cities").Children<JObject>().Where(Holds).Sum(c => (int)City((int)c["city_id"])["gold_income"]
             + List(u, "user_buildings").Where(b => (int)b["user_city_id"] == (int)c["id"]).Sum(b => (int)Row("buildings", (int)b["building_id"])["gold_reward"]));
         int progress = (int?)Find(List(u, "science_common"), "branch_id", 2)?["progress"] ?? 0;
         if (progress > 0) income *= 1 + (double)Row("science", 2)["upgrades"][progress - 1]["value"];
@@ -62,7 +61,7 @@ public sealed partial class GameServer
     [Command("city_capture_start")]
     JToken StartCapture(User u, NameValueCollection f)
     {
-        JObject data = StaticCity(Int(f, "city_id"));
+        JToken data = City(Int(f, "city_id")) ?? throw new GameError("1");
         JObject city = Find(List(u, "cities"), "city_id", (int)data["id"]);
         if (city != null && (int)city["captured"] == 1) throw new GameError("222");
         Spend(u, "gold", (int)data["occupation_price"], "210");
@@ -80,7 +79,7 @@ public sealed partial class GameServer
         city["under_attack"] = 0;
         if (Int(f, "is_win") == 1)
         {
-            JObject data = StaticCity((int)city["city_id"]);
+            JToken data = City((int)city["city_id"]);
             city["captured"] = 1;
             Give(u, "gold", (int)data["reward_gold"]);
             Give(u, "crystals", (int)data["reward_crystals"]);
@@ -99,7 +98,7 @@ public sealed partial class GameServer
         JObject city = UserCity(u, Int(f, "user_city_id"));
         JObject data = Row("buildings", Int(f, "building_id")) ?? throw new GameError("1");
         var built = List(u, "user_buildings").Where(b => (int)b["user_city_id"] == (int)city["id"]).ToList();
-        if (!Holds(city) || built.Count >= (int)StaticCity((int)city["city_id"])["max_buildings"] || built.Any(b => (int)b["building_id"] == (int)data["id"]))
+        if (!Holds(city) || built.Count >= (int)City((int)city["city_id"])["max_buildings"] || built.Any(b => (int)b["building_id"] == (int)data["id"]))
             throw new GameError("223");
         Spend(u, "gold", (int)data["gold"], "210");
         Spend(u, "crystals", (int)data["crystals"], "204");
@@ -178,8 +177,8 @@ public sealed partial class GameServer
         if (city != null)
         {
             city["revolt_time"] = 0;
-            Give(u, "gold", (int)StaticCity((int)city["city_id"])["gold_income"]);
-            Give(u, "crystals", (int)StaticCity((int)city["city_id"])["crystal_income"]);
+            Give(u, "gold", (int)City((int)city["city_id"])["gold_income"]);
+            Give(u, "crystals", (int)City((int)city["city_id"])["crystal_income"]);
         }
         return WithModel(u);
     }
