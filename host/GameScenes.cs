@@ -45,6 +45,16 @@ public static class GameScenes
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
         { "ResultWindow", "VictoryWindow" },
         { "TaskWindow", "TaskWindow" },
+        { "LeagueStartWindow", "LeagueStartWindow" }, { "LeagueListWindow", "LeagueListWindow" },
+        { "LeagueRewardWindow", "LeagueRewardWindow" },
+    };
+
+    // The message windows that Interface shows by their codes (Interface.MessageWindows): code, script.
+    static readonly (int, Type)[] MessageWindows =
+    {
+        (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
+        (7, typeof(UpRarityMessage)), (10, typeof(WarningWindow)), (11, typeof(WarningWindow)),
+        ((int)Enums.WindowCode.NextIslandMessage, typeof(NextIslandMessage)), (MSGWindowType.BuildingConfirm, typeof(BuildingConfirm)), (9, typeof(WarningWindow)),
     };
 
     // Panels that the main screen shows from the start.
@@ -75,6 +85,14 @@ public static class GameScenes
             Component window = Add(InterfaceWindows[i, 1], active);
             window.gameObject.AddComponent<CanvasGroup>();
             typeof(Interface).GetField(InterfaceWindows[i, 0]).SetValue(ui, window.gameObject);
+        }
+        ((Interface)ui).MessageWindows = new List<WarningWindow>();
+        foreach ((int code, Type type) in MessageWindows)
+        {
+            WarningWindow message = (WarningWindow)Add(type.Name, false);
+            message.Code = code;
+            message.gameObject.AddComponent<CanvasGroup>();
+            ((Interface)ui).MessageWindows.Add(message);
         }
         ((ServerController)roots["ServerController"]).FakeUserIds = ServerController.ServerIds.Off;
 
@@ -118,6 +136,11 @@ public static class GameScenes
         BuildShops((Interface)ui);
         BuildPlayer(roots, prefabs);
         BuildItems(roots);
+        BuildHeroes((Interface)ui);
+        BuildPvp((Interface)ui, (RushController)roots["RushController"], prefabs);
+        // The item rules for an opponent's items before any inventory opens; made after the inventory's own,
+        // so that a press on the open inventory reaches that one.
+        Add("InventoryItems", true);
         BuildWorld(ui, map, prefabs);
     }
 
@@ -139,19 +162,10 @@ public static class GameScenes
         return go;
     }
 
-    // The world's scene values: its message windows by code, the city marker prefab with its press
-    // trigger, a card for each building type in the buildings window, the map's zoom on the map's objects.
+    // The world's scene values: the city marker prefab with its press trigger, a card for each building
+    // type in the buildings window, the map's zoom on the map's objects.
     static void BuildWorld(Component ui, MapController map, GameObject prefabs)
     {
-        ((Interface)ui).MessageWindows ??= new List<WarningWindow>();
-        foreach ((int code, string type) in new[] { ((int)Enums.WindowCode.NextIslandMessage, "NextIslandMessage"),
-            (MSGWindowType.BuildingConfirm, "BuildingConfirm"), (9, "WarningWindow") })
-        {
-            WarningWindow window = (WarningWindow)Add(type, false);
-            window.Code = code;
-            window.gameObject.AddComponent<CanvasGroup>();
-            ((Interface)ui).MessageWindows.Add(window);
-        }
         map.CityPrefab = Prefab("City", prefabs);
         map.CityPrefab.AddComponent<Building>();
         Prefab("Trigger", map.CityPrefab).AddComponent<MapTrigger>();
@@ -270,14 +284,6 @@ public static class GameScenes
     {
         GameObject prefabs = new GameObject("ShopPrefabs");
         prefabs.SetActive(false);
-        face.MessageWindows ??= new List<WarningWindow>();
-        foreach (var (code, type) in new[] { (1, "WarningWindow"), (5, "NeedResourceWindow") })
-        {
-            WarningWindow window = (WarningWindow)Add(type, false);
-            window.gameObject.AddComponent<CanvasGroup>();
-            window.Code = code;
-            face.MessageWindows.Add(window);
-        }
 
         ResourceWindow shop = face.ResorceShopWindow.GetComponent<ResourceWindow>();
         PackageShop packages = Child<PackageShop>(shop, "PackagePanel");
@@ -350,14 +356,6 @@ public static class GameScenes
             GameObject step = Prefab("Tutorial" + i, roots["TutorialController"].gameObject);
             step.SetActive(false);
             step.AddComponent<TutorialWindow>().Code = i;
-        }
-        ui.MessageWindows ??= new List<WarningWindow>();
-        if (ui.GetMessageWindow(1) == null)
-        {
-            WarningWindow message = (WarningWindow)Add("WarningWindow", false);
-            message.Code = 1;
-            message.gameObject.AddComponent<CanvasGroup>();
-            ui.MessageWindows.Add(message);
         }
         HelpWindow help = (HelpWindow)Add("HelpWindow", true);
         help.gameObject.AddComponent<Image>();
@@ -434,15 +432,6 @@ public static class GameScenes
             foreach (ItemsFromChest drop in card.itemsFromChest)
                 drop.ItemLevels = new[] { Part<Text>(drop.transform), Part<Text>(drop.transform) };
         }
-
-        ui.MessageWindows ??= new List<WarningWindow>();
-        foreach (string window in new[] { "WarningWindow", "NeedResourceWindow" })
-        {
-            WarningWindow message = (WarningWindow)Add(window, false);
-            message.gameObject.AddComponent<CanvasGroup>();
-            message.Code = window == "WarningWindow" ? 1 : 5;
-            ui.MessageWindows.Add(message);
-        }
     }
 
     // A new object under parent holding the given components, then T.
@@ -462,5 +451,76 @@ public static class GameScenes
         ItemSlot slot = Part<ItemSlot>(parent, true, with);
         slot.Count = Part<Text>(Part<Transform>(slot.transform));
         return slot;
+    }
+
+    // Heroes: the hire list's card prefab, the cards that the hero windows index, the training
+    // buttons (ids 1..24, six a tab) and the message windows by code.
+    static void BuildHeroes(Interface ui)
+    {
+        GameObject prefab = new GameObject("HireCard");
+        prefab.SetActive(false);
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<HireCard>();
+        ui.HireWindow.GetComponent<HireWindow>().CardPrefab = prefab;
+        ui.HireResultWindow.GetComponent<HireResultWindow>().CardArray = Cards<HireHeroCard>(ui.HireResultWindow, 4).ToArray();
+        ui.TeamWindow.GetComponent<TeamManager>().TeamList = Cards<CardHeroTeam>(ui.TeamWindow, 6);
+        ui.ClassWindow.GetComponent<ClassWindow>().CardList = Cards<ClassCard>(ui.ClassWindow, 2);
+        TrainingWindow training = ui.TrainingWindow.GetComponent<TrainingWindow>();
+        GameObject[] tabs = { training.EasyTrainings = Prefab("Easy", ui.TrainingWindow), training.MediumTrainings = Prefab("Medium", ui.TrainingWindow),
+            training.HardTrainings = Prefab("Hard", ui.TrainingWindow), training.UltraTrainings = Prefab("Ultra", ui.TrainingWindow) };
+        for (int id = 1; id <= 24; id++)
+        {
+            TrainingButton button = Cards<TrainingButton>(tabs[(id - 1) / 6], 1)[0];
+            button.gameObject.AddComponent<Image>();
+            button.gameObject.AddComponent<Button>();
+            button.TrainingID = id;
+            training.ButtonList.Add(button);
+        }
+    }
+
+    static List<T> Cards<T>(GameObject parent, int count) where T : Component
+    {
+        List<T> cards = new List<T>();
+        for (int i = 0; i < count; i++)
+            cards.Add(Prefab(typeof(T).Name + i, parent).AddComponent<T>());
+        return cards;
+    }
+    // Player against player: the marks that the league windows index, the cards of the rating, rush and
+    // history lists.
+    static void BuildPvp(Interface ui, RushController rush, GameObject prefabs)
+    {
+        BattlePanel panel = ui.BattlePanel.GetComponent<BattlePanel>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject mark = Prefab("Mark" + i, panel.gameObject);
+            mark.AddComponent<Image>();
+            panel.MarkList.Add(mark.AddComponent<ImageSwitcher>());
+        }
+        // One mark for each three leagues (divisions).
+        AllLeaguesWindow leagues = ui.LeagueAllWindow.GetComponent<AllLeaguesWindow>();
+        for (int id = 1; id <= 2; id++)
+        {
+            LeagueMark mark = Prefab("LeagueMark" + id, leagues.gameObject).AddComponent<LeagueMark>();
+            mark.LeagueBasicID = id;
+            leagues.MarkList.Add(mark);
+        }
+        // The rating lists' cards, and the popup under a pressed card, hidden until then.
+        RatingWindow rating = ui.RatingWindow.GetComponent<RatingWindow>();
+        rating.CardPrefab = Prefab("RatingCard", prefabs);
+        rating.CardPrefab.AddComponent<RatingCard>();
+        rating.additionalPanel = Prefab("Popup", rating.gameObject);
+        rating.additionalPanel.SetActive(false);
+        RushRatingWindow rushRating = ui.RushRatingWindow.GetComponent<RushRatingWindow>();
+        rushRating.CardPrefab = Prefab("RushRatingCard", prefabs);
+        rushRating.CardPrefab.AddComponent<RushRatingCard>();
+        rushRating.additionalPanel = Prefab("Popup", rushRating.gameObject);
+        rushRating.additionalPanel.SetActive(false);
+        // An attack's card shows up to three stars.
+        RushSelectWndow select = ui.RushSelecterWindow.GetComponent<RushSelectWndow>();
+        select.CardRevenge = Prefab("RushCard", prefabs);
+        RushCard card = select.CardRevenge.AddComponent<RushCard>();
+        for (int i = 0; i < 3; i++)
+            card.Stars.Add(Prefab("Star" + i, select.CardRevenge));
+        select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
     }
 }
