@@ -57,6 +57,7 @@ public static class GameScenes
     {
         (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
         (7, typeof(UpRarityMessage)), (10, typeof(WarningWindow)), (11, typeof(WarningWindow)),
+        ((int)Enums.WindowCode.NextIslandMessage, typeof(NextIslandMessage)), (MSGWindowType.BuildingConfirm, typeof(BuildingConfirm)), (9, typeof(WarningWindow)),
     };
 
     // Panels that the main screen shows from the start.
@@ -144,6 +145,7 @@ public static class GameScenes
         // The item rules for an opponent's items before any inventory opens; made after the inventory's own,
         // so that a press on the open inventory reaches that one.
         Add("InventoryItems", true);
+        BuildWorld(ui, map, prefabs);
     }
 
     // Sets the card prefab of the list in the window that Interface holds.
@@ -162,6 +164,29 @@ public static class GameScenes
         GameObject go = new GameObject(name);
         go.transform.SetParent(holder.transform);
         return go;
+    }
+
+    // The world's scene values: the city marker prefab with its press trigger, a card for each building
+    // type in the buildings window, the map's zoom on the map's objects.
+    static void BuildWorld(Component ui, MapController map, GameObject prefabs)
+    {
+        map.CityPrefab = Prefab("City", prefabs);
+        map.CityPrefab.AddComponent<Building>();
+        Prefab("Trigger", map.CityPrefab).AddComponent<MapTrigger>();
+        BuildingsWindow buildings = ((Interface)ui).BuildingsWindow.GetComponent<BuildingsWindow>();
+        buildings.panel = Prefab("Cards", buildings.gameObject).AddComponent<BuildingsPanel>();
+        buildings.panel.cardList = new List<BuildingCard>();
+        for (int id = 1; id <= 3; id++)
+        {
+            BuildingCard card = Prefab("Card" + id, buildings.panel.gameObject).AddComponent<BuildingCard>();
+            card.TypeID = id;
+            buildings.panel.cardList.Add(card);
+        }
+        MapScale scale = (MapScale)Add("MapScale", true);
+        map.MapScroll = scale.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+        scale.ScrollObject = map.ScrollObject = Prefab("Scroll", map.gameObject);
+        scale.MapObject = Prefab("Map", map.ScrollObject);
+        map.MapRootObject = scale.MapObject.transform;
     }
 
     static void BuildBattle()

@@ -152,13 +152,19 @@ public class Storage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gold per hour of all captured cities.
+	/// Gold per hour of all captured cities and of their buildings.
 	/// </summary>
 	public int GetTotalIncome()
 	{
 		int income = 0;
 		foreach (Island island in Islands.Values)
+		{
 			income += island.GetIncome();
+			foreach (KeyValuePair<int, object> p in island.CityList)
+				if (((City)p.Value).Status == BuildingStatus.Captured)
+					foreach (CityBuilding b in ((City)p.Value).Buildings)
+						income += BC.GetBuildingInfo(b.TypeID).GoldReward;
+		}
 		return income;
 	}
 
@@ -209,14 +215,13 @@ public class Storage : MonoBehaviour
 
 	/// <summary>
 	/// Prepares the island of WorldController.IslandID for the map: its hex layout (IslandMap)
-	/// and its captured-city count; the city states are the game state's (OnlineBuffer).
+	/// and the states of its cities from the game state (OnlineBuffer.RefreshIsland).
 	/// </summary>
 	public void ParseMap()
 	{
 		CurrentIsland = GetIsland(WorldController.IslandID);
 		IslandMaps.TryGetValue(WorldController.IslandID, out IslandMap);
-		if (CurrentIsland != null)
-			CurrentIsland.GetIncome();
+		OnlineBuffer.Instance.RefreshIsland();
 		WorldController.Instance.UpdateIslandID();
 	}
 

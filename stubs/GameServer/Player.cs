@@ -53,10 +53,8 @@ public sealed partial class GameServer
     [Command("city_tax_get")]
     JToken TaxOwed(User u, NameValueCollection f)
     {
-        int income = u.State["cities"].Where(c => (int)c["captured"] == 1).Sum(c => (int)City((int)c["city_id"])["gold_income"]);
         int periods = (Now - (int)Model(u)["tax_time"]) / (int)Static["constants"]["tax_period"];
-        JToken model = Static["tax"].FirstOrDefault(t => (int)t["min_hours"] - 1 <= periods && periods < (int)t["max_hours"]) ?? Static["tax"].Last;
-        return Ok(new JProperty("gold_per_hour", income), new JProperty("periods", periods), new JProperty("gold", (int)(income * periods * (double)model["k"])));
+        return Ok(new JProperty("gold_per_hour", TaxIncome(u)), new JProperty("periods", periods), new JProperty("gold", Taxes(u)));
     }
 
     // Debug: the power of a city's garrison (each NPC's primary and secondary stats, times its count).

@@ -246,7 +246,7 @@ public class PlayerTests
             ServerController.Instance.ResetQuestTimers();
             ServerController.Instance.SendLog(7, "hello");
             Until(() => Player.Instance.QuestPoints == Player.MaxQuestPoints && run.Log.Contains("\"power\":82"));
-            Assert.Contains("{\"status\":\"ok\",\"gold_per_hour\":40,\"periods\":0,\"gold\":0}", run.Log);
+            Assert.Contains("{\"status\":\"ok\",\"gold_per_hour\":120,\"periods\":0,\"gold\":0}", run.Log);
             Assert.Contains("cmd_id:user_log_console;user_id:" + ServerController.UserID, run.Log);
             Interface.Instance.PressConsole();
             Assert.False(ServerController.Instance.ConsoleWindow.activeSelf);
