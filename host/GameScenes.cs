@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScenes
 {
@@ -82,6 +83,7 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+        BuildScienceAndRaids((Interface)ui, prefabs);
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -96,5 +98,61 @@ public static class GameScenes
         Add("BattleStorage", true);
         Add("BattleInterface", true);
         Add("FightController", true);
+    }
+
+    // The science and raid windows' cards, one for each thing the code tells apart, and the skill card prefab.
+    static void BuildScienceAndRaids(Interface ui, GameObject prefabs)
+    {
+        foreach (ScienceType type in Enum.GetValues(typeof(ScienceType)))
+            Child<ScienceTypeCard>(ui.ScienceSelectWindow, "Science" + type).Science = type;
+        for (int b = 1; b <= 3; b++)
+        {
+            ScienceBranch branch = Child<ScienceBranch>(ui.ScienceGeneralWindow, "Branch" + b);
+            branch.BranchID = b;
+            for (int i = 0; i < 2; i++)
+                branch.CardList.Add(Child<UpgradeCard>(branch.gameObject, "Upgrade" + i));
+            ui.ScienceGeneralWindow.GetComponent<ScienceGeneral>().Branches.Add(branch);
+        }
+        StatScienceWindow stats = ui.StatScienceWindow.GetComponent<StatScienceWindow>();
+        (stats.StrSkill = Child<StatCard>(ui.StatScienceWindow, "Strength")).StatID = 1;
+        (stats.AgilSkill = Child<StatCard>(ui.StatScienceWindow, "Agility")).StatID = 2;
+        (stats.WisdomSkill = Child<StatCard>(ui.StatScienceWindow, "Intellect")).StatID = 3;
+
+        ScienceSkillListNew skills = ui.ScienceSkillWindow.GetComponent<ScienceSkillListNew>();
+        // No card is selected in the scene: a destroyed card reads as null, and the scene's filling leaves it.
+        UnityEngine.Object.Destroy(skills.CurrentSkills = Child<SkillCard>(ui.ScienceSkillWindow, "None"));
+        skills.SkillBut2 = Child<SkillButton>(ui.ScienceSkillWindow, "SkillBut2", typeof(Image));
+        skills.CheckBox2 = Child<Checkbox>(ui.ScienceSkillWindow, "CheckBox2", typeof(Image));
+        foreach (ScienceSkillListNew.UpgradeTypeNew type in Enum.GetValues(typeof(ScienceSkillListNew.UpgradeTypeNew)))
+        {
+            SkillTab tab = Child<SkillTab>(ui.ScienceSkillWindow, "Tab" + type, typeof(Image));
+            tab.ClassType = type;
+            skills.TabList.Add(tab);
+        }
+        SkillCard card = Child<SkillCard>(prefabs, "SkillCard", typeof(ButtonState));
+        card.ButtonUP = Child<SkillButton>(card.gameObject, "Up", typeof(Image));
+        card.ButtonDown = Child<SkillButton>(card.gameObject, "Down", typeof(Image));
+        skills.cardPrefab = card.gameObject;
+
+        BattleScienceWindow spells = ui.SpellScienceWindow.GetComponent<BattleScienceWindow>();
+        spells.ScienceList = new List<BattleSciencePanel>();
+        for (int i = 1; i <= 4; i++)
+        {
+            spells.ScienceList.Add(Child<BattleSciencePanel>(ui.SpellScienceWindow, "Spell" + i));
+            spells.ScienceList[i - 1].SpellID = i;
+        }
+
+        RaidController raids = ui.RaidsWindow.GetComponent<RaidController>();
+        raids.clanRaid = Child<RaidPanelController>(ui.RaidsWindow, "ClanRaid");
+        raids.clanRaid.IsClan = true;
+    }
+
+    static T Child<T>(GameObject parent, string name, params Type[] more) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        foreach (Type type in more)
+            go.AddComponent(type);
+        return go.AddComponent<T>();
     }
 }

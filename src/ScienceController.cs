@@ -10,9 +10,9 @@ public class ScienceController : MonoBehaviour
     public static ScienceController Instance;
 
     public int GeneralLevel = 1;
-    public int StatsLevel = 3;
-    public int HeroesLevel = 5;
-    public int BattleLevel = 7;
+    public int StatsLevel = 1;
+    public int HeroesLevel = 1;
+    public int BattleLevel = 1;
 
     void Awake()
     {
