@@ -121,7 +121,9 @@ public static class GameScenes
         ScienceSkillListNew skills = ui.ScienceSkillWindow.GetComponent<ScienceSkillListNew>();
         // No card is selected in the scene: a destroyed card reads as null, and the scene's filling leaves it.
         UnityEngine.Object.Destroy(skills.CurrentSkills = Child<SkillCard>(ui.ScienceSkillWindow, "None"));
+        skills.SkillBut1 = Child<SkillButton>(ui.ScienceSkillWindow, "SkillBut1", typeof(Image));
         skills.SkillBut2 = Child<SkillButton>(ui.ScienceSkillWindow, "SkillBut2", typeof(Image));
+        skills.CheckBox1 = Child<Checkbox>(ui.ScienceSkillWindow, "CheckBox1", typeof(Image));
         skills.CheckBox2 = Child<Checkbox>(ui.ScienceSkillWindow, "CheckBox2", typeof(Image));
         foreach (ScienceSkillListNew.UpgradeTypeNew type in Enum.GetValues(typeof(ScienceSkillListNew.UpgradeTypeNew)))
         {
@@ -140,9 +142,11 @@ public static class GameScenes
         {
             spells.ScienceList.Add(Child<BattleSciencePanel>(ui.SpellScienceWindow, "Spell" + i));
             spells.ScienceList[i - 1].SpellID = i;
+            spells.ScienceList[i - 1].StateControl = Child<ArrowState>(spells.ScienceList[i - 1].gameObject, "Choice", typeof(Image));
         }
 
         RaidController raids = ui.RaidsWindow.GetComponent<RaidController>();
+        raids.personalRaid = Child<RaidPanelController>(ui.RaidsWindow, "PersonalRaid");
         raids.clanRaid = Child<RaidPanelController>(ui.RaidsWindow, "ClanRaid");
         raids.clanRaid.IsClan = true;
     }
