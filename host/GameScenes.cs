@@ -2,6 +2,8 @@
 // objects, and the few serialized values that no blank object can stand for.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,7 +15,7 @@ public static class GameScenes
         "OnlineBuffer", "Player", "Storage", "BalanceController", "TextController", "SoundController",
         "StaticContent", "MapController", "LeagueController", "ChatController", "RushController",
         "ScienceController", "TrainingController", "TutorialController", "UIDRAGGER", "ManagePanel",
-        "ClothContainer", "Interface", "ServerController", "MainController", "LoaderController",
+        "Interface", "ServerController", "MainController", "LoaderController",
         "GameServiceController", "ShopController", "AdsController", "FlurryController", "WorldController",
         "ClanController", "ClanWarController", "QuestController", "GatePanel", "HeroPanel", "BattleController",
     };
@@ -41,6 +43,8 @@ public static class GameScenes
         { "RushSelecterWindow", "RushSelectWndow" }, { "RushRatingWindow", "RushRatingWindow" },
         { "InventoryWindow", "Inventory" }, { "ItemsWindow", "ItemObjectsController" },
         { "StatusPanelMain", "MainStatusPanel" }, { "StatusPanel", "StatusPanel" },
+        { "ResultWindow", "VictoryWindow" },
+        { "TaskWindow", "TaskWindow" },
     };
 
     // Panels that the main screen shows from the start.
@@ -83,7 +87,49 @@ public static class GameScenes
             map.MapHexes.Add(Prefab("Hex" + i, prefabs));
             map.ClanHexes.Add(Prefab("ClanHex" + i, prefabs));
         }
+
+        // The gate's animator: the closing clip ends by calling startBattle, the opening one resetAlpha.
+        // It runs in unscaled time, since the battle opens with the time stopped.
+        GatePanel gate = (GatePanel)roots["GatePanel"];
+        Animator gateAnimator = gate.gameObject.AddComponent<Animator>();
+        gateAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
+        gateAnimator.TriggerEvents["close"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "startBattle") };
+        gateAnimator.TriggerEvents["open"] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "resetAlpha") };
+        typeof(GatePanel).GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gate, gateAnimator);
+
+        // The battle hero: its skeleton and, on a child, the body whose contacts bring the blows. One for every basic class.
+        GameObject hero = Prefab("Hero", prefabs);
+        hero.AddComponent<AnimationContainer>();
+        hero.AddComponent<HeroAI>();
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(hero.transform);
+        body.AddComponent<BoxCollider2D>();
+        body.AddComponent<PhysicsDetector>();
+        Storage storage = (Storage)roots["Storage"];
+        for (int i = 0; i < 10; i++)
+            storage.BattleAnimations.Add(hero);
+
+        // The card prefabs of the lists, each holding the card script that the list's code casts to.
+        Card<QuestWindow, FractionCard>(ui, prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab = Prefab("ReportCard", prefabs);
+        ((Interface)ui).ReportWindow.GetComponent<ReportWindow>().CardPrefab.AddComponent<ReportCard>();
+        ((Interface)ui).LevelUpPrefab = Prefab("LevelWindow", prefabs);
+        ((Interface)ui).LevelUpPrefab.AddComponent<LevelWindow>();
+        BuildShops((Interface)ui);
+        BuildPlayer(roots, prefabs);
+        BuildItems(roots);
         BuildScienceAndRaids((Interface)ui, prefabs);
+    }
+
+    // Sets the card prefab of the list in the window that Interface holds.
+    static void Card<TList, TCard>(Component ui, GameObject holder) where TList : MemberList where TCard : ListMember
+    {
+        GameObject card = Prefab(typeof(TCard).Name, holder);
+        card.AddComponent<Image>();
+        card.AddComponent<TCard>();
+        foreach (FieldInfo field in typeof(Interface).GetFields())
+            if (field.GetValue(ui) is GameObject window && window.GetComponent<TList>() is TList list)
+                list.CardPrefab = card;
     }
 
     static GameObject Prefab(string name, GameObject holder)
@@ -95,68 +141,347 @@ public static class GameScenes
 
     static void BuildBattle()
     {
-        Add("BattleStorage", true);
-        Add("BattleInterface", true);
-        Add("FightController", true);
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        BattleStorage storage = (BattleStorage)Add("BattleStorage", true);
+        // Weapons by the names HeroAI sends; a blow hits one hero of its lane, a healing spell every friend it touches.
+        foreach (string name in new[] { "Sword", "Arrow", "Heal" })
+        {
+            GameObject weapon = Prefab(name, prefabs);
+            Weapon w = name == "Heal" ? weapon.AddComponent<SpellPhysics>() : weapon.AddComponent<Weapon>();
+            w.Type = 1;
+            if (w is SpellPhysics heal) heal.SpellType = 1;
+            weapon.AddComponent<BoxCollider2D>();
+            weapon.AddComponent<AutoDestroy>().DestroyTime = 1;
+            storage.WeaponList.Add(weapon);
+        }
+        // The spells by id, each with its effect script.
+        Type[] effects = { typeof(FireBall), typeof(IceSpell), typeof(Lighting), typeof(ArrowWall) };
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject spell = Prefab(effects[id - 1].Name, prefabs);
+            spell.AddComponent<MagicSpell>().SpellID = id;
+            spell.AddComponent(effects[id - 1]);
+            storage.SpellList.Add(spell);
+        }
+        for (int i = 0; i < 2; i++)
+            storage.MusicList.Add(Prefab("Music" + i, prefabs));
+        foreach (GameObject music in storage.MusicList)
+            music.AddComponent<AudioSource>();
+        foreach (List<Sprite> icons in new[] { storage.SkillIcons1, storage.SkillIcons2, storage.SkillIcons3, storage.SkillIcons4 })
+            icons.AddRange(new[] { new Sprite(), new Sprite() });
+
+        // FightController starts before the interface, which reads its counters.
+        // The eight places of each side: 1-3 in front on lines 0-2, 4-6 behind them, 7-8 at the back.
+        FightController fight = (FightController)Add("FightController", true);
+        float[] lineY = { -3f, -1.5f, 0f };
+        for (int slot = 0; slot < 8; slot++)
+        {
+            foreach (List<BattlePosition> side in new[] { fight.LeftPositions, fight.RightPositions })
+            {
+                BattlePosition position = new GameObject("Position" + (slot + 1)).AddComponent<BattlePosition>();
+                position.Line = slot % 3;
+                float x = 2f + 1.5f * (slot / 3);
+                position.transform.position = new Vector3(side == fight.LeftPositions ? -x : x, lineY[position.Line], 0f);
+                position.transform.SetParent(fight.transform);
+                side.Add(position);
+            }
+        }
+
+        BattleInterface ui = (BattleInterface)Add("BattleInterface", true);
+        ui.FriendProfilePrefab = ProfilePrefab("FriendProfile", prefabs);
+        ui.EnemyProfilePrefab = ProfilePrefab("EnemyProfile", prefabs);
+        ui.HealthLinePrefab = Prefab("HealthLine", prefabs);
+        ui.HealthLinePrefab.AddComponent<SpriteRenderer>();
+        ui.HealthLinePrefab.AddComponent<FillBar>();
+        ui.InfoLabelPrefab = Prefab("InfoLabel", prefabs);
+        ui.MissLabel = Prefab("MissLabel", prefabs);
+        foreach (GameObject label in new[] { ui.InfoLabelPrefab, ui.MissLabel })
+        {
+            label.AddComponent<Text>();
+            label.AddComponent<DamageLabel>();
+        }
+        // The spell buttons, one for each spell id.
+        for (int id = 1; id <= effects.Length; id++)
+        {
+            GameObject button = new GameObject("Skill" + id);
+            button.transform.SetParent(ui.transform);
+            button.AddComponent<Image>();
+            button.AddComponent<MagicSkill>().ID = id;
+            ui.SkillList.Add(button.GetComponent<MagicSkill>());
+        }
+        ui.RaidController.RootMyTeam = new GameObject("RaidMyTeam");
+        ui.RaidController.RootEnemyTeam = new GameObject("RaidEnemyTeam");
     }
 
-    // The science and raid windows' cards, one for each thing the code tells apart, and the skill card prefab.
-    static void BuildScienceAndRaids(Interface ui, GameObject prefabs)
+    static GameObject ProfilePrefab(string name, GameObject holder)
     {
-        foreach (ScienceType type in Enum.GetValues(typeof(ScienceType)))
-            Child<ScienceTypeCard>(ui.ScienceSelectWindow, "Science" + type).Science = type;
-        for (int b = 1; b <= 3; b++)
-        {
-            ScienceBranch branch = Child<ScienceBranch>(ui.ScienceGeneralWindow, "Branch" + b);
-            branch.BranchID = b;
-            for (int i = 0; i < 2; i++)
-                branch.CardList.Add(Child<UpgradeCard>(branch.gameObject, "Upgrade" + i));
-            ui.ScienceGeneralWindow.GetComponent<ScienceGeneral>().Branches.Add(branch);
-        }
-        StatScienceWindow stats = ui.StatScienceWindow.GetComponent<StatScienceWindow>();
-        (stats.StrSkill = Child<StatCard>(ui.StatScienceWindow, "Strength")).StatID = 1;
-        (stats.AgilSkill = Child<StatCard>(ui.StatScienceWindow, "Agility")).StatID = 2;
-        (stats.WisdomSkill = Child<StatCard>(ui.StatScienceWindow, "Intellect")).StatID = 3;
-
-        ScienceSkillListNew skills = ui.ScienceSkillWindow.GetComponent<ScienceSkillListNew>();
-        // No card is selected in the scene: a destroyed card reads as null, and the scene's filling leaves it.
-        UnityEngine.Object.Destroy(skills.CurrentSkills = Child<SkillCard>(ui.ScienceSkillWindow, "None"));
-        skills.SkillBut1 = Child<SkillButton>(ui.ScienceSkillWindow, "SkillBut1", typeof(Image));
-        skills.SkillBut2 = Child<SkillButton>(ui.ScienceSkillWindow, "SkillBut2", typeof(Image));
-        skills.CheckBox1 = Child<Checkbox>(ui.ScienceSkillWindow, "CheckBox1", typeof(Image));
-        skills.CheckBox2 = Child<Checkbox>(ui.ScienceSkillWindow, "CheckBox2", typeof(Image));
-        foreach (ScienceSkillListNew.UpgradeTypeNew type in Enum.GetValues(typeof(ScienceSkillListNew.UpgradeTypeNew)))
-        {
-            SkillTab tab = Child<SkillTab>(ui.ScienceSkillWindow, "Tab" + type, typeof(Image));
-            tab.ClassType = type;
-            skills.TabList.Add(tab);
-        }
-        SkillCard card = Child<SkillCard>(prefabs, "SkillCard", typeof(ButtonState));
-        card.ButtonUP = Child<SkillButton>(card.gameObject, "Up", typeof(Image));
-        card.ButtonDown = Child<SkillButton>(card.gameObject, "Down", typeof(Image));
-        skills.cardPrefab = card.gameObject;
-
-        BattleScienceWindow spells = ui.SpellScienceWindow.GetComponent<BattleScienceWindow>();
-        spells.ScienceList = new List<BattleSciencePanel>();
-        for (int i = 1; i <= 4; i++)
-        {
-            spells.ScienceList.Add(Child<BattleSciencePanel>(ui.SpellScienceWindow, "Spell" + i));
-            spells.ScienceList[i - 1].SpellID = i;
-            spells.ScienceList[i - 1].StateControl = Child<ArrowState>(spells.ScienceList[i - 1].gameObject, "Choice", typeof(Image));
-        }
-
-        RaidController raids = ui.RaidsWindow.GetComponent<RaidController>();
-        raids.personalRaid = Child<RaidPanelController>(ui.RaidsWindow, "PersonalRaid");
-        raids.clanRaid = Child<RaidPanelController>(ui.RaidsWindow, "ClanRaid");
-        raids.clanRaid.IsClan = true;
+        GameObject profile = Prefab(name, holder);
+        BattleProfile card = profile.AddComponent<BattleProfile>();
+        for (int i = 0; i < 6; i++)
+            card.Stars.Add(new GameObject("Star" + i));
+        foreach (GameObject star in card.Stars)
+            star.transform.SetParent(profile.transform);
+        return profile;
     }
 
-    static T Child<T>(GameObject parent, string name, params Type[] more) where T : Component
+    static T Child<T>(Component parent, string name, params Type[] more) where T : Component
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform);
         foreach (Type type in more)
             go.AddComponent(type);
         return go.AddComponent<T>();
+    }
+
+    // The shops and the task window: message windows 1 and 5, the card prefab or cards of each
+    // list, the premium hero carousel and its reveal.
+    static void BuildShops(Interface face)
+    {
+        GameObject prefabs = new GameObject("ShopPrefabs");
+        prefabs.SetActive(false);
+        face.MessageWindows ??= new List<WarningWindow>();
+        foreach (var (code, type) in new[] { (1, "WarningWindow"), (5, "NeedResourceWindow") })
+        {
+            WarningWindow window = (WarningWindow)Add(type, false);
+            window.gameObject.AddComponent<CanvasGroup>();
+            window.Code = code;
+            face.MessageWindows.Add(window);
+        }
+
+        ResourceWindow shop = face.ResorceShopWindow.GetComponent<ResourceWindow>();
+        PackageShop packages = Child<PackageShop>(shop, "PackagePanel");
+        packages.CardPrefab = Prefab("PackageCard", prefabs);
+        packages.CardPrefab.AddComponent<PackageCard>();
+        shop.PackagePanel = packages.gameObject;
+        ResourceShop gold = Child<ResourceShop>(shop, "GoldPanel"), crystals = Child<ResourceShop>(shop, "CrystalPanel");
+        crystals.Crystals = true;
+        gold.CardPrefab = crystals.CardPrefab = Prefab("ResourceCard", prefabs);
+        gold.CardPrefab.AddComponent<ResourceCard>();
+        shop.GoldPanel = gold.gameObject;
+        shop.CrystalPanel = crystals.gameObject;
+
+        PrimeHeroShop prime = face.HeroShopWindow.AddComponent<PrimeHeroShop>();
+        prime.heroPrize = Child<PremiumHeroPrizeController>(prime, "Carousel");
+        prime.heroPrize.heroes = new RectTransform[10];
+        for (int i = 0; i < 10; i++)
+        {
+            prime.heroPrize.heroes[i] = (RectTransform)Prefab("Hero" + i, prime.heroPrize.gameObject).transform;
+            prime.heroPrize.heroes[i].localPosition = new Vector3(60 * i, 0, 0);
+        }
+        prime.heroPrize.heroCards = new PrimeHeroCard[2];
+        for (int i = 0; i < 2; i++)
+        {
+            prime.heroPrize.heroCards[i] = Child<PrimeHeroCard>(prime, "PrimeHero" + (i + 1));
+            prime.heroPrize.heroCards[i].index = i + 1;
+            prime.heroPrize.heroCards[i].attributes = new Text[3];
+            for (int j = 0; j < 3; j++)
+                prime.heroPrize.heroCards[i].attributes[j] = Child<Text>(prime.heroPrize.heroCards[i], "Stat" + j);
+        }
+        ChestAnimController reveal = Child<ChestAnimController>(prime.heroPrize, "HeroUnlockWindow");
+        reveal.cardSprites = new Sprite[10];
+        prime.heroPrize.heroUnlockWindow = reveal.gameObject;
+        reveal.gameObject.SetActive(false);
+
+        QuestShop quests = face.QuestShopWindow.GetComponent<QuestShop>();
+        TrainingPointShop training = face.TrainingShopWindow.GetComponent<TrainingPointShop>();
+        for (int i = 0; i < 3; i++)
+        {
+            quests.CardList.Add(Child<QuestPointCard>(quests, "QuestPack" + i));
+            training.CardList.Add(Child<TrainingPointCard>(training, "TrainingPack" + i));
+        }
+
+        // The task window is saved active: it wakes with the scene and hides itself.
+        face.TaskWindow.GetComponent<TaskWindow>().CardPrefab = Prefab("TaskCard", prefabs);
+        face.TaskWindow.GetComponent<TaskWindow>().CardPrefab.AddComponent<TaskCard>();
+        face.TaskWindow.SetActive(true);
+    }
+
+    // The profile's achievement card and its six team cards, the ten flags, the random names of a new player, the
+    // tutorial's step windows, the console with its command line, the help pages, the message window 1.
+    static void BuildPlayer(Dictionary<string, Component> roots, GameObject prefabs)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        ProfileWindow profile = ui.PlayerWindow.GetComponent<ProfileWindow>();
+        profile.CardPrefab = Prefab("AchievementCard", prefabs);
+        profile.CardPrefab.AddComponent<AchievementCard>();
+        for (int i = 0; i < 6; i++)
+            profile.HeroesList.Add(Prefab("HeroProfileCard" + i, profile.gameObject).AddComponent<HeroProfileCard>());
+        FlagWindow flags = ui.FlagWindow.GetComponent<FlagWindow>();
+        for (int i = 1; i <= 10; i++)
+            flags.ButtonList.Add(Prefab("Flag" + i, flags.gameObject).AddComponent<Button>());
+        ServerController server = (ServerController)roots["ServerController"];
+        server.RandomNames = new[] { "Aldric", "Brenna", "Cedric", "Darya" };
+        server.ConsoleWindow = new GameObject("ConsoleWindow");
+        server.ConsoleWindow.SetActive(false);
+        server.ConsoleWindow.AddComponent<DebugScript>();
+        for (int i = 1; i <= ((TutorialController)roots["TutorialController"]).LastStep; i++)
+        {
+            GameObject step = Prefab("Tutorial" + i, roots["TutorialController"].gameObject);
+            step.SetActive(false);
+            step.AddComponent<TutorialWindow>().Code = i;
+        }
+        ui.MessageWindows ??= new List<WarningWindow>();
+        if (ui.GetMessageWindow(1) == null)
+        {
+            WarningWindow message = (WarningWindow)Add("WarningWindow", false);
+            message.Code = 1;
+            message.gameObject.AddComponent<CanvasGroup>();
+            ui.MessageWindows.Add(message);
+        }
+        HelpWindow help = (HelpWindow)Add("HelpWindow", true);
+        help.gameObject.AddComponent<Image>();
+        var pages = (List<HelpWindow.translateData>)typeof(HelpWindow).GetField("dataForTranslate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(help);
+        foreach (string key in new[] { "Help_Resources", "Help_Heroes" })
+        {
+            GameObject page = Prefab(key, help.gameObject);
+            page.SetActive(false);
+            pages.Add(new HelpWindow.translateData { Name = key, key = key, wordCount = 2, infoWindows = page.AddComponent<Text>() });
+        }
+    }
+
+    // J26-J28: inventory (item and hero card prefabs, a card group for each of the two item levels,
+    // four hero slots, help and info panels, a filter for each item stat of the data), craft window
+    // (three slots for each level, four craft slots, the craftable list's card), chest shop (a row of
+    // five chest cards showing the two chests, three drop labels each, the reward window), and the
+    // message windows 1 (warning) and 5 (too little of a resource).
+    static void BuildItems(Dictionary<string, Component> roots)
+    {
+        Interface ui = (Interface)roots["Interface"];
+        Transform prefabs = new GameObject("ItemPrefabs").transform;
+        prefabs.gameObject.SetActive(false);
+
+        Inventory inv = ui.InventoryWindow.GetComponent<Inventory>();
+        InventoryItems items = Part<InventoryItems>(inv.transform);
+        items.CardPrefab = Slot(prefabs, typeof(ListMember), typeof(Image)).gameObject;
+        Array.Fill(items.CountData, "");
+        items.HelpPanel = Part<ItemsHelpWindow>(inv.transform, false).gameObject;
+        inv.ClothInfoPanel = Part<InfoWindow>(inv.transform, false).gameObject;
+        Part<ProfileItems>(inv.transform).CardPrefab = Part<MiniProfile>(prefabs, true, typeof(ListMember)).gameObject;
+        Transform groups = Part<Transform>(inv.transform);
+        inv.ItemLevels = new ItemsCreatePlace[2];
+        for (int i = 0; i < inv.ItemLevels.Length; i++)
+            (inv.ItemLevels[i] = Part<ItemsCreatePlace>(groups, true, typeof(LayoutElement))).FixedSize.AddRange(new[] { 160, 320, 480 });
+        for (int i = 0; i < 4; i++)
+            inv.ClothContainers.Add(Part<ClothContainer>(inv.transform));
+        ((UIDRAGGER)roots["UIDRAGGER"]).Slots = inv.ClothContainers.Select(c => c.Icon = Part<Image>(c.transform)).ToArray();
+        foreach (int stat in new[] { 1, 2, 8 })
+        {
+            SkillFilter filter = Part<SkillFilter>(inv.transform);
+            filter.SkillID = stat;
+            items.SkillFilterButtons.Add(filter.gameObject);
+        }
+
+        ItemObjectsController craft = ui.ItemsWindow.GetComponent<ItemObjectsController>();
+        groups = Part<Transform>(craft.transform);
+        craft.itemLevels = new ItemLevelController[2];
+        for (int i = 0; i < craft.itemLevels.Length; i++)
+        {
+            ItemLevelController level = craft.itemLevels[i] = Part<ItemLevelController>(groups);
+            level.items = Enumerable.Range(0, 3).Select(n => Slot(level.transform)).ToArray();
+            typeof(ItemLevelController).GetField("sizeConst", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, new[] { 160 });
+        }
+        craft.itemCraft = Part<ItemCraft>(craft.transform);
+        craft.itemCraft.slots = Enumerable.Range(0, 4).Select(n => Slot(craft.itemCraft.transform)).ToArray();
+        (craft.rightScroll = Part<RightScroll>(craft.transform)).prefab = Part<RightPanelItem>(prefabs).gameObject;
+        craft.craftedWindow = Part<Transform>(craft.transform, false).gameObject;
+
+        ResourceWindow shop = ui.ResorceShopWindow.GetComponent<ResourceWindow>();
+        ChestShop chests = Part<ChestShop>(shop.transform);
+        shop.ChestPanel = chests.gameObject;
+        ChestRewardController reward = Part<ChestRewardController>(chests.transform, false);
+        chests.itemRewardWindow = reward.gameObject;
+        reward.itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
+        reward.rewardPanel = Part<Transform>(reward.transform, false).gameObject;
+        chests.chestsTransforms = new RectTransform[5];
+        for (int i = 0; i < chests.chestsTransforms.Length; i++)
+        {
+            ChestCard card = Part<ChestCard>(chests.transform);
+            card.id = i % 2;
+            card.transform.localPosition = new Vector3(200 * (i + 1), 0, 0);
+            chests.chestsTransforms[i] = (RectTransform)card.transform;
+            card.itemsFromChest = Enumerable.Range(0, 3).Select(n => Part<ItemsFromChest>(card.transform, false)).ToArray();
+            foreach (ItemsFromChest drop in card.itemsFromChest)
+                drop.ItemLevels = new[] { Part<Text>(drop.transform), Part<Text>(drop.transform) };
+        }
+
+        ui.MessageWindows ??= new List<WarningWindow>();
+        foreach (string window in new[] { "WarningWindow", "NeedResourceWindow" })
+        {
+            WarningWindow message = (WarningWindow)Add(window, false);
+            message.gameObject.AddComponent<CanvasGroup>();
+            message.Code = window == "WarningWindow" ? 1 : 5;
+            ui.MessageWindows.Add(message);
+        }
+    }
+
+    // A new object under parent holding the given components, then T.
+    static T Part<T>(Transform parent, bool active = true, params Type[] with) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        foreach (Type type in with)
+            go.AddComponent(type);
+        return go.AddComponent<T>();
+    }
+
+    // An item slot whose count label sits on a badge of its own, as the code hides the badge.
+    static ItemSlot Slot(Transform parent, params Type[] with)
+    {
+        ItemSlot slot = Part<ItemSlot>(parent, true, with);
+        slot.Count = Part<Text>(Part<Transform>(slot.transform));
+        return slot;
+    }
+
+    // The science and raid windows' cards, one for each thing the code tells apart, and the skill card prefab.
+    static void BuildScienceAndRaids(Interface ui, GameObject prefabs)
+    {
+        foreach (ScienceType type in Enum.GetValues(typeof(ScienceType)))
+            Child<ScienceTypeCard>(ui.ScienceSelectWindow.transform, "Science" + type).Science = type;
+        for (int b = 1; b <= 3; b++)
+        {
+            ScienceBranch branch = Child<ScienceBranch>(ui.ScienceGeneralWindow.transform, "Branch" + b);
+            branch.BranchID = b;
+            for (int i = 0; i < 2; i++)
+                branch.CardList.Add(Child<UpgradeCard>(branch, "Upgrade" + i));
+            ui.ScienceGeneralWindow.GetComponent<ScienceGeneral>().Branches.Add(branch);
+        }
+        StatScienceWindow stats = ui.StatScienceWindow.GetComponent<StatScienceWindow>();
+        (stats.StrSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Strength")).StatID = 1;
+        (stats.AgilSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Agility")).StatID = 2;
+        (stats.WisdomSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Intellect")).StatID = 3;
+
+        ScienceSkillListNew skills = ui.ScienceSkillWindow.GetComponent<ScienceSkillListNew>();
+        // No card is selected in the scene: a destroyed card reads as null, and the scene's filling leaves it.
+        UnityEngine.Object.Destroy(skills.CurrentSkills = Child<SkillCard>(ui.ScienceSkillWindow.transform, "None"));
+        skills.SkillBut1 = Child<SkillButton>(ui.ScienceSkillWindow.transform, "SkillBut1", typeof(Image));
+        skills.SkillBut2 = Child<SkillButton>(ui.ScienceSkillWindow.transform, "SkillBut2", typeof(Image));
+        skills.CheckBox1 = Child<Checkbox>(ui.ScienceSkillWindow.transform, "CheckBox1", typeof(Image));
+        skills.CheckBox2 = Child<Checkbox>(ui.ScienceSkillWindow.transform, "CheckBox2", typeof(Image));
+        foreach (ScienceSkillListNew.UpgradeTypeNew type in Enum.GetValues(typeof(ScienceSkillListNew.UpgradeTypeNew)))
+        {
+            SkillTab tab = Child<SkillTab>(ui.ScienceSkillWindow.transform, "Tab" + type, typeof(Image));
+            tab.ClassType = type;
+            skills.TabList.Add(tab);
+        }
+        SkillCard card = Child<SkillCard>(prefabs.transform, "SkillCard", typeof(ButtonState));
+        card.ButtonUP = Child<SkillButton>(card, "Up", typeof(Image));
+        card.ButtonDown = Child<SkillButton>(card, "Down", typeof(Image));
+        skills.cardPrefab = card.gameObject;
+
+        BattleScienceWindow spells = ui.SpellScienceWindow.GetComponent<BattleScienceWindow>();
+        spells.ScienceList = new List<BattleSciencePanel>();
+        for (int i = 1; i <= 4; i++)
+        {
+            spells.ScienceList.Add(Child<BattleSciencePanel>(ui.SpellScienceWindow.transform, "Spell" + i));
+            spells.ScienceList[i - 1].SpellID = i;
+            spells.ScienceList[i - 1].StateControl = Child<ArrowState>(spells.ScienceList[i - 1], "Choice", typeof(Image));
+        }
+
+        RaidController raids = ui.RaidsWindow.GetComponent<RaidController>();
+        raids.personalRaid = Child<RaidPanelController>(ui.RaidsWindow.transform, "PersonalRaid");
+        raids.clanRaid = Child<RaidPanelController>(ui.RaidsWindow.transform, "ClanRaid");
+        raids.clanRaid.IsClan = true;
     }
 }

@@ -86,7 +86,7 @@ public sealed partial class GameServer
         int packages = Math.Max(0, Int(f, "hp")) / (int)reward["reward_hp_package"];
         Give(u, "gold", (int)(packages * (float)reward["gold_tax_percent"] * TaxPerHour(u)));
         Give(u, "magic_dust", packages * (int)reward["magic_dust"]);
-        Give(u, "exp", packages * (int)reward["user_exp"]);
+        AddExp(u, packages * (int)reward["user_exp"]);
         u.State["raid_personal"] = new JObject { ["id"] = 0, ["timestamp"] = 0 };
         return WithModel(u);
     }
