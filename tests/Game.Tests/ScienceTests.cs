@@ -86,10 +86,13 @@ public class ScienceTests
             Assert.True(Press(() => Player.Instance.MagicDust == 80, "Interface.OpenScienceSelect", "ScienceTypeCard[0].Press", "BattleScienceWindow.UpgradeScience"));
             Assert.Equal("Lvl: 1", BattleScienceWindow.Instance.LevelLabel.text);
             Assert.True(Press(() => (int)State["fight_sciences"][0]["choice"] == 2, "BattleSciencePanel[0].SelectRight"));
-            MagicController.UpdateMagicSkills();
-            MagicSkillStat fireball = BalanceController.GetMagicStat(1);
-            Assert.Equal(3, (int)fireball.TargetNumber);
-            Assert.Equal(18, (int)fireball.ActivationPrice);
+            // In battle the right-hand Fireball costs 18 mana and strikes three enemies.
+            MainController.Instance.LoadDebugBattle(3, 500);
+            Assert.True(EngineHost.RunUntil(() => FightController.FightStarted, 20f));
+            FightController.Instance.PauseHeroes(true);
+            FightController.Instance.IncreaseCounter(ResType.Crystals, 18 - FightController.Instance.getCounter(ResType.Crystals).Amount);
+            Assert.True(Press(() => EngineHost.ActiveObjects(typeof(FireBall)).Count == 3, "MagicSkill[0].Press"));
+            Assert.Equal(0, (int)FightController.Instance.getCounter(ResType.Crystals).Amount);
         }
     }
 
