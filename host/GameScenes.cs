@@ -212,6 +212,21 @@ public static class GameScenes
         }
         ui.RaidController.RootMyTeam = new GameObject("RaidMyTeam");
         ui.RaidController.RootEnemyTeam = new GameObject("RaidEnemyTeam");
+        BuildRaidCards(ui);
+    }
+
+    // The raid's wave cards, each on its team's root, hidden until a wave comes: the card's clip ends by calling RootOff.
+    static void BuildRaidCards(BattleInterface ui)
+    {
+        ui.RaidController.RootMyTeam.SetActive(false);
+        foreach (string side in new[] { "PlayMyAnim", "PlayAnim" })
+        {
+            GameObject card = new GameObject(side);
+            card.transform.SetParent((side == "PlayAnim" ? ui.RaidController.RootEnemyTeam : ui.RaidController.RootMyTeam).transform);
+            card.AddComponent<Animator>().TriggerEvents[side] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "RootOff") };
+            if (side == "PlayAnim") ui.RaidController.EnemyCard = card.AddComponent<DraftCard>();
+            else ui.RaidController.MyCard = card.AddComponent<DraftCard>();
+        }
     }
 
     static GameObject ProfilePrefab(string name, GameObject holder)

@@ -1387,11 +1387,11 @@ public class FightController : MonoBehaviour
                         KickProfiles.RemoveAt(0);
 
                         // A new raid wave card is shown only when the hero's wave is past the last
-                        // one shown. LastMyWave is set to wave + 1 and used as the index of the
-                        // member whose units are summed.
+                        // one shown. LastMyWave is set to the wave, the index of the member whose
+                        // units are summed.
                         if (MainController.CurrentBattle == BattleType.Raid && LastMyWave < (int)hero.RaidWave)
                         {
-                            LastMyWave = (int) hero.RaidWave + 1;
+                            LastMyWave = (int) hero.RaidWave;
 
                             BattleInterface.Instance.RaidController.RootMyTeam.SetActive(true);
 
@@ -1499,7 +1499,7 @@ public class FightController : MonoBehaviour
 
                         if (MainController.CurrentBattle == BattleType.Raid && LastEnemyWave < (int) hero.RaidWave)
                         {
-                            LastEnemyWave = (int) hero.RaidWave + 1;
+                            LastEnemyWave = (int) hero.RaidWave;
 
                             BattleInterface.Instance.RaidController.RootEnemyTeam.SetActive(true);
 

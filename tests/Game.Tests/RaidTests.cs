@@ -55,15 +55,21 @@ public class RaidTests
             Raid["timestamp"] = OnlineBuffer.ServerTime;
             OnlineBuffer.Instance.CurrentPersonalRaid = OnlineBuffer.Instance.CurrentPersonalRaid.setTimestamp(OnlineBuffer.ServerTime);
             Assert.True(ScienceTests.Press(() => Presses.Run("RaidCard[0].startRaidButton.gameObject").EndsWith(" active"), "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
-            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.RaidNPCList.Count == 2, "RaidCard[0].strartRaid False"));
-            Assert.Equal(6, OnlineBuffer.Instance.EnemyTeam.Count);
+            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.RaidNPCList.Count == 10, "RaidCard[0].strartRaid False"));
+            Assert.Equal(10, OnlineBuffer.Instance.EnemyTeam.Count);
             Assert.Equal(2, (int)Player.Instance.MyData.personalRaidPoints);
 
+            // The fight: both players' units against the NPC waves, each wave announced; the damage dealt is paid.
             int gold = Player.Instance.Gold, dust = Player.Instance.MagicDust;
-            ServerController.Instance.RaidPersonalFinish(350);
+            Presses.Run("RaidController.ToFight");
+            Assert.True(EngineHost.RunUntil(() => FightController.FightStarted, 20f));
+            Assert.Equal(6, FightController.Instance.PlayerHeroes.Count + FightController.Instance.MyReserveHeroes.Count);
+            Assert.True(GameRun.FightToEnd());
+            Assert.Equal("1/2", BattleInterface.Instance.RaidController.EnemyCard.Wave.text);
             Assert.True(EngineHost.RunUntil(() => OnlineBuffer.Instance.CurrentPersonalRaid.RaidID == 0, 10f));
-            Assert.Equal(gold + 12, Player.Instance.Gold);
-            Assert.Equal(dust + 6, Player.Instance.MagicDust);
+            int packages = (Player.Instance.MagicDust - dust) / 2;
+            Assert.True(packages > 0);
+            Assert.Equal(gold + (int)(packages * 0.1f * 40f), Player.Instance.Gold);
             Assert.Equal(0, (int)Raid["id"]);
         }
     }
