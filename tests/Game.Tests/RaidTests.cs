@@ -18,10 +18,14 @@ public class RaidTests
             return JObject.Parse(http.PostAsync(GameRun.Server.Url + "/", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
     }
 
+    // The players these tests registered for raids.
+    static readonly List<int> players = new List<int>();
+
     // Another player registered for the personal raid of this difficulty; his answer.
     static JObject OtherPlayerRegisters(int difficulty)
     {
         int id = (int)Post("cmd_id", "register")["user_id"];
+        players.Add(id);
         Post("cmd_id", "login", "user_id", id);
         return Post("cmd_id", "raid_personal_register", "user_id", id, "difficulty", difficulty);
     }
@@ -29,10 +33,11 @@ public class RaidTests
     // Starts the game with no one registered for a raid.
     static GameRun Start()
     {
-        for (int id = 1; GameRun.Server.FindUser(id) != null; id++)
+        foreach (int id in players)
             GameRun.Server.FindUser(id).State["raid_personal"]["id"] = 0;
         GameRun run = new GameRun();
         Assert.True(run.LoggedIn());
+        players.Add(ServerController.UserID);
         return run;
     }
 

@@ -93,6 +93,8 @@ public class ScienceTests
             FightController.Instance.IncreaseCounter(ResType.Crystals, 18 - FightController.Instance.getCounter(ResType.Crystals).Amount);
             Assert.True(Press(() => EngineHost.ActiveObjects(typeof(FireBall)).Count == 3, "MagicSkill[0].Press"));
             Assert.Equal(0, (int)FightController.Instance.getCounter(ResType.Crystals).Amount);
+            FightController.Instance.PauseHeroes(false);
+            Assert.True(GameRun.FightToEnd());
         }
     }
 
