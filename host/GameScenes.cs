@@ -146,6 +146,7 @@ public static class GameScenes
         // so that a press on the open inventory reaches that one.
         Add("InventoryItems", true);
         BuildWorld(ui, map, prefabs);
+        BuildScienceAndRaids((Interface)ui, prefabs);
     }
 
     // Sets the card prefab of the list in the window that Interface holds.
@@ -262,6 +263,21 @@ public static class GameScenes
         }
         ui.RaidController.RootMyTeam = new GameObject("RaidMyTeam");
         ui.RaidController.RootEnemyTeam = new GameObject("RaidEnemyTeam");
+        BuildRaidCards(ui);
+    }
+
+    // The raid's wave cards, each on its team's root, hidden until a wave comes: the card's clip ends by calling RootOff.
+    static void BuildRaidCards(BattleInterface ui)
+    {
+        ui.RaidController.RootMyTeam.SetActive(false);
+        foreach (string side in new[] { "PlayMyAnim", "PlayAnim" })
+        {
+            GameObject card = new GameObject(side);
+            card.transform.SetParent((side == "PlayAnim" ? ui.RaidController.RootEnemyTeam : ui.RaidController.RootMyTeam).transform);
+            card.AddComponent<Animator>().TriggerEvents[side] = new List<KeyValuePair<float, string>> { new KeyValuePair<float, string>(1f, "RootOff") };
+            if (side == "PlayAnim") ui.RaidController.EnemyCard = card.AddComponent<DraftCard>();
+            else ui.RaidController.MyCard = card.AddComponent<DraftCard>();
+        }
     }
 
     static GameObject ProfilePrefab(string name, GameObject holder)
@@ -275,10 +291,12 @@ public static class GameScenes
         return profile;
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
+    static T Child<T>(Component parent, string name, params Type[] more) where T : Component
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform);
+        foreach (Type type in more)
+            go.AddComponent(type);
         return go.AddComponent<T>();
     }
 
@@ -562,5 +580,56 @@ public static class GameScenes
         chatCard.isCountryChat = list.isCountryChat = country;
         list.CardPrefab = card;
         return list;
+    }
+
+    // The science and raid windows' cards, one for each thing the code tells apart, and the skill card prefab.
+    static void BuildScienceAndRaids(Interface ui, GameObject prefabs)
+    {
+        foreach (ScienceType type in Enum.GetValues(typeof(ScienceType)))
+            Child<ScienceTypeCard>(ui.ScienceSelectWindow.transform, "Science" + type).Science = type;
+        for (int b = 1; b <= 3; b++)
+        {
+            ScienceBranch branch = Child<ScienceBranch>(ui.ScienceGeneralWindow.transform, "Branch" + b);
+            branch.BranchID = b;
+            for (int i = 0; i < 2; i++)
+                branch.CardList.Add(Child<UpgradeCard>(branch, "Upgrade" + i));
+            ui.ScienceGeneralWindow.GetComponent<ScienceGeneral>().Branches.Add(branch);
+        }
+        StatScienceWindow stats = ui.StatScienceWindow.GetComponent<StatScienceWindow>();
+        (stats.StrSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Strength")).StatID = 1;
+        (stats.AgilSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Agility")).StatID = 2;
+        (stats.WisdomSkill = Child<StatCard>(ui.StatScienceWindow.transform, "Intellect")).StatID = 3;
+
+        ScienceSkillListNew skills = ui.ScienceSkillWindow.GetComponent<ScienceSkillListNew>();
+        // No card is selected in the scene: a destroyed card reads as null, and the scene's filling leaves it.
+        UnityEngine.Object.Destroy(skills.CurrentSkills = Child<SkillCard>(ui.ScienceSkillWindow.transform, "None"));
+        skills.SkillBut1 = Child<SkillButton>(ui.ScienceSkillWindow.transform, "SkillBut1", typeof(Image));
+        skills.SkillBut2 = Child<SkillButton>(ui.ScienceSkillWindow.transform, "SkillBut2", typeof(Image));
+        skills.CheckBox1 = Child<Checkbox>(ui.ScienceSkillWindow.transform, "CheckBox1", typeof(Image));
+        skills.CheckBox2 = Child<Checkbox>(ui.ScienceSkillWindow.transform, "CheckBox2", typeof(Image));
+        foreach (ScienceSkillListNew.UpgradeTypeNew type in Enum.GetValues(typeof(ScienceSkillListNew.UpgradeTypeNew)))
+        {
+            SkillTab tab = Child<SkillTab>(ui.ScienceSkillWindow.transform, "Tab" + type, typeof(Image));
+            tab.ClassType = type;
+            skills.TabList.Add(tab);
+        }
+        SkillCard card = Child<SkillCard>(prefabs.transform, "SkillCard", typeof(ButtonState));
+        card.ButtonUP = Child<SkillButton>(card, "Up", typeof(Image));
+        card.ButtonDown = Child<SkillButton>(card, "Down", typeof(Image));
+        skills.cardPrefab = card.gameObject;
+
+        BattleScienceWindow spells = ui.SpellScienceWindow.GetComponent<BattleScienceWindow>();
+        spells.ScienceList = new List<BattleSciencePanel>();
+        for (int i = 1; i <= 4; i++)
+        {
+            spells.ScienceList.Add(Child<BattleSciencePanel>(ui.SpellScienceWindow.transform, "Spell" + i));
+            spells.ScienceList[i - 1].SpellID = i;
+            spells.ScienceList[i - 1].StateControl = Child<ArrowState>(spells.ScienceList[i - 1], "Choice", typeof(Image));
+        }
+
+        RaidController raids = ui.RaidsWindow.GetComponent<RaidController>();
+        raids.personalRaid = Child<RaidPanelController>(ui.RaidsWindow.transform, "PersonalRaid");
+        raids.clanRaid = Child<RaidPanelController>(ui.RaidsWindow.transform, "ClanRaid");
+        raids.clanRaid.IsClan = true;
     }
 }

@@ -79,6 +79,8 @@ public sealed partial class GameServer : IDisposable
     JObject Row(string table, int id) => Static[table].Children<JObject>().FirstOrDefault(r => (int)r["id"] == id);
 
     static JObject Model(User u) => (JObject)u.State["user_model"];
+    // The id a new row of a user's list gets.
+    static int NextId(JArray list) => list.Children<JObject>().Select(o => (int)o["id"]).DefaultIfEmpty(0).Max() + 1;
     // Takes an amount of a user_model resource (gold, crystals, magic_dust, quest_points, train_points...), or refuses with the error given.
     static void Spend(User u, string resource, int amount, string error)
     {

@@ -78,7 +78,7 @@ public sealed partial class GameServer
         var units = (JArray)u.State["units"];
         var unit = new JObject
         {
-            ["id"] = units.Select(x => (int)x["id"]).DefaultIfEmpty(0).Max() + 1, ["basic_class"] = basicClass, ["class_id"] = 0,
+            ["id"] = NextId(units), ["basic_class"] = basicClass, ["class_id"] = 0,
             ["level"] = level, ["rarity_id"] = rarity, ["strength"] = stat == 1 ? primary : secondary, ["agility"] = stat == 2 ? primary : secondary,
             ["intellect"] = stat == 3 ? primary : secondary, ["speed"] = 10, ["is_team"] = 0, ["consume_upgraded"] = 0,
         };

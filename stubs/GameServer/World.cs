@@ -11,7 +11,6 @@ public sealed partial class GameServer
 
     static JArray List(User u, string key) => (JArray)u.State[key];
     static JObject Find(JArray list, string key, int value) => list.Children<JObject>().FirstOrDefault(o => (int)o[key] == value);
-    static int NextId(JArray list) => list.Children<JObject>().Select(o => (int)o["id"]).DefaultIfEmpty(0).Max() + 1;
     static JObject UserCity(User u, int id) => Find(List(u, "cities"), "id", id) ?? throw new GameError("1");
     static bool Holds(JObject city) => (int)city["captured"] == 1 && (int)city["revolt_time"] == 0;
 
