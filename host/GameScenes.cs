@@ -459,12 +459,9 @@ public static class GameScenes
     // A new object under parent holding the given components, then T.
     static T Part<T>(Transform parent, bool active = true, params Type[] with) where T : Component
     {
-        GameObject go = new GameObject(typeof(T).Name);
-        go.transform.SetParent(parent, false);
-        go.SetActive(active);
-        foreach (Type type in with)
-            go.AddComponent(type);
-        return go.AddComponent<T>();
+        T part = Child<T>(parent, typeof(T).Name, with);
+        part.gameObject.SetActive(active);
+        return part;
     }
 
     // An item slot whose count label sits on a badge of its own, as the code hides the badge.
