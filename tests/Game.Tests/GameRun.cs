@@ -33,6 +33,8 @@ public sealed class GameRun : IDisposable
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if ((typeof(Delegate).IsAssignableFrom(field.FieldType) || field.FieldType.IsInterface) && !field.IsLiteral && !field.IsInitOnly)
                     field.SetValue(null, null);
+        // The same dice every run, so that a test's battles go the same way.
+        UnityEngine.Random.InitState(1);
         Program.Start(Server.Url, DataPath);
     }
 
