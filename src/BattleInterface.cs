@@ -741,7 +741,7 @@ public class BattleInterface : MonoBehaviour {
 
         if (Raid && !Enemy) {
 
-            foreach (KeyValuePair<int, PersonalRaidUser> item in OnlineBuffer.Instance.RaidsPersonalMembers) {
+            foreach (KeyValuePair<int, PersonalRaidUser> item in OnlineBuffer.Instance.RaidMembers) {
                 SortedHeroes.Clear();
                 SortedHeroes.AddRange(item.Value.GetAllUnits());
 

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Result of a city battle (capture or revolt): the city, win or loss, and on a win the city's
-/// gold, crystal and experience reward.
+/// Result of a city battle (capture or revolt): the city, win or loss, and on a win the gold,
+/// crystals and experience that the battle paid.
 /// </summary>
 public class CityResultWindow : MonoBehaviour
 {
@@ -17,9 +17,10 @@ public class CityResultWindow : MonoBehaviour
         LooseState.SetActive(!win);
         ResultLabel.text = TextController.Instance.getText(win ? "Label_Victory" : "Label_Defeat");
         CityName.text = TextController.Instance.getText(city.Name);
-        GoldLabel.text = win ? city.RewardGold.ToString() : "0";
-        CrystalsLabel.text = win ? city.RewardCrystals.ToString() : "0";
-        ExpLabel.text = win ? city.RewardXP.ToString() : "0";
+        Reward reward = MainController.BattleReward;
+        GoldLabel.text = win ? reward.Gold.ToString() : "0";
+        CrystalsLabel.text = win ? reward.Crystals.ToString() : "0";
+        ExpLabel.text = win ? reward.Exp.ToString() : "0";
     }
 
     public void Close()

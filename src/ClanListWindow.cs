@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Clan search (Interface.ClanSearchWindow) or, with TopList set, the clan top list
 /// (Interface.ClanStatsWindow, filled through clan_list): one line a clan. Search sends the name
 /// typed with the filters set (0 takes any value); Open shows a listed clan's members in the clan
-/// window, where it can be joined.
+/// window, where it can be joined; one's own clan opens as Interface.OpenMyClan does.
 /// </summary>
 public class ClanListWindow : MonoBehaviour
 {
@@ -57,6 +57,11 @@ public class ClanListWindow : MonoBehaviour
     public void Open(int index)
     {
         ClanInfo clan = GetClan(index);
+        if (clan.ClanID == ClanController.Instance.ClanID)
+        {
+            Interface.Instance.OpenMyClan();
+            return;
+        }
         ClanController.Instance.SetPreviewClan(clan);
         ClanController.Instance.SetVievMode(ClanViewType.Preview);
         ServerController.Instance.GetClanMembers(clan.ClanID);

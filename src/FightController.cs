@@ -463,7 +463,7 @@ public class FightController : MonoBehaviour
 
         if (MainController.CurrentBattle == BattleType.Raid)
         {
-            foreach (var user in OnlineBuffer.Instance.RaidsPersonalMembers)
+            foreach (var user in OnlineBuffer.Instance.RaidMembers)
             {
                 RaidHeroes.AddRange(user.Value.GetAllUnits());
             }
@@ -1398,7 +1398,7 @@ public class FightController : MonoBehaviour
                             var health = 0f;
                             var power = 0f;
 
-                            var heroes1 = new List<Hero>(OnlineBuffer.Instance.RaidsPersonalMembers.ElementAt(LastMyWave)
+                            var heroes1 = new List<Hero>(OnlineBuffer.Instance.RaidMembers.ElementAt(LastMyWave)
                                 .Value.GetAllUnits());
 
                             for (int j = 0; j < heroes1.Count; j++)
@@ -1407,10 +1407,10 @@ public class FightController : MonoBehaviour
                                 power += heroes1[j].Strength;
                             }
 
-                            var waves = OnlineBuffer.Instance.RaidsPersonalMembers.Count;
+                            var waves = OnlineBuffer.Instance.RaidMembers.Count;
 
 
-                            var user = OnlineBuffer.Instance.RaidsPersonalMembers.ElementAt(LastMyWave).Value.User;
+                            var user = OnlineBuffer.Instance.RaidMembers.ElementAt(LastMyWave).Value.User;
 
 
                             BattleInterface.Instance.CreateAddRaidCard(false, waves, (int)hero.RaidWave, health, power, user);
@@ -1610,7 +1610,10 @@ public class FightController : MonoBehaviour
                     }
                 }
 
-                ServerController.Instance.RaidPersonalFinish(damageRaid);
+                if (OnlineBuffer.Instance.ClanRaidStarted)
+                    ServerController.Instance.RaidClanFinish(damageRaid);
+                else
+                    ServerController.Instance.RaidPersonalFinish(damageRaid);
             }
             else if (MainController.CurrentBattle == BattleType.PVPLeague)
             {

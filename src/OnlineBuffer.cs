@@ -125,6 +125,8 @@ public class OnlineBuffer : MonoBehaviour
     public List<RushFight> RushDefendStory = new List<RushFight>();
     public Dictionary<int, PersonalRaidUser> RaidsPersonalMembers = new Dictionary<int, PersonalRaidUser>();
     public Dictionary<int, PersonalRaidUser> RaidsClanMembers = new Dictionary<int, PersonalRaidUser>();
+    public bool ClanRaidStarted;
+    public Dictionary<int, PersonalRaidUser> RaidMembers { get { return ClanRaidStarted ? RaidsClanMembers : RaidsPersonalMembers; } }
     public int RaidUnitPerCount { get { return BalanceController.RaidUnitPerCount; } }
     public List<NPCStat> RaidNPCList = new List<NPCStat>();
     public List<List<Hero>> NPCWaves = new List<List<Hero>>();
@@ -374,6 +376,7 @@ public class OnlineBuffer : MonoBehaviour
 
     public void OnHireUpdate()
     {
+        Interface.Instance.SetHireState(1);
         Interface.OnHireResult();
     }
 

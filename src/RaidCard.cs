@@ -62,8 +62,7 @@ public class RaidCard : MonoBehaviour
             {
                 bg.sprite = RaidController.Instance.raidCardActiveSprite;
 
-                // The personal raid object is checked even for clan cards.
-                var canPlay = isClan ? OnlineBuffer.Instance.CurrentPersonalRaid.isCanBePlayedClan() : OnlineBuffer.Instance.CurrentPersonalRaid.isCanBePlayedPersonal();
+                var canPlay = isClan ? OnlineBuffer.Instance.CurrentClanRaid.isCanBePlayedClan() : OnlineBuffer.Instance.CurrentPersonalRaid.isCanBePlayedPersonal();
 
                 if (!canPlay)
                     raidTimerButton.SetActive(true);

@@ -66,6 +66,7 @@ public class RaidController : MonoBehaviour
     /// <param name="isClanRaid">Клановый рейд?</param>
     public void StartFight(bool isClanRaid)
     {
+        OnlineBuffer.Instance.ClanRaidStarted = isClanRaid;
         if (isClanRaid)
             ServerController.Instance.RaidClanFight();
         else

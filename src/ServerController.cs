@@ -5348,6 +5348,23 @@ public class ServerController : MonoBehaviour
 		}
 	}
 	
+	public void RaidClanFinish(int Health)
+	{
+		string cmd_str = "raid_clan_finish";
+		if(!IsCommandReady(cmd_str))
+			return;
+		
+		Message _message = new Message();
+		_message.Add("cmd_id", cmd_str);
+		_message.Add("user_id", UserID);
+		_message.Add("auth_key", AuthKey);
+		_message.Add("hp", Health);
+		
+		Action<string> _callback = new Action<string>(RaidClanFinishOK);
+		StartCoroutine(Request(_message, _callback));
+		SetCommandFlag(cmd_str, true);
+	}
+	
 	public void RaidClanFinishOK(string m)
 	{
 		SetCommandFlag("raid_clan_finish", false);

@@ -70,6 +70,7 @@ public sealed partial class GameServer : IDisposable
         foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             foreach (string id in m.GetCustomAttribute<Command>()?.Ids ?? [])
                 commands[id] = m.CreateDelegate<Func<User, NameValueCollection, JToken>>(this);
+        LoadPlayers();
     }
 
     // The static data (data/static.json) that the client holds too.

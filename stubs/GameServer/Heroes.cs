@@ -74,6 +74,7 @@ public sealed partial class GameServer
         Spend(u, "gold", (int)unit["price"], "210");
         u.State.Remove("scout");
         Units(u).Add(unit);
+        CountTask(u, 3);
         return HeroAnswer(u, unit);
     }
 

@@ -23,12 +23,14 @@ public sealed partial class GameServer
         return WithModel(u);
     }
 
-    // Another player's public profile: the model, the team, and the clan with the player's role in it.
+    // Another player's public profile: the model with the team's power and level as the leaderboards count them, the team, and the clan with the player's role in it.
     [Command("user_get_profile")]
     JToken GetProfile(User u, NameValueCollection f)
     {
         User other = FindUser(Int(f, "profile_user_id")) ?? throw new GameError("201");
-        JObject answer = Ok(new JProperty("user_model", Model(other)),
+        JObject model = new JObject(Model(other));
+        model.Merge(Public(other));
+        JObject answer = Ok(new JProperty("user_model", model),
             new JProperty("units_team", new JArray(other.State["units"].Where(x => (int)x["is_team"] == 1))));
         if (other.State["clan_model"] is JObject clan && (int)Model(other)["clan_id"] > 0)
         {

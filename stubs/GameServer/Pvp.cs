@@ -13,23 +13,20 @@ public sealed partial class GameServer
     // rush rating for a star; a rush takes a tenth of the victim's gold at full destruction; leaderboard length.
     const int TournamentLength = 86400, TournamentBattles = 3, GloryWin = 10, GloryLoss = 5, RushRatingPerStar = 10, RushGoldShare = 10, LeaderboardSize = 20;
 
-    bool playersLoaded;
-    // Every user held; the players of data/players.json (a new player's state with their own parts) join on the first call.
-    List<User> Players()
+    // The players of data/players.json, a new player's state with their own parts, held from the start.
+    void LoadPlayers()
     {
-        if (!playersLoaded)
+        foreach (JObject p in JArray.Parse(ReadText("players.json")))
         {
-            playersLoaded = true;
-            foreach (JObject p in JArray.Parse(ReadText("players.json")))
-            {
-                var state = JObject.Parse(ReadText("new_player.json"));
-                state.Remove("_doc");
-                state.Merge(p, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-                users.TryAdd((int)p["user_model"]["id"], new User { Id = (int)p["user_model"]["id"], State = state });
-            }
+            var state = JObject.Parse(ReadText("new_player.json"));
+            state.Remove("_doc");
+            state.Merge(p, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+            users.TryAdd((int)p["user_model"]["id"], new User { Id = (int)p["user_model"]["id"], State = state });
         }
-        return users.Values.ToList();
     }
+
+    // Every user held: those it created and those of data/players.json.
+    List<User> Players() => users.Values.ToList();
 
     static IEnumerable<JToken> Team(User u) => u.State["units"].Where(x => (int)x["is_team"] == 1);
 

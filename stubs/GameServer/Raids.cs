@@ -1,7 +1,8 @@
 // Server stand-in, raids (J24): a player registers for a raid difficulty of his level band (data/static.json "raids");
 // a raid holds raid_member_maximum players (a clan raid those of one clan) and opens "wait" seconds after its first
-// registration once full; each start takes a raid point and brings the raid's NPC waves; the personal finish pays the
-// raid's first reward for each reward_hp_package of damage and ends the registration.
+// registration once full; each start takes a raid point and brings the raid's NPC waves; the finish pays the raid's
+// first reward row for each reward_hp_package of damage (personal: gold, dust, exp; clan: items of the row's level)
+// and ends the registration.
 // Refusals the client only logs: 301 already registered, 302 raid full, 303 raid not open, 304 no raid points,
 // 305 not registered, 306 no clan; 206 level outside the raid's band.
 using System;
@@ -77,17 +78,33 @@ public sealed partial class GameServer
     [Command("raid_clan_start")]
     JToken RaidClanStart(User u, NameValueCollection f) => RaidStart(u, "raid_clan", "clan_raid_points");
 
+    // The damage dealt ("hp") in packages of the raid's first reward row; the registration ends.
+    int RaidFinish(User u, NameValueCollection f, string kind, out JToken reward)
+    {
+        int id = (int)u.State[kind]["id"];
+        if (id == 0) throw new GameError("305");
+        reward = Raid(id)[kind == "raid_clan" ? "clan" : "personal"][0];
+        u.State[kind] = new JObject { ["id"] = 0, ["timestamp"] = 0 };
+        return Math.Max(0, Int(f, "hp")) / (int)reward["reward_hp_package"];
+    }
+
     [Command("raid_personal_finish")]
     JToken RaidPersonalFinish(User u, NameValueCollection f)
     {
-        int id = (int)u.State["raid_personal"]["id"];
-        if (id == 0) throw new GameError("305");
-        JToken reward = Raid(id)["personal"][0];
-        int packages = Math.Max(0, Int(f, "hp")) / (int)reward["reward_hp_package"];
+        int packages = RaidFinish(u, f, "raid_personal", out JToken reward);
         Give(u, "gold", (int)(packages * (float)reward["gold_tax_percent"] * TaxIncome(u)));
         Give(u, "magic_dust", packages * (int)reward["magic_dust"]);
         AddExp(u, packages * (int)reward["user_exp"]);
-        u.State["raid_personal"] = new JObject { ["id"] = 0, ["timestamp"] = 0 };
+        return WithModel(u);
+    }
+
+    [Command("raid_clan_finish")]
+    JToken RaidClanFinish(User u, NameValueCollection f)
+    {
+        int packages = RaidFinish(u, f, "raid_clan", out JToken reward);
+        List<JToken> items = Static["items"].Where(i => (int)i["level"] == (int)reward["item_level"]).ToList();
+        for (int n = packages * (int)reward["item_count"]; n > 0; n--)
+            NewCopy(u, (int)items[Random.Shared.Next(items.Count)]["id"]);
         return WithModel(u);
     }
 }
