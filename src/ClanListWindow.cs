@@ -42,9 +42,21 @@ public class ClanListWindow : MonoBehaviour
         }
     }
 
-    public void SetLevel(int min, int max) { MinLevel = min; MaxLevel = max; }
-    public void SetGlory(int min, int max) { MinGlory = min; MaxGlory = max; }
-    public void SetMembers(int min, int max) { MinMembers = min; MaxMembers = max; }
+    public void SetLevel(int min, int max)
+    {
+        MinLevel = min;
+        MaxLevel = max;
+    }
+    public void SetGlory(int min, int max)
+    {
+        MinGlory = min;
+        MaxGlory = max;
+    }
+    public void SetMembers(int min, int max)
+    {
+        MinMembers = min;
+        MaxMembers = max;
+    }
     public void SetJoinType(int type) { JoinType = type; }
     public void SetJoinGlory(int glory) { MinJoinGlory = glory; }
     public void SetCountry(int country) { Country = country; }

@@ -57,10 +57,34 @@ public class ManagePanel : MonoBehaviour
         Root.SetActive(false);
     }
 
-    public void PressHero() { HideButtons(false); CurrentCard.OpenHeroWindow(); }
-    public void PressClass() { HideButtons(false); CurrentCard.OpenClassWindow(); }
-    public void PressTraining() { HideButtons(false); CurrentCard.OpenTraining(); }
-    public void PressInventory() { HideButtons(false); CurrentCard.OpenInventoryWindow(); }
-    public void PressToTeam() { HideButtons(false); CurrentCard.ToTeam(); }
-    public void PressFromTeam() { HideButtons(false); CurrentCard.FromTeam(); }
+    public void PressHero()
+    {
+        HideButtons(false);
+        CurrentCard.OpenHeroWindow();
+    }
+    public void PressClass()
+    {
+        HideButtons(false);
+        CurrentCard.OpenClassWindow();
+    }
+    public void PressTraining()
+    {
+        HideButtons(false);
+        CurrentCard.OpenTraining();
+    }
+    public void PressInventory()
+    {
+        HideButtons(false);
+        CurrentCard.OpenInventoryWindow();
+    }
+    public void PressToTeam()
+    {
+        HideButtons(false);
+        CurrentCard.ToTeam();
+    }
+    public void PressFromTeam()
+    {
+        HideButtons(false);
+        CurrentCard.FromTeam();
+    }
 }

@@ -54,7 +54,11 @@ public class OnlineBuffer : MonoBehaviour
     public static int ServerTime
     {
         get { return serverBase + (int)(Time.realtimeSinceStartup - realBase); }
-        set { serverBase = value; realBase = Time.realtimeSinceStartup; }
+        set
+        {
+            serverBase = value;
+            realBase = Time.realtimeSinceStartup;
+        }
     }
     public static int LastUserLogin;
     public static bool LevelChanged;
@@ -160,7 +164,11 @@ public class OnlineBuffer : MonoBehaviour
         EnemyTeam = new List<Hero>();
         ClothAtEnemyUnit.Clear();
         ClothAtUnit.Clear();
-        foreach (Item it in itemsDB) { it.itemCount = 0; it.itemsOnHero.Clear(); }
+        foreach (Item it in itemsDB)
+        {
+            it.itemCount = 0;
+            it.itemsOnHero.Clear();
+        }
         HireHeroesList = new List<Hero>();
         EventNPCList = null;
         CurrentEvents = new List<GameEvent>();
@@ -174,7 +182,11 @@ public class OnlineBuffer : MonoBehaviour
         OtherClanMembers.Clear();
         foreach (City c in userCities.Values)
         {
-            c.Owned = false; c.UnderAttack = false; c.UnderRevolt = false; c.UserCityID = 0; c.Buildings.Clear();
+            c.Owned = false;
+            c.UnderAttack = false;
+            c.UnderRevolt = false;
+            c.UserCityID = 0;
+            c.Buildings.Clear();
             c.Status = BuildingStatus.NotAvaliable;
         }
         userCities.Clear();
@@ -214,7 +226,10 @@ public class OnlineBuffer : MonoBehaviour
         ParseStatScience(g["science_skill"], false);
         ParseUnitScience(g["science_unit"], false);
         ParseBattleScience(g["fight_sciences"], false);
-        if (g["clan_model"] != null) ParseMyClan(g["clan_model"]); else CleanClanInfo();
+        if (g["clan_model"] != null)
+            ParseMyClan(g["clan_model"]);
+        else
+            CleanClanInfo();
         if (g["tournament"] != null) ParseTournament(g["tournament"]);
         ParseUserTasks(g["user_tasks"]);
         ParseRaid(g["raid_personal"], true);
@@ -232,19 +247,34 @@ public class OnlineBuffer : MonoBehaviour
     {
         UserData d = CurrentUserData;
         int oldLevel = d.level;
-        Read(n, "id", ref d.id); Read(n, "level", ref d.level); Read(n, "exp", ref d.exp);
-        Read(n, "gold", ref d.gold); Read(n, "crystals", ref d.crystals); Read(n, "magic_dust", ref d.magic_dust);
-        Read(n, "quest_points", ref d.quest_points); Read(n, "train_points", ref d.train_points);
-        Read(n, "train_points_max", ref d.train_points_max); Read(n, "team_slots", ref d.team_slots);
-        Read(n, "faction_id", ref d.faction_id); Read(n, "league_id", ref d.league_id); Read(n, "trophies", ref d.trophies);
-        Read(n, "island_id", ref d.island_id); Read(n, "clan_id", ref d.clan_id);
-        Read(n, "sieges_won", ref d.sieges_won); Read(n, "team_stats", ref d.team_stats);
+        Read(n, "id", ref d.id);
+        Read(n, "level", ref d.level);
+        Read(n, "exp", ref d.exp);
+        Read(n, "gold", ref d.gold);
+        Read(n, "crystals", ref d.crystals);
+        Read(n, "magic_dust", ref d.magic_dust);
+        Read(n, "quest_points", ref d.quest_points);
+        Read(n, "train_points", ref d.train_points);
+        Read(n, "train_points_max", ref d.train_points_max);
+        Read(n, "team_slots", ref d.team_slots);
+        Read(n, "faction_id", ref d.faction_id);
+        Read(n, "league_id", ref d.league_id);
+        Read(n, "trophies", ref d.trophies);
+        Read(n, "island_id", ref d.island_id);
+        Read(n, "clan_id", ref d.clan_id);
+        Read(n, "sieges_won", ref d.sieges_won);
+        Read(n, "team_stats", ref d.team_stats);
         Read(n, "rush_rating", ref d.rush_rating);
-        Read(n, "rush_gold_grabbed_week", ref d.GoldStolenWeek); Read(n, "rush_gold_grabbed_total", ref d.GoldStolenTotal);
-        Read(n, "clan_raid_points", ref d.clanRaidPoints); Read(n, "personal_raid_points", ref d.personalRaidPoints);
-        Read(n, "rush_search_time", ref d.RushCooldown); Read(n, "clan_leave_time", ref d.clanLeaveTimestamp);
-        Read(n, "video_time", ref d.lastWatchVideoTime); Read(n, "tax_time", ref d.lastTaxTime);
-        Read(n, "quest_point_time", ref d.lastQuestPointTime); Read(n, "clan_tax_time", ref d.lastClanTaxTime);
+        Read(n, "rush_gold_grabbed_week", ref d.GoldStolenWeek);
+        Read(n, "rush_gold_grabbed_total", ref d.GoldStolenTotal);
+        Read(n, "clan_raid_points", ref d.clanRaidPoints);
+        Read(n, "personal_raid_points", ref d.personalRaidPoints);
+        Read(n, "rush_search_time", ref d.RushCooldown);
+        Read(n, "clan_leave_time", ref d.clanLeaveTimestamp);
+        Read(n, "video_time", ref d.lastWatchVideoTime);
+        Read(n, "tax_time", ref d.lastTaxTime);
+        Read(n, "quest_point_time", ref d.lastQuestPointTime);
+        Read(n, "clan_tax_time", ref d.lastClanTaxTime);
         if (n["name"] != null) d.name = n["name"];
 
         if (d.faction_id > 0) Player.FractionID = d.faction_id;
@@ -405,7 +435,11 @@ public class OnlineBuffer : MonoBehaviour
             it = copy;
         }
         Item.ItemOnHero d = it.GetItemData(n["id"].AsInt);
-        if (d == null) { d = new Item.ItemOnHero(); it.itemsOnHero.Add(n["id"].AsInt, d); }
+        if (d == null)
+        {
+            d = new Item.ItemOnHero();
+            it.itemsOnHero.Add(n["id"].AsInt, d);
+        }
         d.heroID = n["user_unit_id"].AsInt;
         d.heroSlot = n["slot"].AsInt;
         return it;
@@ -502,7 +536,12 @@ public class OnlineBuffer : MonoBehaviour
     /// </summary>
     public void ParseEnemyModel(JSONNode n, bool rush)
     {
-        if (n == null) { CurrentEnemy = null; EnemyTeam = new List<Hero>(); return; }
+        if (n == null)
+        {
+            CurrentEnemy = null;
+            EnemyTeam = new List<Hero>();
+            return;
+        }
         CurrentEnemy = ParsePublicUser(n);
         List<Hero> team = new List<Hero>();
         JSONNode units = n["units"];
@@ -999,13 +1038,19 @@ public class OnlineBuffer : MonoBehaviour
             m.sortHeores();
             d[(int)u.UserID] = m;
         }
-        if (clan) RaidsClanMembers = d; else RaidsPersonalMembers = d;
+        if (clan)
+            RaidsClanMembers = d;
+        else
+            RaidsPersonalMembers = d;
     }
 
     public void ParseRaid(JSONNode n, bool personal)
     {
         UserRaidsInfo r = new UserRaidsInfo().setRaidID(n["id"].AsInt).setTimestamp(n["timestamp"].AsInt);
-        if (personal) CurrentPersonalRaid = r; else CurrentClanRaid = r;
+        if (personal)
+            CurrentPersonalRaid = r;
+        else
+            CurrentClanRaid = r;
     }
 
     public void ParseRaidNPC(JSONNode node)

@@ -65,11 +65,31 @@ public class Player : MonoBehaviour
     }
 
     #region Resources and profile
-    public int Gold { get { return MyData.gold; } set { MyData.gold = value; } }
-    public int Crystals { get { return MyData.crystals; } set { MyData.crystals = value; } }
-    public int MagicDust { get { return MyData.magic_dust; } set { MyData.magic_dust = value; } }
-    public int QuestPoints { get { return MyData.quest_points; } set { MyData.quest_points = value; } }
-    public int TrainingPoints { get { return MyData.train_points; } set { MyData.train_points = value; } }
+    public int Gold
+    {
+        get { return MyData.gold; }
+        set { MyData.gold = value; }
+    }
+    public int Crystals
+    {
+        get { return MyData.crystals; }
+        set { MyData.crystals = value; }
+    }
+    public int MagicDust
+    {
+        get { return MyData.magic_dust; }
+        set { MyData.magic_dust = value; }
+    }
+    public int QuestPoints
+    {
+        get { return MyData.quest_points; }
+        set { MyData.quest_points = value; }
+    }
+    public int TrainingPoints
+    {
+        get { return MyData.train_points; }
+        set { MyData.train_points = value; }
+    }
     public int MaxTrainPoints { get { return MyData.train_points_max; } }
     public int Level { get { return MyData.level; } }
     public int Exp { get { return MyData.exp; } }

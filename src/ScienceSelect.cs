@@ -17,10 +17,26 @@ public class ScienceSelect : MonoBehaviour
         Interface.Instance.DisableWindow(Interface.Instance.ScienceSelectWindow);
     }
 
-    public void PressScienceSpells() { Leave(); Interface.Instance.OpenBattleSciece(); }
-    public void PressScienceGeneral() { Leave(); Interface.Instance.OpenScienceGeneral(); }
-    public void PressScienceSkill() { Leave(); Interface.Instance.OpenScienceSkills(); }
-    public void PressScienceStats() { Leave(); Interface.Instance.OpenStatScience(); }
+    public void PressScienceSpells()
+    {
+        Leave();
+        Interface.Instance.OpenBattleSciece();
+    }
+    public void PressScienceGeneral()
+    {
+        Leave();
+        Interface.Instance.OpenScienceGeneral();
+    }
+    public void PressScienceSkill()
+    {
+        Leave();
+        Interface.Instance.OpenScienceSkills();
+    }
+    public void PressScienceStats()
+    {
+        Leave();
+        Interface.Instance.OpenStatScience();
+    }
 
     public void Close()
     {
