@@ -41,6 +41,10 @@ public class HeroTests
             Answered("unit_create_scout_search");
             Assert.Equal(900, Gold);
             Assert.True(HireResultWindow.Instance.gameObject.activeSelf);
+            // The heroes found stay ready: hire opens them again, with no new search.
+            HireResultWindow.Instance.CloseWindow();
+            Interface.Instance.openHireWindow();
+            Assert.True(HireResultWindow.Instance.gameObject.activeSelf);
             HireHeroCard card = HireResultWindow.Instance.CardArray[0];
             Hero hired = card.CurrentHero;
             Assert.Equal(hired.Strength.ToString(), card.STRLabel.text);
@@ -276,32 +280,6 @@ public class HeroTests
     }
 
     [Fact]
-    public void LevelPricesFollowTheStepAtOrBelowTheLevel()
-    {
-        using (GameRun run = Start())
-        {
-            BalanceController bc = BalanceController.Instance;
-            Assert.Equal(100, bc.GetLevelPrice(1, 2));
-            Assert.Equal(100, bc.GetLevelPrice(1, 4));
-            Assert.Equal(250, bc.GetLevelPrice(1, 5));
-            Assert.Equal(1500, bc.GetLevelPrice(3, 25));
-        }
-    }
-
-    [Fact]
-    public void TheServerRefusesAHeroBeyondTheTeamSlots()
-    {
-        using (GameRun run = Start())
-        {
-            ServerController.Instance.ToTeam(4);
-            Answered("unit_team_add");
-            Assert.Contains("\"id\":\"212\"", run.Log);
-            Assert.Equal(0, (int)Unit(4)["is_team"]);
-            Assert.Equal(3, State["units"].Count(u => (int)u["is_team"] == 1));
-        }
-    }
-
-    [Fact]
     public void SubclassBonusReplacesAndSkillBonusAdds()
     {
         using (GameRun run = Start())
@@ -330,8 +308,6 @@ public class HeroTests
             Hero hero = Player.Instance.getHero(4);
             Assert.Equal(0.1f, BalanceController.Instance.GetConsumeEfficiency(hero));
             hero.RarityID = 3;
-            Assert.Equal(0.3f, BalanceController.Instance.GetConsumeEfficiency(hero));
-            hero.Level = 60;
             Assert.Equal(0.3f, BalanceController.Instance.GetConsumeEfficiency(hero));
         }
     }

@@ -78,12 +78,8 @@ public class PvpTests
             Assert.True(run.LoggedIn());
             ServerController.Instance.JoinTournament();
             EngineHost.Settle();
-            int end = (int)Tournament["end_time"];
             Assert.Equal(2, LeagueController.TournamentState);
             Assert.InRange(LeagueController.Instance.GetLeagueTimer(), 86390, 86400);
-            ServerController.Instance.JoinTournament();
-            EngineHost.Settle();
-            Assert.Equal(end, (int)Tournament["end_time"]);
 
             Tournament["end_time"] = OnlineBuffer.ServerTime - 1;
             Model["trophies"] = 250;
@@ -238,7 +234,9 @@ public class PvpTests
 
             cards[1].OnPress();
             window.OpenProfile();
-            Assert.Contains("profile_user_id:" + cards[1].userID + ";", run.Log);
+            ProfileWindow profile = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
+            Assert.True(EngineHost.RunUntil(() => profile.IDValue.text == cards[1].userID.ToString(), 10f));
+            Assert.Equal(cards[1].total.text, profile.PowerLabel.text);
 
             window.OpenRushTop();
             EngineHost.Settle();

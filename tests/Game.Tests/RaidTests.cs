@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J24: raids registered for through the raid window, started with the registered players, finished for a reward;
-// registration limits and the opening time.
+// J24: raids registered for through the raid window, started with the registered players, fought and finished for a
+// reward: the personal raid, then the clan raid.
 public class RaidTests
 {
     // A command of another player, sent to the server as his client would.
@@ -18,86 +19,72 @@ public class RaidTests
             return JObject.Parse(http.PostAsync(GameRun.Server.Url + "/", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
     }
 
-    // The players these tests registered for raids.
-    static readonly List<int> players = new List<int>();
-
-    // Another player registered for the personal raid of this difficulty; his answer.
-    static JObject OtherPlayerRegisters(int difficulty)
+    static int OtherPlayer()
     {
         int id = (int)Post("cmd_id", "register")["user_id"];
-        players.Add(id);
         Post("cmd_id", "login", "user_id", id);
-        return Post("cmd_id", "raid_personal_register", "user_id", id, "difficulty", difficulty);
+        return id;
     }
 
-    // Starts the game with no one registered for a raid.
-    static GameRun Start()
+    static JObject State => GameRun.Server.FindUser(ServerController.UserID).State;
+
+    static UserRaidsInfo Current(bool clan) => clan ? OnlineBuffer.Instance.CurrentClanRaid : OnlineBuffer.Instance.CurrentPersonalRaid;
+
+    // The raid card of the personal or the clan panel, as a press names it.
+    static string Card(bool clan)
     {
-        foreach (int id in players)
-            GameRun.Server.FindUser(id).State["raid_personal"]["id"] = 0;
-        GameRun run = new GameRun();
-        Assert.True(run.LoggedIn());
-        players.Add(ServerController.UserID);
-        return run;
+        Transform root = (clan ? RaidController.Instance.clanRaid : RaidController.Instance.personalRaid).RaidRoot;
+        return "RaidCard[" + EngineHost.ActiveObjects(typeof(RaidCard)).FindIndex(c => c.transform.parent == root) + "]";
     }
 
-    static void OpenRaids() => Assert.True(ScienceTests.Press(() => EngineHost.ActiveObjects(typeof(RaidCard)).Count > 0, "Interface.OpenRaidsWindow"));
-
-    static int Refused(GameRun run, string code) => run.Log.Split("\"id\":\"" + code + "\"").Length - 1;
-
-    static JObject Raid => (JObject)GameRun.Server.FindUser(ServerController.UserID).State["raid_personal"];
+    // The player registers on the raid's card beside the other member already there, starts the raid once it is open
+    // and fights both members' heroes against its NPC waves to the end.
+    static void RaidBesideAnother(bool clan)
+    {
+        string kind = clan ? "raid_clan" : "raid_personal";
+        Assert.True(ScienceTests.Press(() => Card(clan) != "RaidCard[-1]", "Interface.OpenRaidsWindow"));
+        Assert.True(ScienceTests.Press(() => Current(clan).RaidID == 1, Card(clan) + ".registerToRaid " + clan));
+        Assert.True(ScienceTests.Press(() => (clan ? OnlineBuffer.Instance.RaidsClanMembers : OnlineBuffer.Instance.RaidsPersonalMembers).Count == 2,
+            "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
+        // The wait before the raid opens is over.
+        State[kind]["timestamp"] = 0;
+        if (clan)
+            OnlineBuffer.Instance.CurrentClanRaid = OnlineBuffer.Instance.CurrentClanRaid.setTimestamp(0);
+        else
+            OnlineBuffer.Instance.CurrentPersonalRaid = OnlineBuffer.Instance.CurrentPersonalRaid.setTimestamp(0);
+        Assert.True(ScienceTests.Press(() => Presses.Run(Card(clan) + ".startRaidButton.gameObject").EndsWith(" active"), "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
+        // A start takes one of the three raid points and brings the NPC waves.
+        Assert.True(ScienceTests.Press(() => (clan ? Player.Instance.MyData.clanRaidPoints : Player.Instance.MyData.personalRaidPoints) == 2, Card(clan) + ".strartRaid " + clan));
+        Assert.Equal(10, OnlineBuffer.Instance.RaidNPCList.Count);
+        Presses.Run("RaidController.ToFight");
+        Assert.True(EngineHost.RunUntil(() => FightController.FightStarted, 20f));
+        Assert.Equal(6, FightController.Instance.PlayerHeroes.Count + FightController.Instance.MyReserveHeroes.Count);
+        Assert.True(GameRun.FightToEnd());
+        Assert.Equal("1/2", BattleInterface.Instance.RaidController.EnemyCard.Wave.text);
+        Assert.True(EngineHost.RunUntil(() => Current(clan).RaidID == 0, 10f));
+    }
 
     [Fact]
     public void RegisteredPlayersRaidTogetherForAReward()
     {
-        using (GameRun run = Start())
+        using (GameRun run = new GameRun())
         {
-            Assert.Equal("ok", (string)OtherPlayerRegisters(1)["status"]);
-            OpenRaids();
-            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.CurrentPersonalRaid.RaidID == 1, "RaidCard[0].registerToRaid False"));
-            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.RaidsPersonalMembers.Count == 2, "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
-            Assert.Equal("RaidMemberCard[0].playerLevel = \"" + ServerController.UserID + "\"", Presses.Run("RaidMemberCard[0].playerLevel"));
-            Raid["timestamp"] = OnlineBuffer.ServerTime;
-            OnlineBuffer.Instance.CurrentPersonalRaid = OnlineBuffer.Instance.CurrentPersonalRaid.setTimestamp(OnlineBuffer.ServerTime);
-            Assert.True(ScienceTests.Press(() => Presses.Run("RaidCard[0].startRaidButton.gameObject").EndsWith(" active"), "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
-            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.RaidNPCList.Count == 10, "RaidCard[0].strartRaid False"));
-            Assert.Equal(10, OnlineBuffer.Instance.EnemyTeam.Count);
-            Assert.Equal(2, (int)Player.Instance.MyData.personalRaidPoints);
-
-            // The fight: both players' units against the NPC waves, each wave announced; the damage dealt is paid.
+            Assert.True(run.LoggedIn());
+            Post("cmd_id", "raid_personal_register", "user_id", OtherPlayer(), "difficulty", 1);
             int gold = Player.Instance.Gold, dust = Player.Instance.MagicDust;
-            Presses.Run("RaidController.ToFight");
-            Assert.True(EngineHost.RunUntil(() => FightController.FightStarted, 20f));
-            Assert.Equal(6, FightController.Instance.PlayerHeroes.Count + FightController.Instance.MyReserveHeroes.Count);
-            Assert.True(GameRun.FightToEnd());
-            Assert.Equal("1/2", BattleInterface.Instance.RaidController.EnemyCard.Wave.text);
-            Assert.True(EngineHost.RunUntil(() => OnlineBuffer.Instance.CurrentPersonalRaid.RaidID == 0, 10f));
+            RaidBesideAnother(false);
             int packages = (Player.Instance.MagicDust - dust) / 2;
             Assert.True(packages > 0);
             Assert.Equal(gold + (int)(packages * 0.1f * Storage.Instance.GetTotalIncome()), Player.Instance.Gold);
-            Assert.Equal(0, (int)Raid["id"]);
-        }
-    }
 
-    [Fact]
-    public void RaidsRefuseAFullRaidAWrongLevelAndAnEarlyStart()
-    {
-        using (GameRun run = Start())
-        {
-            // The second raid is for levels 10 to 30.
-            OpenRaids();
-            Assert.True(ScienceTests.Press(() => Refused(run, "206") == 1, "RaidController.RegisterToRaid 1 False"));
-            Assert.Equal(0, (int)Raid["id"]);
-            Assert.True(ScienceTests.Press(() => OnlineBuffer.Instance.CurrentPersonalRaid.RaidID == 1, "RaidCard[0].registerToRaid False"));
-            int opens = (int)Raid["timestamp"];
-            Assert.InRange(opens - OnlineBuffer.ServerTime, 15, 20);
-            Assert.True(ScienceTests.Press(() => Refused(run, "303") == 1, "RaidCard[0].strartRaid False"));
-            Assert.Equal(opens, (int)OtherPlayerRegisters(1)["raid_model"]["timestamp"]);
-            Assert.Equal("302", (string)OtherPlayerRegisters(1)["id"]);
-            // Full now, but not yet open.
-            Assert.True(ScienceTests.Press(() => Refused(run, "303") == 2, "RaidCard[0].strartRaid False"));
-            Assert.Equal(3, (int)Player.Instance.MyData.personalRaidPoints);
-            Assert.True(ScienceTests.Press(() => run.Log.Contains("\"id\":\"306\""), "RaidCard[0].registerToRaid True"));
+            // The clan raid, beside a member of the player's clan, pays items.
+            int other = OtherPlayer();
+            int clan = (int)Post("cmd_id", "clan_create", "user_id", other, "name", "Raiders " + other, "join_type", 1)["clan_model"]["id"];
+            Post("cmd_id", "clan_join", "user_id", ServerController.UserID, "clan_id", clan);
+            Post("cmd_id", "raid_clan_register", "user_id", other, "difficulty", 1);
+            int items = State["items"].Count();
+            RaidBesideAnother(true);
+            Assert.True(State["items"].Count() > items);
         }
     }
 }

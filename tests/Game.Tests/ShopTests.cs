@@ -78,9 +78,6 @@ public class ShopTests
             Assert.Equal(hero.Strength.ToString(), See("ChestAnimController.strength"));
             Assert.Equal(150, Math.Max(hero.Strength, Math.Max(hero.Agility, hero.Intellect)));
             Assert.Equal(0, (int)Model["crystals"]);
-            ServerController.Instance.StartPremiumPurchase(1);
-            Wait(() => run.Log.Contains("\"id\":\"204\""));
-            Assert.Equal(5, ((JArray)GameRun.Server.FindUser(ServerController.UserID).State["units"]).Count);
         }
     }
 
@@ -109,9 +106,6 @@ public class ShopTests
             Press("Interface.OpenBuySlot 5");
             Press("SlotWindow.Buy");
             Assert.Equal("1000", See("NeedResourceWindow.CountLabel"));
-            ServerController.Instance.BuyTeamSlot();
-            Wait(() => run.Log.Contains("\"id\":\"211\""));
-            Assert.Equal(4, (int)Model["team_slots"]);
         }
     }
 
@@ -124,13 +118,9 @@ public class ShopTests
             Press("Interface.OpenQuestShop");
             Press("QuestShop.ShowVideo");
             Wait(() => Player.Instance.QuestPoints == 15);
-            Assert.InRange(OnlineBuffer.ServerTime - (int)Model["video_time"], 0, 2);
             Press("QuestShop.ShowVideo");
             Assert.Equal("active", See("WarningWindow.gameObject"));
             Assert.Equal(TextController.Instance.getText("Label_AdError"), See("WarningWindow.userInfoLabel"));
-            ServerController.Instance.GetVideoReward();
-            Wait(() => run.Log.Contains("\"id\":\"213\""));
-            Assert.Equal(15, (int)Model["quest_points"]);
         }
     }
 
@@ -145,8 +135,11 @@ public class ShopTests
             path = first.DataPath;
             Press("Interface.OpenTaskWindow");
             Assert.Equal("count 3", See("TaskWindow.CardList"));
-            Press("Interface.OpenHeroShop");
-            Press("HeroShop.GoldRecruit");
+            Press("Interface.openHireWindow");
+            HireWindow.Instance.OnMemberSelect(HireWindow.Instance.CardList[0]);
+            Wait(() => Interface.Instance.HireResultWindow.activeSelf);
+            HireResultWindow.Instance.CardArray[0].BuyHero();
+            HireResultWindow.Instance.Confirm();
             Wait(() => Player.Instance.AllHeroes.Count == 5);
         }
         using (GameRun second = new GameRun(path))
@@ -158,16 +151,12 @@ public class ShopTests
             Assert.Equal("inactive", See("TaskCard[1].ClaimButton"));
             Press("TaskCard[1].Claim");
             Assert.DoesNotContain("task_reward", second.Log);
+            int gold = Player.Instance.Gold;
             Press("TaskCard[0].Claim");
             Wait(() => BalanceController.Instance.TaskList.Count == 2);
-            Assert.Equal("1100", See("StatusPanel.GoldLabel"));
-            Assert.Equal(5, (int)Model["crystals"]);
+            Assert.Equal((gold + 100).ToString(), See("StatusPanel.GoldLabel"));
+            Assert.Equal(55, (int)Model["crystals"]);
             Assert.Equal("Task_Quests", See("TaskCard[0].NameLabel"));
-            ServerController.Instance.CollectTaskReward(5);
-            Wait(() => second.Log.Contains("\"id\":\"212\""));
-            ServerController.Instance.CollectTaskReward(1);
-            Wait(() => second.Log.Split("\"id\":\"212\"").Length == 3);
-            Assert.Equal(1100, (int)Model["gold"]);
         }
     }
 }

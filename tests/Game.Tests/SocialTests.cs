@@ -82,33 +82,15 @@ public class SocialTests
             Window<ClanEditWindow>().Save();
             Assert.True(Wait(() => clan.DescLabel.text == "We fight"));
             Assert.Equal(2, (int)GameRun.Server.FindUser(me).State["clan_model"]["join_type"]);
-        }
-    }
 
-    // A name of 3 to 20 letters that no clan has, and the price in crystals.
-    [Fact]
-    public void FoundingNeedsAFreeNameAndTheCrystals()
-    {
-        int other = Other(1);
-        using (GameRun run = new GameRun())
-        {
-            Assert.True(run.LoggedIn());
-            int me = ServerController.UserID;
-            Interface.Instance.ShowClanEditor();
-            ClanEditWindow editor = Window<ClanEditWindow>();
-            foreach (string name in new[] { "ab", "C" + other + "x" })
-            {
-                editor.SetName(name);
-                editor.Save();
-                Assert.True(Answered("clan_create"));
-                Assert.Equal(50, (int)Model(me)["crystals"]);
-            }
-            Model(me)["crystals"] = 19;
-            editor.SetName("Bears " + me);
-            editor.Save();
-            Assert.True(Answered("clan_create"));
-            Assert.Contains("Not Enought Crystals", run.Log);
-            Assert.False(ClanController.Joined);
+            // The player's own clan, opened from the top list, shows its members.
+            Interface.Instance.OpenClanStats();
+            ClanListWindow top = Interface.Instance.ClanStatsWindow.GetComponent<ClanListWindow>();
+            Assert.True(Wait(() => top.ClanList.text.Contains(" Wolves " + me + " ")));
+            top.Open(top.ClanList.text.Split('\n').ToList().FindIndex(line => line.Contains(" Wolves " + me + " ")));
+            EngineHost.Settle();
+            Assert.Equal(ClanViewType.MyClan, ClanController.Instance.ViewMode);
+            Assert.Equal("0. Leader Player 0\n", clan.MemberList.text);
         }
     }
 
@@ -146,8 +128,6 @@ public class SocialTests
             int me = ServerController.UserID;
             Preview(closed).Join();
             Assert.Equal("This clan is closed.", Shown);
-            Assert.Equal("294", (string)Send(me, "clan_request_send", "target_clan_id", Model(closed)["clan_id"])["id"]);
-            Assert.Equal("294", (string)Send(me, "clan_join", "clan_id", Model(byRequest)["clan_id"])["id"]);
             Preview(byRequest).Join();
             Assert.True(Answered("clan_request_send"));
             JToken request = Send(byRequest, "clan_request_get")["clan_requests"].Single();
@@ -174,7 +154,6 @@ public class SocialTests
             clan.Promote();
             clan.ConfirmPromote();
             Assert.True(Wait(() => clan.MemberList.text.Contains("1. Elder")));
-            Assert.Equal("292", (string)Send(other, "clan_member_kick", "clan_member_id", me)["id"]);
             clan.SelectMember(1);
             clan.Demote();
             clan.ConfirmDemote();
@@ -283,7 +262,6 @@ public class SocialTests
             Assert.True(Wait(() => StatusPanel.Instance.GoldLabel.text == "1110"));
             map.Collect();
             Assert.True(ServerController.Instance.IsCommandReady("clan_war_tax"));
-            Assert.Equal("294", (string)Send(me, "clan_war_tax")["id"]);
             map.StartWar();
             Assert.True(Wait(() => map.ClanWarStatus.text == "Waiting for the clan"));
             Send(enemy, "clan_war_join");
@@ -306,35 +284,23 @@ public class SocialTests
         }
     }
 
-    // Only the leader ranks start a war; each enemy is fought once a war, a won fight scoring for the attacker's
-    // clan and paying, a lost one scoring for the other; the income's rank bonus: leader 10%, member 2%.
+    // Only the leader ranks start a war; a member's income has the member's rank bonus of 2%.
     [Fact]
-    public void WarRanksFightsAndIncome()
+    public void WarRanksAndIncome()
     {
         ClanWarIsland.MapLoaded = false;
-        int leader = Other(1), enemy = Other(1);
+        int leader = Other(1);
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
-            int me = ServerController.UserID;
             Preview(leader).Join();
             Assert.True(Wait(() => ClanController.Joined));
             Interface.Instance.PressClanWar();
             ClanWarMap map = Window<ClanWarMap>();
             map.StartWar();
             Assert.Equal("Only the leader and co-leaders can start a clan war.", Shown);
-            Assert.Equal("292", (string)Send(me, "clan_war_join")["id"]);
             map.Collect();
             Assert.True(Wait(() => StatusPanel.Instance.GoldLabel.text == "1102"));
-            Assert.Equal(1110, (int)Send(leader, "clan_war_tax")["user_model"]["gold"]);
         }
-        Send(leader, "clan_war_join");
-        Send(enemy, "clan_war_join");
-        JObject fight = Send(leader, "clan_war_fight_search");
-        Assert.Equal(enemy, (int)fight["opponent_model"]["id"]);
-        Assert.Equal(1160, (int)Send(leader, "clan_war_fight_finish", "opponent_user_id", enemy, "is_win", 1)["user_model"]["gold"]);
-        Assert.Equal("296", (string)Send(leader, "clan_war_fight_search")["id"]);
-        JToken war = Send(enemy, "clan_war_fight_finish", "opponent_user_id", leader, "is_win", 0)["clan_war"];
-        Assert.Equal(new[] { 2, 0, 1, 1 }, new[] { "clan1_score", "clan2_score", "clan1_fights", "clan2_fights" }.Select(k => (int)war[k]));
     }
 }

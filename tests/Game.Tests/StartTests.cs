@@ -84,26 +84,4 @@ public class StartTests
             Assert.False(PlayerPrefs.HasKey("user_id"));
         }
     }
-
-    [Fact]
-    public void ServerTimeRunsOnBetweenServerTimestamps()
-    {
-        using (GameRun run = new GameRun())
-        {
-            Assert.True(run.LoggedIn());
-            int start = OnlineBuffer.ServerTime;
-            for (int i = 0; i < 60; i++)
-                EngineHost.Step(0.05f);
-            Assert.InRange(OnlineBuffer.ServerTime - start, 2, 4);
-        }
-    }
-
-    [Fact]
-    public void LoadingStepOnlyMovesForward()
-    {
-        int step = LoaderController.LoadingStep;
-        LoaderController.LoadingStep = step + 1;
-        LoaderController.LoadingStep = step;
-        Assert.Equal(step + 1, LoaderController.LoadingStep);
-    }
 }

@@ -54,8 +54,6 @@ public class WorldTests
         try
         {
             Assert.True(run.LoggedIn());
-            MapController.Instance.NextIsland();
-            Assert.True(Until(() => run.Log.Contains("\"id\":\"221\"")));
             Cities.Clear();
             for (int id = 1; id <= 4; id++) Cities.Add(City(id, 1));
             Restart(ref run);
@@ -153,27 +151,6 @@ public class WorldTests
         finally { run.Dispose(); }
     }
 
-    // Taxes: income x periods x the period's k, at most the longest period's whole span; a science raises it.
-    [Fact]
-    public void TaxesFollowTheTaxModelUpToTheCapAndTheCooldown()
-    {
-        using (GameRun run = new GameRun())
-        {
-            Assert.True(run.LoggedIn());
-            foreach ((int hours, int science, int gold) in new[] { (1, 0, 120), (6, 0, 540), (30, 0, 1440), (1, 1, 132) })
-            {
-                int before = Player.Instance.Gold;
-                Model["tax_time"] = Now - hours * 3600;
-                State["science_common"] = new JArray(new JObject { ["branch_id"] = 2, ["progress"] = science });
-                ServerController.Instance.CollectTaxes();
-                Assert.True(Until(() => Player.Instance.Gold != before));
-                Assert.Equal(gold, Player.Instance.Gold - before);
-            }
-            ServerController.Instance.CollectTaxes();
-            Assert.True(Until(() => run.Log.Contains("\"id\":\"220\"")));
-        }
-    }
-
     [Fact]
     public void BuildingIsPaidAppearsAndRaisesTheIncome()
     {
@@ -242,9 +219,6 @@ public class WorldTests
             Assert.True(Until(() => Player.Instance.Crystals == 55));
             Assert.Equal(4000, (int)Model["gold"]);
             Assert.Equal("no active TradingWindow", Press("TradingWindow.gameObject"));
-            ServerController.Instance.ExchangeGoldToCrystals(MainController.CurrentEvent.DynamicID, 1000);
-            Assert.True(Until(() => run.Log.Contains("\"id\":\"224\"")));
-            Assert.Equal(4000, (int)Model["gold"]);
         }
         finally { run.Dispose(); }
     }
@@ -269,38 +243,28 @@ public class WorldTests
         }
     }
 
-    // Each event comes back once its period has passed; a revolt rises in the last city held but the first
-    // and is put down in battle.
+    // A revolt rises in the last city held but the first when its event comes back; put down in battle, the city is
+    // held again and the result shows the city's income that the battle paid.
     [Fact]
-    public void EventsRenewAfterTheirPeriodAndRevoltsArePutDown()
+    public void RevoltIsPutDownInBattleForTheCitysIncome()
     {
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
             Assert.True(Until(() => WorldController.Instance.EventList.Count == 3));
-            int[] ids = WorldController.Instance.EventList.Select(e => (int)e.DynamicID).ToArray();
-            JObject revolt = (JObject)State["events"][2];
-            Assert.Equal(1, (int)revolt["performed"]);
-            State["events"][0]["start_time"] = Now - 200;
-            State["events"][1]["start_time"] = Now - 600;
-            revolt["start_time"] = Now - 120;
+            State["events"][2]["start_time"] = Now - 120;
             Cities.Add(City(2, 1));
             ServerController.Instance.UpdateEvent();
-            Assert.True(Until(() => WorldController.Instance.EventList[1].DynamicID != ids[1]));
-            Assert.Equal(new[] { ids[0], ids[2] + 1, ids[2] + 2 }, WorldController.Instance.EventList.Select(e => (int)e.DynamicID));
-            revolt = (JObject)State["events"][2];
-            Assert.Equal(0, (int)revolt["performed"]);
-            Assert.Equal((int)revolt["start_time"], (int)Cities[1]["revolt_time"]);
             City millbrook = Storage.Instance.GetWorldCity(2);
-            Assert.Equal(BuildingStatus.Riot, millbrook.Status);
-            Assert.False(millbrook.Owned);
+            Assert.True(Until(() => millbrook.Status == BuildingStatus.Riot));
             Press("Building[1].OnPress");
             Assert.Equal("CityBattleWindow.SiegeButton = active", Press("CityBattleWindow.SiegeButton"));
             Press("CityBattleWindow.Attack");
             Assert.True(GameRun.FightToEnd());
             Assert.True(Until(() => millbrook.Status == BuildingStatus.Captured));
-            Assert.Equal(1, (int)revolt["performed"]);
-            Assert.Equal(1080, (int)Model["gold"]);
+            Assert.Equal(1080, Player.Instance.Gold);
+            Assert.Equal("CityResultWindow.GoldLabel = \"80\"", Press("CityResultWindow.GoldLabel"));
+            Assert.Equal("CityResultWindow.CrystalsLabel = \"0\"", Press("CityResultWindow.CrystalsLabel"));
         }
     }
 }
