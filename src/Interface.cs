@@ -216,7 +216,7 @@ public class Interface : MonoBehaviour {
 
 	public void ShowMoreGoldForRush()
 	{
-		GetMessageWindow(0);
+		ShowMessageWindow(GetMessageWindow(0));
 	}
 
 	/// <summary>

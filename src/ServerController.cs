@@ -27,7 +27,7 @@ public class ServerController : MonoBehaviour
 
     #region Variables
     private static ObscuredString AuthKey = string.Empty;
-    public static ObscuredString ServerURL = "http://203.0.113.10";
+    public static ObscuredString ServerURL = "https://203.0.113.10";
     public static int UserID = 0;
     private ObscuredString FakePackage;
     public ObscuredString FakeUserID = "380";
@@ -144,15 +144,15 @@ public class ServerController : MonoBehaviour
     {
         if(Server == ServerUrls.AndroidServer)
         {
-            ServerURL = "http://203.0.113.11";
+            ServerURL = "https://203.0.113.11";
         }
         else if (Server == ServerUrls.WindowsPhoneServer)
         {
-            ServerURL = "http://203.0.113.12";
+            ServerURL = "https://203.0.113.12";
         }
         else
         {
-            ServerURL = "http://203.0.113.10";
+            ServerURL = "https://203.0.113.10";
         }
         if (PlayerPrefs.HasKey("ServerURL")) ServerURL = PlayerPrefs.GetString("ServerURL");
 
@@ -704,7 +704,7 @@ public class ServerController : MonoBehaviour
         }
         else if (code == "295")
         {
-            int restrictTime = 86400000 * 2;
+            int restrictTime = 86400 * 2;
 			int timeLeft = (int)OnlineBuffer.Instance.CurrentUserData.clanLeaveTimestamp + restrictTime - OnlineBuffer.ServerTime;
             if(restrictTime == 0)
             {
@@ -712,7 +712,7 @@ public class ServerController : MonoBehaviour
             }
             int dayCount, hourCount;
             String min, hour;
-            if (1000 * 3600 * 24 > timeLeft)
+            if (3600 * 24 > timeLeft)
             {   
                 TimeSpan t = TimeSpan.FromSeconds(timeLeft);
                 hourCount = t.Hours + 1;
@@ -720,7 +720,7 @@ public class ServerController : MonoBehaviour
             else
             {
                 TimeSpan t = TimeSpan.FromSeconds(timeLeft);
-                hourCount = (t.Hours + 1) * 2;
+                hourCount = t.Days * 24 + t.Hours + 1;
             }
                
 
@@ -1184,6 +1184,7 @@ public class ServerController : MonoBehaviour
             foreach (Quest _quest in OnlineBuffer.Instance.UnfinishedQuests)
             {
                 _quest.InProgress = false;
+                SetCommandFlag("quest_finish", false);
                 FinishQuest(_quest.DynamicID, 0);
             }
         }
@@ -1201,6 +1202,7 @@ public class ServerController : MonoBehaviour
             {
                 City _static_city = Storage.Instance.GetWorldCity(_city.ID);
                 int right_sum = _static_city.GetNPCStatSum();
+                SetCommandFlag("city_capture_finish", false);
                 FinishCityCapture(_city.UserCityID, 0, right_sum);
                 _city.UnderAttack = false;
                 _city.Owned = false;
@@ -1416,6 +1418,10 @@ public class ServerController : MonoBehaviour
                     DebugOut(0, "Localization Data is Empty");
                     return false;
                 }
+            }
+            else
+            {
+                return false;
             }
         }
         return true;
@@ -4858,11 +4864,12 @@ public class ServerController : MonoBehaviour
 	public void SetSharesData(SimpleJSON.JSONNode node)
 	{
         stockData st;
+        StockData.Clear();
 		for (int i = 0; i < node.Count; i++) 
 		{
             st = new stockData();
 			st.id = node[i]["id"].AsInt;
-			st.name = node[i]["name"].ToString();
+			st.name = node[i]["name"];
 			st.startTime = node[i]["start_time"].AsInt;
 			st.timeLenght = node[i]["time_length"].AsInt;
 			st.price = node[i]["price"].AsInt;
@@ -5020,6 +5027,7 @@ public class ServerController : MonoBehaviour
 			_dat.HeroesUsed = user_node["heroes_consumed"].AsInt;
 			_dat.TeamPower = user_node["team_stats"].AsInt;
 			_dat.TeamLevel = user_node["team_level"].AsInt;
+			_info.data = _dat;
 
 			if (N["units_team"] != null)
 			{
@@ -5032,7 +5040,6 @@ public class ServerController : MonoBehaviour
 					Hero _hero = OnlineBuffer.Instance.ParseHero(hero_node, false);
 					team_heroes.Add(_hero);
 				}
-				_info.data = _dat;
 				_info.HeroesList = team_heroes;
 			}
 			if (N["clan_model"] != null)

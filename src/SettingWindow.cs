@@ -7,8 +7,8 @@ using UnityEngine.UI;
 /// restore them.
 /// </summary>
 public class SettingWindow : MonoBehaviour {
-  private float prevSoundValue;
-  private float prevMusicValue;
+  private float prevSoundValue = 0.3f;
+  private float prevMusicValue = 0.3f;
 
   public Text LanguageLabel;
   public Text VersionLabel;
@@ -89,8 +89,7 @@ public class SettingWindow : MonoBehaviour {
   }
 
   /// <summary>
-  /// Toggles mute. Unmuting before any mute in this session restores prevSoundValue's default of 0,
-  /// so the sound stays silent.
+  /// Toggles mute. Unmuting before any mute in this session restores the default level of 0.3.
   /// </summary>
   public void SwitchVolume() {
     if (MainController.SoundVolume > 0.0f) {
@@ -112,7 +111,7 @@ public class SettingWindow : MonoBehaviour {
   }
 
   /// <summary>
-  /// Same toggle as SwitchVolume, for music; restores 0 if nothing was muted before.
+  /// Same toggle as SwitchVolume, for music; restores 0.3 if nothing was muted before.
   /// </summary>
   public void SwitchMusic() {
     if (MainController.MusicVolume > 0.0f) {

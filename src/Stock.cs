@@ -53,7 +53,7 @@ public class Stock : MonoBehaviour
     public void UpdateWindow()
     {
         stockData offer = CurrentOffer();
-        NameLabel.text = TextController.Instance.getText(offer.name.Trim('"'));
+        NameLabel.text = TextController.Instance.getText(offer.name);
         PriceLabel.text = offer.price.ToString();
         GemsLabel.text = offer.gems.ToString();
         GoldLabel.text = offer.gold.ToString();

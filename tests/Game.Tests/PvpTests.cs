@@ -211,6 +211,8 @@ public class PvpTests
             EngineHost.Settle();
             Assert.True(Interface.Instance.GetMessageWindow(5).gameObject.activeSelf);
             Assert.Equal(gold, Gold);
+            Interface.Instance.ShowMoreGoldForRush();
+            Assert.True(Interface.Instance.GetMessageWindow(0).gameObject.activeSelf);
         }
     }
 
