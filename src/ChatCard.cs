@@ -78,7 +78,7 @@ public class ChatCard : ListMember
     }
     /// <summary>
     /// Index picks the message from the global, country or clan list. If the lookup returns null,
-    /// the code after the branches still reads currentMessage and throws.
+    /// the card is left as it was.
     /// </summary>
     public override void UpdateInfo()
     {
@@ -150,6 +150,8 @@ public class ChatCard : ListMember
                 minutesTxt;
             }
         }
+        if (currentMessage == null)
+            return;
         // Clan invite and member request cards show the clan icon at 0.8 scale. Other cards show
         // the league icon: a fixed 40x50 in general, country and plain messages, or native size at
         // 0.3 scale otherwise.

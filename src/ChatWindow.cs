@@ -29,9 +29,13 @@ public class ChatWindow : MonoBehaviour {
 	string inputMessage = string.Empty;
 
 	void Start() {
-		// Subscribed in Start and never removed here, so each chat update refreshes the lists for
+		// Subscribed in Start and removed in OnDestroy, so each chat update refreshes the lists for
 		// as long as the window exists.
 		OnlineBuffer.OnChatUpdate += UpdateLists;
+	}
+
+	void OnDestroy() {
+		OnlineBuffer.OnChatUpdate -= UpdateLists;
 	}
 
 	void Awake () {
@@ -87,9 +91,8 @@ public class ChatWindow : MonoBehaviour {
 		generalList.gameObject.SetActive (false);
 		clanList.gameObject.SetActive (false);
 		localList.gameObject.SetActive (true);
-		// Scrolls the general list, not the local list that this method shows.
-		if (generalList != null) {
-			generalList.ScrollToEnd ();
+		if (localList != null) {
+			localList.ScrollToEnd ();
 		}
 		ChangeChatButtonVisibility();
 		UpdateLists();

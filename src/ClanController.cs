@@ -79,8 +79,8 @@ public class ClanController : MonoBehaviour
     }
 
     /// <summary>
-    /// Subscribed with no matching unsubscribe, so the static server events keep a reference to
-    /// this instance.
+    /// Subscribed here and removed in OnDestroy, so the static server events drop this instance with
+    /// its scene.
     /// </summary>
     void Start()
     {
@@ -88,6 +88,13 @@ public class ClanController : MonoBehaviour
         ServerController.OnClanUpdate += OnServerUpdate;
         ServerController.OnClanListUpdate += UpdateClanList;
         ServerController.OnClanSearchUpdate += UpdateSearchResult;
+    }
+
+    void OnDestroy()
+    {
+        ServerController.OnClanUpdate -= OnServerUpdate;
+        ServerController.OnClanListUpdate -= UpdateClanList;
+        ServerController.OnClanSearchUpdate -= UpdateSearchResult;
     }
 
     public ClanInfo getCurrentClan()
@@ -511,14 +518,14 @@ public class ClanController : MonoBehaviour
     }
 
     /// <summary>
-    /// For an Elder (rank 2) this first checks the co-leader cap from the clan level; with a cap of
-    /// 0, or when the cap would be exceeded, it fails with msg.clan.6. In every case the promoter
-    /// must outrank the member.
+    /// Promoting an Elder (rank 2) to Co-leader first checks the co-leader cap from the clan level;
+    /// with a cap of 0, or when the cap would be exceeded, it fails with msg.clan.6. In every case
+    /// the promoter must outrank the member.
     /// </summary>
     public bool CanPromote(ClanMember member, out string result)
     {
         result = "0";
-        if (CurrentRank == 2)
+        if (member.Rank == 2)
         {
             // Assumes GetClanLevel returns a non-null value for the current level.
             var lvl = Storage.Instance.GetClanLevel(CurrentClan.Level);

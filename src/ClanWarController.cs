@@ -38,6 +38,11 @@ public class ClanWarController : MonoBehaviour
         ServerController.OnClanWarUpdate += RefreshUnitedList;
     }
 
+    void OnDestroy()
+    {
+        ServerController.OnClanWarUpdate -= RefreshUnitedList;
+    }
+
     FightComparer ComparerFights = new FightComparer();
 	public List<ClanMember> MemberList = new List<ClanMember>();
     ClanWarComparer ComparerWar = new ClanWarComparer();
@@ -201,7 +206,7 @@ public class ClanWarController : MonoBehaviour
     }
 
     /// <summary>
-    /// Recounts on every call and adds win and loss counts again without resetting them first.
+    /// Recounts on every call; UpdateFightCount resets the win and loss counts first.
     /// </summary>
     public int GetBattlesPlayed()
     {
@@ -223,14 +228,19 @@ public class ClanWarController : MonoBehaviour
    
 
     /// <summary>
-    /// Adds to the members' win and loss counters, so those counters must be reset before calling
-    /// or fights get counted twice.
+    /// Resets the members' win and loss counters and counts them again from FightHistory, so
+    /// calling it again counts no fight twice.
     /// </summary>
     public void UpdateFightCount()
     {
         int fights1 = 0;
         int fights2 = 0;
         PlayerBattlesCount = 0;
+        foreach (var member in MemberList)
+        {
+            member.ClanWarWins = 0;
+            member.ClanWarLooses = 0;
+        }
 
         for (int i = 0; i < FightHistory.Count; i++)
         {

@@ -57,10 +57,15 @@ public class ClanWarIsland : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
         Instance = this;
+        MapLoaded = false;
 	}
 
 	void Start(){
 		ClanWarController.OnDataUpdate += UpdateBuildings;
+	}
+
+	void OnDestroy(){
+		ClanWarController.OnDataUpdate -= UpdateBuildings;
 	}
 
 
@@ -215,7 +220,7 @@ public class ClanWarIsland : MonoBehaviour {
     void OnEnable() {
 
         // BuildMap has to run before LoadCities, because cities are placed on HexMatrix. Since
-        // MapLoaded is static, both run only once per session.
+        // Awake clears MapLoaded, both run only once for each island.
         if (!MapLoaded) {
             BuildMap();
         }

@@ -46,9 +46,14 @@ public class ClanWarMap : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		// Subscribed once in Start and never removed, so server war updates keep refreshing this
-		// window.
+		// Subscribed once in Start and removed only in OnDestroy, so server war updates keep
+		// refreshing this window.
 		ClanWarController.OnDataUpdate += UpdateWindow;
+	}
+
+	void OnDestroy ()
+	{
+		ClanWarController.OnDataUpdate -= UpdateWindow;
 	}
 	
 	public void Close()
@@ -241,6 +246,7 @@ public class ClanWarMap : MonoBehaviour {
 						// the phase reaches 3.
 						if ( TimeLeft.TotalSeconds <= 0 || ClanWarController.Instance.Phase == 3 )
 						{
+							Stage = 0;
 							showTimer = false;
 							StartWarButton.SetActive(true);
 							StartWarButton.GetComponent<Button>().interactable = true;
@@ -257,6 +263,7 @@ public class ClanWarMap : MonoBehaviour {
 			}
 		}else
 		{
+			Stage = 0;
 			NextBattleButton.SetActive(false);
 
 			StartWarButton.SetActive(true);

@@ -64,9 +64,9 @@ public class ProfileWindow : MonoBehaviour {
 	{	
 		InitWindow();
         NullClanText.SetActive(false);
-        // This value is the number of cards made; LoadList then sets AchievementCount from the
-        // player's achievement list.
-        AchievementCount = 2;
+        // This value is the number of cards made, at least two; LoadList then sets
+        // AchievementCount from the player's achievement list.
+        AchievementCount = Math.Max(2, Player.Instance.AchievementList.Count);
         LoadList(AchievementCount);
         UpdateList();
         UpdateWindow();
@@ -342,6 +342,7 @@ public class ProfileWindow : MonoBehaviour {
         // r is the row count for two cards per row, for example 5 achievements gives 2.5, rounded
         // to 3.
         int r = (int)Math.Round(result, MidpointRounding.AwayFromZero);
+        RowCount = r;
         pos = CardsPos;
 		for(int i=0;i<count;i++)
 		{

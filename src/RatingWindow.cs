@@ -176,8 +176,8 @@ public class RatingWindow : MemberList
 			child.transform.localScale = Vector3.one;
 			RatingCard card = child.GetComponent<RatingCard>();
 			card.rank.text = (i + 1).ToString();
-			// A missing clan_country hides the flag; the flag is never shown again for that card
-			// in this code.
+			// A missing clan_country hides the flag; UpdateRatingList shows it again for a later
+			// user with one.
 			if (data ["clan_country"] != null) {
 				card.clan.sprite = Storage.Instance.GetCountryIcon (data ["clan_country"].AsInt);
 			} else {
@@ -211,6 +211,7 @@ public class RatingWindow : MemberList
 			card.rank.text = (i + 1).ToString();
 			if (data ["clan_country"]!=null) {
 				 card.clan.sprite = Storage.Instance.GetCountryIcon (data ["clan_country"].AsInt);
+				 card.clan.gameObject.SetActive (true);
 			} else {
 				card.clan.gameObject.SetActive (false);
 			}
@@ -266,9 +267,9 @@ public class RatingWindow : MemberList
 			});
 			whiteEffectTransform (topLabels.heroLvl.transform.position.x, topLabels.heroLvl.transform.localScale.x);
 			ressetRot ();
-			// A zero quaternion is written here, while the other arrows get (0,0,180,0) from
+			// The identity rotation is written here, while the other arrows get (0,0,180,0) from
 			// ressetRot; only the active column's arrow differs.
-			topLabels.arrowHeroLvl.GetComponent<RectTransform> ().rotation = new Quaternion (0, 0, 0, 0);
+			topLabels.arrowHeroLvl.GetComponent<RectTransform> ().rotation = Quaternion.identity;
 			titleWindow.text = TextController.Instance.getText("Label_Top_Hero");
 			break;
 		case (1):
@@ -286,7 +287,7 @@ public class RatingWindow : MemberList
 			});
 			whiteEffectTransform (topLabels.total.transform.position.x, topLabels.total.transform.localScale.x);
 			ressetRot ();
-			topLabels.arrowTotal.GetComponent<RectTransform> ().rotation = new Quaternion (0, 0, 0, 0);
+			topLabels.arrowTotal.GetComponent<RectTransform> ().rotation = Quaternion.identity;
 			titleWindow.text = TextController.Instance.getText("Label_Top_Total");
 			break;
 		case (2):
@@ -304,7 +305,7 @@ public class RatingWindow : MemberList
 			});
 			whiteEffectTransform (topLabels.glory.transform.position.x, topLabels.glory.transform.localScale.x);
 			ressetRot ();
-			topLabels.arrowGlory.GetComponent<RectTransform> ().rotation = new Quaternion (0, 0, 0, 0);
+			topLabels.arrowGlory.GetComponent<RectTransform> ().rotation = Quaternion.identity;
 			titleWindow.text = TextController.Instance.getText("Label_Top_Glory");
 			break;
 		}

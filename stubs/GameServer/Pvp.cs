@@ -220,11 +220,12 @@ public sealed partial class GameServer
     }
 
     // ---------- leaderboards ----------
-    // The players held, best first by the column the command names (ties by id).
+    // The players held, best first by the column the command names (ties by id); a clan member with his clan's country.
     [Command("user_leaderboard_teamstats", "user_leaderboard_trophies", "user_leaderboard_teamlevel", "user_leaderboard_rush_rating")]
     JToken Leaderboard(User u, NameValueCollection f)
     {
         string key = Str(f, "cmd_id")[17..] switch { "teamstats" => "team_stats", "teamlevel" => "team_level", var k => k };
-        return Ok(new JProperty("users_list", new JArray(Players().Select(Public).OrderByDescending(p => (int)p[key]).ThenBy(p => (int)p["id"]).Take(LeaderboardSize))));
+        JObject Listed(User p) { JObject o = Public(p); if (ClanOf(p) is JObject c) o["clan_country"] = c["country_id"]; return o; }
+        return Ok(new JProperty("users_list", new JArray(Players().Select(Listed).OrderByDescending(p => (int)p[key]).ThenBy(p => (int)p["id"]).Take(LeaderboardSize))));
     }
 }

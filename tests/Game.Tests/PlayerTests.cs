@@ -91,12 +91,20 @@ public class PlayerTests
             Assert.Equal(new[] { "SAGE:10" },
                 Player.Instance.AchievementList.Select(a => a.achName + ":" + a.count));
             Assert.True(File.Exists(Path.Combine(run.DataPath, "SAGE")));
+            MainController.OnLevelUP();
+            GameServiceController._instance.manager.CountVictory(BattleType.Siege);
 
             Interface.Instance.OpenMyProfile();
             EngineHost.Step(0.05f);
             AchievementCard[] cards = EngineHost.ActiveObjects(typeof(AchievementCard)).Cast<AchievementCard>().ToArray();
-            Assert.Equal("Sage", cards[0].NameLabel.text);
-            Assert.Equal("10/10", cards[0].ProgressLabel.text);
+            Assert.Equal(new[] { "Destroyer", "Liberator", "Sage", "Greatest" }, cards.Select(c => c.NameLabel.text));
+            Assert.Equal("10/10", cards[2].ProgressLabel.text);
+            // Two rows of cards: a drag moves the list and is not snapped back.
+            ProfileWindow profile = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
+            Vector3 dragged = profile.SlideObject.transform.localPosition + new Vector3(0, 50, 0);
+            profile.SlideObject.transform.localPosition = dragged;
+            profile.OnScroll(new Vector2(0, 1));
+            Assert.Equal(dragged, profile.SlideObject.transform.localPosition);
         }
     }
 

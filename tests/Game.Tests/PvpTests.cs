@@ -227,10 +227,14 @@ public class PvpTests
             List<RatingCard> cards = EngineHost.ActiveObjects(typeof(RatingCard)).Cast<RatingCard>().ToList();
             Assert.Equal(System.Math.Min(20, Players().Count()), cards.Count);
             Assert.Equal(cards.Select(c => int.Parse(c.total.text)).OrderByDescending(v => v), cards.Select(c => int.Parse(c.total.text)));
+            // Varg founds a clan: his card, refilled by the next sort, shows its flag.
+            SocialTests.Send(9004, "clan_create", "name", "Varg's", "country_id", 2);
             window.sortButtons.button2.onClick.Invoke();
             EngineHost.Settle();
             Assert.Equal(cards.Select(c => int.Parse(c.glory.text)).OrderByDescending(v => v), cards.Select(c => int.Parse(c.glory.text)));
             Assert.Equal("Varg", cards[0].name.text);
+            Assert.True(cards[0].clan.gameObject.activeSelf);
+            SocialTests.Send(9004, "clan_leave");
 
             cards[1].OnPress();
             window.OpenProfile();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
@@ -9,7 +10,7 @@ using Xunit;
 // J21 clans, J22 clan war, J23 chat: the player through the game's windows, other users through the server's commands.
 public class SocialTests
 {
-    static JObject Send(int user, string cmd, params object[] fields)
+    internal static JObject Send(int user, string cmd, params object[] fields)
     {
         Dictionary<string, string> form = new Dictionary<string, string> { ["cmd_id"] = cmd, ["user_id"] = user.ToString() };
         for (int i = 0; i < fields.Length; i += 2)
@@ -168,6 +169,22 @@ public class SocialTests
             clan.Kick();
             Assert.True(Wait(() => clan.MembersLabel.text == "1"));
             Assert.Equal(0, (int)Model(other)["clan_id"]);
+
+            // The level 1 clan's one co-leader place taken, an elder is not made co-leader.
+            Send(Other(), "clan_join", "clan_id", ClanController.Instance.ClanID);
+            Send(Other(), "clan_join", "clan_id", ClanController.Instance.ClanID);
+            ServerController.Instance.GetClanMembers(ClanController.Instance.ClanID);
+            Assert.True(Wait(() => clan.MemberList.text.Contains("2. Member")));
+            foreach (var (member, shown) in new[] { (1, "1. Elder"), (1, "1. Co-leader"), (2, "2. Elder") })
+            {
+                clan.SelectMember(member);
+                clan.Promote();
+                clan.ConfirmPromote();
+                Assert.True(Wait(() => clan.MemberList.text.Contains(shown)));
+            }
+            clan.SelectMember(2);
+            clan.Promote();
+            Assert.Equal("Not allowed: rank too low or no co-leader place left.", Shown);
         }
     }
 
@@ -236,7 +253,11 @@ public class SocialTests
             Preview(other).Join();
             Assert.True(Wait(() => ClanController.Joined));
             Interface.Instance.CloseClanWindow();
+            TextWriter stderr = Console.Error, errors = new StringWriter();
+            Console.SetError(errors);
             chat.EnableClanChat();
+            Console.SetError(stderr);
+            Assert.Equal("", errors.ToString());
             chat.EnterLine("me too");
             Assert.True(Wait(() => lines(chat.clanList).SequenceEqual(new[] { "clan line " + other, "me too" })));
         }
@@ -247,7 +268,8 @@ public class SocialTests
     [Fact]
     public void ClanWarMeetsAnotherClanAndPaysIncome()
     {
-        ClanWarIsland.MapLoaded = false;
+        // As an earlier start leaves it: the new island still builds its own map.
+        ClanWarIsland.MapLoaded = true;
         using (GameRun run = new GameRun())
         {
             Assert.True(run.LoggedIn());
