@@ -39,7 +39,7 @@ public class BattleScienceWindow : MonoBehaviour
     /// <summary>
     /// Set on first Start, so OnEnable refreshes only after the first full setup has run.
     /// </summary>
-    static bool Initialized;
+    bool Initialized;
 
     void Awake()
     {
@@ -75,6 +75,11 @@ public class BattleScienceWindow : MonoBehaviour
     {
 	
 	}
+
+    void OnDestroy()
+    {
+        ServerController.OnScienceUpdate -= OnServerUpdate;
+    }
 
     public void OnServerUpdate()
     {

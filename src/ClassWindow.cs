@@ -45,6 +45,11 @@ public class ClassWindow : MonoBehaviour {
 		MainController.OnProfileChanged += CloseWindow;
 	}
 
+	void OnDestroy ()
+	{
+		MainController.OnProfileChanged -= CloseWindow;
+	}
+
 	public SubClass SelectedClass;
 	public bool isSelected = false;
 
@@ -143,6 +148,8 @@ public class ClassWindow : MonoBehaviour {
 					Card.UpdateWindow();
 				}else
 				{
+					// No basic class 0, so the card holds no class and cannot be chosen.
+					Card.SetClass(0,0);
 					ServerController.Instance.SendLog(2,"Class Not Finded: Out of Class ID",false);
 				}
 				

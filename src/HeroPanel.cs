@@ -120,6 +120,11 @@ public class HeroPanel : MonoBehaviour {
 		InitPosition = ScrollGroup.transform.localPosition;
 		ServerController.OnTeamChange += UpdateAll;
 	}
+
+	void OnDestroy() {
+		ServerController.OnLanguageChange -= UpdatePanel;
+		ServerController.OnTeamChange -= UpdateAll;
+	}
 		
 	public void UpdateAll(){
 		LoadCards ();

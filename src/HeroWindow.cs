@@ -46,17 +46,23 @@ public class HeroWindow : MonoBehaviour
 
     void Start()
     {
-        // Subscribed here but never removed in this class.
+        // Subscribed here and removed in OnDestroy.
         MainController.OnProfileChanged += UpdateWindow;
 
         ServerController.OnHeroUpgrade += LevelAnimation;
 
     }
 
+    void OnDestroy()
+    {
+        MainController.OnProfileChanged -= UpdateWindow;
+        ServerController.OnHeroUpgrade -= LevelAnimation;
+    }
+
     public void UpdateHero()
     {
         Debug.Log("hi");
-        ProfileObject.UpdateProfile(CurrentHero.BasicClass, CurrentHero.HeroSubClass, Enums.ProfileType.Dynamic, true, false);
+        ProfileObject.UpdateProfile(CurrentHero.BasicClass, CurrentHero.HeroSubClass, Enums.ProfileType.Dynamic, CurrentHero.RareLevel >= 4, false);
 
 
     }

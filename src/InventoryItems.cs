@@ -182,10 +182,13 @@ public class InventoryItems : MemberList
         temp = new ClothBonus();
         temp.BonusValue = BonusValue;
         temp.InPersent = InPercent;
-        // This clears the hero's item ID list on every call, both add and remove.
-        CurrentHero.MyItemIDs.Clear();
         if (Add)
         {
+            // The hero's item ID list gains or loses the item with its bonus.
+            if (MyItem != null)
+            {
+                CurrentHero.MyItemIDs.Add(MyItem.itemID);
+            }
             if (!CurrentHero.ClothBonuses.ContainsKey(StatID))
             {
                 List<ClothBonus> temp1 = new List<ClothBonus>();
@@ -199,6 +202,10 @@ public class InventoryItems : MemberList
         }
         else
         {
+            if (MyItem != null)
+            {
+                CurrentHero.MyItemIDs.Remove(MyItem.itemID);
+            }
             if (CurrentHero.ClothBonuses.ContainsKey(StatID))
             {
                 // The new ClothBonus instance is compared with Contains, so the result depends on

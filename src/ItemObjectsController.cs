@@ -43,6 +43,15 @@ public class ItemObjectsController : MonoBehaviour {
         resetAll();
     }
 
+    void OnDestroy()
+    {
+        OnlineBuffer.OnItemCrafted -= craftOK;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+    }
+
     private int indexToLevelID(int id)
     {
         // Level IDs are 0-based, while itemLevel is 1-based.
@@ -53,10 +62,10 @@ public class ItemObjectsController : MonoBehaviour {
     {
         rightScroll.gameObject.SetActive(false);
         itemCraft.gameObject.SetActive(true);
-        // The new slot is highlighted before the old one is cleared. If both are the same item, it
-        // ends unhighlighted, because the clear runs second.
-        itemLevels[indexToLevelID(index)].getSlot(index).listItemState(true);
+        // The old slot is cleared before the new one is highlighted, so the same item stays
+        // highlighted.
         itemLevels[indexToLevelID(curIndex)].getSlot(curIndex).listItemState(false);
+        itemLevels[indexToLevelID(index)].getSlot(index).listItemState(true);
         itemCraft.setItemCraft(OnlineBuffer.Instance.itemsDB[index]);
         curIndex = index;
     }

@@ -1057,8 +1057,8 @@ public class Hero : IComparable<Hero>
 
 	#region Functions
 	/// <summary>
-	/// Adds through the setters, so each sum goes through the bonus-adjusted getter before being
-	/// stored back.
+	/// Adds to the stored base stats, not to the bonus-adjusted getters, so bonuses are not stored
+	/// back.
 	/// </summary>
 	public void Train (int type_id)
     {
@@ -1066,11 +1066,11 @@ public class Hero : IComparable<Hero>
 
 		if (tr != null) {
             
-			Strength += (int)tr.StatList.STR;
+			Strength = (int)GetParameter(1) + (int)tr.StatList.STR;
 
-			Agility += (int)tr.StatList.AGIL;
+			Agility = (int)GetParameter(2) + (int)tr.StatList.AGIL;
 
-			Intellect += (int)tr.StatList.INT;
+			Intellect = (int)GetParameter(3) + (int)tr.StatList.INT;
 
 			Speed += (int)tr.StatList.SPEED;
 		}
@@ -1123,6 +1123,7 @@ public class Hero : IComparable<Hero>
         Level = newHero.Level;
         HeroSubClass = newHero.HeroSubClass;
         RarityID = newHero.RarityID;
+        RarityStats = BalanceController.Instance.GetRarityBonus(RarityID);
         isChoosen = newHero.isChoosen;
         ConsumeUpgraded = newHero.ConsumeUpgraded;
     }
@@ -1140,7 +1141,7 @@ public class Hero : IComparable<Hero>
 
     public void AddMight()
     {
-        Strength++;
+        Strength = (int)GetParameter(1) + 1;
     }
 
 	#endregion
@@ -1263,7 +1264,7 @@ public class Hero : IComparable<Hero>
 
 /// <summary>
 /// Sort order: chosen first, then higher rarity, higher level, higher stat sum plus health, then
-/// lower ID. Never returns 0, even for the same hero.
+/// lower ID. Returns 0 only for the same ID.
 /// </summary>
 public class HeroComparer : IComparer<Hero>
 {
@@ -1285,7 +1286,8 @@ public class HeroComparer : IComparer<Hero>
         if (sum1 < sum2) return 1;
 
         if (h1.ID < h2.ID) return -1;
-        return 1;
+        if (h2.ID < h1.ID) return 1;
+        return 0;
     }
 }
 

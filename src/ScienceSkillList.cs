@@ -67,6 +67,11 @@ public class ScienceSkillList : MemberList
 		ServerController.OnScienceUpdate += OnServerUpdate;
 	}
 
+	void OnDestroy()
+	{
+		ServerController.OnScienceUpdate -= OnServerUpdate;
+	}
+
 	public Material Class1Mat;
 	public Material Class2Mat;
 	public Material Class3Mat;
@@ -81,8 +86,8 @@ public class ScienceSkillList : MemberList
 
 	public void OnServerUpdate()
 	{
-		// OnScienceUpdate is static, so this can run after the object is destroyed; Unity's ==
-		// reports a destroyed object as null. An inactive screen skips the refresh.
+		// OnDestroy removes this handler; Unity's == reports a destroyed object as null. An
+		// inactive screen skips the refresh.
 		if (this != null && gameObject.activeInHierarchy)
 		{
 			UpdateAll();
@@ -286,6 +291,8 @@ public class ScienceSkillList : MemberList
 	public void PressTab(UpgradeType type)
 	{
 		Debug.Log(type);
+		// Tabs are numbered from 1 in enum order, as UpdateTabs names them.
+		CurrentTree = (int)type + 1;
 		UpdateAll();
 		UpdateAllCards ();
 	}

@@ -69,6 +69,11 @@ public class ScienceSkillListNew : MonoBehaviour
 	}
 	
 	
+	void OnDestroy()
+	{
+		ServerController.OnScienceUpdate-=OnServerUpdate;
+	}
+
 	void OnEnable()
 	{
 		UpdateWindow ();
@@ -114,8 +119,7 @@ public class ScienceSkillListNew : MonoBehaviour
     
 	public void OnServerUpdate()
 	{
-	       // The handler is a static event and is never removed. The null check guards against a
-	       // destroyed object that is still subscribed.
+	       // OnDestroy removes the handler; an inactive screen skips the refresh.
 	       if (this!=null && gameObject.activeInHierarchy)
         {
      

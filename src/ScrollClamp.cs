@@ -69,12 +69,12 @@ public class ScrollClamp : MonoBehaviour
         else
         {
             // The lower x bound falls with the square of the card count: 10 cards give -(2.56 *
-            // 2.56) = -6.5536.
+            // 2.56) = -6.5536; it never rises above the upper bound -2.7.
             float Lim = ProfileItems.Instance.CardList.Count * 0.256f;
 
             Lim *= -Lim;
 
-            MyTranform.position = new Vector3(Mathf.Clamp(MyTranform.position.x, Lim, -2.7f), MyTranform.position.y);
+            MyTranform.position = new Vector3(Mathf.Clamp(MyTranform.position.x, Mathf.Min(Lim, -2.7f), -2.7f), MyTranform.position.y);
 
             Debug.Log(Lim);
         }

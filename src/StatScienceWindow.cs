@@ -8,9 +8,13 @@ public class StatScienceWindow : MonoBehaviour
 
 	void Start ()
 	{
-		// Subscribed in Start and never removed, so OnServerUpdate also runs after the window is
-		// destroyed. The null check covers that case.
+		// Subscribed in Start and removed in OnDestroy.
 		ServerController.OnScienceUpdate+=OnServerUpdate;
+	}
+
+	void OnDestroy()
+	{
+		ServerController.OnScienceUpdate-=OnServerUpdate;
 	}
 	
 	private void OnServerUpdate()

@@ -615,6 +615,7 @@ public class Branch
 		BasicSubClass.RequiredLevel = 0;
 		BasicSubClass.ClassLevel = 0;
 		Name = n;
+		this.description = description;
 		BasicSubClass.BasicName = n;
 	}
 

@@ -43,10 +43,14 @@ public class TeamManager : MonoBehaviour {
     }
 
 	void Start () {
-        // The handler is never removed, so UpdateWindow guards against running on a destroyed or
-        // hidden window.
+        // Removed again in OnDestroy; UpdateWindow still skips a hidden window.
         MainController.OnProfileChanged += UpdateWindow;
 	}
+
+    void OnDestroy()
+    {
+        MainController.OnProfileChanged -= UpdateWindow;
+    }
 
     void OnEnable()
     {
@@ -85,6 +89,10 @@ public class TeamManager : MonoBehaviour {
                         PageCount = 1;
                     }
                     int someHP = 0;
+                    foreach (Hero teamHero in Player.Instance.GetBattleHeroes())
+                    {
+                        someHP += teamHero.Health;
+                    }
                     // First hero index for this page, e.g. page 2 starts at 12; cards past the end
                     // of the hero list are hidden.
                     int j = PageNumber * VisibleCount;
@@ -99,10 +107,6 @@ public class TeamManager : MonoBehaviour {
                             card.ShowCard();
                             card.SetHero(hero);
 							card.UpdateWindow();
-                            if ((bool)hero.isChoosen)
-                            {
-                                someHP += hero.Health;
-                            }
                         }
                         else
                         {
@@ -110,12 +114,8 @@ public class TeamManager : MonoBehaviour {
                         }
                         j++;
                     }
-                    // When no team hero is shown on this page, the total from an earlier page
-                    // stays on the label instead of dropping to 0.
-                    if (someHP > 0)
-                    {
-                        TotalHP = someHP;
-                    }
+                    // The label counts every team hero, on whichever page they are shown.
+                    TotalHP = someHP;
                     HealthPoints.text = TotalHP.ToString();
 
                     int currentTeamCount = Player.Instance.getTeamCount();

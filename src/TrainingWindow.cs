@@ -44,10 +44,15 @@ public class TrainingWindow : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // Not unsubscribed, so OnTrainFinish checks that the window still exists and is shown.
+        // Removed in OnDestroy; OnTrainFinish still checks that the window is shown.
         MainController.OnProfileChanged += OnTrainFinish;
         ResetBonusLabels();
 	}
+
+    void OnDestroy()
+    {
+        MainController.OnProfileChanged -= OnTrainFinish;
+    }
 
     void ResetBonusLabels()
     {
@@ -63,8 +68,8 @@ public class TrainingWindow : MonoBehaviour {
         pressedButton = 1;
         Player.Instance.UpdateHeroParameters();
         ResetBonusLabels();
-        SetEasy();
         UpdateProfile(0);
+        SetEasy();
     }
 
     void OnTrainFinish()

@@ -1,8 +1,10 @@
 // Runs the game as the host joins it: the server stand-in in-process, the host's main scene, frames.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,6 +56,19 @@ public sealed class GameRun : IDisposable
     }
 
     public string Log { get { return ServerController.Instance.DebugText.text; } }
+
+    // A scene change as Unity makes it: the main scene's objects are destroyed and built anew, then log in again.
+    public bool Reload()
+    {
+        SceneManager.LoadScene("main");
+        return LoggedIn();
+    }
+
+    // Whether a static event still calls a destroyed object.
+    public static bool CallsDestroyed(Delegate handlers)
+    {
+        return handlers != null && handlers.GetInvocationList().Any(d => d.Target is UnityEngine.Object o && o == null);
+    }
 
     // Runs frames through a battle: until its scene has opened and the main scene is back.
     public static bool FightToEnd(float timeout = 120f)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +95,26 @@ public class HeroTests
             Assert.Equal("3/3", team.CountLabel.text);
             Assert.True(leaving.isChoosen);
             Assert.True(team.TeamList[0].gameObject.activeSelf);
+
+            // With a second page, a hero joining from it counts in the team's health.
+            foreach (int id in new[] { 5, 6, 7 })
+            {
+                JObject copy = (JObject)Unit(4).DeepClone();
+                copy["id"] = id;
+                ((JArray)State["units"]).Add(copy);
+                OnlineBuffer.Instance.ParseHero(JSON.Parse(copy.ToString()), true);
+            }
+            Player.Instance.RemoveFromTeam(leaving);
+            Answered("unit_team_remove");
+            team.Next();
+            team.TeamList[0].OnPress();
+            team.ToTeam();
+            Answered("unit_team_add");
+            Assert.Equal(Player.Instance.GetBattleHeroes().Sum(h => h.Health).ToString(), team.HealthPoints.text);
+
+            // After a scene change the destroyed strip hears no team change.
+            Assert.True(run.Reload());
+            Assert.False(GameRun.CallsDestroyed(ServerController.OnTeamChange));
         }
     }
 
@@ -117,6 +138,10 @@ public class HeroTests
             Assert.Same(Player.Instance.getHeroAtIndex(1), window.CurrentHero);
             window.Prev();
             Assert.Same(hero, window.CurrentHero);
+
+            // After a scene change the destroyed window hears no upgrade.
+            Assert.True(run.Reload());
+            Assert.False(GameRun.CallsDestroyed(ServerController.OnHeroUpgrade));
         }
     }
 
@@ -160,6 +185,15 @@ public class HeroTests
             Assert.Equal((int)veteran.GetClass().ID, hero.HeroSubClass);
             Assert.Equal(0.05f, hero.GetParameter(7));
             Assert.True(hero.Health > health);
+
+            // A hero at the end of its branch is offered no class.
+            Hero last = Player.Instance.getHero(2);
+            last.HeroSubClass = 304;
+            last.Level = 20;
+            Interface.Instance.OpenHeroWindow(last);
+            HeroWindow.Instance.ToSubclass();
+            Assert.Null(ClassWindow.Instance.SelectedClass);
+            Assert.False(ClassWindow.Instance.AdvanceButton.activeSelf);
         }
     }
 

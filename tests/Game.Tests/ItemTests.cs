@@ -39,6 +39,7 @@ public class ItemTests
             Assert.Equal("3", InventoryItems.Instance.CardList[0].GetComponent<ItemSlot>().Count.text);
             Assert.Equal(hero.ID, (int)Copy(slot.ServerID)["user_unit_id"]);
             Assert.Equal(2, (int)Copy(slot.ServerID)["slot"]);
+            Assert.Equal(new[] { slot.CurrentItem.itemID }, hero.MyItemIDs);
             slot.ShowInfo();
             Assert.EndsWith(" 3", InfoWindow.Instance.Description.text);
 
@@ -48,6 +49,7 @@ public class ItemTests
             Assert.True(Until(() => slot.CurrentItem == null));
             Assert.Equal(attack.ToString(), Inventory.Instance.AttackPowerLabel.text);
             Assert.False(hero.ClothBonuses.ContainsKey(1));
+            Assert.Empty(hero.MyItemIDs);
             Assert.Equal(0, (int)Copy(copy)["user_unit_id"]);
         }
     }
@@ -89,6 +91,10 @@ public class ItemTests
 
             craft.showItemCraftPanel(1);
             Assert.False(craft.itemCraft.craftButton.interactable);
+
+            // After a scene change the destroyed window hears no craft.
+            Assert.True(run.Reload());
+            Assert.False(GameRun.CallsDestroyed(OnlineBuffer.OnItemCrafted));
         }
     }
 

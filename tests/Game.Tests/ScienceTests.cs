@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -95,6 +96,17 @@ public class ScienceTests
             Assert.Equal(0, (int)FightController.Instance.getCounter(ResType.Crystals).Amount);
             FightController.Instance.PauseHeroes(false);
             Assert.True(GameRun.FightToEnd());
+
+            // After a scene change the new window opens on the spell with no error; the old one hears no update.
+            Assert.True(run.Reload());
+            TextWriter stderr = Console.Error;
+            StringWriter errors = new StringWriter();
+            Console.SetError(errors);
+            bool shown = Press(() => BattleScienceWindow.Instance.LevelLabel.text.EndsWith("Lvl: 1"), "Interface.OpenScienceSelect", "ScienceTypeCard[0].Press");
+            Console.SetError(stderr);
+            Assert.True(shown);
+            Assert.DoesNotContain("Exception", errors.ToString());
+            Assert.False(GameRun.CallsDestroyed(ServerController.OnScienceUpdate));
         }
     }
 
