@@ -188,9 +188,10 @@ public class AchievementManager {
     private void UpdateInc()
     {
         
-		// Reset here overrides the Player level that UpdateLevelsAchievement wrote to count, so
-		// GREATEST increments by 1 unless this reset changes.
-		count = 1;
+		// GREATEST keeps the Player level that UpdateLevelsAchievement wrote to count, so the
+		// revealed tier catches up to it.
+		if (currentType != AchievmentType.GREATEST)
+			count = 1;
 		if (currentType == AchievmentType.DESTROYER)
 		{
 			count = this.damageCount;

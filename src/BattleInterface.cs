@@ -740,6 +740,7 @@ public class BattleInterface : MonoBehaviour {
         SortedHeroes = AllHeroes;
 
         if (Raid && !Enemy) {
+            SortedHeroes = new List<Hero>();
 
             foreach (KeyValuePair<int, PersonalRaidUser> item in OnlineBuffer.Instance.RaidMembers) {
                 SortedHeroes.Clear();
@@ -789,7 +790,8 @@ public class BattleInterface : MonoBehaviour {
                 }
             }
         }
-        // Writes the list back to its source, so callers see the collection that was rated.
+        // Writes the list back to its source: sorted as rated, except a raid's roster, which is
+        // rated member by member and comes back as it was.
         if (Enemy) {
             OnlineBuffer.Instance.EnemyTeam = AllHeroes;
         } else {

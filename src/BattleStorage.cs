@@ -40,9 +40,9 @@ public class BattleStorage : MonoBehaviour
             Destroy(this);
         }
        
-        // Runs for duplicates too, so GatePanel must already exist, and its camera ends up
-        // pointing at the camera of whichever storage woke last.
-        GatePanel.Instance.setCamera(battleCam);
+        // Runs for duplicates too, so GatePanel must already exist; its camera stays the active
+        // storage's.
+        GatePanel.Instance.setCamera(Instance.battleCam);
     }
 
     void Start()

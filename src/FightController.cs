@@ -1254,18 +1254,27 @@ public class FightController : MonoBehaviour
                 }
             }
 
-            // In Raid mode there is no early return. The finish check below runs on the same
-            // counts taken before the reserves spawned.
+            // In Raid mode, as in Rush, the finish test is skipped for any tick that brought in
+            // reserves, so the counts taken before they spawned end nothing.
             if (MainController.CurrentBattle == BattleType.Raid)
             {
+                bool start_loading = false;
+
                 if (ReserveHeroes.Count > 0 && enemy_alive < OnlineBuffer.Instance.RaidUnitPerCount)
                 {
                     AddHeroesFromReserve();
+                    start_loading = true;
                 }
 
                 if (MyReserveHeroes.Count > 0 && friend_alive < OnlineBuffer.Instance.RaidUnitPerCount)
                 {
                     AddMyHeroesFromReserve();
+                    start_loading = true;
+                }
+
+                if (start_loading)
+                {
+                    return;
                 }
             }
 

@@ -89,6 +89,7 @@ public class MagicSpell : MonoBehaviour {
         
 	public void SetTargetHero (HeroAI hero)
 	{
+		KickPower = 0;
 		// A target outside FriendsPool gets the friends' bonus 8; a friendly target gets the
 		// enemies' bonuses 7 and 9. Each matching hero overwrites KickPower, so the last match
 		// wins.

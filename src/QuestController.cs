@@ -87,8 +87,7 @@ public class QuestController : MonoBehaviour {
 	{
 		if(BalanceController.Instance.QuestGroupList.ContainsKey(group_id))
 		{
-			// The id argument is ignored; this always returns the group's first quest.
-			Quest q=BalanceController.Instance.QuestGroupList[group_id].GetFirst();
+			Quest q=BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
 			return q;
 		}
 		return null;

@@ -23,7 +23,7 @@ public class RaidMemberCard : MonoBehaviour
         isClanUsers = isClanUser;
         userID = (int)user.User.UserID;
         playerName.text = user.User.UserName;
-        playerLevel.text = userID.ToString();
+        playerLevel.text = user.User.Level.ToString();
         // The icon comes from the user's first unit, so getUnit(0) must exist.
         heroIcon.sprite = Storage.Instance.GetHeroMiniIcon(user.getUnit(0).BasicClass);
         heroIcon.SetNativeSize();

@@ -21,12 +21,12 @@ public class ReportCard : MonoBehaviour
 	{
 		MyInfo = info;
 
-		// A total of zero makes these ratios NaN or infinite.
+		// A total of zero leaves both bars empty.
 		StatSum = Mathf.RoundToInt(info.Damage + info.DamageTaken + info.MyMiss);
 
-		float ED = info.Damage * 100f / StatSum / 100f;
+		float ED = StatSum == 0 ? 0 : info.Damage * 100f / StatSum / 100f;
 		EnemyDamageBar.SetProgress(ED);
-		MyDamageBar.SetProgress(ED + info.DamageTaken * 100f / StatSum / 100f);
+		MyDamageBar.SetProgress(StatSum == 0 ? 0 : ED + info.DamageTaken * 100f / StatSum / 100f);
 		FilterData(0, FirstHero);
 		if (info.hero.FullName == null)
 		{
@@ -41,7 +41,8 @@ public class ReportCard : MonoBehaviour
 	}
 	/// <summary>
 	/// Bar width is this hero's stat divided by FirstHero's stat, times 308.55. FirstHero is the
-	/// head of the sorted list, so it spans the full width. ID matches the SetFilter sort.
+	/// head of the sorted list, so it spans the full width; where its stat is zero, so is every
+	/// width. ID matches the SetFilter sort.
 	/// </summary>
 	public void FilterData(int ID, BattleStatistic FirstHero)
 	{
@@ -77,6 +78,7 @@ public class ReportCard : MonoBehaviour
 			break;
 		}
 
+		if (float.IsNaN(wN)) wN = 0;
 		float wR = r00 * wN;
 		MyProgressBar.SetWidth(wR);
 	}

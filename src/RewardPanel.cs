@@ -137,8 +137,8 @@ public class RewardPanel : MonoBehaviour
 		if (!isClanRaid)
 		{
 			raidData.resourcePanel.SetActive(true);
-			Reward1.text = gold.ToString();
-			Reward2.text = dust.ToString();
+			raidData.goldAmount.text = gold.ToString();
+			raidData.dustAmount.text = dust.ToString();
 		}
 		else
 		{

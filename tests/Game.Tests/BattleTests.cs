@@ -98,7 +98,13 @@ public class BattleTests
             Assert.True(GameRun.FightToEnd());
             Assert.Equal(0, (int)MainController.BattleResult);
             Assert.DoesNotContain("_finish", run.Log);
-            Assert.Equal("Defeat", Interface.Instance.ResultWindow.GetComponent<VictoryWindow>().TitleLabel.text);
+            VictoryWindow result = Interface.Instance.ResultWindow.GetComponent<VictoryWindow>();
+            Assert.Equal("Defeat", result.TitleLabel.text);
+            // The report by misses, where the player's heroes missed nothing: each bar keeps a width.
+            result.ShowReport();
+            ReportWindow report = Interface.Instance.ReportWindow.GetComponent<ReportWindow>();
+            report.SetFilter(2);
+            Assert.DoesNotContain(report.MyHeroesList, c => float.IsNaN(c.MyProgressBar.sizeDelta.x));
         }
     }
 

@@ -46,6 +46,9 @@ public class RaidTests
         Assert.True(ScienceTests.Press(() => Current(clan).RaidID == 1, Card(clan) + ".registerToRaid " + clan));
         Assert.True(ScienceTests.Press(() => (clan ? OnlineBuffer.Instance.RaidsClanMembers : OnlineBuffer.Instance.RaidsPersonalMembers).Count == 2,
             "RaidController.closeWindow", "Interface.OpenRaidsWindow"));
+        // Each member's card shows his level.
+        Assert.Equal((clan ? OnlineBuffer.Instance.RaidsClanMembers : OnlineBuffer.Instance.RaidsPersonalMembers).Values.Select(m => m.User.Level.ToString()),
+            EngineHost.ActiveObjects(typeof(RaidMemberCard)).Select(c => ((RaidMemberCard)c).playerLevel.text));
         // The wait before the raid opens is over.
         State[kind]["timestamp"] = 0;
         if (clan)
@@ -58,7 +61,15 @@ public class RaidTests
         Assert.Equal(10, OnlineBuffer.Instance.RaidNPCList.Count);
         Presses.Run("RaidController.ToFight");
         Assert.True(EngineHost.RunUntil(() => FightController.FightStarted, 20f));
-        Assert.Equal(6, FightController.Instance.PlayerHeroes.Count + FightController.Instance.MyReserveHeroes.Count);
+        FightController fc = FightController.Instance;
+        Assert.Equal(6, fc.PlayerHeroes.Count + fc.MyReserveHeroes.Count);
+        // Rating the heroes' stars leaves the raid's roster whole.
+        Assert.Equal(OnlineBuffer.Instance.RaidMembers.Values.SelectMany(m => m.GetAllUnits()), fc.RaidHeroes);
+        // The first wave falls at once: the next comes in and the fight goes on.
+        foreach (HeroAI npc in fc.EnemyPool)
+            npc.SpellDamage(100000f, 0);
+        Assert.True(EngineHost.RunUntil(() => fc.ReserveHeroes.Count < 5, 3f));
+        Assert.False(fc.IsFinished());
         Assert.True(GameRun.FightToEnd());
         Assert.Equal("1/2", BattleInterface.Instance.RaidController.EnemyCard.Wave.text);
         Assert.True(EngineHost.RunUntil(() => Current(clan).RaidID == 0, 10f));
