@@ -444,11 +444,13 @@ public static class GameScenes
         reward.itemPrefab = Part<ChestRewardItem>(prefabs).gameObject;
         reward.rewardPanel = Part<Transform>(reward.transform, false).gameObject;
         chests.chestsTransforms = new RectTransform[5];
+        chests.moveSpeed = 100;
         for (int i = 0; i < chests.chestsTransforms.Length; i++)
         {
             ChestCard card = Part<ChestCard>(chests.transform);
             card.id = i % 2;
             card.transform.localPosition = new Vector3(200 * (i + 1), 0, 0);
+            ((RectTransform)card.transform).sizeDelta = new Vector2(200, 100);
             chests.chestsTransforms[i] = (RectTransform)card.transform;
             card.itemsFromChest = Enumerable.Range(0, 3).Select(n => Part<ItemsFromChest>(card.transform, false)).ToArray();
             foreach (ItemsFromChest drop in card.itemsFromChest)

@@ -18,10 +18,11 @@ public class AdsController : MonoBehaviour
     {
         string rewarded = "rewardedVideo";
 
-        // The message is shown, but Show is still called even when the placement is not ready.
+        // When the placement is not ready, the message is shown instead of the video.
         if (!Advertisement.IsReady(rewarded))
         {
             Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("Label_VideoLimit"));
+            return;
         }
 
         var options = new ShowOptions { resultCallback = HandleShowResult };
@@ -56,8 +57,8 @@ public class AdsController : MonoBehaviour
 
     public bool IsReady()
     {
-        // Checks the default placement, not "rewardedVideo".
-        return Advertisement.IsReady();
+        // Checks the "rewardedVideo" placement that ShowRewardAds shows.
+        return Advertisement.IsReady("rewardedVideo");
     }
 
 

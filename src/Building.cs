@@ -44,6 +44,8 @@ public class Building : MapObject {
     }
     public void SetStatus(BuildingStatus status)
     {
+        if (CurrentStatus != status)
+            timer = 0;
         CurrentStatus = status;
         CityCircle c=RootObject.GetComponent<CityCircle>();
 
@@ -60,8 +62,8 @@ public class Building : MapObject {
                             // to captured colour in FixedUpdate, which then stops the rotation.
                             if (CurrentCity.IsCanBuildMore())
                             {
-                                // The timer is never reset, so a second capture fade finishes at
-                                // once.
+                                // The timer restarts on each change of status, so a city captured
+                                // again fades again, while a repeated Captured does not.
                                 Change = true;
                                 RootStop = true;
                             }

@@ -75,11 +75,10 @@ public class BuildingCard : MonoBehaviour
             bottomConstructed.SetActive(false);
             SetRewardState();
             BuildingPrice buildingPrice = buildingInfo.GetPrice();
-            // When the price has neither gold nor crystal above zero, the price text and icon keep
-            // whatever an earlier refresh left there.
+            // When the price has neither gold nor crystal above zero, its gold price of 0 is shown.
             if (buildingPrice != null)
             {
-                if (buildingPrice.ConditionGold > 0)
+                if (buildingPrice.ConditionGold > 0 || buildingPrice.ConditionCrystal <= 0)
                 {
                     priceCoinsText.text = string.Empty + buildingPrice.ConditionGold;
                     PriceIconSwitch.SetState(0);
@@ -167,12 +166,8 @@ public class BuildingCard : MonoBehaviour
             label = buildingInfo.ExpReward.ToString();
             index = 5;
         }
-        // The "in hour" text is hidden for every reward except gold, but it is never turned back
-        // on here, so a card that once had a non-gold reward keeps it hidden.
-        if (index > 0)
-        {
-            inHourText.gameObject.SetActive(false);
-        }
+        // The "in hour" text shows for a gold reward only.
+        inHourText.gameObject.SetActive(index == 0);
         giveCoinsText.text = "+" + label;
         imageSwitcher.SetState(index);
     }

@@ -29,10 +29,15 @@ public class BuildingsWindow : MonoBehaviour
     City CurrentCity;
     void Start()
     {
-        // Subscribes on Start and never unsubscribes, so the handlers keep their reference to this
-        // window.
+        // Subscribes on Start and unsubscribes on destroy, so no handler outlives this window.
         ServerController.OnBuildingUpdate += UpdateWindow;
         MainController.OnTaxesChanged += UpdateTaxes;
+    }
+
+    void OnDestroy()
+    {
+        ServerController.OnBuildingUpdate -= UpdateWindow;
+        MainController.OnTaxesChanged -= UpdateTaxes;
     }
 
     public void UpdateTaxes()

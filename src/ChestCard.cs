@@ -50,10 +50,9 @@ public class ChestCard : MonoBehaviour {
 				break;
 			}
 		}
-		// With exactly two matches the third slot is hidden, since an earlier fill may have left
-		// it active.
-		if(dropPosInChest==2){
-			itemsFromChest[2].gameObject.SetActive(false);
+		// Slots past the matches are hidden, since an earlier fill may have left them active.
+		for(int i = dropPosInChest; i < itemsFromChest.Length; i++){
+			itemsFromChest[i].gameObject.SetActive(false);
 		}
 	}
 

@@ -25,6 +25,10 @@ public class ChestShop : MonoBehaviour {
         OnlineBuffer.OnItemsBought+=chestOpened;
 	}	
 
+    void OnDestroy () {
+        OnlineBuffer.OnItemsBought-=chestOpened;
+    }
+
  	/// <summary>
  	/// lastChest is set only in Start, so this skips the first enable and restarts scrolling on
  	/// later ones.
@@ -43,7 +47,7 @@ public class ChestShop : MonoBehaviour {
     IEnumerator scrollChest() {                         //едет пока не догонит крайнего касания первой карты
         while (true) {
          while (chestsTransforms[curIndex].localPosition.x > 0) {     
-            movingToPos(0, moveSpeed);
+            movingToPos(endPoint, moveSpeed);
             yield return null;
          }
          curIndex = (curIndex == (chestsTransforms.Length - 1) ? 0 : curIndex + 1);
@@ -58,7 +62,7 @@ public class ChestShop : MonoBehaviour {
         for (int i = 0; i < chestsTransforms.Length; i++) {
             chestsTransforms[i].localPosition = new Vector3(Mathf.MoveTowards(chestsTransforms[i].localPosition.x, endPos, speed * Time.deltaTime), 0, 0);
             if (chestsTransforms[i].localPosition.x <= endPoint) {
-                chestsTransforms[i].localPosition = new Vector3(calculateNewX(chestsTransforms[i].rect.width), -53);
+                chestsTransforms[i].localPosition = new Vector3(calculateNewX(chestsTransforms[i].rect.width), 0);
                 lastChest = chestsTransforms[i];
             }
         }

@@ -53,9 +53,11 @@ public class PremiumHeroPrizeController : MonoBehaviour {
     bool movingToPos(float endPos, float speed, int choosenIndex = 0) {       //задание движения как при пропуске так и при выборе
         for (int i = 0; i < heroes.Length; i++) {
             heroes[i].localPosition = new Vector3(Mathf.MoveTowards(heroes[i].localPosition.x, endPos, speed * Time.deltaTime), 0, 0);
+        }
+        for (int i = 0; i < heroes.Length; i++) {
             if (heroes[i].localPosition.x <= endPoint)
             {                                
-                heroes[i].localPosition = new Vector3(calculateNewX(heroes[i].rect.width), -53);
+                heroes[i].localPosition = new Vector3(calculateNewX(heroes[i].rect.width), 0);
                 lastHero = heroes[i];
                 if (choosenIndex == i) {                                   //Если это функция выбора, выполняется останавливается 
                     return true;                                            //при нахождении нужного класса
@@ -130,21 +132,20 @@ public class PremiumHeroPrizeController : MonoBehaviour {
         float currentSpeed = moveSpeed;                         //устанавливается значения для создания эффекта ускорения 
         float speedTarget = moveSpeed + 500;                    //и затем замедление
         while (rounds != 0) {                                    //цикл проходится по количеству раундов 
-            if (movingToPos(endPoint, moveSpeed, prizeIndex)) {
+            if (movingToPos(endPoint, currentSpeed, prizeIndex)) {
                 rounds--;
             }
-            // Raises moveSpeed by up to 400 per second toward the start speed + 500; it is
-            // restored only after the spin ends.
-            moveSpeed = Mathf.MoveTowards(moveSpeed, speedTarget, 400 * Time.deltaTime);
+            // Raises the spin's own speed by up to 400 per second toward the start speed + 500;
+            // moveSpeed of the idle roll is left as it is.
+            currentSpeed = Mathf.MoveTowards(currentSpeed, speedTarget, 400 * Time.deltaTime);
             yield return null;
         }
         
         while (heroes[prizeIndex].localPosition.x > 0) {        //цикл будет идти пока приз не выйдет за 0 по Х
-            movingToPos(endPoint, moveSpeed, 0);
-            moveSpeed = Mathf.MoveTowards(moveSpeed, 30, fadeSpeed*Time.deltaTime);
+            movingToPos(endPoint, currentSpeed, 0);
+            currentSpeed = Mathf.MoveTowards(currentSpeed, 30, fadeSpeed*Time.deltaTime);
             yield return null;
         }
-        moveSpeed = currentSpeed;
         curIndex = prizeIndex;
         updateCards(indexToType(prizeIndex));
 

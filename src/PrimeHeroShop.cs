@@ -24,6 +24,10 @@ public class PrimeHeroShop: MonoBehaviour {
     void Start() {
         OnlineBuffer.OnPremiumHeroGetInfo += getInfo;
     }
+
+    void OnDestroy() {
+        OnlineBuffer.OnPremiumHeroGetInfo -= getInfo;
+    }
     #endregion
 
     private void getInfo(Hero hero) {

@@ -98,6 +98,12 @@ public class WorldController : MonoBehaviour
 		ServerController.OnEventsUpdate += UpdateEvents;
 	}
 
+	void OnDestroy()
+	{
+		ServerController.OnStaticLoaded -= Load;
+		ServerController.OnEventsUpdate -= UpdateEvents;
+	}
+
 	
 	public void SetCurrentCity( City c )
 	{

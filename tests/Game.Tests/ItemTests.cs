@@ -102,6 +102,9 @@ public class ItemTests
             EngineHost.Step(0.05f);
             Assert.Null(Presses.Run("ChestCard[0].buyItemsPack"));
             ChestShop shop = (ChestShop)EngineHost.ActiveObjects(typeof(ChestShop))[0];
+            // The carousel scrolls its chests round and keeps them apart.
+            for (int i = 0; i < 150; i++) EngineHost.Step(0.05f);
+            Assert.Equal(5, shop.chestsTransforms.Select(t => t.localPosition.x).Distinct().Count());
             ChestRewardController reward = shop.itemRewardWindow.GetComponent<ChestRewardController>();
             Assert.True(Until(() => reward.rewardPanel.activeSelf));
             Assert.Equal(50, (int)Player.Instance.MagicDust);

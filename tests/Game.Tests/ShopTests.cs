@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -19,6 +20,13 @@ public class ShopTests
     static void Press(string line) => Assert.Null(Presses.Run(line));
 
     static void Wait(Func<bool> done) => Assert.True(EngineHost.RunUntil(done, 20f));
+
+    // The gaps between neighbouring cards of a carousel (100 wide): 60 as placed, or 160 edge to edge.
+    static bool Apart(RectTransform[] cards)
+    {
+        float[] xs = cards.Select(c => c.localPosition.x).OrderBy(x => x).ToArray();
+        return xs.Skip(1).Zip(xs, (next, x) => next - x).All(gap => Math.Abs(gap - 60) < 0.1f || Math.Abs(gap - 160) < 0.1f);
+    }
 
     [Fact]
     public void RealMoneyPacksAreRefusedUnpaidAndGrantedWhenTheStorePays()
@@ -64,7 +72,8 @@ public class ShopTests
     [Fact]
     public void PremiumHeroIsPaidInCrystalsAndRevealed()
     {
-        using (GameRun run = new GameRun())
+        GameRun run = new GameRun();
+        try
         {
             Assert.True(run.LoggedIn());
             Press("Interface.OpenHeroShop");
@@ -73,12 +82,29 @@ public class ShopTests
             Assert.DoesNotContain("unit_create_donate", run.Log);
             Press("NeedResourceWindow.CloseWindow");
             Press("PrimeHeroCard[0].GoldRecruit");
-            Wait(() => See("ChestAnimController.revardInfo").EndsWith("Lvl"));
+            // Through the spin each card stays 60 from the next, or 60 past its edge once it has come round.
+            RectTransform[] cards = PrimeHeroShop.Instance.heroPrize.heroes;
+            Wait(() => !Apart(cards) || See("ChestAnimController.revardInfo").EndsWith("Lvl"));
+            Assert.True(Apart(cards));
             Hero hero = Player.Instance.AllHeroes.Find(h => h.ID == 5);
             Assert.Equal(hero.Strength.ToString(), See("ChestAnimController.strength"));
             Assert.Equal(150, Math.Max(hero.Strength, Math.Max(hero.Agility, hero.Intellect)));
             Assert.Equal(0, (int)Model["crystals"]);
+
+            // A spin cut short by closing the shop leaves the idle roll at its own speed.
+            Model["crystals"] = 50;
+            run.Dispose();
+            run = new GameRun(run.DataPath);
+            Assert.True(run.LoggedIn());
+            Press("Interface.OpenHeroShop");
+            Press("PrimeHeroCard[0].GoldRecruit");
+            Wait(() => PrimeHeroShop.Instance.heroPrize.heroUnlockWindow.activeSelf);
+            EngineHost.Step(0.05f);
+            Press("Interface.CloseHeroShop");
+            Press("Interface.OpenHeroShop");
+            Assert.Equal("3", See("PremiumHeroPrizeController.moveSpeed"));
         }
+        finally { run.Dispose(); }
     }
 
     [Fact]

@@ -252,16 +252,23 @@ public class WorldTests
         {
             Assert.True(run.LoggedIn());
             Assert.True(Until(() => WorldController.Instance.EventList.Count == 3));
-            State["events"][2]["start_time"] = Now - 120;
             Cities.Add(City(2, 1));
             ServerController.Instance.UpdateEvent();
             City millbrook = Storage.Instance.GetWorldCity(2);
+            Assert.True(Until(() => millbrook.Status == BuildingStatus.Captured));
+            Frames(60);
+            State["events"][2]["start_time"] = Now - 120;
+            ServerController.Instance.UpdateEvent();
             Assert.True(Until(() => millbrook.Status == BuildingStatus.Riot));
             Press("Building[1].OnPress");
             Assert.Equal("CityBattleWindow.SiegeButton = active", Press("CityBattleWindow.SiegeButton"));
             Press("CityBattleWindow.Attack");
             Assert.True(GameRun.FightToEnd());
             Assert.True(Until(() => millbrook.Status == BuildingStatus.Captured));
+            // Its ring fades to the captured colour again.
+            Frames(60);
+            Building ring = (Building)EngineHost.ActiveObjects(typeof(Building))[1];
+            Assert.True(ring.RootObject.GetComponent<SpriteRenderer>().material.color == MapController.Instance.CapturedColor);
             Assert.Equal(1080, Player.Instance.Gold);
             Assert.Equal("CityResultWindow.GoldLabel = \"80\"", Press("CityResultWindow.GoldLabel"));
             Assert.Equal("CityResultWindow.CrystalsLabel = \"0\"", Press("CityResultWindow.CrystalsLabel"));
