@@ -102,7 +102,7 @@ public class CityBattleWindow : MonoBehaviour {
                 }
                 catch (System.Exception exception)
                 {
-                    ServerController.Instance.SendLog(1, "Exception on City " + CurrentCity.ID + " attack start", false);
+                    ServerController.Instance.SendLog(1, "Exception on City " + CurrentCity.ID + " attack start: " + exception, false);
                 }
 			} else if (CurrentCity.Status == BuildingStatus.Riot) {
 				// A riot is started without any gold check.

@@ -82,6 +82,7 @@ public class HeroProfile : MonoBehaviour {
 			{
 				if(HeroObject != null)
 				{
+					HeroObject.transform.SetParent(null);
 					Destroy(HeroObject);
 				}
 

@@ -1498,7 +1498,7 @@ public class ServerController : MonoBehaviour
     void UpdateStaticVersion(string s)
     {
         int temppos = s.IndexOf(",");
-        string static_version_str = s.Substring(0, temppos) + "}";
+        string static_version_str = temppos < 0 ? s : s.Substring(0, temppos) + "}";
         SimpleJSON.JSONNode version_node = SimpleJSON.JSON.Parse(static_version_str);
         string static_version = version_node["static_version"];
         if (static_version.Length > 0)
@@ -2230,7 +2230,8 @@ public class ServerController : MonoBehaviour
             SimpleJSON.JSONNode N = SimpleJSON.JSONNode.Parse(s);
             Upgraded = OnlineBuffer.Instance.ParseHeroUpgrade(N);
             CheckTaskUpdate(N);
-            HeroWindow.Instance.ShowLevelUpResult(Upgraded.Strength, Upgraded.Agility, Upgraded.Intellect);
+            if (Upgraded != null)
+                HeroWindow.Instance.ShowLevelUpResult(Upgraded.Strength, Upgraded.Agility, Upgraded.Intellect);
         } 
         if (OnHeroUpgrade != null)
         {
