@@ -390,7 +390,7 @@ public static class GameScenes
         }
     }
 
-    // J26-J28: inventory (item and hero card prefabs, a card group for each of the two item levels,
+    // Inventory (item and hero card prefabs, a card group for each of the two item levels,
     // four hero slots, help and info panels, a filter for each item stat of the data), craft window
     // (three slots for each level, four craft slots, the craftable list's card), chest shop (a row of
     // five chest cards showing the two chests, three drop labels each, the reward window), and the
@@ -545,7 +545,7 @@ public static class GameScenes
         select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
     }
 
-    // J21-J23: the chat on the main screen, its three lists with their card prefabs; the clan top
+    // The chat on the main screen, its three lists with their card prefabs; the clan top
     // list; the clan-war map's island with its tile art.
     static void BuildSocial(Interface ui, MapController map, GameObject prefabs)
     {

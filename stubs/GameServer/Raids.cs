@@ -1,4 +1,4 @@
-// Server stand-in, raids (J24): a player registers for a raid difficulty of his level band (data/static.json "raids");
+// Server stand-in, raids: a player registers for a raid difficulty of his level band (data/static.json "raids");
 // a raid holds raid_member_maximum players (a clan raid those of one clan) and opens "wait" seconds after its first
 // registration once full; each start takes a raid point and brings the raid's NPC waves; the finish pays the raid's
 // first reward row for each reward_hp_package of damage (personal: gold, dust, exp; clan: items of the row's level)

@@ -40,7 +40,7 @@ public sealed class GameRun : IDisposable
         Program.Start(Server.Url, DataPath);
     }
 
-    // A new player meets the faction choice first; tests of other jobs close it, as a player past it.
+    // A new player meets the faction choice first; tests of other parts close it, as a player past it.
     public bool LoggedIn(bool keepFlagWindow = false)
     {
         bool loaded = EngineHost.RunUntil(() => ServerController.Instance != null

@@ -4,7 +4,7 @@ using Area730.Notifications;
 using UnityEngine;
 using Xunit;
 
-// J31 profile, name and faction; J30 achievements; J2 settings; J33 tutorial; J34 reminders; J37 help and quit; J38 and debug.
+// Profile, name and faction; achievements; settings; tutorial; reminders; help and quit; analytics and debug.
 public class PlayerTests
 {
     static Newtonsoft.Json.Linq.JToken Model() => GameRun.Server.FindUser(ServerController.UserID).State["user_model"];

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J1: start-up, static data and language, sign-in, player state and map.
+// Start-up, static data and language, sign-in, player state and map.
 public class StartTests
 {
     [Fact]
