@@ -122,7 +122,7 @@ public class Interface : MonoBehaviour {
     /// </summary>
     void Awake()
     {
-        ScreenRatio = (float)Screen.width / (float)Screen.height;
+        ScreenRatio = (float)Screen.width / Screen.height;
 
 		if (Instance == null) 
 		{
@@ -281,7 +281,7 @@ public class Interface : MonoBehaviour {
 	public void OpenRushSelecterWindow()
 	{
 		SetStatusMode (1);
-		int cost =  (int)OnlineBuffer.Instance.RushStatic.condition_gold_search;
+		int cost =  OnlineBuffer.Instance.RushStatic.condition_gold_search;
 		RushController.Instance.SetPrice (cost.ToString ());
 		EnableWindow (RushSelecterWindow);
 		RushSelectWndow.Instance.SetData ();
@@ -1524,7 +1524,7 @@ public class Interface : MonoBehaviour {
 	/// </summary>
 	public void ShowLevelWindow()
 	{
-		LevelUpInstance = (GameObject)Instantiate (LevelUpPrefab, Vector3.zero, Quaternion.identity);
+		LevelUpInstance = Instantiate (LevelUpPrefab, Vector3.zero, Quaternion.identity);
 		LevelUpInstance.transform.SetParent (LevelUpRoot);
 		LevelUpInstance.transform.localScale = Vector3.one;
 		LevelUpInstance.GetComponent<LevelWindow> ().StartAnimation ();

@@ -14,7 +14,7 @@ public class LanguageButton : MonoBehaviour {
     /// </summary>
     void OnEnable()
     {
-        if ((int)MainController.CurrentLanguage == LangCode)
+        if (MainController.CurrentLanguage == LangCode)
         {
             ShowSelect();
         }

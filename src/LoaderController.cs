@@ -97,7 +97,7 @@ public class LoaderController : MonoBehaviour {
             last_time = Time.time;
             // Fill fraction is step divided by MaxSteps, for example step 9 of 18 gives 0.5; it is
             // capped at 1.
-            var t = (float)LoadingStep / (float)MaxSteps;
+            var t = (float)LoadingStep / MaxSteps;
             
             if (t>1)
                 t = 1;

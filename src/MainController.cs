@@ -290,7 +290,7 @@ public class MainController : MonoBehaviour
 	public void SetRushReward()
 	{
 		Reward reward = new Reward();
-		reward.Gold = (int)FightController.Instance.gold;
+		reward.Gold = FightController.Instance.gold;
 		SetBattleReward(reward);
 	}
 
@@ -483,7 +483,7 @@ public class MainController : MonoBehaviour
 							//проверяем очки опыта - если они не полные - уведомляем игрока когда они придут в норму
 			                   if (Player.Instance.QuestPoints < Player.MaxQuestPoints) {
 				                   
-				                   LastUpdateTime = (ObscuredFloat)Time.realtimeSinceStartup;
+				                   LastUpdateTime = Time.realtimeSinceStartup;
 				                   int QuestPointsRest = Player.MaxQuestPoints - Player.Instance.QuestPoints;
 				                   // рассчитываем кол-во минут до докачки ОП
 				                   int playerQuestPoint = BalanceController.QuestPointCooldown * (QuestPointsRest - 1);

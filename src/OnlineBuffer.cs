@@ -1036,7 +1036,7 @@ public class OnlineBuffer : MonoBehaviour
                 m.addUnit(h);
             }
             m.sortHeores();
-            d[(int)u.UserID] = m;
+            d[u.UserID] = m;
         }
         if (clan)
             RaidsClanMembers = d;

@@ -78,7 +78,7 @@ public class PoolManager<T> where T : MonoBehaviour
         for (int i = curPoolSize; i < newSize; i++)
         {
             // инициализруем экземпляр объекта в сцене
-            GameObject g = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject g = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
             // по условиям задачи, объект должен быть помещен в родительский контейнер
             g.transform.SetParent(container);

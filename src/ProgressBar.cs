@@ -10,7 +10,7 @@ public class ProgressBar : MonoBehaviour {
 	
     void OnEnable()
     {
-        barImage = GetComponent<Image>() as Image;
+        barImage = GetComponent<Image>();
     }
 
     /// <summary>
@@ -20,7 +20,7 @@ public class ProgressBar : MonoBehaviour {
     {
         // The image is fetched again here in case this is called before OnEnable.
         if (barImage == null)
-            barImage = GetComponent<Image>() as Image;
+            barImage = GetComponent<Image>();
         if(value != oldValue || value == 0)
         {
             barImage.fillAmount = value;

@@ -17,7 +17,7 @@ public class RightScroll : MonoBehaviour
     {
         for (int i = 0, cnt = OnlineBuffer.Instance.itemsDB.Count; i < cnt; i++)
         {
-            GameObject g = Instantiate(prefab,Vector3.zero,Quaternion.identity) as GameObject;
+            GameObject g = Instantiate(prefab,Vector3.zero,Quaternion.identity);
             g.transform.SetParent(container);
             g.transform.localScale = Vector3.one;
             items.Add(g.GetComponent<RightPanelItem>());

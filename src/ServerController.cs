@@ -132,11 +132,11 @@ public class ServerController : MonoBehaviour
         if (Instance == null)
         {
             Instance = this;
-            MainController.CurrentLanguage = (ObscuredInt)PlayerPrefs.GetInt("LocalizationCode", 0);
+            MainController.CurrentLanguage = PlayerPrefs.GetInt("LocalizationCode", 0);
 
-            if ((int)MainController.CurrentLanguage == 0)
+            if (MainController.CurrentLanguage == 0)
             {
-                MainController.CurrentLanguage = (ObscuredInt)DefineSystemLanguage();
+                MainController.CurrentLanguage = DefineSystemLanguage();
             }
         }
     }
@@ -156,7 +156,7 @@ public class ServerController : MonoBehaviour
         }
         if (PlayerPrefs.HasKey("ServerURL")) ServerURL = PlayerPrefs.GetString("ServerURL");
 
-        LocalizationKey = Storage.Instance.GetLanguageKey((int)MainController.CurrentLanguage);
+        LocalizationKey = Storage.Instance.GetLanguageKey(MainController.CurrentLanguage);
          Connect();
     }
     public LoginState getLoginStatus() { return LoginStatus; }
@@ -468,7 +468,7 @@ public class ServerController : MonoBehaviour
 
 
 
-            string static_localization_key = Storage.Instance.GetLanguageKey((int) MainController.CurrentLanguage);
+            string static_localization_key = Storage.Instance.GetLanguageKey(MainController.CurrentLanguage);
             if (static_localization_key == LocalizationKey)
             {
                 if (LoadLanguageData())
@@ -481,7 +481,7 @@ public class ServerController : MonoBehaviour
             {
                 LanguageLoaded = false;
                 DebugOut(0, "Start Change Localization to" + MainController.CurrentLanguage);
-                ChangeLocalization((int) MainController.CurrentLanguage);
+                ChangeLocalization(MainController.CurrentLanguage);
             }
 
             if (LanguageLoaded)
@@ -705,7 +705,7 @@ public class ServerController : MonoBehaviour
         else if (code == "295")
         {
             int restrictTime = 86400 * 2;
-			int timeLeft = (int)OnlineBuffer.Instance.CurrentUserData.clanLeaveTimestamp + restrictTime - OnlineBuffer.ServerTime;
+			int timeLeft = OnlineBuffer.Instance.CurrentUserData.clanLeaveTimestamp + restrictTime - OnlineBuffer.ServerTime;
             if(restrictTime == 0)
             {
                 restrictTime = 1;
@@ -1387,10 +1387,10 @@ public class ServerController : MonoBehaviour
     {
         if (LocalizationKey.Length == 0)
         {
-            MainController.CurrentLanguage = (ObscuredInt)DefineSystemLanguage();
-            string lang_key = Storage.Instance.GetLanguageKey((int) MainController.CurrentLanguage);
+            MainController.CurrentLanguage = DefineSystemLanguage();
+            string lang_key = Storage.Instance.GetLanguageKey(MainController.CurrentLanguage);
             LocalizationKey = lang_key;
-            PlayerPrefs.SetInt("LocalizationCode", (int)MainController.CurrentLanguage);
+            PlayerPrefs.SetInt("LocalizationCode", MainController.CurrentLanguage);
         }
 
         string localization_url = LocalizationPath.Replace("<x>", LocalizationKey);
@@ -1440,7 +1440,7 @@ public class ServerController : MonoBehaviour
 
         if (text.Length > 0)
         {
-            PlayerPrefs.SetInt("LocalizationCode", (int)MainController.CurrentLanguage);
+            PlayerPrefs.SetInt("LocalizationCode", MainController.CurrentLanguage);
 
             if (text != null)
             {
@@ -1675,7 +1675,7 @@ public class ServerController : MonoBehaviour
     public void ParseRushStatic(SimpleJSON.JSONNode node)
     {
         print(node);
-        SimpleJSON.JSONNode r = node[(int)OnlineBuffer.Instance.CurrentUserData.level];
+        SimpleJSON.JSONNode r = node[OnlineBuffer.Instance.CurrentUserData.level];
         StaticRush _rush = new StaticRush();
         _rush.id = r["id"].AsInt;
         _rush.user_level = r["user_level"].AsInt;

@@ -71,10 +71,10 @@ public class SettingWindow : MonoBehaviour {
   /// </summary>
   public void UpdateWindow() {
     if (MainController.CurrentLanguage != MainController.LanguageType.NONE) {
-      var lang = TextController.Instance.GetLanguageName((int)MainController.CurrentLanguage);
-      LanguageCode = (int)MainController.CurrentLanguage;
+      var lang = TextController.Instance.GetLanguageName(MainController.CurrentLanguage);
+      LanguageCode = MainController.CurrentLanguage;
       LanguageLabel.text = lang;
-      SelectedLang = (int)MainController.CurrentLanguage;
+      SelectedLang = MainController.CurrentLanguage;
     }
     SoundSlider.value = MainController.SoundVolume;
     MusicSlider.value = MainController.MusicVolume;

@@ -29,7 +29,7 @@ public class SoundController : MonoBehaviour
         GameObject sound = SoundList.Find(s => s != null && s.name == name);
         if (sound == null)
             return;
-        GameObject obj = (GameObject)Instantiate(sound, Vector3.zero, Quaternion.identity);
+        GameObject obj = Instantiate(sound, Vector3.zero, Quaternion.identity);
         obj.GetComponent<AudioSource>().volume = MainController.SoundVolume;
         obj.transform.SetParent(SoundRoot);
     }
