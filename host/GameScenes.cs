@@ -55,8 +55,9 @@ public static class GameScenes
     // The message windows that Interface shows by their codes (Interface.MessageWindows): code, script.
     static readonly (int, Type)[] MessageWindows =
     {
-        (0, typeof(WarningWindow)), (1, typeof(WarningWindow)), (3, typeof(PurchaseConfirm)), (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
-        (7, typeof(UpRarityMessage)), (10, typeof(WarningWindow)), (11, typeof(WarningWindow)),
+        (0, typeof(WarningWindow)), ((int)Enums.WindowCode.UserInfoMessage, typeof(WarningWindow)), (MessageType.PurchaseConfirm, typeof(PurchaseConfirm)),
+        (4, typeof(UseConfirm)), (5, typeof(NeedResourceWindow)),
+        ((int)Enums.WindowCode.UpRarityMessage, typeof(UpRarityMessage)), (10, typeof(WarningWindow)), (11, typeof(WarningWindow)),
         ((int)Enums.WindowCode.NextIslandMessage, typeof(NextIslandMessage)), (MSGWindowType.BuildingConfirm, typeof(BuildingConfirm)), (9, typeof(WarningWindow)),
     };
 

@@ -205,13 +205,13 @@ public class Interface : MonoBehaviour {
 
     public void ShowNotHeroesMessage()
     {
-        ShowMessageWindow(1, "msg.team.4");
+        ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, "msg.team.4");
     }
 
 	public void ShowRushNotVictimFound()
 	{
 		string text = TextController.Instance.getText ("Rush_NoVictimsFound");
-        ShowMessageWindow(1, text);
+        ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, text);
     }
 
 	public void ShowMoreGoldForRush()
@@ -353,7 +353,7 @@ public class Interface : MonoBehaviour {
 
 			} else {
 				string text = TextController.Instance.getText ("Select_Training");
-                ShowMessageWindow(1, text);
+                ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, text);
 				return;
 			}
 		}
@@ -385,7 +385,7 @@ public class Interface : MonoBehaviour {
 			else 
 			{
 				string text = TextController.Instance.getText (message);
-                ShowMessageWindow(1, text);
+                ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, text);
 			}
 		}
 	}
@@ -1381,7 +1381,7 @@ public class Interface : MonoBehaviour {
 				OpenClanWarMap ();
 		}
 		else{	
-			ShowMessageWindow(1, TextController.Instance.getText ("Label_JoinTheClan"));
+			ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText ("Label_JoinTheClan"));
 		}
 	}
 

@@ -734,7 +734,7 @@ public class ServerController : MonoBehaviour
             {
                 hour = "0" + hour;
             }
-			Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("Label_ClanLimit") + " " + hour + ":" + min);
+			Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("Label_ClanLimit") + " " + hour + ":" + min);
         }
     }
 
@@ -2986,7 +2986,7 @@ public class ServerController : MonoBehaviour
         else
         {
             SendLog(2, "ENEMY HAVE NO TEAM!!! CANNOT START BATTLE");
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.league.1"));
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("msg.league.1"));
         }
     }
     public void StartLeagueBattle()
@@ -3001,7 +3001,7 @@ public class ServerController : MonoBehaviour
         else
         {
             SendLog(2, "ENEMY HAVE NO TEAM!!! CANNOT START BATTLE");
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.league.1"));
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("msg.league.1"));
         }
     }
     public void FinishLeagueFight(int enemy_id, int result)
@@ -3032,7 +3032,7 @@ public class ServerController : MonoBehaviour
         else
         {
             SendLog(2, "ENEMY HAVE NO TEAM!!! CANNOT START BATTLE");
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.league.1"));
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("msg.league.1"));
         }
     }
     #endregion
@@ -4319,7 +4319,7 @@ public class ServerController : MonoBehaviour
 		}else
 		{
 			string alertMessage = TextController.Instance.getText("Label_IsRevenged");
-			Interface.Instance.ShowMessageWindow(1, alertMessage);
+			Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, alertMessage);
 		}
 	}
 	#region ItemPuton
@@ -4370,7 +4370,7 @@ public class ServerController : MonoBehaviour
 			}
 		}else
 		{
-			Interface.Instance.ShowMessageWindow(1, "Эта вещь уже надета на одного из ваших героев.");
+			Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, "Эта вещь уже надета на одного из ваших героев.");
 			UIDRAGGER.Instance.CanSwithProfile = true;
 		}
 	}

@@ -50,7 +50,7 @@ public class HeroTests
             Hero hired = card.CurrentHero;
             Assert.Equal(hired.Strength.ToString(), card.STRLabel.text);
             card.BuyHero();
-            Assert.Equal(card.PriceLabel.text, ((PurchaseConfirm)Interface.Instance.GetMessageWindow(3)).PriceLabel.text);
+            Assert.Equal(card.PriceLabel.text, ((PurchaseConfirm)Interface.Instance.GetMessageWindow(MessageType.PurchaseConfirm)).PriceLabel.text);
             HireResultWindow.Instance.Confirm();
             Answered("unit_create_scout_select");
             Answered("unit_team_add");
@@ -153,7 +153,7 @@ public class HeroTests
             Hero hero = Player.Instance.getHeroAtIndex(0);
             Interface.Instance.OpenHeroWindow(hero);
             HeroWindow.Instance.RarityUp();
-            UpRarityMessage message = (UpRarityMessage)Interface.Instance.GetMessageWindow(7);
+            UpRarityMessage message = (UpRarityMessage)Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UpRarityMessage);
             Assert.True(message.gameObject.activeSelf);
             Assert.Equal("30", message.PriceLabel.text);
             message.Buy();
@@ -206,7 +206,7 @@ public class HeroTests
             HeroPanel.Instance.CardList[0].OpenTraining();
             TrainingWindow window = TrainingWindow.Instance;
             window.ApplyTraining();
-            Assert.Equal("Select a training first.", Interface.Instance.GetMessageWindow(1).userInfoLabel.text);
+            Assert.Equal("Select a training first.", Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UserInfoMessage).userInfoLabel.text);
             TrainingButton agility = window.ButtonList[1];
             agility.Train();
             agility.Select();
@@ -221,7 +221,7 @@ public class HeroTests
             window.SetMedium();
             window.ButtonList[6].Train();
             window.ApplyTraining();
-            Assert.Equal("This training is locked.", Interface.Instance.GetMessageWindow(1).userInfoLabel.text);
+            Assert.Equal("This training is locked.", Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UserInfoMessage).userInfoLabel.text);
             Assert.Equal(9, (int)State["user_model"]["train_points"]);
         }
     }
@@ -250,7 +250,7 @@ public class HeroTests
             team.TeamList.First(c => c.CurrentHero?.ID == 2).OnPress();
             team.UseHero();
             team.TeamList.First(c => c.CurrentHero?.ID == 1).OnPress();
-            Assert.Equal("This hero has\nalready been fed.", Interface.Instance.GetMessageWindow(1).userInfoLabel.text);
+            Assert.Equal("This hero has\nalready been fed.", Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UserInfoMessage).userInfoLabel.text);
         }
     }
 
@@ -263,7 +263,7 @@ public class HeroTests
             TeamManager team = TeamManager.Instance;
             team.TeamList.First(c => c.CurrentHero?.ID == 1).OnPress();
             team.SellHero();
-            PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(3);
+            PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(MessageType.PurchaseConfirm);
             int price = int.Parse(confirm.PriceLabel.text);
             Assert.Equal(60, price);
             team.ConfirmSell();
@@ -298,7 +298,7 @@ public class HeroTests
 
             Player.Instance.Crystals = 10;
             HeroWindow.Instance.RarityUp();
-            ((UpRarityMessage)Interface.Instance.GetMessageWindow(7)).Buy();
+            ((UpRarityMessage)Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UpRarityMessage)).Buy();
             Assert.Equal("20", Need.CountLabel.text);
 
             Player.Instance.TrainingPoints = 0;

@@ -64,7 +64,7 @@ public class ItemTests
             Copy(5)["user_unit_id"] = 2;
             InventoryItems.Instance.Select(InventoryItems.Instance.CardList[1].GetComponent<ListMember>());
             Inventory.Instance.ClothContainers[1].OnDrop();
-            WarningWindow warning = Interface.Instance.GetMessageWindow(1);
+            WarningWindow warning = Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UserInfoMessage);
             Assert.True(Until(() => warning.gameObject.activeSelf));
             Assert.Equal("Эта вещь уже надета на одного из ваших героев.", warning.userInfoLabel.text);
             Assert.Null(Inventory.Instance.ClothContainers[1].CurrentItem);

@@ -67,7 +67,7 @@ public class PlayerTests
             ProfileWindow profile = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
             profile.NameInput.text = "Abcdefghijklmnopqrstuvwxyz";
             profile.OnNameChange("");
-            WarningWindow message = Interface.Instance.GetMessageWindow(1);
+            WarningWindow message = Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UserInfoMessage);
             Assert.True(message.gameObject.activeSelf);
             Assert.Equal("The name is too long.", message.userInfoLabel.text);
             profile.NameInput.text = "Ivn";
