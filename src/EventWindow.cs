@@ -72,8 +72,7 @@ public class EventWindow : MonoBehaviour {
 		{
 			CurrentEvent = MainController.CurrentEvent;
 
-			string wt = "BATTLE EVENT";
-			WindowTitle.text = wt.ToUpper();
+			WindowTitle.text = "BATTLE EVENT".ToUpper();
 
 			string name = TextController.Instance.getText(CurrentEvent.EventName);
 			EventName.text = name.ToUpper();

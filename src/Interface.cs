@@ -1252,7 +1252,7 @@ public class Interface : MonoBehaviour {
 		text = TextController.Instance.getText (text);
 		NeedResourceWindow Window = (NeedResourceWindow)GetMessageWindow (5);
 		Window.SetInfo(text, count, type);
-        ShowMessageWindow((WarningWindow)Window);
+        ShowMessageWindow(Window);
 		SoundController.Instance.PlaySound ("WarningSound");
 	}
 

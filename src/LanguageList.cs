@@ -34,8 +34,7 @@ public class LanguageList : MemberList
 	
 	void UpdateList()
 	{
-		int num=Storage.Instance.GetLanguageCount();
-		Load (num);
+		Load (Storage.Instance.GetLanguageCount());
 	}
 	
 	public void OnMemberSelect(ListMember member)

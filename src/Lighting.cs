@@ -34,11 +34,10 @@ public class Lighting : MonoBehaviour {
 
     void SetLayer()
     {
-        float tempIndex = Target.LayerZ;
         // Keeps the animation 0.01 in front of the target's Z each physics step so it follows the
         // hero's draw order.
         SpellAnim.transform.localPosition = new Vector3(SpellAnim.transform.localPosition.x,
-            SpellAnim.transform.localPosition.y, tempIndex - 0.01f);
+            SpellAnim.transform.localPosition.y, Target.LayerZ - 0.01f);
     }
 
 	void ElectroEffect()

@@ -24,13 +24,12 @@ public class PinchZoom : MonoBehaviour
 
     public void SetDefautScale()
     {
-        float SCl = MaxZoom;
         
-        MapController.Scale = SCl;
+        MapController.Scale = MaxZoom;
 
         MapController.Instance.NormalizeMapPosition();
 
-        ZoomObject.transform.localScale = new Vector3(SCl, SCl, 1);
+        ZoomObject.transform.localScale = new Vector3(MaxZoom, MaxZoom, 1);
         
 
     }

@@ -427,8 +427,7 @@ public class ServerController : MonoBehaviour
             string FileName = "StaticData.json";
             if (OnlineBuffer.IsFileExist(FileName))
             {
-                string line = OnlineBuffer.OpenTextFile(FileName);
-                static_data = line;
+                static_data = OnlineBuffer.OpenTextFile(FileName);
             }
             else
             {
