@@ -1038,10 +1038,10 @@ public class Interface : MonoBehaviour {
 		int minutes = total_seconds / 60;
 		int hours = minutes / 60;
 		
-		int m2 = minutes - (hours * 60);
-		int s2 = total_seconds - (minutes * 60);
+		int restMinutes = minutes - (hours * 60);
+		int restSeconds = total_seconds - (minutes * 60);
 		
-		System.TimeSpan time = new System.TimeSpan(hours, m2, s2);
+		System.TimeSpan time = new System.TimeSpan(hours, restMinutes, restSeconds);
 		return time;
 	}
 

@@ -66,23 +66,23 @@ public class PinchZoom : MonoBehaviour
             float deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
 
             // ... change the scale based on the change in distance between the touches.
-            float def = deltaMagnitudeDiff * orthoZoomSpeed * Time.deltaTime;
+            float zoomChange = deltaMagnitudeDiff * orthoZoomSpeed * Time.deltaTime;
 
-            // Fingers moving apart make def negative and the scale grow. For example, 20 px apart
-            // at speed 0.5 and deltaTime 0.02 gives def -0.2. The current zoom is read from
+            // Fingers moving apart make zoomChange negative and the scale grow. For example, 20 px apart
+            // at speed 0.5 and deltaTime 0.02 gives zoomChange -0.2. The current zoom is read from
             // localScale.x only.
-            float Clim = ZoomObject.transform.localScale.x - def;
+            float zoom = ZoomObject.transform.localScale.x - zoomChange;
 
             // Keep the scale within the allowed range.
-            Clim = Mathf.Clamp(Clim, MinZoom, MaxZoom);
+            zoom = Mathf.Clamp(zoom, MinZoom, MaxZoom);
 
             // Scale is stored before NormalizeMapPosition is called, and the transform is updated
             // afterwards.
-            MapController.Scale = Clim;
+            MapController.Scale = zoom;
 
             MapController.Instance.NormalizeMapPosition();
 
-            ZoomObject.transform.localScale = new Vector3(Clim, Clim, 1);
+            ZoomObject.transform.localScale = new Vector3(zoom, zoom, 1);
 
         }
         else if(Input.touchCount <= 1)
@@ -94,36 +94,36 @@ public class PinchZoom : MonoBehaviour
                 // Key zoom ignores Time.deltaTime. At speed 0.5, each frame PageUp is held shrinks
                 // the scale by 0.05, so the rate depends on frame rate. PageDown grows it by the
                 // same amount.
-                float def = orthoZoomSpeed * 0.1f;
+                float zoomChange = orthoZoomSpeed * 0.1f;
 
-                float Clim = ZoomObject.transform.localScale.x - def;
+                float zoom = ZoomObject.transform.localScale.x - zoomChange;
 
                 // Keep the scale within the allowed range.
-                Clim = Mathf.Clamp(Clim, MinZoom,MaxZoom);
+                zoom = Mathf.Clamp(zoom, MinZoom,MaxZoom);
 
-                MapController.Scale = Clim;
+                MapController.Scale = zoom;
 
                 MapController.Instance.NormalizeMapPosition();
 
 
-                ZoomObject.transform.localScale = new Vector3(Clim, Clim, 1);
+                ZoomObject.transform.localScale = new Vector3(zoom, zoom, 1);
             }
 
 
             if (Input.GetKey(KeyCode.PageDown))
             {
-                float def = -orthoZoomSpeed * 0.1f;
+                float zoomChange = -orthoZoomSpeed * 0.1f;
 
-                float Clim = ZoomObject.transform.localScale.x - def;
+                float zoom = ZoomObject.transform.localScale.x - zoomChange;
 
                 // Keep the scale within the allowed range.
-                Clim = Mathf.Clamp(Clim, MinZoom, MaxZoom);
+                zoom = Mathf.Clamp(zoom, MinZoom, MaxZoom);
 
-                MapController.Scale = Clim;
+                MapController.Scale = zoom;
 
                 MapController.Instance.NormalizeMapPosition();
 
-                ZoomObject.transform.localScale = new Vector3(Clim, Clim, 1);
+                ZoomObject.transform.localScale = new Vector3(zoom, zoom, 1);
             }
         }
     }

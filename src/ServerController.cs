@@ -115,7 +115,7 @@ public class ServerController : MonoBehaviour
 
     string lastLoginCommand = "login";
     string lastRegisterCommand = "register";
-    string tempResponce;
+    string lastRatingCommand;
     CodeStage.AntiCheat.ObscuredTypes.ObscuredString LastActionPackage = "";
 
     [HideInInspector]
@@ -781,10 +781,10 @@ public class ServerController : MonoBehaviour
                 if (PlayerPrefs.HasKey("user_id"))
                 {
                     string userIDStr = PlayerPrefs.GetString("user_id");
-                    string gottenString = EasyDecrypt(userIDStr);
-                    if (int.Parse(gottenString) > 0)
+                    string decryptedID = EasyDecrypt(userIDStr);
+                    if (int.Parse(decryptedID) > 0)
                     {
-                        UserID = int.Parse(gottenString);
+                        UserID = int.Parse(decryptedID);
                     }
                 }
                 LoginGameService(loadStr, "android_id", "login_android");
@@ -1445,8 +1445,8 @@ public class ServerController : MonoBehaviour
             {
                 if (text.Length > 0)
                 {
-                    SimpleJSON.JSONNode the_node = SimpleJSON.JSONNode.Parse(text);
-                    SimpleJSON.JSONNode phraseNode = the_node["phrases"];
+                    SimpleJSON.JSONNode language_node = SimpleJSON.JSONNode.Parse(text);
+                    SimpleJSON.JSONNode phraseNode = language_node["phrases"];
                     if (phraseNode.Count > 1)
                     {
                         DebugOut(0, "Language Data Updated: " + LocalizationKey);
@@ -1496,8 +1496,8 @@ public class ServerController : MonoBehaviour
     }
     void UpdateStaticVersion(string s)
     {
-        int temppos = s.IndexOf(",");
-        string static_version_str = temppos < 0 ? s : s.Substring(0, temppos) + "}";
+        int comma_pos = s.IndexOf(",");
+        string static_version_str = comma_pos < 0 ? s : s.Substring(0, comma_pos) + "}";
         SimpleJSON.JSONNode version_node = SimpleJSON.JSON.Parse(static_version_str);
         string static_version = version_node["static_version"];
         if (static_version.Length > 0)
@@ -1510,8 +1510,8 @@ public class ServerController : MonoBehaviour
     }
     void UpdateLocaleVersion(string s)
     {
-        int temppos = s.IndexOf(",");
-        string locale_version_str = s.Substring(0, temppos) + "}";
+        int comma_pos = s.IndexOf(",");
+        string locale_version_str = s.Substring(0, comma_pos) + "}";
         DebugOut(0, locale_version_str);
         SimpleJSON.JSONNode version_node = SimpleJSON.JSON.Parse(locale_version_str);
         string locale_version = version_node["locale_version"];
@@ -1674,13 +1674,13 @@ public class ServerController : MonoBehaviour
     public void ParseRushStatic(SimpleJSON.JSONNode node)
     {
         print(node);
-        SimpleJSON.JSONNode r = node[OnlineBuffer.Instance.CurrentUserData.level];
+        SimpleJSON.JSONNode level_node = node[OnlineBuffer.Instance.CurrentUserData.level];
         StaticRush _rush = new StaticRush();
-        _rush.id = r["id"].AsInt;
-        _rush.user_level = r["user_level"].AsInt;
-        _rush.condition_gold_change = r["condition_gold_change"].AsInt;
-        _rush.condition_gold_search = r["condition_gold_search"].AsInt;
-        _rush.condition_time_search = r["condition_time_search"].AsInt;
+        _rush.id = level_node["id"].AsInt;
+        _rush.user_level = level_node["user_level"].AsInt;
+        _rush.condition_gold_change = level_node["condition_gold_change"].AsInt;
+        _rush.condition_gold_search = level_node["condition_gold_search"].AsInt;
+        _rush.condition_time_search = level_node["condition_time_search"].AsInt;
         OnlineBuffer.Instance.RushStatic = _rush;
     }
 
@@ -4119,8 +4119,8 @@ public class ServerController : MonoBehaviour
 
 	public void RatingUsersGet(string get)
 	{
-		tempResponce = get;
-		string cmd_str = tempResponce;
+		lastRatingCommand = get;
+		string cmd_str = lastRatingCommand;
 		if (!IsCommandReady(cmd_str))
 			return;
 
@@ -4136,7 +4136,7 @@ public class ServerController : MonoBehaviour
 
 	void RatingUsersGetOK(string m)
 	{
-		SetCommandFlag(tempResponce, false);
+		SetCommandFlag(lastRatingCommand, false);
 		RatingUsersOK (m);
 	}
 
@@ -4245,8 +4245,8 @@ public class ServerController : MonoBehaviour
 	
 	public void RushRatingsGet(string get)
 	{
-		tempResponce = get;
-		string cmd_str = tempResponce;
+		lastRatingCommand = get;
+		string cmd_str = lastRatingCommand;
 		if (!IsCommandReady(cmd_str))
 			return;
 		
@@ -4262,7 +4262,7 @@ public class ServerController : MonoBehaviour
 	
 	void RushRatingGetOK(string m)
 	{
-		SetCommandFlag(tempResponce, false);
+		SetCommandFlag(lastRatingCommand, false);
 		RushRatingOK (m);
 	}
 	
@@ -4819,9 +4819,9 @@ public class ServerController : MonoBehaviour
 		}
 	}
 	#endregion
-	public void SendLog(int code, string message, bool Please = false)
+	public void SendLog(int code, string message, bool force = false)
 	{
-		if (Debug.isDebugBuild || Please)
+		if (Debug.isDebugBuild || force)
 		{
 			Message _message = new Message();
 			if(message.Length > 512)
@@ -4970,10 +4970,10 @@ public class ServerController : MonoBehaviour
                 OnlineBuffer.Instance.ParseUserModel(user_node, false);
             }
 
-            SimpleJSON.JSONNode rush_list1 = N["rush_list"];
-            if (rush_list1 != null)
+            SimpleJSON.JSONNode rush_list = N["rush_list"];
+            if (rush_list != null)
             {
-                OnlineBuffer.Instance.ParseRushStory(rush_list1);
+                OnlineBuffer.Instance.ParseRushStory(rush_list);
             }
             RushController.Instance.addHistoryCard();
             

@@ -18,13 +18,13 @@ public class TutorialWindow : MonoBehaviour
         if (MessageText != null)
         {
             string text_id = "Tutorial" + Code + ".Description";
-            string key = TextController.Instance.getText(text_id);
+            string text = TextController.Instance.getText(text_id);
             if (Code == 1)
             {
                 string ruler = TextController.Instance.getText("Label_Ruler");
-                key = key.Replace("<x>", ruler);
+                text = text.Replace("<x>", ruler);
             }
-            MessageText.text = key;
+            MessageText.text = text;
         }
     }
 }
