@@ -12,10 +12,10 @@ public class Building : MapObject {
     public GameObject RootObject;
     public GameObject BagIcon;
     private BuildingStatus CurrentStatus;
-    private bool Change;
+    private bool Fading;
     private bool RootStop;
     private float timer;
-    private float time = 2f;
+    private float fadeTime = 2f;
     void Start()
     {
       
@@ -64,7 +64,7 @@ public class Building : MapObject {
                             {
                                 // The timer restarts on each change of status, so a city captured
                                 // again fades again, while a repeated Captured does not.
-                                Change = true;
+                                Fading = true;
                                 RootStop = true;
                             }
                             else
@@ -90,25 +90,25 @@ public class Building : MapObject {
 
     void FixedUpdate()
     {
-        if (Change)
+        if (Fading)
         {
             
 
             CityCircle c = RootObject.GetComponent<CityCircle>();
             
-            if (timer <= time)
+            if (timer <= fadeTime)
             {
                 timer += Time.deltaTime;
-                // t runs from 0 to 1 over time seconds, so after 1 s of a 2 s fade the colour is
+                // t runs from 0 to 1 over fadeTime seconds, so after 1 s of a 2 s fade the colour is
                 // halfway between.
-                float t = timer / time;
+                float t = timer / fadeTime;
                 c.SetColor(Color.Lerp(MapController.Instance.AvaliableColor, MapController.Instance.CapturedColor, t));
             }
             else
             {
               
                 c.SetRotation(false);
-                Change = false;
+                Fading = false;
             }
 
         }

@@ -36,17 +36,17 @@ public class ChestCard : MonoBehaviour {
 	/// </summary>
 	void resetItemCardInfo(){
 		int dropPosInChest = 0;
-        ChestShopStat statForChange = BalanceController.Instance.ChestShopInfo[id];
-        for (int i = 0; i < statForChange.chestDrop.Length; i++) {
-			if(statForChange.chestDrop[i].level_from <= (int)Player.Instance.Level && (int)Player.Instance.Level <= statForChange.chestDrop[i].level_to){
+        ChestShopStat chestStat = BalanceController.Instance.ChestShopInfo[id];
+        for (int i = 0; i < chestStat.chestDrop.Length; i++) {
+			if(chestStat.chestDrop[i].level_from <= (int)Player.Instance.Level && (int)Player.Instance.Level <= chestStat.chestDrop[i].level_to){
 				itemsFromChest[dropPosInChest].gameObject.SetActive(true);
-				itemsFromChest[dropPosInChest].setItem(statForChange.getDropLevel(i), statForChange.getDropCount(i));
+				itemsFromChest[dropPosInChest].setItem(chestStat.getDropLevel(i), chestStat.getDropCount(i));
 				dropPosInChest++;
 			}
 			// Stops at three slots, at the last entry, or at two slots when the next entry has a
 			// different level_from; the i + 1 lookup is guarded by the last-entry test being
 			// checked first.
-			if(dropPosInChest == 3 || statForChange.chestDrop.Length-1 == i || (dropPosInChest == 2 && statForChange.chestDrop[i].level_from != statForChange.chestDrop[i+1].level_from)){
+			if(dropPosInChest == 3 || chestStat.chestDrop.Length-1 == i || (dropPosInChest == 2 && chestStat.chestDrop[i].level_from != chestStat.chestDrop[i+1].level_from)){
 				break;
 			}
 		}

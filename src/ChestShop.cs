@@ -73,9 +73,9 @@ public class ChestShop : MonoBehaviour {
     /// E.g. last chest at x 300 and 200 wide, new one 200 wide: 300 + 100 + 100 = 500, edge to
     /// edge.
     /// </summary>
-    float calculateNewX(float heroWidth) {            //нахождение следующего местоположения
+    float calculateNewX(float chestWidth) {            //нахождение следующего местоположения
         float destinationPoint = 0;
-        destinationPoint = lastChest.localPosition.x + lastChest.rect.width / 2 + heroWidth / 2;
+        destinationPoint = lastChest.localPosition.x + lastChest.rect.width / 2 + chestWidth / 2;
         return destinationPoint;
     }
     #endregion

@@ -36,14 +36,14 @@ public class MapScale : MonoBehaviour
         MapController.Instance.SetScale(Scale2.x);
         AllowScale = false;
        Vector3 v = GetPointOnMap();
-        Vector3 scrollv=new Vector3();
-        scrollv.x = ScrollObject.transform.localPosition.x;
-        scrollv.y = ScrollObject.transform.localPosition.y;
+        Vector3 scrollPos=new Vector3();
+        scrollPos.x = ScrollObject.transform.localPosition.x;
+        scrollPos.y = ScrollObject.transform.localPosition.y;
         // Z is left at zero; only the X and Y of the scroll position are scaled.
-        scrollv *=Scale2.x;
-        Vector3 val=MapController.Instance.NormalizePosition(scrollv);
+        scrollPos *=Scale2.x;
+        Vector3 target=MapController.Instance.NormalizePosition(scrollPos);
         MapObject.transform.scaleTo(ScaleTime, Scale2);
-        ScrollObject.transform.localPositionTo(ScaleTime, val);
+        ScrollObject.transform.localPositionTo(ScaleTime, target);
 
     }
 
@@ -53,13 +53,13 @@ public class MapScale : MonoBehaviour
         MapController.Instance.SetScale(Scale1.x);
         AllowScale = false;
         Vector3 v = GetPointOnMap();
-        Vector3 scrollv = new Vector3();
-        scrollv.x = ScrollObject.transform.localPosition.x;
-        scrollv.y = ScrollObject.transform.localPosition.y;
-        scrollv *= Scale1.x;
-        Vector3 val = MapController.Instance.NormalizePosition(scrollv);
+        Vector3 scrollPos = new Vector3();
+        scrollPos.x = ScrollObject.transform.localPosition.x;
+        scrollPos.y = ScrollObject.transform.localPosition.y;
+        scrollPos *= Scale1.x;
+        Vector3 target = MapController.Instance.NormalizePosition(scrollPos);
         MapObject.transform.scaleTo(ScaleTime, Scale1);
-        ScrollObject.transform.localPositionTo(ScaleTime, val);
+        ScrollObject.transform.localPositionTo(ScaleTime, target);
     }
 
     /// <summary>
@@ -74,16 +74,16 @@ public class MapScale : MonoBehaviour
         Vector3 v = GetPointOnMap();
         // Screen pixels are turned into UI units, then shifted so the screen centre is the origin.
         v /= Interface.Instance.ScaleFactor;
-        Vector3 v1 = new Vector3();
-        v1.x = v.x - (Interface.Instance.UIWidth * 0.5f);
-        v1.y = v.y-(Interface.Instance.UIHeight * 0.5f);
+        Vector3 offset = new Vector3();
+        offset.x = v.x - (Interface.Instance.UIWidth * 0.5f);
+        offset.y = v.y-(Interface.Instance.UIHeight * 0.5f);
         // Dividing by 0.3 converts the offset back to full-scale map units.
-        v1 /= Scale2.x;
-        Vector3 val = new Vector3(
-            ScrollObject.transform.localPosition.x / Scale2.x - v1.x,
-            ScrollObject.transform.localPosition.y / Scale2.y - v1.y);
-        Vector3 val1 = MapController.Instance.NormalizePosition(val);
-        ScrollObject.transform.localPositionTo(ScaleTime, val1);
+        offset /= Scale2.x;
+        Vector3 scrollPos = new Vector3(
+            ScrollObject.transform.localPosition.x / Scale2.x - offset.x,
+            ScrollObject.transform.localPosition.y / Scale2.y - offset.y);
+        Vector3 target = MapController.Instance.NormalizePosition(scrollPos);
+        ScrollObject.transform.localPositionTo(ScaleTime, target);
 
 
         MapObject.transform.scaleTo(ScaleTime, Vector3.one);

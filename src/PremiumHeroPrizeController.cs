@@ -126,7 +126,7 @@ public class PremiumHeroPrizeController : MonoBehaviour {
     /// crosses 0, then shows the card after 1 s.
     /// </summary>
     IEnumerator prizeScroll(Hero hero) {
-        int prizeIndex = curHeroIndex((int)hero.Gender, (int)hero.BasicType - 1);
+        int prizeIndex = heroSceneIndex((int)hero.Gender, (int)hero.BasicType - 1);
         int rounds = 2;                                           //количество передвижений с полученным индексом
         openCloseWindow(true, null, 0);
         float currentSpeed = moveSpeed;                         //устанавливается значения для создания эффекта ускорения 
@@ -178,7 +178,7 @@ public class PremiumHeroPrizeController : MonoBehaviour {
         }
     }
 
-    private int curHeroIndex(int gender, int type) {
+    private int heroSceneIndex(int gender, int type) {
         return (gender == 1 ? heroMaleSceneIndexes[type] : heroFemaleSceneIndexes[type]);           //устанавливает порядковый класс для тренировки
     }
 

@@ -102,9 +102,9 @@ public class TradingWindow : MonoBehaviour
 		{
 			result = ExchangeValue;
 		
-			int resvalue = (int)(result*GoldToCrystalRate);
+			int gold = (int)(result*GoldToCrystalRate);
 
-			CurrentValue.text = resvalue.ToString();
+			CurrentValue.text = gold.ToString();
 		}else
 		{
 			result = (int)(ExchangeValue*CrystalToGoldRate);
@@ -165,11 +165,11 @@ public class TradingWindow : MonoBehaviour
 
 				// Slider max is the crystals affordable with current gold, capped by the event
 				// limit, e.g. 4500 gold gives 4.
-				int check = (int)(Player.Instance.Gold/GoldToCrystalRate);
+				int affordable = (int)(Player.Instance.Gold/GoldToCrystalRate);
 
-				if ( check < CurrentEvent.ExchangeLimit )
+				if ( affordable < CurrentEvent.ExchangeLimit )
 				{
-					sourceMax = check;
+					sourceMax = affordable;
 				}else
 				{
 					sourceMax = CurrentEvent.ExchangeLimit;
@@ -177,9 +177,9 @@ public class TradingWindow : MonoBehaviour
 
 				resultMax = CurrentEvent.ExchangeLimit;
 
-				int selMax = (int)(sourceMax*GoldToCrystalRate);
+				int goldMax = (int)(sourceMax*GoldToCrystalRate);
 
-				SourceMax.text = selMax.ToString(); 
+				SourceMax.text = goldMax.ToString(); 
 
 				string msg = TextController.Instance.getText("Trader_BuyCrystal");
 				msg = msg.Replace("<x>",GoldToCrystalRate.ToString());
@@ -189,11 +189,11 @@ public class TradingWindow : MonoBehaviour
 			{
 				sourceMax = CurrentEvent.ExchangeLimit;
 
-				int money = (int)Player.Instance.Crystals;
+				int crystals = (int)Player.Instance.Crystals;
 				
-				if ( money < sourceMax )
+				if ( crystals < sourceMax )
 				{
-					sourceMax = money;
+					sourceMax = crystals;
 				}
 
 				resultMax = (int)(sourceMax*CrystalToGoldRate);
