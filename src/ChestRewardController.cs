@@ -28,8 +28,7 @@ public class ChestRewardController: MonoBehaviour{
     /// Destroys the item banners from last to first so child indexes stay valid while removing.
     /// </summary>
     void OnDisable() {           //очищает конетент префабов при выходе из окна
-        int makeChild = content.childCount - 1;
-        for (int i = makeChild; i >= 0; i--) {
+        for (int i = content.childCount - 1; i >= 0; i--) {
             Destroy(content.GetChild(i).gameObject);
         }
         rewardPanel.SetActive(false);

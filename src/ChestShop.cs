@@ -74,9 +74,7 @@ public class ChestShop : MonoBehaviour {
     /// edge.
     /// </summary>
     float calculateNewX(float chestWidth) {            //нахождение следующего местоположения
-        float destinationPoint = 0;
-        destinationPoint = lastChest.localPosition.x + lastChest.rect.width / 2 + chestWidth / 2;
-        return destinationPoint;
+        return lastChest.localPosition.x + lastChest.rect.width / 2 + chestWidth / 2;
     }
     #endregion
 

@@ -61,8 +61,7 @@ public class Island
         {
             index = CapturedCount - 1;
         }
-        City c = (City)CityList.ElementAtIndex(index);
-        return c;
+        return (City)CityList.ElementAtIndex(index);
     }
 
     /// <summary>

@@ -34,9 +34,7 @@ public class PackageCard : ListMember {
     /// hours at 500 per hour shows 1000 over a package gold of 800.
     /// </summary>
     public override void UpdateInfo() {
-      int ind = Index;
-
-      var cur = ShopController.Instance.GetPackageByIndex(ind);
+      var cur = ShopController.Instance.GetPackageByIndex(Index);
       if (cur != null) {
         PackKey = cur.packageName;
 

@@ -39,11 +39,9 @@ public class PremiumHeroPrizeController : MonoBehaviour {
 
 
     float calculateNewX(float heroWidth) {            //нахождение следующего местоположения
-        float destinationPoint = 0;
         // Same as the chest carousel plus a 60-unit gap; e.g. last at 300, 200 wide, new one 200
         // wide: 300 + 100 + 100 + 60 = 560.
-        destinationPoint = lastHero.localPosition.x + lastHero.rect.width / 2 + heroWidth / 2 + HERO_SPACING;
-        return destinationPoint;
+        return lastHero.localPosition.x + lastHero.rect.width / 2 + heroWidth / 2 + HERO_SPACING;
     }
 
     /// <summary>

@@ -18,8 +18,7 @@ public class PrimeHeroCard : MonoBehaviour {
         if (stat == null) {
             return;
         }
-        string rareLabel = TextController.Instance.getRarityText(4);
-        rarity.text = rareLabel;
+        rarity.text = TextController.Instance.getRarityText(4);
 
         price.text = stat.PriceCrystals.ToString();
     }
