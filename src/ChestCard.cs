@@ -38,7 +38,7 @@ public class ChestCard : MonoBehaviour {
 		int dropPosInChest = 0;
         ChestShopStat chestStat = BalanceController.Instance.ChestShopInfo[id];
         for (int i = 0; i < chestStat.chestDrop.Length; i++) {
-			if(chestStat.chestDrop[i].level_from <= (int)Player.Instance.Level && (int)Player.Instance.Level <= chestStat.chestDrop[i].level_to){
+			if(chestStat.chestDrop[i].level_from <= Player.Instance.Level && Player.Instance.Level <= chestStat.chestDrop[i].level_to){
 				itemsFromChest[dropPosInChest].gameObject.SetActive(true);
 				itemsFromChest[dropPosInChest].setItem(chestStat.getDropLevel(i), chestStat.getDropCount(i));
 				dropPosInChest++;

@@ -64,7 +64,7 @@ public class ChestRewardController: MonoBehaviour{
         rewardPanel.SetActive(true);
 
         for (int i = 0; i < rewardItems.Length; i++) {                                                         //создание префабов и устанавливание предметов
-            GameObject rewardBanner = Instantiate(itemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject rewardBanner = Instantiate(itemPrefab, Vector3.zero, Quaternion.identity);
             rewardBanner.GetComponent<ChestRewardItem>().setReward(rewardItems[i].ico, rewardItems[i].Name + "\n" + rewardItems[i].Description);
             rewardBanner.transform.SetParent(content);
             // Banners are scaled to half size, with a z scale of 0.

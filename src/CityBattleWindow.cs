@@ -156,7 +156,7 @@ public class CityBattleWindow : MonoBehaviour {
 
 			OnlineBuffer.Instance.LoadNPCHeroes (CurrentCity.NPCList, false);
 			float difficulty = OnlineBuffer.Instance.GetDifficultyValue ();
-			Difficulty = (float)difficulty;
+			Difficulty = difficulty;
 			// The bar gets the truncated whole value, while Attack compares the full float against
 			// 1.
 			DifficultyBar.SetProgress ((int)difficulty);

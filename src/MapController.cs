@@ -133,7 +133,7 @@ public class MapController : MonoBehaviour
 			foreach (KeyValuePair<int, object> pair in island.CityList)
 			{
 				City city = (City)pair.Value;
-				GameObject obj = (GameObject)Instantiate(CityPrefab, Vector3.zero, Quaternion.identity);
+				GameObject obj = Instantiate(CityPrefab, Vector3.zero, Quaternion.identity);
 				obj.transform.SetParent(MapRootObject);
 				obj.transform.localScale = Vector3.one;
 				obj.transform.localPosition = city.Position;
@@ -165,7 +165,7 @@ public class MapController : MonoBehaviour
 				if (prefab == null)
 					continue;
 				Vector3 pos = start + new Vector3(i * HexagonX, -j * HexagonY + (i % 2 == 0 ? HexagonY * 0.5f : 0f), 0f);
-				GameObject tile = (GameObject)Instantiate(prefab, pos, prefab.transform.rotation);
+				GameObject tile = Instantiate(prefab, pos, prefab.transform.rotation);
 				tile.transform.SetParent(MapRootObject);
 				tile.transform.localScale = Vector3.one;
 				tile.transform.localPosition = pos;
@@ -242,7 +242,7 @@ public class MapController : MonoBehaviour
 		Vector2 pos = ev.Position;
 		if (pos == Vector2.zero)
 			pos = WorldController.Instance.EventPosition + new Vector2(Events.Count * EventOffset, 0f);
-		GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 		obj.transform.SetParent(MapRootObject);
 		obj.transform.localScale = Vector3.one;
 		obj.transform.localPosition = pos;

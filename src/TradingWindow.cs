@@ -189,7 +189,7 @@ public class TradingWindow : MonoBehaviour
 			{
 				sourceMax = CurrentEvent.ExchangeLimit;
 
-				int crystals = (int)Player.Instance.Crystals;
+				int crystals = Player.Instance.Crystals;
 				
 				if ( crystals < sourceMax )
 				{
