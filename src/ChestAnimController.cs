@@ -73,8 +73,8 @@ public class ChestAnimController: MonoBehaviour{
 
 	/// <summary>
 	/// Moves the card down each frame at cardSpeed units per second until its y reaches 70, then
-	/// shows the shine. Loops forever if the card starts at or below 70 in y... it exits at once
-	/// instead, since the loop only runs while y is above 70.
+	/// shows the shine. A card that starts at or below 70 in y shows the shine at once, since the
+	/// loop only runs while y is above 70.
 	/// </summary>
 	IEnumerator cardFall(){					//для вопроизведения анимации падения 
 		while(gordCard.localPosition.y > CARD_DESTINATION.y){
