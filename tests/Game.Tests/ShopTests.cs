@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// J29 shops, J32 ad reward, J35 daily tasks: the player's presses, the server's answers, what the windows show.
+// Shops, ad reward, daily tasks: the player's presses, the server's answers, what the windows show.
 public class ShopTests
 {
     static JObject Model => (JObject)GameRun.Server.FindUser(ServerController.UserID).State["user_model"];

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J3 taxes, J17 map and islands, J18 city capture, J19 buildings, J20 map events.
+// Taxes, map and islands, city capture, buildings, map events.
 public class WorldTests
 {
     static string Press(string line) => Presses.Run(line);
