@@ -113,7 +113,7 @@ public class CityBattleWindow : MonoBehaviour {
 
 			}
 		} else {
-			Interface.Instance.ShowMessageWindow(1, "Error in city data:" + CurrentCity.ID);
+			Interface.Instance.ShowMessageWindow((int)MsgBoxTypes.OkMsg, "Error in city data:" + CurrentCity.ID);
 		}
 	}
 
@@ -156,7 +156,7 @@ public class CityBattleWindow : MonoBehaviour {
 
 			OnlineBuffer.Instance.LoadNPCHeroes (CurrentCity.NPCList, false);
 			float difficulty = OnlineBuffer.Instance.GetDifficultyValue ();
-			Difficulty = (float)difficulty;
+			Difficulty = difficulty;
 			// The bar gets the truncated whole value, while Attack compares the full float against
 			// 1.
 			DifficultyBar.SetProgress ((int)difficulty);

@@ -39,11 +39,9 @@ public class PremiumHeroPrizeController : MonoBehaviour {
 
 
     float calculateNewX(float heroWidth) {            //нахождение следующего местоположения
-        float destinationPoint = 0;
         // Same as the chest carousel plus a 60-unit gap; e.g. last at 300, 200 wide, new one 200
         // wide: 300 + 100 + 100 + 60 = 560.
-        destinationPoint = lastHero.localPosition.x + lastHero.rect.width / 2 + heroWidth / 2 + HERO_SPACING;
-        return destinationPoint;
+        return lastHero.localPosition.x + lastHero.rect.width / 2 + heroWidth / 2 + HERO_SPACING;
     }
 
     /// <summary>
@@ -126,7 +124,7 @@ public class PremiumHeroPrizeController : MonoBehaviour {
     /// crosses 0, then shows the card after 1 s.
     /// </summary>
     IEnumerator prizeScroll(Hero hero) {
-        int prizeIndex = curHeroIndex((int)hero.Gender, (int)hero.BasicType - 1);
+        int prizeIndex = heroSceneIndex((int)hero.Gender, (int)hero.BasicType - 1);
         int rounds = 2;                                           //количество передвижений с полученным индексом
         openCloseWindow(true, null, 0);
         float currentSpeed = moveSpeed;                         //устанавливается значения для создания эффекта ускорения 
@@ -178,7 +176,7 @@ public class PremiumHeroPrizeController : MonoBehaviour {
         }
     }
 
-    private int curHeroIndex(int gender, int type) {
+    private int heroSceneIndex(int gender, int type) {
         return (gender == 1 ? heroMaleSceneIndexes[type] : heroFemaleSceneIndexes[type]);           //устанавливает порядковый класс для тренировки
     }
 
