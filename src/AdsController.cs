@@ -21,7 +21,7 @@ public class AdsController : MonoBehaviour
         // When the placement is not ready, the message is shown instead of the video.
         if (!Advertisement.IsReady(rewarded))
         {
-            Interface.Instance.ShowMessageWindow((int)MsgBoxTypes.OkMsg, TextController.Instance.getText("Label_VideoLimit"));
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("Label_VideoLimit"));
             return;
         }
 

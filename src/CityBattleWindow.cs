@@ -113,7 +113,7 @@ public class CityBattleWindow : MonoBehaviour {
 
 			}
 		} else {
-			Interface.Instance.ShowMessageWindow((int)MsgBoxTypes.OkMsg, "Error in city data:" + CurrentCity.ID);
+			Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, "Error in city data:" + CurrentCity.ID);
 		}
 	}
 

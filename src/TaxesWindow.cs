@@ -40,7 +40,7 @@ public class TaxesWindow : MonoBehaviour
     {
         if (!CanCollect())
         {
-            Interface.Instance.ShowMessageWindow((int)MsgBoxTypes.OkMsg, TextController.Instance.getText("msg.taxes.wait"));
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText("msg.taxes.wait"));
             return;
         }
         ServerController.Instance.CollectTaxes();
