@@ -545,7 +545,7 @@ public static class GameScenes
         select.CardReflected = rush.HistoryCardPrefab = select.CardRevenge;
     }
 
-    // J21-J23: the chat on the main screen, its three lists with their card prefabs; the clan top
+    // The chat on the main screen, its three lists with their card prefabs; the clan top
     // list; the clan-war map's island with its tile art.
     static void BuildSocial(Interface ui, MapController map, GameObject prefabs)
     {

@@ -1,5 +1,5 @@
-// Stand-in for the game server's social part: clans, their invites and join requests (J21), the clan war (J22)
-// and the chat rooms (J23), kept across users so that they meet.
+// Stand-in for the game server's social part: clans, their invites and join requests, the clan war
+// and the chat rooms, kept across users so that they meet.
 // Errors: 204 too few crystals, 290 bad or taken clan name, 291 in a clan already (or in none), 292 rank too low,
 // 293 clan or co-leader places full, 294 not allowed now (closed clan, too little glory, war state, tax collected
 // today), 295 rejoin cooldown, 296 no such clan, member, invite, request or opponent.

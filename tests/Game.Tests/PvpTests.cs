@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J14 league, J15 rush, J16 ratings: other players' teams, the tournament, raids and leaderboards.
+// League, rush and ratings: other players' teams, the tournament, raids and leaderboards.
 public class PvpTests
 {
     static JObject State { get { return GameRun.Server.FindUser(ServerController.UserID).State; } }

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J21 clans, J22 clan war, J23 chat: the player through the game's windows, other users through the server's commands.
+// Clans, clan war and chat: the player through the game's windows, other users through the server's commands.
 public class SocialTests
 {
     internal static JObject Send(int user, string cmd, params object[] fields)
