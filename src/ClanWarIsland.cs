@@ -85,28 +85,28 @@ public class ClanWarIsland : MonoBehaviour {
     /// </summary>
     public void UpdateBuildings() {
         BalanceController.Instance.UpdateClanIncome();
-        int a_count = 0;
-        int b_count = 0;
+        int enemyRegions = 0;
+        int ownRegions = 0;
         foreach (KeyValuePair<int, ClanBuilding> mo in BuildingObjects) {
-            ClanBuilding mv = mo.Value;
-            mv.SetStatus(CastleStatus.Hidden);
-            mv.gameObject.SetActive(false);
+            ClanBuilding building = mo.Value;
+            building.SetStatus(CastleStatus.Hidden);
+            building.gameObject.SetActive(false);
         }
         if (ClanWarController.Instance.IsHasClanWarNow()) {
-                // a_count is the opposing clan's region count and b_count our own, picked by which
+                // enemyRegions is the opposing clan's count and ownRegions our own, picked by which
                 // side this clan is on. Clan2 or Clan1 is read without a null check.
                 if (ClanController.Instance.ClanID != ClanWarController.Instance.ClanID1) {
                 if (ClanWarController.Instance.Clan1 != null) {
 
-                        a_count = ClanWarController.Instance.Clan1.Regions;
-                        b_count = ClanWarController.Instance.Clan2.Regions;
+                        enemyRegions = ClanWarController.Instance.Clan1.Regions;
+                        ownRegions = ClanWarController.Instance.Clan2.Regions;
 
                     }
                 } else {
                 if (ClanWarController.Instance.Clan2 != null) {
                     
-                        a_count = ClanWarController.Instance.Clan2.Regions;
-                        b_count = ClanWarController.Instance.Clan1.Regions;
+                        enemyRegions = ClanWarController.Instance.Clan2.Regions;
+                        ownRegions = ClanWarController.Instance.Clan1.Regions;
 
                     }
                 }
@@ -114,24 +114,24 @@ public class ClanWarIsland : MonoBehaviour {
 
 
             // With no war data, the clan's own RegionsCount is used, with a minimum of 1.
-            if (b_count == 0) {
+            if (ownRegions == 0) {
 
             if (ClanController.Instance.RegionsCount > 0) {
                 
-                b_count = ClanController.Instance.RegionsCount;
+                ownRegions = ClanController.Instance.RegionsCount;
                 
                     
             } else {
-                b_count = 1;
+                ownRegions = 1;
             }
         }
         int setcount = 1;
          
-        if (a_count > 0) {
+        if (enemyRegions > 0) {
             int lastindex = 8;
             // Enemy castles fill upward from ID 8. For 7 regions one fewer is marked: IDs 8 to 13.
             // For 3 regions, IDs 8 to 10.
-            while(a_count!=7? (setcount <= a_count):(setcount < a_count)) {
+            while(enemyRegions!=7? (setcount <= enemyRegions):(setcount < enemyRegions)) {
                 // The indexer throws if an ID is missing, so the null check does not cover absent
                 // keys.
                 ClanBuilding mo = BuildingObjects[lastindex];
@@ -144,11 +144,11 @@ public class ClanWarIsland : MonoBehaviour {
             }
         }
 
-        if (b_count > 0) {
+        if (ownRegions > 0) {
             int setcount2 = 1;
             // Captured castles fill from ID 1 and include one extra castle unless the count is 7.
             // Example: 3 regions marks IDs 1 to 4, while 7 marks 1 to 7.
-            while (b_count !=7? (setcount2 <= b_count + 1): (setcount2 <= b_count)) {
+            while (ownRegions !=7? (setcount2 <= ownRegions + 1): (setcount2 <= ownRegions)) {
                 ClanBuilding mo = BuildingObjects[setcount2];
                 if (mo != null) {
                     mo.SetStatus(CastleStatus.Captured);

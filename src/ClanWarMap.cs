@@ -295,7 +295,7 @@ public class ClanWarMap : MonoBehaviour {
 		BalanceController.Instance.UpdateClanIncome();
 
 		int lastIncomeTime = Player.Instance.GetLastClanTaxTime();
-		TimeSpan Now = Interface.GetTimeSpan(lastIncomeTime);
+		TimeSpan LastIncome = Interface.GetTimeSpan(lastIncomeTime);
 		
 		int ServerTime = OnlineBuffer.ServerTime;
 		TimeSpan CurrentTime = Interface.GetTimeSpan(ServerTime);
@@ -304,17 +304,17 @@ public class ClanWarMap : MonoBehaviour {
 		
 		// Compares whole server days, so a collect at 23:59 allows another one a minute later
 		// after midnight.
-		int timepasts = CurrentTime.Days - Now.Days;
+		int daysPassed = CurrentTime.Days - LastIncome.Days;
 		
 		// A last tax time of 0 means never collected, which always allows collecting.
-		if ( timepasts > 0 || lastIncomeTime==0 )
+		if ( daysPassed > 0 || lastIncomeTime==0 )
 		{
 			CanGet = true;
 		}
 
 		// Income never accumulates past one day.
-		if ( timepasts > 1 )
-			timepasts = 1;
+		if ( daysPassed > 1 )
+			daysPassed = 1;
 
 		CanCollect = CanGet;
 
@@ -381,13 +381,13 @@ public class ClanWarMap : MonoBehaviour {
 			
 			// With nothing elapsed but collection allowed (first collect), one day of income is
 			// shown.
-			if ( timepasts==0 && CanGet)
+			if ( daysPassed==0 && CanGet)
 			{
-				timepasts = 1;
+				daysPassed = 1;
 			}
 			
-			float goldSum = hGold * timepasts;
-			float crystalSum = hCrystal * timepasts;
+			float goldSum = hGold * daysPassed;
+			float crystalSum = hCrystal * daysPassed;
 			
 			IncomeGoldLabel.text = string.Empty + (int)goldSum;
 			IncomeCrystalLabel.text = string.Empty + (int)crystalSum;

@@ -54,11 +54,11 @@ public class MiniProfile : MonoBehaviour
         {
             Slot.GetComponentInParent<ClothContainer>().ClearCloth();
         }
-        foreach (KeyValuePair<ItemSlotData, Item.ItemOnHero> my in Exist)
+        foreach (KeyValuePair<ItemSlotData, Item.ItemOnHero> worn in Exist)
         {
             // heroSlot is 1-based. A value of 0, which marks an unworn copy, would index −1 and
             // throw.
-            Slots[my.Value.heroSlot - 1].GetComponentInParent<ClothContainer>().SetCloth(my.Key.Slot.ico.sprite, my.Key.ServerID, my.Key.Slot.MyItem);
+            Slots[worn.Value.heroSlot - 1].GetComponentInParent<ClothContainer>().SetCloth(worn.Key.Slot.ico.sprite, worn.Key.ServerID, worn.Key.Slot.MyItem);
         }
     }
 

@@ -37,13 +37,13 @@ public  class ProfileItems : MemberList
         for (int i=0;i<CardsCount;i++)
         {
             
-            Hero d = Player.Instance.AllHeroes[i];
-            MiniProfile P =CardList[i].GetComponentInChildren<MiniProfile>();
-            P.SetIcon(Storage.Instance.GetHeroMiniIcon(d.BasicClass),true);
-            P.BasicClass = d.BasicClass;
-            P.SubClass = d.HeroSubClass;
-            P.HeroID = d.ID;
-            P.MyHero = d;
+            Hero hero = Player.Instance.AllHeroes[i];
+            MiniProfile profile =CardList[i].GetComponentInChildren<MiniProfile>();
+            profile.SetIcon(Storage.Instance.GetHeroMiniIcon(hero.BasicClass),true);
+            profile.BasicClass = hero.BasicClass;
+            profile.SubClass = hero.HeroSubClass;
+            profile.HeroID = hero.ID;
+            profile.MyHero = hero;
         }
 
         // With six heroes or fewer every card fits, so horizontal dragging is turned off.

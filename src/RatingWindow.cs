@@ -21,15 +21,15 @@ public class RatingWindow : MemberList
 	/// <summary>
 	/// Set once the first rating list has built its cards; later lists only refill those cards.
 	/// </summary>
-	bool Instantiates = false;
+	bool cardsCreated = false;
 	bool RushInit = false;
 	[SerializeField]
-	public but sortButtons;
+	public SortButtons sortButtons;
 	public Image whiteEffect;
 	public labels topLabels;
 
 	[Serializable]
-	public class but
+	public class SortButtons
 	{
 		public Button button1;
 		public Text text1;
@@ -90,7 +90,7 @@ public class RatingWindow : MemberList
 	/// </summary>
 	public void getUsers (JSONNode message)
 	{
-		if (!Instantiates) {
+		if (!cardsCreated) {
 			CreateRatingList (message);
 		} else {
 			UpdateRatingList (message);
@@ -144,15 +144,15 @@ public class RatingWindow : MemberList
 	}
 
 	/// <summary>
-	/// Sums card heights plus a 0.25 gap each. member limits the count to the first member cards,
+	/// Sums card heights plus a 0.25 gap each. count limits it to the first count cards,
 	/// and 0 means all of them.
 	/// </summary>
-	private float GetListHeight(int member = 0)
+	private float GetListHeight(int count = 0)
 	{
 		float res = 0;
 		int num = users.Count;
-		if (member > 0)
-			num = member;
+		if (count > 0)
+			num = count;
 		for (int i=0; i<num; i++)
 		{
 			res += users[i].gameObject.GetComponent<RectTransform>().GetHeight() + 0.25f;
@@ -194,7 +194,7 @@ public class RatingWindow : MemberList
 		}
 		// Marks the total-power sort (case 1) as the current one.
 		renameButton (1);
-		Instantiates = true;
+		cardsCreated = true;
 	}
 	/// <summary>
 	/// Walks users.Count, not messages.Count; a shorter message makes the indexer return nodes
