@@ -232,7 +232,7 @@ public class ClanWarIsland : MonoBehaviour {
 
         UpdateBuildings();
         // Resets the view to a fixed start point inside the clamp limits on every enable.
-        MapRootObject.transform.localPosition = (Vector2)new Vector2(-85f, -45f);
+        MapRootObject.transform.localPosition = new Vector2(-85f, -45f);
     }
 
     public void BuildMap() {
@@ -241,8 +241,8 @@ public class ClanWarIsland : MonoBehaviour {
             Height = mS.Height;
             // The map spans (Width-1)*HexagonX by (Height-1)*HexagonY and is centred by starting
             // half of that up and to the left. For a 5x5 map that gives about 748 by 508.
-            float x = (float)(Width - 1) * HexagonX;
-            float y = (float)(Height - 1) * HexagonY;
+            float x = (Width - 1) * HexagonX;
+            float y = (Height - 1) * HexagonY;
             MapSize = new Vector2(x, y);
             StartPosition = new Vector3(-x * 0.5f, y * 0.5f, 0);
 

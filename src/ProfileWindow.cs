@@ -106,10 +106,10 @@ public class ProfileWindow : MonoBehaviour {
             // lId is clamped to at least 1 below but never used; the icon lookup reads
             // LeagueController.CurrentLeague directly.
             int lId = LeagueController.CurrentLeague;
-            int iconId = (int)Player.Instance.IconID;
+            int iconId = Player.Instance.IconID;
 
             // Without level data the label shows only the exp, with no "/total" part.
-            LevelStat current = BalanceController.Instance.GetLevelInfo((int)Player.Instance.Level);
+            LevelStat current = BalanceController.Instance.GetLevelInfo(Player.Instance.Level);
             if(current != null)
             {
                 ExpLabel.text = string.Empty+ Player.Instance.Exp + "/" + current.TotalExp;
@@ -353,7 +353,7 @@ public class ProfileWindow : MonoBehaviour {
 				obj.transform.SetParent(SlideObject.transform);
 				obj.transform.localScale = Vector3.one;
                 obj.transform.localPosition = pos;
-				ListMember card = obj.GetComponent<ListMember>() as ListMember;
+				ListMember card = obj.GetComponent<ListMember>();
 				CardList.Add(card);
 				CardList[i].gameObject.SetActive(true);				
 			}

@@ -183,11 +183,11 @@ public class RatingWindow : MemberList
 			} else {
 				card.clan.gameObject.SetActive (false);
 			}
-			card.name.text = (string)data["name"];
-			card.glory.text = (string)data["trophies"];
-			card.level.text = (string)data["level"];
-			card.hero_level.text = (string)data["team_level"];
-			card.total.text = (string)data["team_stats"];
+			card.name.text = data["name"];
+			card.glory.text = data["trophies"];
+			card.level.text = data["level"];
+			card.hero_level.text = data["team_level"];
+			card.total.text = data["team_stats"];
 			card.userID = data["id"].AsInt;
 			pos = child.transform;
 			users.Add(card);
@@ -215,11 +215,11 @@ public class RatingWindow : MemberList
 			} else {
 				card.clan.gameObject.SetActive (false);
 			}
-			card.name.text = (string)data["name"];
-			card.glory.text = (string)data["trophies"];
-			card.level.text = (string)data["level"];
-			card.hero_level.text = (string)data["team_level"];
-			card.total.text = (string)data["team_stats"];
+			card.name.text = data["name"];
+			card.glory.text = data["trophies"];
+			card.level.text = data["level"];
+			card.hero_level.text = data["team_level"];
+			card.total.text = data["team_stats"];
 			card.userID = data["id"].AsInt;
 		}
 	}
@@ -231,7 +231,7 @@ public class RatingWindow : MemberList
 	public void pressSort ()
 	{
 		PointerEventData pointer = new PointerEventData(EventSystem.current);
-		pointer.position = (Vector2)Input.mousePosition;
+		pointer.position = Input.mousePosition;
 		List <RaycastResult> MouseDetectedObjects = new List <RaycastResult>();
 		EventSystem.current.RaycastAll(pointer, MouseDetectedObjects); 
 		foreach (RaycastResult res in MouseDetectedObjects)
