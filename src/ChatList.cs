@@ -25,8 +25,8 @@ public class ChatList : ChatMemberList {
 	/// <summary>
 	/// Message type codes as compared against ChatMessage.type.
 	/// </summary>
-	const int RequestMessageType = 2;
-	const int InviteMessageType = 1;
+	const int RequestMessageType = MessageType.ClanRequest;
+	const int InviteMessageType = MessageType.ClanInvite;
 
 	int messageCount = 5;
 	int visibleMessage = 6;

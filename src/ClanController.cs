@@ -644,7 +644,7 @@ public class ClanController : MonoBehaviour
         var lvl = Storage.Instance.GetClanLevel(clan.Level);
         if (lvl != null)
         {
-            if (clan.JoinType == 3)
+            if (clan.JoinType == (int)global::JoinType.Closed)
             {
                 result_id = "msg.clan.3";
                 return false;

@@ -89,7 +89,7 @@ public class ClanWarMap : MonoBehaviour {
 			}else
 			{
 				string msg = TextController.Instance.getText("War_Stage.0.message");
-				Interface.Instance.ShowMessageWindow(1,msg);
+				Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage,msg);
 			}
 		}else
 		{

@@ -64,7 +64,7 @@ public class ClanWindow : MonoBehaviour
 
     void ShowResult(string textKey)
     {
-        Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(textKey));
+        Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, TextController.Instance.getText(textKey));
     }
 
     public void OpenProfile()
