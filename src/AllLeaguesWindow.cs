@@ -38,8 +38,7 @@ public class AllLeaguesWindow : MonoBehaviour {
         Rating.text = "" + Player.Instance.Glory;
         LeagueStat stat = LeagueController.Instance.CurrentLeagueInfo;
         SetDivisions((int)stat.BasicID, (int)stat.Division);
-        Sprite s = Storage.Instance.GetLeagueIcon(LeagueController.CurrentLeague);
-        LeagueIcon.sprite = s;
+        LeagueIcon.sprite = Storage.Instance.GetLeagueIcon(LeagueController.CurrentLeague);
         LeagueIcon.SetNativeSize();
     }
 

@@ -73,8 +73,7 @@ public class ClanController : MonoBehaviour
         if (Instance == null)
         {
             Instance = this;         
-            ClanInfo c = new ClanInfo();
-            UpdateMyClanInfo(c);        
+            UpdateMyClanInfo(new ClanInfo());        
         }
     }
 

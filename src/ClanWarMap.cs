@@ -297,8 +297,7 @@ public class ClanWarMap : MonoBehaviour {
 		int lastIncomeTime = Player.Instance.GetLastClanTaxTime();
 		TimeSpan LastIncome = Interface.GetTimeSpan(lastIncomeTime);
 		
-		int ServerTime = OnlineBuffer.ServerTime;
-		TimeSpan CurrentTime = Interface.GetTimeSpan(ServerTime);
+		TimeSpan CurrentTime = Interface.GetTimeSpan(OnlineBuffer.ServerTime);
 		
 		bool CanGet = false;
 		
@@ -347,7 +346,6 @@ public class ClanWarMap : MonoBehaviour {
 		{
 			int lvl = ClanController.Instance.CurrentClan.Level;
 			ClanLevelInfo level = Storage.Instance.GetClanLevel(lvl);
-			float taxbonus = level.tax_bonus_leader;
 
 			float addBonus = 0.0f;
 			

@@ -334,7 +334,6 @@ public class ProfileWindow : MonoBehaviour {
     {
         AchievementCount = Player.Instance.AchievementList.Count;
 		int listSize = CardList.Count;
-		int count = memberCount;
 		
         Vector3 pos;
 
@@ -344,7 +343,7 @@ public class ProfileWindow : MonoBehaviour {
         int r = (int)Math.Round(result, MidpointRounding.AwayFromZero);
         RowCount = r;
         pos = CardsPos;
-		for(int i=0;i<count;i++)
+		for(int i=0;i<memberCount;i++)
 		{
 			
 			if(i+1 > listSize)
