@@ -89,7 +89,7 @@ public class ClanWarMap : MonoBehaviour {
 			}else
 			{
 				string msg = TextController.Instance.getText("War_Stage.0.message");
-				Interface.Instance.ShowMessageWindow(1,msg);
+				Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage,msg);
 			}
 		}else
 		{
@@ -295,26 +295,25 @@ public class ClanWarMap : MonoBehaviour {
 		BalanceController.Instance.UpdateClanIncome();
 
 		int lastIncomeTime = Player.Instance.GetLastClanTaxTime();
-		TimeSpan Now = Interface.GetTimeSpan(lastIncomeTime);
+		TimeSpan LastIncome = Interface.GetTimeSpan(lastIncomeTime);
 		
-		int ServerTime = OnlineBuffer.ServerTime;
-		TimeSpan CurrentTime = Interface.GetTimeSpan(ServerTime);
+		TimeSpan CurrentTime = Interface.GetTimeSpan(OnlineBuffer.ServerTime);
 		
 		bool CanGet = false;
 		
 		// Compares whole server days, so a collect at 23:59 allows another one a minute later
 		// after midnight.
-		int timepasts = CurrentTime.Days - Now.Days;
+		int daysPassed = CurrentTime.Days - LastIncome.Days;
 		
 		// A last tax time of 0 means never collected, which always allows collecting.
-		if ( timepasts > 0 || lastIncomeTime==0 )
+		if ( daysPassed > 0 || lastIncomeTime==0 )
 		{
 			CanGet = true;
 		}
 
 		// Income never accumulates past one day.
-		if ( timepasts > 1 )
-			timepasts = 1;
+		if ( daysPassed > 1 )
+			daysPassed = 1;
 
 		CanCollect = CanGet;
 
@@ -347,7 +346,6 @@ public class ClanWarMap : MonoBehaviour {
 		{
 			int lvl = ClanController.Instance.CurrentClan.Level;
 			ClanLevelInfo level = Storage.Instance.GetClanLevel(lvl);
-			float taxbonus = level.tax_bonus_leader;
 
 			float addBonus = 0.0f;
 			
@@ -381,13 +379,13 @@ public class ClanWarMap : MonoBehaviour {
 			
 			// With nothing elapsed but collection allowed (first collect), one day of income is
 			// shown.
-			if ( timepasts==0 && CanGet)
+			if ( daysPassed==0 && CanGet)
 			{
-				timepasts = 1;
+				daysPassed = 1;
 			}
 			
-			float goldSum = hGold * timepasts;
-			float crystalSum = hCrystal * timepasts;
+			float goldSum = hGold * daysPassed;
+			float crystalSum = hCrystal * daysPassed;
 			
 			IncomeGoldLabel.text = string.Empty + (int)goldSum;
 			IncomeCrystalLabel.text = string.Empty + (int)crystalSum;

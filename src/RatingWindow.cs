@@ -21,15 +21,15 @@ public class RatingWindow : MemberList
 	/// <summary>
 	/// Set once the first rating list has built its cards; later lists only refill those cards.
 	/// </summary>
-	bool Instantiates = false;
+	bool cardsCreated = false;
 	bool RushInit = false;
 	[SerializeField]
-	public but sortButtons;
+	public SortButtons sortButtons;
 	public Image whiteEffect;
 	public labels topLabels;
 
 	[Serializable]
-	public class but
+	public class SortButtons
 	{
 		public Button button1;
 		public Text text1;
@@ -90,7 +90,7 @@ public class RatingWindow : MemberList
 	/// </summary>
 	public void getUsers (JSONNode message)
 	{
-		if (!Instantiates) {
+		if (!cardsCreated) {
 			CreateRatingList (message);
 		} else {
 			UpdateRatingList (message);
@@ -144,15 +144,15 @@ public class RatingWindow : MemberList
 	}
 
 	/// <summary>
-	/// Sums card heights plus a 0.25 gap each. member limits the count to the first member cards,
+	/// Sums card heights plus a 0.25 gap each. count limits it to the first count cards,
 	/// and 0 means all of them.
 	/// </summary>
-	private float GetListHeight(int member = 0)
+	private float GetListHeight(int count = 0)
 	{
 		float res = 0;
 		int num = users.Count;
-		if (member > 0)
-			num = member;
+		if (count > 0)
+			num = count;
 		for (int i=0; i<num; i++)
 		{
 			res += users[i].gameObject.GetComponent<RectTransform>().GetHeight() + 0.25f;
@@ -183,18 +183,18 @@ public class RatingWindow : MemberList
 			} else {
 				card.clan.gameObject.SetActive (false);
 			}
-			card.name.text = (string)data["name"];
-			card.glory.text = (string)data["trophies"];
-			card.level.text = (string)data["level"];
-			card.hero_level.text = (string)data["team_level"];
-			card.total.text = (string)data["team_stats"];
+			card.name.text = data["name"];
+			card.glory.text = data["trophies"];
+			card.level.text = data["level"];
+			card.hero_level.text = data["team_level"];
+			card.total.text = data["team_stats"];
 			card.userID = data["id"].AsInt;
 			pos = child.transform;
 			users.Add(card);
 		}
 		// Marks the total-power sort (case 1) as the current one.
 		renameButton (1);
-		Instantiates = true;
+		cardsCreated = true;
 	}
 	/// <summary>
 	/// Walks users.Count, not messages.Count; a shorter message makes the indexer return nodes
@@ -215,11 +215,11 @@ public class RatingWindow : MemberList
 			} else {
 				card.clan.gameObject.SetActive (false);
 			}
-			card.name.text = (string)data["name"];
-			card.glory.text = (string)data["trophies"];
-			card.level.text = (string)data["level"];
-			card.hero_level.text = (string)data["team_level"];
-			card.total.text = (string)data["team_stats"];
+			card.name.text = data["name"];
+			card.glory.text = data["trophies"];
+			card.level.text = data["level"];
+			card.hero_level.text = data["team_level"];
+			card.total.text = data["team_stats"];
 			card.userID = data["id"].AsInt;
 		}
 	}
@@ -231,7 +231,7 @@ public class RatingWindow : MemberList
 	public void pressSort ()
 	{
 		PointerEventData pointer = new PointerEventData(EventSystem.current);
-		pointer.position = (Vector2)Input.mousePosition;
+		pointer.position = Input.mousePosition;
 		List <RaycastResult> MouseDetectedObjects = new List <RaycastResult>();
 		EventSystem.current.RaycastAll(pointer, MouseDetectedObjects); 
 		foreach (RaycastResult res in MouseDetectedObjects)
