@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J12 quests, J13 the battle, J36 results, report and level-up; the debug fight.
+// Quests, the battle, results, report and level-up; the debug fight.
 public class BattleTests
 {
     static JObject Model { get { return (JObject)GameRun.Server.FindUser(ServerController.UserID).State["user_model"]; } }

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J24: raids registered for through the raid window, started with the registered players, fought and finished for a
+// Raids registered for through the raid window, started with the registered players, fought and finished for a
 // reward: the personal raid, then the clan raid.
 public class RaidTests
 {
