@@ -51,6 +51,6 @@ public class RushCard : MonoBehaviour
 		if (RushController.Instance.openTime + RushController.Instance.pauseTime < OnlineBuffer.ServerTime)
 			ServerController.Instance.RushRevengeOponent (UserId);
 		else
-			Interface.Instance.ShowMessageWindow (Interface.Instance.GetMessageWindow (10));
+			Interface.Instance.ShowMessageWindow (Interface.Instance.GetMessageWindow ((int)RushMessageType.TimePauseLocked));
 	}
 }
