@@ -381,7 +381,7 @@ public class BattleInterface : MonoBehaviour {
             im.sprite = s;
             im.SetNativeSize();
 
-            if (skill.ID == 3) {
+            if (skill.ID == Enums.BattleSpellType.Lightning) {
                 Vector3 buttonPos = im.gameObject.transform.localPosition;
                 if (stat.TargetNumber == 1) {
                     buttonPos.x = -380.4f;

@@ -60,19 +60,19 @@ public class BattleStorage : MonoBehaviour
     /// </summary>
     public Sprite GetSkillSprite(int ID,int type)
     {
-        if(ID==1)
+        if(ID==Enums.BattleSpellType.Fireball)
         {
             return SkillIcons1[type];
         }
-        if (ID == 2)
+        if (ID == Enums.BattleSpellType.Ice)
         {
             return SkillIcons2[type];
         }
-        if (ID == 3)
+        if (ID == Enums.BattleSpellType.Lightning)
         {
             return SkillIcons3[type];
         }
-        if (ID == 4)
+        if (ID == Enums.BattleSpellType.ArrowWall)
         {
             return SkillIcons4[type];
         }

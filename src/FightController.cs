@@ -229,7 +229,7 @@ public class FightController : MonoBehaviour
             UpdateTeamHP();
             if (TutorialController.InProgress && TutorialController.Step == 5)
             {
-                IncreaseCounter(4, 25);
+                IncreaseCounter(ResType.Crystals, 25);
             }
           }
           catch (Exception)

@@ -47,7 +47,7 @@ public class HeroAI : MonoBehaviour
 
 	bool IsRanged
 	{
-		get { return CurrentHero.BasicType == 4 || CurrentHero.BasicType == 5; }
+		get { return CurrentHero.BasicType == (int)Enums.BasicTypes.Additional || CurrentHero.BasicType == (int)Enums.BasicTypes.Mage; }
 	}
 
 	void Start()

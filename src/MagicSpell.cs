@@ -36,7 +36,7 @@ public class MagicSpell : MonoBehaviour {
 	public float GetTimeActive(){
 		// Spell 4 stores ActiveTime in milliseconds, so it is divided by 1000; every other spell
 		// is taken as already in seconds. Example: 2500 becomes 2.5.
-		if (CurrentMagic.ID == 4){
+		if (CurrentMagic.ID == Enums.BattleSpellType.ArrowWall){
 			float res = (float)CurrentMagic.ActiveTime/1000;
 			return res;
 		}
