@@ -476,7 +476,7 @@ public class BattleInterface : MonoBehaviour {
         CurrentMagic = magic_stat;
         FightCounter counter = FightController.Instance.getCounter(ResType.Crystals);
         if (counter.Amount >= magic_stat.ActivationPrice) {
-            FightController.Instance.SpendMagic((int)ResType.Crystals, magic_stat.ActivationPrice);
+            FightController.Instance.SpendMagic(ResType.Crystals, magic_stat.ActivationPrice);
             RandomAttack(magic_stat, true);
 
             if (TutorialController.InProgress) {
@@ -491,7 +491,7 @@ public class BattleInterface : MonoBehaviour {
         EnemyMagic = magic_stat;
         FightCounter counter = FightController.Instance.getCounter(ResType.EnemyMana);
         if ((float)counter.Amount >= magic_stat.ActivationPrice) {
-            FightController.Instance.SpendMagic((int)ResType.EnemyMana, magic_stat.ActivationPrice);
+            FightController.Instance.SpendMagic(ResType.EnemyMana, magic_stat.ActivationPrice);
             RandomAttack(magic_stat, false);
         }
     }

@@ -985,7 +985,7 @@ public class FightController : MonoBehaviour
         // резметка атрибутов в ходе игры
         HeroAI ai = newHero.GetComponent<HeroAI>();
 
-        ai.TeamID = (int)team;
+        ai.TeamID = team;
         // IDs start at 1 and are unique for the whole battle across both teams. AllHeroesPool and
         // the crit and dodge keys depend on this. LogDamage treats an ID of 0 or below as the
         // player rather than a hero.
@@ -1078,18 +1078,18 @@ public class FightController : MonoBehaviour
             if (AllHeroesPool.ContainsKey(heroID))
             {
                 HeroAI ai = AllHeroesPool[heroID];
-                ai.DamageDeal = (ObscuredFloat)ai.DamageDeal + damage;
-                ai.MissDamageDeal = (ObscuredFloat)ai.MissDamageDeal + MissDamage;
-                ai.FatDamageDeal = (ObscuredFloat)ai.FatDamageDeal + FatDamage;
-                ai.MyDamageDeal = (ObscuredFloat)ai.MyDamageDeal + MyDamage;
+                ai.DamageDeal = ai.DamageDeal + damage;
+                ai.MissDamageDeal = ai.MissDamageDeal + MissDamage;
+                ai.FatDamageDeal = ai.FatDamageDeal + FatDamage;
+                ai.MyDamageDeal = ai.MyDamageDeal + MyDamage;
             }
         }
         else
         {
-            PlayerDamageDeal = (ObscuredFloat)PlayerDamageDeal + damage;
-            PlayerMissDamageDeal = (ObscuredFloat)PlayerMissDamageDeal + MissDamage;
-            PlayerFatDamageDeal = (ObscuredFloat)PlayerFatDamageDeal + FatDamage;
-            MyPlayerDamageDeal = (ObscuredFloat)MyPlayerDamageDeal + MyDamage;
+            PlayerDamageDeal = PlayerDamageDeal + damage;
+            PlayerMissDamageDeal = PlayerMissDamageDeal + MissDamage;
+            PlayerFatDamageDeal = PlayerFatDamageDeal + FatDamage;
+            MyPlayerDamageDeal = MyPlayerDamageDeal + MyDamage;
         }
     }
 
@@ -1203,12 +1203,12 @@ public class FightController : MonoBehaviour
         foreach (HeroAI item in FriendsPool)
         {
             if (item.Alive) 
-                FightController.FriendHP = (ObscuredFloat)FightController.FriendHP + item.Health;
+                FightController.FriendHP = FightController.FriendHP + item.Health;
         }
 
         // Friend HP is held between 0 and the initial total, but enemy HP below is not clamped.
         // The initial totals grow as reserves arrive.
-        FightController.FriendHP = (ObscuredFloat)Mathf.Clamp((ObscuredFloat)FightController.FriendHP, 0, FightController.FriendHPInitial);
+        FightController.FriendHP = Mathf.Clamp(FightController.FriendHP, 0, FightController.FriendHPInitial);
 
 
         FightController.EnemyHP = 0;
@@ -1216,7 +1216,7 @@ public class FightController : MonoBehaviour
         foreach (HeroAI item in EnemyPool)
         {
             if (item.Alive) 
-                FightController.EnemyHP = (ObscuredFloat)FightController.EnemyHP + item.Health;
+                FightController.EnemyHP = FightController.EnemyHP + item.Health;
         }      
     
     
@@ -1384,7 +1384,7 @@ public class FightController : MonoBehaviour
 
                         FriendsPool.Add(newHeroAI);
                         AllHeroesPool.Add(newHeroAI.ID, newHeroAI);
-                        FightController.FriendHPInitial += (float) (ObscuredFloat) newHeroAI.Health;
+                        FightController.FriendHPInitial += (float) newHeroAI.Health;
                         newHeroAI.Alive = true;
                         newHeroAI.LineID = position.Line;
                         newHeroAI.StartBattle();
@@ -1497,7 +1497,7 @@ public class FightController : MonoBehaviour
 
                         EnemyPool.Add(newHeroAI);
                         AllHeroesPool.Add(newHeroAI.ID, newHeroAI);
-                        FightController.EnemyHPInitial += (float) (ObscuredFloat) newHeroAI.Health;
+                        FightController.EnemyHPInitial += (float) newHeroAI.Health;
                         newHeroAI.Alive = true;
                         newHeroAI.LineID = position.Line;
                         newHeroAI.StartBattle();
@@ -1642,9 +1642,9 @@ public class FightController : MonoBehaviour
                     // reserve. Example: 12 kills of 16 loaded gives 0.75. With no enemies loaded
                     // the divisor is zero, so the float division yields NaN or infinity rather
                     // than throwing.
-                    float percent = ((float)(ObscuredInt)MainController.LastBattleKills) / (float)CurrentRushEnemyCount;
+                    float percent = ((float)MainController.LastBattleKills) / (float)CurrentRushEnemyCount;
                     int stars = OnlineBuffer.Instance.GetRushStarsValue(percent);
-                    ServerController.Instance.FinishRushFight((int) user.UserID, (ObscuredInt)stars, percent);
+                    ServerController.Instance.FinishRushFight((int) user.UserID, stars, percent);
                 }
             }
             else if (MainController.CurrentBattle == BattleType.PVPClan)
@@ -1845,11 +1845,11 @@ public class FightController : MonoBehaviour
         float PositionX = 0;
         if (team == 0)
         {
-            PositionX = LeftPositions[0].transform.position.x + ((int)val * UnitDistances);
+            PositionX = LeftPositions[0].transform.position.x + (val * UnitDistances);
         }
         else
         {
-            PositionX = RightPositions[0].transform.position.x - ((int)val * UnitDistances);
+            PositionX = RightPositions[0].transform.position.x - (val * UnitDistances);
         }
 
         // The line is not range checked here, unlike GetLinePos. A value outside 0 to 2 throws.

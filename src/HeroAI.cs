@@ -201,7 +201,7 @@ public class HeroAI : MonoBehaviour
 		if (UnityEngine.Random.value < fc.GetDodgeChance(attacker.ID, ID))
 		{
 			fc.LogDamage(attacker.ID, 0, power);
-			MyMiss = (ObscuredFloat)MyMiss + power;
+			MyMiss = MyMiss + power;
 			BattleInterface.Instance.ShowDamageLabel(this, MsgType.Normal, "Miss");
 			return;
 		}
@@ -229,7 +229,7 @@ public class HeroAI : MonoBehaviour
 		damage = damage * (1f - Mathf.Clamp(defence, 0f, 0.9f)) - CurrentHero.AbsoluteShieldBonus;
 		damage = Mathf.Min(Mathf.Max(damage, 1f), Health);
 		Health = (float)Health - damage;
-		DamageTaken = (ObscuredFloat)DamageTaken + damage;
+		DamageTaken = DamageTaken + damage;
 		UpdateHPLine();
 		if (Health <= 0f)
 			Die();
