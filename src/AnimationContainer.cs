@@ -289,8 +289,7 @@ public class AnimationContainer : MonoBehaviour
 				// Tweens the Opacity property to 0 over 2 seconds; FixedUpdate pushes each value
 				// to the shader.
 				GoTweenConfig config = new GoTweenConfig().floatProp("Opacity",0, false).setEaseType(GoEaseType.Linear);
-				float time = 2f;
-				GoTween t = Go.to(this, time, config);
+				Go.to(this, 2f, config);
 			}
 				
 		}

@@ -615,8 +615,7 @@ public class BattleInterface : MonoBehaviour {
         float distance = Mathf.Abs(source.y - GroundPosition.y);
         Vector2 v = user_target - source;
         v.Normalize();
-        Vector2 result = source + v * distance;
-        return result;
+        return source + v * distance;
     }
 
     Vector2 GetSpellSource(Vector2 input) {

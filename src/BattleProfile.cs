@@ -68,26 +68,19 @@ public class BattleProfile : MonoBehaviour
         switch (CountStars)
         {
             case 1:
-                int[] a = { 3 };
-                return a;
+                return new int[] { 3 };
             case 2:
-                int[] b2 = { 2, 3 };
-                return b2;
+                return new int[] { 2, 3 };
             case 3:
-                int[] c = { 2, 3, 4 };
-                return c;
+                return new int[] { 2, 3, 4 };
             case 4:
-                int[] d = { 1, 2, 3, 4 };
-                return d;
+                return new int[] { 1, 2, 3, 4 };
             case 5:
-                int[] e = { 0, 1, 2, 3, 4 };
-                return e;
+                return new int[] { 0, 1, 2, 3, 4 };
             case 6:
-                int[] f = { 0, 1, 2, 3, 4, 5 };
-                return f;
+                return new int[] { 0, 1, 2, 3, 4, 5 };
             default:
-                int[] g = { };
-                return g;
+                return new int[] { };
         }
     }
     /// <summary>

@@ -31,7 +31,7 @@ public class DamageLabel : MonoBehaviour {
             Color alpha = GetComponent<Text>().color;
             alpha.a = 0.5f;
             GoTweenConfig t = new GoTweenConfig().colorProp("color", alpha);
-            GoTween t1 = Go.to(GetComponent<Text>(), 3, t);
+            Go.to(GetComponent<Text>(), 3, t);
             Invoke("Disable", time);
         }
 	}

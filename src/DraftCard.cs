@@ -32,9 +32,7 @@ public class DraftCard : MonoBehaviour
         float f1 = CurrentWave * 1;
         float f2 = AllWave;
 
-        var t = (float)f1 / (float)f2;
-
-        Indicator.fillAmount = t;
+        Indicator.fillAmount = f1 / f2;
 
         // The "NPC" clan marks the enemy side and picks the enemy animation.
         MyAnimator.SetTrigger(UserClan == "NPC" ? "PlayAnim" : "PlayMyAnim");

@@ -582,20 +582,13 @@ public class FightController : MonoBehaviour
     {
         // Counters 1 to 7 are made once per battle. A second call would throw on the duplicate
         // key.
-        FightCounter fc1 = new FightCounter(1);
-        CounterList.Add(1, fc1);
-        FightCounter fc2 = new FightCounter(2);
-        CounterList.Add(2, fc2);
-        FightCounter fc3 = new FightCounter(3);
-        CounterList.Add(3, fc3);
-        FightCounter fc4 = new FightCounter(4);
-        CounterList.Add(4, fc4);
-        FightCounter fc5 = new FightCounter(5);
-        CounterList.Add(5, fc5);
-        FightCounter fc6 = new FightCounter(6);
-        CounterList.Add(6, fc6);
-        FightCounter fc7 = new FightCounter(7);
-        CounterList.Add(7, fc7);
+        CounterList.Add(1, new FightCounter(1));
+        CounterList.Add(2, new FightCounter(2));
+        CounterList.Add(3, new FightCounter(3));
+        CounterList.Add(4, new FightCounter(4));
+        CounterList.Add(5, new FightCounter(5));
+        CounterList.Add(6, new FightCounter(6));
+        CounterList.Add(7, new FightCounter(7));
     }
 
     public void IncreaseCounter(int id, float value)
@@ -1782,8 +1775,7 @@ public class FightController : MonoBehaviour
             // list returns null, and LoadPlayerTeam then skips the hero.
             if (key >= 1 && key <= LeftPositions.Count)
             {
-                BattlePosition position = LeftPositions[key - 1];
-                return position;
+                return LeftPositions[key - 1];
             }
         }
         else if (team == 1)
@@ -1791,8 +1783,7 @@ public class FightController : MonoBehaviour
             int key = GetPositionKey(team, h.ID);
             if (key >= 1 && key <= RightPositions.Count)
             {
-                BattlePosition position = RightPositions[key - 1];
-                return position;
+                return RightPositions[key - 1];
             }
         }
 

@@ -37,8 +37,7 @@ public class MagicSpell : MonoBehaviour {
 		// Spell 4 stores ActiveTime in milliseconds, so it is divided by 1000; every other spell
 		// is taken as already in seconds. Example: 2500 becomes 2.5.
 		if (CurrentMagic.ID == Enums.BattleSpellType.ArrowWall){
-			float res = (float)CurrentMagic.ActiveTime/1000;
-			return res;
+			return (float)CurrentMagic.ActiveTime/1000;
 		}
 		return (float)CurrentMagic.ActiveTime;
 	}
@@ -55,7 +54,7 @@ public class MagicSpell : MonoBehaviour {
 		
 		// Tweens SpellPosition from its current value to TargetPoint over CastTime, so SetTarget
 		// has to run before Start for the tween to aim anywhere but the origin.
-		GoTween tween = Go.to (this, (float)CurrentMagic.CastTime, config);
+		Go.to (this, (float)CurrentMagic.CastTime, config);
 
         this.gameObject.transform.SetParent(FightController.Instance.EffectParent);
 		// Deactivates rather than destroys, so the object can be pooled and enabled again.

@@ -61,8 +61,7 @@ public class QuestController : MonoBehaviour {
 	{
 		if (BalanceController.Instance.QuestGroupList.ContainsKey (group_id)) 
 		{
-			Quest q = BalanceController.Instance.QuestGroupList[group_id].GetFirst();
-			return q;
+			return BalanceController.Instance.QuestGroupList[group_id].GetFirst();
 		}
 		
 		return null;
@@ -72,23 +71,19 @@ public class QuestController : MonoBehaviour {
     {
         QuestGroup qg = BalanceController.Instance.GetQuestGroup(group_id);
         // Unlike getQuestCount, this does not check qg for null.
-        Quest q = qg.GetNext(quest_id);
-
-        return q;
+        return qg.GetNext(quest_id);
     }
 	public Quest getPrev(int quest_id, int group_id)
 	{
 		QuestGroup qg=BalanceController.Instance.GetQuestGroup (group_id);
-		Quest q= qg.GetPrev (quest_id);
-		return q;
+		return qg.GetPrev (quest_id);
 	}
 
 	public Quest getQuest (int group_id, int id)
 	{
 		if(BalanceController.Instance.QuestGroupList.ContainsKey(group_id))
 		{
-			Quest q=BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
-			return q;
+			return BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
 		}
 		return null;
 	}
