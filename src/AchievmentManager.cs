@@ -249,9 +249,9 @@ public class AchievementManager {
         UpdateInc();
     }
 
-	private void AddToDictionary(AchievmentType key, GoogleAchievmentList achLicst)
+	private void AddToDictionary(AchievmentType key, GoogleAchievmentList achList)
 	{
-		list.Add(key, achLicst);
+		list.Add(key, achList);
 	}
 
     private GoogleAchievmentList GetFromDictionary(AchievmentType key)

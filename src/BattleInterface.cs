@@ -351,9 +351,9 @@ public class BattleInterface : MonoBehaviour {
         PointerEventData pointerData = new PointerEventData(EventSystem.current);
         pointerData.position = Input.mousePosition;
 
-        List<RaycastResult> raysastResults = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(pointerData, raysastResults);
-        foreach (RaycastResult result in raysastResults) {
+        List<RaycastResult> raycastResults = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(pointerData, raycastResults);
+        foreach (RaycastResult result in raycastResults) {
             if (result.gameObject.name == "CastArea") {
                 return result.screenPosition;
             }
@@ -504,23 +504,23 @@ public class BattleInterface : MonoBehaviour {
     public void RandomAttack(MagicSkillStat magic_stat, bool myattack) {
         int count = magic_stat.TargetNumber;
 
-        List<HeroAI> rand_enemy = new List<HeroAI>();
+        List<HeroAI> targets = new List<HeroAI>();
 
         if (myattack) {
             if (magic_stat.Positive == false) {
-                rand_enemy = FightController.Instance.getRandomEnemy(count);
+                targets = FightController.Instance.getRandomEnemy(count);
             } else {
-                rand_enemy = FightController.Instance.GetFriendTargets(count);
+                targets = FightController.Instance.GetFriendTargets(count);
             }
         } else {
             if (magic_stat.Positive == false) {
-                rand_enemy = FightController.Instance.GetFriendTargets(count);
+                targets = FightController.Instance.GetFriendTargets(count);
             } else {
-                rand_enemy = FightController.Instance.getRandomEnemy(count);
+                targets = FightController.Instance.getRandomEnemy(count);
             }
         }
         float delay = 0;
-        foreach (HeroAI hero in rand_enemy) {
+        foreach (HeroAI hero in targets) {
             if (hero != null) {
                 FollowEnemy = true;
                 SpellPrefab = BattleStorage.Instance.GetSpell(magic_stat.ID);
@@ -968,11 +968,11 @@ public class BattleInterface : MonoBehaviour {
     /// is taken, and the text shows the clamped values.
     /// </summary>
     public void UpdateUI() {
-        float faction1 = (float)FightController.FriendHP / FightController.FriendHPInitial;
-        HPBar1.SetProgress(faction1);
+        float friendFraction = (float)FightController.FriendHP / FightController.FriendHPInitial;
+        HPBar1.SetProgress(friendFraction);
 
-        float faction2 = (float)FightController.EnemyHP / FightController.EnemyHPInitial;
-        HPBar2.SetProgress(faction2);
+        float enemyFraction = (float)FightController.EnemyHP / FightController.EnemyHPInitial;
+        HPBar2.SetProgress(enemyFraction);
 
         if (FightController.FriendHP < 0) {
             FightController.FriendHP = 0;

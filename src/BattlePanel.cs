@@ -184,34 +184,34 @@ public class BattlePanel : MonoBehaviour {
 
         if (battles > 5)
             battles = 5;
-        Vector3 tmp = BattleHint.transform.localPosition;
+        Vector3 hintPos = BattleHint.transform.localPosition;
         if (battles == 1)
         {
             // MarkList needs at least five entries to cover every case.
-            tmp.x = MarkList[0].transform.localPosition.x;
+            hintPos.x = MarkList[0].transform.localPosition.x;
             HintLabel.text = "1ST BATTLE";
         }
         else if (battles == 2)
         {
-            tmp.x = MarkList[1].transform.localPosition.x;
+            hintPos.x = MarkList[1].transform.localPosition.x;
             HintLabel.text = "2ND BATTLE";
         }
         else if (battles == 3)
         {
-            tmp.x = MarkList[2].transform.localPosition.x;
+            hintPos.x = MarkList[2].transform.localPosition.x;
             HintLabel.text = "3RD BATTLE";
         }
         else if (battles == 4)
         {
-            tmp.x = MarkList[3].transform.localPosition.x;
+            hintPos.x = MarkList[3].transform.localPosition.x;
             HintLabel.text = "4TH BATTLE";
         }
         else if (battles == 5)
         {
-            tmp.x = MarkList[4].transform.localPosition.x;
+            hintPos.x = MarkList[4].transform.localPosition.x;
             HintLabel.text = "5TH BATTLE";
         }
         
-        BattleHint.transform.localPosition = tmp;
+        BattleHint.transform.localPosition = hintPos;
     }
 }

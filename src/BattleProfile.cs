@@ -89,10 +89,10 @@ public class BattleProfile : MonoBehaviour
     /// </summary>
     public void SetStars(int StarsCount)
     {
-        int[] Type = GetStarsCount(StarsCount);
+        int[] slots = GetStarsCount(StarsCount);
 
         List<int> indexes = new List<int>();
-        indexes.AddRange(Type);
+        indexes.AddRange(slots);
         foreach (int i in indexes)
             Stars[i].SetActive(true);
     }

@@ -30,8 +30,8 @@ public class DamageLabel : MonoBehaviour {
             // label needs a Text component.
             Color alpha = GetComponent<Text>().color;
             alpha.a = 0.5f;
-            GoTweenConfig t = new GoTweenConfig().colorProp("color", alpha);
-            Go.to(GetComponent<Text>(), 3, t);
+            GoTweenConfig config = new GoTweenConfig().colorProp("color", alpha);
+            Go.to(GetComponent<Text>(), 3, config);
             Invoke("Disable", time);
         }
 	}

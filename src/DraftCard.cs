@@ -29,10 +29,10 @@ public class DraftCard : MonoBehaviour
         this.UserClan.text = UserClan;
         this.UserHealth.text = TextController.Instance.getText("Label_HealthPoints")+": "+ UserHealth.ToString();
         this.UserDamage.text = TextController.Instance.getText("Label_Report1") + ": " + UserDamage.ToString();
-        float f1 = CurrentWave * 1;
-        float f2 = AllWave;
+        float current = CurrentWave * 1;
+        float all = AllWave;
 
-        Indicator.fillAmount = f1 / f2;
+        Indicator.fillAmount = current / all;
 
         // The "NPC" clan marks the enemy side and picks the enemy animation.
         MyAnimator.SetTrigger(UserClan == "NPC" ? "PlayAnim" : "PlayMyAnim");

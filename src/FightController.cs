@@ -255,28 +255,28 @@ public class FightController : MonoBehaviour
         BattlePaused = value;
         if (value == true)
         {
-            foreach (HeroAI h1 in EnemyPool)
+            foreach (HeroAI hero in EnemyPool)
             {
-                h1.SetPause(true);
+                hero.SetPause(true);
             }
 
 
-            foreach (HeroAI h1 in FriendsPool)
+            foreach (HeroAI hero in FriendsPool)
             {
-                h1.SetPause(true);
+                hero.SetPause(true);
             }
         }
         else
         {
-            foreach (HeroAI h1 in EnemyPool)
+            foreach (HeroAI hero in EnemyPool)
             {
-                h1.SetPause(false);
+                hero.SetPause(false);
             }
 
 
-            foreach (HeroAI h1 in FriendsPool)
+            foreach (HeroAI hero in FriendsPool)
             {
-                h1.SetPause(false);
+                hero.SetPause(false);
             }
         }
         BattleInterface.Instance.UpdateUI();
@@ -379,14 +379,14 @@ public class FightController : MonoBehaviour
         
         // Example: CritKooficient 1.2, share 0.25 and CritChanceBonus 0.2 give 1.2*0.25*1.2 =
         // 0.36. The result is held between 0 and 0.7, so a crit is never more likely than 70%.
-        var tmp = hero.CritKooficient * value * (1.0f + hero.CritChanceBonus);
+        var chance = hero.CritKooficient * value * (1.0f + hero.CritChanceBonus);
         
-        if (tmp > 0.7f)
-            tmp = 0.7f;
+        if (chance > 0.7f)
+            chance = 0.7f;
         else
-            if (tmp < 0)
-                tmp = 0;
-        result = tmp;
+            if (chance < 0)
+                chance = 0;
+        result = chance;
 
         return result;
     }
@@ -406,15 +406,15 @@ public class FightController : MonoBehaviour
         
         // Example: with both coefficients 0.5 and share 0.2, 0.5*0.2*1.5 = 0.15. The upper bound
         // is the attacker's getDodgeLimit, not a fixed cap as with crit.
-        var tmp = hero.DodgeKooficient * value * (1.0f + defenderH.DodgeKooficient);
+        var chance = hero.DodgeKooficient * value * (1.0f + defenderH.DodgeKooficient);
         var DodgeLimit = hero.getDodgeLimit();
         
-        if (tmp > DodgeLimit)
-            tmp = DodgeLimit;
+        if (chance > DodgeLimit)
+            chance = DodgeLimit;
         else
-            if (tmp < 0)
-                tmp = 0;
-        result = tmp;
+            if (chance < 0)
+                chance = 0;
+        result = chance;
 
         return result;
     }
@@ -769,18 +769,18 @@ public class FightController : MonoBehaviour
                                 
                 if (!finded)
                 {
-                    List<int> temp = new List<int>();
+                    List<int> freeSlots = new List<int>();
                     
                     if (!Positions.ContainsKey(4))
-                        temp.Add(4);
+                        freeSlots.Add(4);
                     if (!Positions.ContainsKey(5))
-                        temp.Add(5);
+                        freeSlots.Add(5);
                     if (!Positions.ContainsKey(6))
-                        temp.Add(6);
+                        freeSlots.Add(6);
 
-                    if (temp.Count > 0)
+                    if (freeSlots.Count > 0)
                     {
-                        int key = temp[UnityEngine.Random.Range(0, temp.Count)];
+                        int key = freeSlots[UnityEngine.Random.Range(0, freeSlots.Count)];
                         Positions.Add(key, hero.ID);
                         start_positions.Remove(key);
                         finded = true;

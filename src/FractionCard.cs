@@ -88,9 +88,9 @@ public class FractionCard : ListMember
 
             ReputationLabel.text = RepLabel;
 
-            Enums.Reputation star = QuestController.Instance.getReputation(rep, (int)currentFraction.ID);
+            Enums.Reputation rank = QuestController.Instance.getReputation(rep, (int)currentFraction.ID);
 
-            ReputationStatus.text = TextController.Instance.getReputationText((int)star);
+            ReputationStatus.text = TextController.Instance.getReputationText((int)rank);
 
             QuestsLabel.text = QuestController.Instance.getQuestCount(Fraction).ToString();
 

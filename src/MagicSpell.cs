@@ -93,36 +93,36 @@ public class MagicSpell : MonoBehaviour {
 		// enemies' bonuses 7 and 9. Each matching hero overwrites KickPower, so the last match
 		// wins.
 		if (!FightController.Instance.FriendsPool.Contains (hero)) {
-			int[] tochange = new int[]{ 8};
+			int[] bonusIDs = new int[]{ 8};
 
 
-			for (int i = 0; i < tochange.Length; i++) {
+			for (int i = 0; i < bonusIDs.Length; i++) {
 				for (int j = 0; j < FightController.Instance.FriendsPool.Count; j++) {
 					Hero h = FightController.Instance.FriendsPool [j].CurrentHero;
-					if (h.ClothBonuses.ContainsKey (tochange [i])) {
-						if (h.ClothBonuses [tochange [i]] [0].InPersent) {
+					if (h.ClothBonuses.ContainsKey (bonusIDs [i])) {
+						if (h.ClothBonuses [bonusIDs [i]] [0].InPersent) {
 							// A percentage bonus raises power. Example: Power 100 with BonusValue
 							// 0.2 gives 120.
-							KickPower =(float) CurrentMagic.Power + (float)CurrentMagic.Power * h.ClothBonuses [tochange [i]] [0].BonusValue;
+							KickPower =(float) CurrentMagic.Power + (float)CurrentMagic.Power * h.ClothBonuses [bonusIDs [i]] [0].BonusValue;
 						} else {
 						}
 					}
 				}
 			}
 		} else {
-			int[] tochange = new int[]{ 7, 9 };
+			int[] bonusIDs = new int[]{ 7, 9 };
 
 
-			for (int i = 0; i < tochange.Length; i++) {
+			for (int i = 0; i < bonusIDs.Length; i++) {
 				for (int j = 0; j < FightController.Instance.EnemyPool.Count; j++) {
 					Hero h = FightController.Instance.EnemyPool [j].CurrentHero;
-					if (h.ClothBonuses.ContainsKey (tochange [i])) {
-						if (h.ClothBonuses [tochange [i]] [0].InPersent) {
+					if (h.ClothBonuses.ContainsKey (bonusIDs [i])) {
+						if (h.ClothBonuses [bonusIDs [i]] [0].InPersent) {
 							// A percentage bonus lowers power. Example: Power 100 with BonusValue
 							// 0.2 gives 80; a flat bonus of 15 gives 85.
-							KickPower = (float)CurrentMagic.Power - (float)CurrentMagic.Power * h.ClothBonuses [tochange [i]] [0].BonusValue;
+							KickPower = (float)CurrentMagic.Power - (float)CurrentMagic.Power * h.ClothBonuses [bonusIDs [i]] [0].BonusValue;
 						} else {
-							KickPower = (float)CurrentMagic.Power - (float)h.ClothBonuses [tochange [i]] [0].BonusValue;
+							KickPower = (float)CurrentMagic.Power - (float)h.ClothBonuses [bonusIDs [i]] [0].BonusValue;
 						}
 
 						UnityEngine.Debug.Log ("KickPower - " + KickPower);

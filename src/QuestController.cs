@@ -113,17 +113,17 @@ public class QuestController : MonoBehaviour {
 		// Tiers by share of the maximum: below 0.1 is Neutral, below 0.5 Friendly, below 1
 		// Respect, otherwise Honorable. For example, 30 of 100 gives 0.3, which is Friendly. A
 		// MaxReputation of 0 gives Infinity or NaN; NaN falls through to Honorable.
-		float mod=(float)reputation/ (float)maxreputation;
+		float share=(float)reputation/ (float)maxreputation;
 		
 		Enums.Reputation rep=Enums.Reputation.Neutral;
-		if (mod<0.1f) {
+		if (share<0.1f) {
 			rep=Enums.Reputation.Neutral;;
 		}
-		else if (mod<0.5f) 
+		else if (share<0.5f) 
 		{
 			rep=Enums.Reputation.Friendly;
 		}
-		else if (mod<1f) 
+		else if (share<1f) 
 		{
 			rep=Enums.Reputation.Respect;
 		}

@@ -24,9 +24,9 @@ public class ReportCard : MonoBehaviour
 		// A total of zero leaves both bars empty.
 		StatSum = Mathf.RoundToInt(info.Damage + info.DamageTaken + info.MyMiss);
 
-		float ED = StatSum == 0 ? 0 : info.Damage * 100f / StatSum / 100f;
-		EnemyDamageBar.SetProgress(ED);
-		MyDamageBar.SetProgress(StatSum == 0 ? 0 : ED + info.DamageTaken * 100f / StatSum / 100f);
+		float damageShare = StatSum == 0 ? 0 : info.Damage * 100f / StatSum / 100f;
+		EnemyDamageBar.SetProgress(damageShare);
+		MyDamageBar.SetProgress(StatSum == 0 ? 0 : damageShare + info.DamageTaken * 100f / StatSum / 100f);
 		FilterData(0, FirstHero);
 		if (info.hero.FullName == null)
 		{
@@ -46,9 +46,9 @@ public class ReportCard : MonoBehaviour
 	/// </summary>
 	public void FilterData(int ID, BattleStatistic FirstHero)
 	{
-		float r00 = 308.55F;
+		float fullWidth = 308.55F;
 		int stats = 0;
-		float wN = 0;
+		float share = 0;
 		switch (ID)
 		{
 		case 0:
@@ -56,30 +56,30 @@ public class ReportCard : MonoBehaviour
 
 			DamageLabel.text = "" + stats;
 			LabelType.text = TextController.Instance.getText("Label_Report4") + ":";
-			wN = stats * 1 / (FirstHero.Damage + FirstHero.DamageTaken + FirstHero.MyMiss);
+			share = stats * 1 / (FirstHero.Damage + FirstHero.DamageTaken + FirstHero.MyMiss);
 			break;
 		case 1:
 			stats = Mathf.RoundToInt(MyInfo.Damage);
 			DamageLabel.text = "" + stats;
 			LabelType.text = TextController.Instance.getText("Label_Report1") + ":";
-			wN = stats * 1 / FirstHero.Damage;
+			share = stats * 1 / FirstHero.Damage;
 			break;
 		case 2:
 			stats = Mathf.RoundToInt(MyInfo.MyMiss );
 			DamageLabel.text = "" + stats;
 			LabelType.text = TextController.Instance.getText("Label_Report3") + ":";
-			wN = stats * 1 / FirstHero.MyMiss;
+			share = stats * 1 / FirstHero.MyMiss;
 			break;
 		case 3:
 			stats = Mathf.RoundToInt(MyInfo.DamageTaken  );
 			DamageLabel.text = "" + stats;
 			LabelType.text = TextController.Instance.getText("Label_Report2") + ":";
-			wN = stats * 1 / FirstHero.DamageTaken;
+			share = stats * 1 / FirstHero.DamageTaken;
 			break;
 		}
 
-		if (float.IsNaN(wN)) wN = 0;
-		float wR = r00 * wN;
-		MyProgressBar.SetWidth(wR);
+		if (float.IsNaN(share)) share = 0;
+		float width = fullWidth * share;
+		MyProgressBar.SetWidth(width);
 	}
 }

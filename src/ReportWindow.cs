@@ -51,7 +51,7 @@ public class ReportWindow : MonoBehaviour
 				MyHeroesList.Add(cardObj.GetComponent<ReportCard>());
 			}
 		}
-		BattleStatistic FirstHero2 = BattleController.Instance.GetAnalytic(0, 1);
+		BattleStatistic FirstEnemyHero = BattleController.Instance.GetAnalytic(0, 1);
 		for(int i = 0; i < BattleController.Instance.EnemyAnalytics.Count; i++)
 		{
 			BattleStatistic info = BattleController.Instance.GetAnalytic(i, 1);
@@ -60,7 +60,7 @@ public class ReportWindow : MonoBehaviour
 				GameObject cardObj = Instantiate(CardPrefab, EnemyCardPos.position, CardPrefab.transform.rotation) as GameObject;
 				cardObj.transform.SetParent(EnemyCardPos);
 				cardObj.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
-				cardObj.GetComponent<ReportCard>().SetInfo(info, FirstHero2);
+				cardObj.GetComponent<ReportCard>().SetInfo(info, FirstEnemyHero);
 				EnemyHeroesList.Add(cardObj.GetComponent<ReportCard>());
 			}
 		}
