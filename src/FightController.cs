@@ -1343,14 +1343,13 @@ public class FightController : MonoBehaviour
 
             foreach (Hero hero in heroes)
             {
-                Hero temp = hero;
-                profile = temp;
+                profile = hero;
 
-                if (temp != null)
+                if (hero != null)
                 {
-                    int basic = temp.BasicClass;
-                    int sub = temp.HeroSubClass;
-                    if (temp.RareLevel < 4)
+                    int basic = hero.BasicClass;
+                    int sub = hero.HeroSubClass;
+                    if (hero.RareLevel < 4)
                         NewHero = GetHeroAnimation(basic, sub);
                     else
                         NewHero = GetHeroGoldAnimation(basic, sub);
@@ -1455,14 +1454,13 @@ public class FightController : MonoBehaviour
 
             foreach (Hero hero in heroes)
             {
-                Hero temp = hero;
-                profile = temp;
+                profile = hero;
 
-                if (temp != null)
+                if (hero != null)
                 {
-                    int basic = temp.BasicClass;
-                    int sub = temp.HeroSubClass;
-                    if (temp.RareLevel < 4)
+                    int basic = hero.BasicClass;
+                    int sub = hero.HeroSubClass;
+                    if (hero.RareLevel < 4)
                         NewHero = GetHeroAnimation(basic, sub);
                     else
                         NewHero = GetHeroGoldAnimation(basic, sub);
