@@ -21,7 +21,7 @@ public class AchievementManager {
     Achievement currentAch;
     AchievmentType currentType;
     int currentID;
-	Dictionary<AchievmentType, GoogleAchievmentList> list = new Dictionary<AchievmentType, GoogleAchievmentList>();
+	Dictionary<AchievmentType, GoogleAchievmentList> achLists = new Dictionary<AchievmentType, GoogleAchievmentList>();
 	int count = 1;
 
     public AchievementManager () 
@@ -251,13 +251,13 @@ public class AchievementManager {
 
 	private void AddToDictionary(AchievmentType key, GoogleAchievmentList achList)
 	{
-		list.Add(key, achList);
+		achLists.Add(key, achList);
 	}
 
     private GoogleAchievmentList GetFromDictionary(AchievmentType key)
 	{
 		// Unknown types yield null, and callers then fail on FindLastOpen.
-		if(list.ContainsKey(key)) return list[key];
+		if(achLists.ContainsKey(key)) return achLists[key];
 
 		return null;
 	}

@@ -8,12 +8,12 @@ public class IceSpell : MonoBehaviour {
 	public GameObject IceWind;
 	
 	private HeroAI Target;
-	private MagicSpell MagicStat;
+	private MagicSpell Spell;
 
 	// Use this for initialization
 	void Start () {
-		MagicStat = gameObject.GetComponent<MagicSpell>();
-		Target = MagicStat.GetTargetHero();
+		Spell = gameObject.GetComponent<MagicSpell>();
+		Target = Spell.GetTargetHero();
 
 		// Ice field appears at 0.1 s and stays 3 s; the wind is hidden at 0.8 s.
 		this.Invoke("FieldEffect",0.1f);
@@ -23,7 +23,7 @@ public class IceSpell : MonoBehaviour {
 		// The flag is set after StartFreeze and cleared after EndFreeze, so it stays true for the
 		// whole active time.
 		Target.IsFreezeing = true;
-		float time = MagicStat.GetTimeActive();
+		float time = Spell.GetTimeActive();
 		// Freeze length comes from the spell's active time, unlike the fixed-length field and
 		// wind.
 		this.Invoke("DisableFreeze", time);
@@ -45,10 +45,10 @@ public class IceSpell : MonoBehaviour {
 
     void SetLayer()
     {
-        float tempIndex = Target.LayerZ;
+        float targetZ = Target.LayerZ;
         // Sits 0.01 in front of the target's Z so the animation draws over the hero.
         SpellAnim.transform.localPosition = new Vector3(SpellAnim.transform.localPosition.x,
-       SpellAnim.transform.localPosition.y, tempIndex - 0.01f);
+       SpellAnim.transform.localPosition.y, targetZ - 0.01f);
     }
 
 	void FieldEffect()
