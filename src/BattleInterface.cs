@@ -351,9 +351,9 @@ public class BattleInterface : MonoBehaviour {
         PointerEventData pointerData = new PointerEventData(EventSystem.current);
         pointerData.position = Input.mousePosition;
 
-        List<RaycastResult> raysastResults = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(pointerData, raysastResults);
-        foreach (RaycastResult result in raysastResults) {
+        List<RaycastResult> raycastResults = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(pointerData, raycastResults);
+        foreach (RaycastResult result in raycastResults) {
             if (result.gameObject.name == "CastArea") {
                 return result.screenPosition;
             }
@@ -381,7 +381,7 @@ public class BattleInterface : MonoBehaviour {
             im.sprite = s;
             im.SetNativeSize();
 
-            if (skill.ID == 3) {
+            if (skill.ID == Enums.BattleSpellType.Lightning) {
                 Vector3 buttonPos = im.gameObject.transform.localPosition;
                 if (stat.TargetNumber == 1) {
                     buttonPos.x = -380.4f;
@@ -476,7 +476,7 @@ public class BattleInterface : MonoBehaviour {
         CurrentMagic = magic_stat;
         FightCounter counter = FightController.Instance.getCounter(ResType.Crystals);
         if (counter.Amount >= magic_stat.ActivationPrice) {
-            FightController.Instance.SpendMagic((int)ResType.Crystals, magic_stat.ActivationPrice);
+            FightController.Instance.SpendMagic(ResType.Crystals, magic_stat.ActivationPrice);
             RandomAttack(magic_stat, true);
 
             if (TutorialController.InProgress) {
@@ -491,7 +491,7 @@ public class BattleInterface : MonoBehaviour {
         EnemyMagic = magic_stat;
         FightCounter counter = FightController.Instance.getCounter(ResType.EnemyMana);
         if ((float)counter.Amount >= magic_stat.ActivationPrice) {
-            FightController.Instance.SpendMagic((int)ResType.EnemyMana, magic_stat.ActivationPrice);
+            FightController.Instance.SpendMagic(ResType.EnemyMana, magic_stat.ActivationPrice);
             RandomAttack(magic_stat, false);
         }
     }
@@ -504,23 +504,23 @@ public class BattleInterface : MonoBehaviour {
     public void RandomAttack(MagicSkillStat magic_stat, bool myattack) {
         int count = magic_stat.TargetNumber;
 
-        List<HeroAI> rand_enemy = new List<HeroAI>();
+        List<HeroAI> targets = new List<HeroAI>();
 
         if (myattack) {
             if (magic_stat.Positive == false) {
-                rand_enemy = FightController.Instance.getRandomEnemy(count);
+                targets = FightController.Instance.getRandomEnemy(count);
             } else {
-                rand_enemy = FightController.Instance.GetFriendTargets(count);
+                targets = FightController.Instance.GetFriendTargets(count);
             }
         } else {
             if (magic_stat.Positive == false) {
-                rand_enemy = FightController.Instance.GetFriendTargets(count);
+                targets = FightController.Instance.GetFriendTargets(count);
             } else {
-                rand_enemy = FightController.Instance.getRandomEnemy(count);
+                targets = FightController.Instance.getRandomEnemy(count);
             }
         }
         float delay = 0;
-        foreach (HeroAI hero in rand_enemy) {
+        foreach (HeroAI hero in targets) {
             if (hero != null) {
                 FollowEnemy = true;
                 SpellPrefab = BattleStorage.Instance.GetSpell(magic_stat.ID);
@@ -615,8 +615,7 @@ public class BattleInterface : MonoBehaviour {
         float distance = Mathf.Abs(source.y - GroundPosition.y);
         Vector2 v = user_target - source;
         v.Normalize();
-        Vector2 result = source + v * distance;
-        return result;
+        return source + v * distance;
     }
 
     Vector2 GetSpellSource(Vector2 input) {
@@ -969,11 +968,11 @@ public class BattleInterface : MonoBehaviour {
     /// is taken, and the text shows the clamped values.
     /// </summary>
     public void UpdateUI() {
-        float faction1 = (float)FightController.FriendHP / FightController.FriendHPInitial;
-        HPBar1.SetProgress(faction1);
+        float friendFraction = (float)FightController.FriendHP / FightController.FriendHPInitial;
+        HPBar1.SetProgress(friendFraction);
 
-        float faction2 = (float)FightController.EnemyHP / FightController.EnemyHPInitial;
-        HPBar2.SetProgress(faction2);
+        float enemyFraction = (float)FightController.EnemyHP / FightController.EnemyHPInitial;
+        HPBar2.SetProgress(enemyFraction);
 
         if (FightController.FriendHP < 0) {
             FightController.FriendHP = 0;

@@ -229,7 +229,7 @@ public class FightController : MonoBehaviour
             UpdateTeamHP();
             if (TutorialController.InProgress && TutorialController.Step == 5)
             {
-                IncreaseCounter(4, 25);
+                IncreaseCounter(ResType.Crystals, 25);
             }
           }
           catch (Exception)
@@ -255,28 +255,28 @@ public class FightController : MonoBehaviour
         BattlePaused = value;
         if (value == true)
         {
-            foreach (HeroAI h1 in EnemyPool)
+            foreach (HeroAI hero in EnemyPool)
             {
-                h1.SetPause(true);
+                hero.SetPause(true);
             }
 
 
-            foreach (HeroAI h1 in FriendsPool)
+            foreach (HeroAI hero in FriendsPool)
             {
-                h1.SetPause(true);
+                hero.SetPause(true);
             }
         }
         else
         {
-            foreach (HeroAI h1 in EnemyPool)
+            foreach (HeroAI hero in EnemyPool)
             {
-                h1.SetPause(false);
+                hero.SetPause(false);
             }
 
 
-            foreach (HeroAI h1 in FriendsPool)
+            foreach (HeroAI hero in FriendsPool)
             {
-                h1.SetPause(false);
+                hero.SetPause(false);
             }
         }
         BattleInterface.Instance.UpdateUI();
@@ -379,14 +379,14 @@ public class FightController : MonoBehaviour
         
         // Example: CritKooficient 1.2, share 0.25 and CritChanceBonus 0.2 give 1.2*0.25*1.2 =
         // 0.36. The result is held between 0 and 0.7, so a crit is never more likely than 70%.
-        var tmp = hero.CritKooficient * value * (1.0f + hero.CritChanceBonus);
+        var chance = hero.CritKooficient * value * (1.0f + hero.CritChanceBonus);
         
-        if (tmp > 0.7f)
-            tmp = 0.7f;
+        if (chance > 0.7f)
+            chance = 0.7f;
         else
-            if (tmp < 0)
-                tmp = 0;
-        result = tmp;
+            if (chance < 0)
+                chance = 0;
+        result = chance;
 
         return result;
     }
@@ -406,15 +406,15 @@ public class FightController : MonoBehaviour
         
         // Example: with both coefficients 0.5 and share 0.2, 0.5*0.2*1.5 = 0.15. The upper bound
         // is the attacker's getDodgeLimit, not a fixed cap as with crit.
-        var tmp = hero.DodgeKooficient * value * (1.0f + defenderH.DodgeKooficient);
+        var chance = hero.DodgeKooficient * value * (1.0f + defenderH.DodgeKooficient);
         var DodgeLimit = hero.getDodgeLimit();
         
-        if (tmp > DodgeLimit)
-            tmp = DodgeLimit;
+        if (chance > DodgeLimit)
+            chance = DodgeLimit;
         else
-            if (tmp < 0)
-                tmp = 0;
-        result = tmp;
+            if (chance < 0)
+                chance = 0;
+        result = chance;
 
         return result;
     }
@@ -582,20 +582,13 @@ public class FightController : MonoBehaviour
     {
         // Counters 1 to 7 are made once per battle. A second call would throw on the duplicate
         // key.
-        FightCounter fc1 = new FightCounter(1);
-        CounterList.Add(1, fc1);
-        FightCounter fc2 = new FightCounter(2);
-        CounterList.Add(2, fc2);
-        FightCounter fc3 = new FightCounter(3);
-        CounterList.Add(3, fc3);
-        FightCounter fc4 = new FightCounter(4);
-        CounterList.Add(4, fc4);
-        FightCounter fc5 = new FightCounter(5);
-        CounterList.Add(5, fc5);
-        FightCounter fc6 = new FightCounter(6);
-        CounterList.Add(6, fc6);
-        FightCounter fc7 = new FightCounter(7);
-        CounterList.Add(7, fc7);
+        CounterList.Add(1, new FightCounter(1));
+        CounterList.Add(2, new FightCounter(2));
+        CounterList.Add(3, new FightCounter(3));
+        CounterList.Add(4, new FightCounter(4));
+        CounterList.Add(5, new FightCounter(5));
+        CounterList.Add(6, new FightCounter(6));
+        CounterList.Add(7, new FightCounter(7));
     }
 
     public void IncreaseCounter(int id, float value)
@@ -776,18 +769,18 @@ public class FightController : MonoBehaviour
                                 
                 if (!finded)
                 {
-                    List<int> temp = new List<int>();
+                    List<int> freeSlots = new List<int>();
                     
                     if (!Positions.ContainsKey(4))
-                        temp.Add(4);
+                        freeSlots.Add(4);
                     if (!Positions.ContainsKey(5))
-                        temp.Add(5);
+                        freeSlots.Add(5);
                     if (!Positions.ContainsKey(6))
-                        temp.Add(6);
+                        freeSlots.Add(6);
 
-                    if (temp.Count > 0)
+                    if (freeSlots.Count > 0)
                     {
-                        int key = temp[UnityEngine.Random.Range(0, temp.Count)];
+                        int key = freeSlots[UnityEngine.Random.Range(0, freeSlots.Count)];
                         Positions.Add(key, hero.ID);
                         start_positions.Remove(key);
                         finded = true;
@@ -985,7 +978,7 @@ public class FightController : MonoBehaviour
         // резметка атрибутов в ходе игры
         HeroAI ai = newHero.GetComponent<HeroAI>();
 
-        ai.TeamID = (int)team;
+        ai.TeamID = team;
         // IDs start at 1 and are unique for the whole battle across both teams. AllHeroesPool and
         // the crit and dodge keys depend on this. LogDamage treats an ID of 0 or below as the
         // player rather than a hero.
@@ -1078,18 +1071,18 @@ public class FightController : MonoBehaviour
             if (AllHeroesPool.ContainsKey(heroID))
             {
                 HeroAI ai = AllHeroesPool[heroID];
-                ai.DamageDeal = (ObscuredFloat)ai.DamageDeal + damage;
-                ai.MissDamageDeal = (ObscuredFloat)ai.MissDamageDeal + MissDamage;
-                ai.FatDamageDeal = (ObscuredFloat)ai.FatDamageDeal + FatDamage;
-                ai.MyDamageDeal = (ObscuredFloat)ai.MyDamageDeal + MyDamage;
+                ai.DamageDeal = ai.DamageDeal + damage;
+                ai.MissDamageDeal = ai.MissDamageDeal + MissDamage;
+                ai.FatDamageDeal = ai.FatDamageDeal + FatDamage;
+                ai.MyDamageDeal = ai.MyDamageDeal + MyDamage;
             }
         }
         else
         {
-            PlayerDamageDeal = (ObscuredFloat)PlayerDamageDeal + damage;
-            PlayerMissDamageDeal = (ObscuredFloat)PlayerMissDamageDeal + MissDamage;
-            PlayerFatDamageDeal = (ObscuredFloat)PlayerFatDamageDeal + FatDamage;
-            MyPlayerDamageDeal = (ObscuredFloat)MyPlayerDamageDeal + MyDamage;
+            PlayerDamageDeal = PlayerDamageDeal + damage;
+            PlayerMissDamageDeal = PlayerMissDamageDeal + MissDamage;
+            PlayerFatDamageDeal = PlayerFatDamageDeal + FatDamage;
+            MyPlayerDamageDeal = MyPlayerDamageDeal + MyDamage;
         }
     }
 
@@ -1203,12 +1196,12 @@ public class FightController : MonoBehaviour
         foreach (HeroAI item in FriendsPool)
         {
             if (item.Alive) 
-                FightController.FriendHP = (ObscuredFloat)FightController.FriendHP + item.Health;
+                FightController.FriendHP = FightController.FriendHP + item.Health;
         }
 
         // Friend HP is held between 0 and the initial total, but enemy HP below is not clamped.
         // The initial totals grow as reserves arrive.
-        FightController.FriendHP = (ObscuredFloat)Mathf.Clamp((ObscuredFloat)FightController.FriendHP, 0, FightController.FriendHPInitial);
+        FightController.FriendHP = Mathf.Clamp(FightController.FriendHP, 0, FightController.FriendHPInitial);
 
 
         FightController.EnemyHP = 0;
@@ -1216,7 +1209,7 @@ public class FightController : MonoBehaviour
         foreach (HeroAI item in EnemyPool)
         {
             if (item.Alive) 
-                FightController.EnemyHP = (ObscuredFloat)FightController.EnemyHP + item.Health;
+                FightController.EnemyHP = FightController.EnemyHP + item.Health;
         }      
     
     
@@ -1350,14 +1343,13 @@ public class FightController : MonoBehaviour
 
             foreach (Hero hero in heroes)
             {
-                Hero temp = hero;
-                profile = temp;
+                profile = hero;
 
-                if (temp != null)
+                if (hero != null)
                 {
-                    int basic = temp.BasicClass;
-                    int sub = temp.HeroSubClass;
-                    if (temp.RareLevel < 4)
+                    int basic = hero.BasicClass;
+                    int sub = hero.HeroSubClass;
+                    if (hero.RareLevel < 4)
                         NewHero = GetHeroAnimation(basic, sub);
                     else
                         NewHero = GetHeroGoldAnimation(basic, sub);
@@ -1384,7 +1376,7 @@ public class FightController : MonoBehaviour
 
                         FriendsPool.Add(newHeroAI);
                         AllHeroesPool.Add(newHeroAI.ID, newHeroAI);
-                        FightController.FriendHPInitial += (float) (ObscuredFloat) newHeroAI.Health;
+                        FightController.FriendHPInitial += (float) newHeroAI.Health;
                         newHeroAI.Alive = true;
                         newHeroAI.LineID = position.Line;
                         newHeroAI.StartBattle();
@@ -1462,14 +1454,13 @@ public class FightController : MonoBehaviour
 
             foreach (Hero hero in heroes)
             {
-                Hero temp = hero;
-                profile = temp;
+                profile = hero;
 
-                if (temp != null)
+                if (hero != null)
                 {
-                    int basic = temp.BasicClass;
-                    int sub = temp.HeroSubClass;
-                    if (temp.RareLevel < 4)
+                    int basic = hero.BasicClass;
+                    int sub = hero.HeroSubClass;
+                    if (hero.RareLevel < 4)
                         NewHero = GetHeroAnimation(basic, sub);
                     else
                         NewHero = GetHeroGoldAnimation(basic, sub);
@@ -1497,7 +1488,7 @@ public class FightController : MonoBehaviour
 
                         EnemyPool.Add(newHeroAI);
                         AllHeroesPool.Add(newHeroAI.ID, newHeroAI);
-                        FightController.EnemyHPInitial += (float) (ObscuredFloat) newHeroAI.Health;
+                        FightController.EnemyHPInitial += (float) newHeroAI.Health;
                         newHeroAI.Alive = true;
                         newHeroAI.LineID = position.Line;
                         newHeroAI.StartBattle();
@@ -1642,9 +1633,9 @@ public class FightController : MonoBehaviour
                     // reserve. Example: 12 kills of 16 loaded gives 0.75. With no enemies loaded
                     // the divisor is zero, so the float division yields NaN or infinity rather
                     // than throwing.
-                    float percent = ((float)(ObscuredInt)MainController.LastBattleKills) / (float)CurrentRushEnemyCount;
+                    float percent = ((float)MainController.LastBattleKills) / (float)CurrentRushEnemyCount;
                     int stars = OnlineBuffer.Instance.GetRushStarsValue(percent);
-                    ServerController.Instance.FinishRushFight((int) user.UserID, (ObscuredInt)stars, percent);
+                    ServerController.Instance.FinishRushFight((int) user.UserID, stars, percent);
                 }
             }
             else if (MainController.CurrentBattle == BattleType.PVPClan)
@@ -1782,8 +1773,7 @@ public class FightController : MonoBehaviour
             // list returns null, and LoadPlayerTeam then skips the hero.
             if (key >= 1 && key <= LeftPositions.Count)
             {
-                BattlePosition position = LeftPositions[key - 1];
-                return position;
+                return LeftPositions[key - 1];
             }
         }
         else if (team == 1)
@@ -1791,8 +1781,7 @@ public class FightController : MonoBehaviour
             int key = GetPositionKey(team, h.ID);
             if (key >= 1 && key <= RightPositions.Count)
             {
-                BattlePosition position = RightPositions[key - 1];
-                return position;
+                return RightPositions[key - 1];
             }
         }
 
@@ -1845,11 +1834,11 @@ public class FightController : MonoBehaviour
         float PositionX = 0;
         if (team == 0)
         {
-            PositionX = LeftPositions[0].transform.position.x + ((int)val * UnitDistances);
+            PositionX = LeftPositions[0].transform.position.x + (val * UnitDistances);
         }
         else
         {
-            PositionX = RightPositions[0].transform.position.x - ((int)val * UnitDistances);
+            PositionX = RightPositions[0].transform.position.x - (val * UnitDistances);
         }
 
         // The line is not range checked here, unlike GetLinePos. A value outside 0 to 2 throws.

@@ -61,8 +61,7 @@ public class QuestController : MonoBehaviour {
 	{
 		if (BalanceController.Instance.QuestGroupList.ContainsKey (group_id)) 
 		{
-			Quest q = BalanceController.Instance.QuestGroupList[group_id].GetFirst();
-			return q;
+			return BalanceController.Instance.QuestGroupList[group_id].GetFirst();
 		}
 		
 		return null;
@@ -72,23 +71,19 @@ public class QuestController : MonoBehaviour {
     {
         QuestGroup qg = BalanceController.Instance.GetQuestGroup(group_id);
         // Unlike getQuestCount, this does not check qg for null.
-        Quest q = qg.GetNext(quest_id);
-
-        return q;
+        return qg.GetNext(quest_id);
     }
 	public Quest getPrev(int quest_id, int group_id)
 	{
 		QuestGroup qg=BalanceController.Instance.GetQuestGroup (group_id);
-		Quest q= qg.GetPrev (quest_id);
-		return q;
+		return qg.GetPrev (quest_id);
 	}
 
 	public Quest getQuest (int group_id, int id)
 	{
 		if(BalanceController.Instance.QuestGroupList.ContainsKey(group_id))
 		{
-			Quest q=BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
-			return q;
+			return BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
 		}
 		return null;
 	}
@@ -118,17 +113,17 @@ public class QuestController : MonoBehaviour {
 		// Tiers by share of the maximum: below 0.1 is Neutral, below 0.5 Friendly, below 1
 		// Respect, otherwise Honorable. For example, 30 of 100 gives 0.3, which is Friendly. A
 		// MaxReputation of 0 gives Infinity or NaN; NaN falls through to Honorable.
-		float mod=(float)reputation/ (float)maxreputation;
+		float share=(float)reputation/ (float)maxreputation;
 		
 		Enums.Reputation rep=Enums.Reputation.Neutral;
-		if (mod<0.1f) {
+		if (share<0.1f) {
 			rep=Enums.Reputation.Neutral;;
 		}
-		else if (mod<0.5f) 
+		else if (share<0.5f) 
 		{
 			rep=Enums.Reputation.Friendly;
 		}
-		else if (mod<1f) 
+		else if (share<1f) 
 		{
 			rep=Enums.Reputation.Respect;
 		}
