@@ -390,7 +390,7 @@ public static class GameScenes
         }
     }
 
-    // J26-J28: inventory (item and hero card prefabs, a card group for each of the two item levels,
+    // Inventory (item and hero card prefabs, a card group for each of the two item levels,
     // four hero slots, help and info panels, a filter for each item stat of the data), craft window
     // (three slots for each level, four craft slots, the craftable list's card), chest shop (a row of
     // five chest cards showing the two chests, three drop labels each, the reward window), and the

@@ -1,4 +1,4 @@
-// Server stand-in, science (J25): the general, stat, hero-skill and battle-spell trees of data/static.json,
+// Server stand-in, science: the general, stat, hero-skill and battle-spell trees of data/static.json,
 // bought in order for crystals (spells for magic dust) once the player's level allows.
 using System.Collections.Specialized;
 using System.Linq;

@@ -5,7 +5,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// J4-J11: hire, team, level, rarity, class, training, consume and sell, then the rules they rest on.
+// Hire, team, level, rarity, class, training, consume and sell, then the rules they rest on.
 public class HeroTests
 {
     static GameRun Start()

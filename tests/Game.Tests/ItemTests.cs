@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J26 inventory, J27 crafting, J28 chests: an item's bonus on a hero, one hero per item, four of a
+// Inventory, crafting and chests: an item's bonus on a hero, one hero per item, four of a
 // level make the next, chest prices.
 public class ItemTests
 {

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// J25: the four sciences bought through their windows; prices, level requirements, bonuses on heroes.
+// The four sciences bought through their windows; prices, level requirements, bonuses on heroes.
 public class ScienceTests
 {
     // Presses the lines as typed, a frame apart, then runs frames until the condition holds.
