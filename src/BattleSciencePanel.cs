@@ -35,8 +35,8 @@ public class BattleSciencePanel : MonoBehaviour
             offset = 0;
         }
         CurrentUpgrade = CurrentBranch.GetSkillByIndex(offset);
-        string description1 = TextController.Instance.getText(CurrentBranch.DescLeftShort) as string;
-        string description2 = TextController.Instance.getText(CurrentBranch.DescRightShort) as string;
+        string description1 = TextController.Instance.getText(CurrentBranch.DescLeftShort);
+        string description2 = TextController.Instance.getText(CurrentBranch.DescRightShort);
         description1 = description1.Replace("<x>", CurrentUpgrade.Spell1.ActivationPrice.ToString());
         if (CurrentBranch.BranchID != Enums.BattleSpellType.Fireball)
         {

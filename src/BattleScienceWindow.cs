@@ -186,7 +186,7 @@ public class BattleScienceWindow : MonoBehaviour
             UpgradeButton.GetComponent<Button>().interactable = true;   
         }
 
-        string skillName = TextController.Instance.getText(CurrentBranch.SpellName) as string;
+        string skillName = TextController.Instance.getText(CurrentBranch.SpellName);
         SkillName.text = skillName;
         LevelLabel.text = TextController.Instance.getText(Enums.LabelType.Label_Lvl.ToString()) + ": " + CurrentBranch.Level;
         PriceLabel.text = nextSkill.NeedDust.ToString();
@@ -206,7 +206,7 @@ public class BattleScienceWindow : MonoBehaviour
             }
 
 
-            iconText = TextController.Instance.getText(CurrentBranch.DescLeftLong) as string;
+            iconText = TextController.Instance.getText(CurrentBranch.DescLeftLong);
 
             iconText = iconText.Replace("<x>", CurrentSkill.Spell1.ActivationPrice.ToString());
             iconText = iconText.Replace("<t>", CurrentSkill.Spell1.TargetNumber.ToString());
@@ -236,7 +236,7 @@ public class BattleScienceWindow : MonoBehaviour
                 Icon.sprite = icon2;
                 Icon.SetNativeSize();
             }
-            iconText = TextController.Instance.getText(CurrentBranch.DescRightLong) as string;
+            iconText = TextController.Instance.getText(CurrentBranch.DescRightLong);
 
             iconText = iconText.Replace("<x>", CurrentSkill.Spell2.ActivationPrice.ToString());
             iconText = iconText.Replace("<t>", CurrentSkill.Spell2.TargetNumber.ToString());

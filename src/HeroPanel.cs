@@ -160,7 +160,7 @@ public class HeroPanel : MonoBehaviour {
 			// than the current card count.
 			if(i + 1 > CardList.Count) {			
 
-				GameObject go = (GameObject)Instantiate(CardPrefab, pos, Quaternion.identity);
+				GameObject go = Instantiate(CardPrefab, pos, Quaternion.identity);
 				go.transform.SetParent(ScrollGroup.transform);
 				go.transform.localPosition = pos;
 				go.transform.localScale = Vector3.one;

@@ -86,7 +86,7 @@ public class HeroProfile : MonoBehaviour {
 					Destroy(HeroObject);
 				}
 
-				HeroObject = (GameObject)Instantiate(heroPrefab, transform.position,Quaternion.identity);
+				HeroObject = Instantiate(heroPrefab, transform.position,Quaternion.identity);
 				heroInitiated = true;
 				HeroObject.transform.SetParent(transform);
 				HeroObject.transform.localPosition = Vector3.zero;

@@ -67,21 +67,21 @@ public class HireResultWindow : MonoBehaviour {
 	public void CloseWindow()
 	{
 		Interface.Instance.closeHireResult();
-		Interface.Instance.CloseMessageWindow((int)MessageType.PurchaseConfirm);
+		Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
 	}
 
 	
 
 	public void ShowConfirm()
 	{
-		PurchaseConfirm pc = (PurchaseConfirm)Interface.Instance.GetMessageWindow((int)MessageType.PurchaseConfirm);
+		PurchaseConfirm pc = (PurchaseConfirm)Interface.Instance.GetMessageWindow(MessageType.PurchaseConfirm);
 		pc.SetInfo(CurrentHero.FullName, CurrentPrice);
 		Interface.Instance.ShowMessageWindow(pc);
 	}
 
 	public void CloseConfirm()
 	{
-		Interface.Instance.CloseMessageWindow((int)MessageType.PurchaseConfirm);
+		Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
 	}
 
 	public void Confirm()

@@ -115,7 +115,7 @@ public class Hero : IComparable<Hero>
                 // BasicStats count inclusive.
                 for (int key = 5; key <= BalanceController.Instance.BasicStats.Count; key++)
                 {
-                    SetParameter(key, (float)0);
+                    SetParameter(key, 0);
                 }
                 
 
@@ -386,7 +386,7 @@ public class Hero : IComparable<Hero>
 			return HeroParameters [id];
 		}
 
-		return (float)0;
+		return 0;
 	}
 
 	/// <summary>

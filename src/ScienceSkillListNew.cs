@@ -106,7 +106,7 @@ public class ScienceSkillListNew : MonoBehaviour
 		int count=BalanceController.Instance.GetSkillBranchSize(1)/2;
 		for(int i=0;i<count;i++)
 		{
-			GameObject go = (GameObject)Instantiate(cardPrefab, Vector3.zero, Quaternion.identity);
+			GameObject go = Instantiate(cardPrefab, Vector3.zero, Quaternion.identity);
 			go.transform.SetParent(cardsContainer);
 			go.transform.localScale = Vector3.one;
 			SkillCard card=go.GetComponent<SkillCard>();
