@@ -295,7 +295,7 @@ public class HeroWindow : MonoBehaviour
         {
             // Message window 7 is cast to UpRarityMessage; a different window type there would
             // throw on the cast.
-            UpRarityMessage Message = (UpRarityMessage)Interface.Instance.GetMessageWindow(7);
+            UpRarityMessage Message = (UpRarityMessage)Interface.Instance.GetMessageWindow((int)Enums.WindowCode.UpRarityMessage);
 
             string NewRarity = TextController.Instance.getText(rare.RarityName);
 

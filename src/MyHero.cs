@@ -890,7 +890,7 @@ public class Hero : IComparable<Hero>
             }
         }
 
-        if (BasicType == 4 || BasicType == 5)
+        if (BasicType == (int)Enums.BasicTypes.Additional || BasicType == (int)Enums.BasicTypes.Mage)
         {
             atk_pow *= RangeAtkKooficient;
         }
@@ -985,23 +985,23 @@ public class Hero : IComparable<Hero>
             Data.BasicClass = value;
             if (value == 1 || value == 10)
             {
-                BasicType = 1;
+                BasicType = (int)Enums.BasicTypes.Warrior;
             }
             else if (value == 2 || value == 9)
             {
-                BasicType = 2;
+                BasicType = (int)Enums.BasicTypes.Tanker;
             }
             else if (value == 3 || value == 8)
             {
-                BasicType = 3;
+                BasicType = (int)Enums.BasicTypes.Healer;
             }
             else if (value == 4 || value == 7)
             {
-                BasicType = 4;
+                BasicType = (int)Enums.BasicTypes.Additional;
             }
             else if (value == 5 || value == 6)
             {
-                BasicType = 5;
+                BasicType = (int)Enums.BasicTypes.Mage;
             }
 
             if (value == 4 || value == 6 || value == 8 || value == 9 || value == 10)

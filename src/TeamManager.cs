@@ -197,12 +197,12 @@ public class TeamManager : MonoBehaviour {
         // server call.
         ServerController.Instance.SellHero(CurrrentHero.ID);
         CloseButtons();
-        Interface.Instance.CloseMessageWindow(3);        
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);        
     }
 
     public void CancelSell()
     {
-        Interface.Instance.CloseMessageWindow(3);
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
         CloseButtons();
     }
 
@@ -242,7 +242,7 @@ public class TeamManager : MonoBehaviour {
 
     public void ShowConfirmSell(Hero hero)
     {
-        PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(3);
+        PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(MessageType.PurchaseConfirm);
         int price = BalanceController.Instance.GetHeroSellPrice(hero);
         confirm.SetInfo(hero.FullName, price);
         Interface.Instance.ShowMessageWindow(confirm);
@@ -274,7 +274,7 @@ public class TeamManager : MonoBehaviour {
                 {
                     string message = TextController.Instance.getText("msg.consume.1");
                     message = TextController.MakeEnterByTag(message);
-                    Interface.Instance.ShowMessageWindow(1, message);
+                    Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
                 }
             }
             else
@@ -323,7 +323,7 @@ public class TeamManager : MonoBehaviour {
             {
                 Debug.Log("You can't sell last hero");
                 string message = TextController.Instance.getText("msg.team.2");
-                Interface.Instance.ShowMessageWindow(1, message);
+                Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
                 CloseButtons();
             }         
         }
@@ -335,7 +335,7 @@ public class TeamManager : MonoBehaviour {
         if (Player.Instance.getHeroesCount() <= 1)
         {
             string message = TextController.Instance.getText("msg.team.3");
-            Interface.Instance.ShowMessageWindow(1, message);
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
             CloseButtons();
         }
         else
@@ -426,7 +426,7 @@ public class TeamManager : MonoBehaviour {
         CloseButtons();
         Interface.Instance.CloseTeamWindow();
         // Also closes the sell and feed dialogs so none stays open over another screen.
-        Interface.Instance.CloseMessageWindow(3);
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
         Interface.Instance.CloseMessageWindow(4);
     }
 }

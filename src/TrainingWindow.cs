@@ -202,11 +202,11 @@ public class TrainingWindow : MonoBehaviour {
                 int d = 1;
                 // The description text varies by hero type: types 1-2 use text 1, 3-4 use 2, any
                 // other uses 3.
-                if ((int)hero.BasicType == 1 || (int)hero.BasicType == 2)
+                if ((int)hero.BasicType == (int)Enums.BasicTypes.Warrior || (int)hero.BasicType == (int)Enums.BasicTypes.Tanker)
                 {
                     d = 1;
                 }
-                else if ((int)hero.BasicType == 3 || (int)hero.BasicType == 4)
+                else if ((int)hero.BasicType == (int)Enums.BasicTypes.Healer || (int)hero.BasicType == (int)Enums.BasicTypes.Additional)
                 {
                     d = 2;
                 }
