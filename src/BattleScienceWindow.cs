@@ -186,8 +186,7 @@ public class BattleScienceWindow : MonoBehaviour
             UpgradeButton.GetComponent<Button>().interactable = true;   
         }
 
-        string skillName = TextController.Instance.getText(CurrentBranch.SpellName);
-        SkillName.text = skillName;
+        SkillName.text = TextController.Instance.getText(CurrentBranch.SpellName);
         LevelLabel.text = TextController.Instance.getText(Enums.LabelType.Label_Lvl.ToString()) + ": " + CurrentBranch.Level;
         PriceLabel.text = nextSkill.NeedDust.ToString();
         string iconText = string.Empty;

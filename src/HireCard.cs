@@ -85,8 +85,7 @@ public class HireCard : ListMember {
 				// With no required upgrade known, the label keeps its previous text.
 				if(tup != null)
 				{
-					string tupLab = TextController.Instance.getText(tup.Name);
-					NeedScienceLabel.text = tupLab;
+					NeedScienceLabel.text = TextController.Instance.getText(tup.Name);
 				}
 			}
 			

@@ -57,8 +57,7 @@ public class HireWindow : MemberList {
 
 	void UpdateList()
 	{
-		int count = HireCount;
-		Load(count);
+		Load(HireCount);
 	}
 
 	public void DisableScroll()

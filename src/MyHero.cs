@@ -301,8 +301,7 @@ public class Hero : IComparable<Hero>
         // Throws if RarityStats has not been loaded yet, since it is not checked for null here.
         if (!RarityStats.MaxRarity)
         {
-            RareBonus reb = BalanceController.Instance.GetNextRarity(RarityID);
-            return reb;
+            return BalanceController.Instance.GetNextRarity(RarityID);
         }
         return null;
     }
@@ -762,8 +761,7 @@ public class Hero : IComparable<Hero>
 		get
         {
             // Adds only the first type 11 equipment bonus; an empty list for that key would throw.
-            float v = GetParameter(14) + (ClothBonuses.ContainsKey(11) ? ClothBonuses[11][0].BonusValue : 0);
-            return v;
+            return GetParameter(14) + (ClothBonuses.ContainsKey(11) ? ClothBonuses[11][0].BonusValue : 0);
 		}
 		set
 		{
@@ -1149,8 +1147,7 @@ public class Hero : IComparable<Hero>
 
     public string GetHeroObject()
     {
-        string obj = JsonConvert.SerializeObject(this.Data, Formatting.Indented);
-        return obj;
+        return JsonConvert.SerializeObject(this.Data, Formatting.Indented);
     }
     public void SetHeroData(string json_text)
     {
@@ -1250,8 +1247,7 @@ public class Hero : IComparable<Hero>
 
     public Branch GetBasicClass()
     {
-        Branch res = BalanceController.Instance.getBranch(BasicClass);
-        return res;
+        return BalanceController.Instance.getBranch(BasicClass);
     }
 
     public int CompareTo(Hero other)

@@ -76,8 +76,7 @@ public class SkillCard : MonoBehaviour
 	
 	public bool[] getState()
 	{
-		bool[] states=new bool[]{ButtonUP.Selected,ButtonDown.Selected};
-		return states;
+		return new bool[]{ButtonUP.Selected,ButtonDown.Selected};
 	}
 	
 	public void setSkills(SkillUpgrade skill1,SkillUpgrade skill2)

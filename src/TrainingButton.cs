@@ -19,8 +19,7 @@ public class TrainingButton : MonoBehaviour {
         TrainingStats stat = BalanceController.Instance.GetTrainingStats(TrainingID);
         if (stat != null)
         {
-            string name = TextController.Instance.getText(stat.Name);
-            NameLabel.text = name;
+            NameLabel.text = TextController.Instance.getText(stat.Name);
         }
     }	
 

@@ -29,8 +29,7 @@ public class UseConfirm : WarningWindow {
         Message.text = n;
         int result =  (int)bonus;        
         BasicStat current = BalanceController.Instance.GetStat(statID);        
-        string stat_name = TextController.Instance.getText(current.Name);
-        StatName.text = stat_name;
+        StatName.text = TextController.Instance.getText(current.Name);
         EffectLabel.text = "+"+result.ToString();
 
         Sprite icon = Storage.Instance.GetStatIcon(statID);
