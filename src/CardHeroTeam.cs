@@ -30,12 +30,12 @@ public class CardHeroTeam : MonoBehaviour {
     /// An upgraded hero always shows the upgrade color. Otherwise the card is reset to white only
     /// if it is not the picked hero, so the picked card keeps its current color.
     /// </summary>
-    public void CheckUsability(int pickedHero) {
+    public void CheckUsability(int pickedHeroID) {
 		if (CurrentHero != null) {
 			if (CurrentHero.ConsumeUpgraded) {
 				BackImage.color = TeamManager.Instance.UpgradedColor;
 			} else {
-				if (pickedHero != CurrentHero.ID) {
+				if (pickedHeroID != CurrentHero.ID) {
 					BackImage.color = Color.white;
 				}
 			}

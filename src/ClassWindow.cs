@@ -184,11 +184,11 @@ public class ClassWindow : MonoBehaviour {
 		}
 	}
 
-	public void Refresh(int window_code)
+	public void Refresh(int card_code)
 	{
 		foreach( ClassCard c in CardList )
 		{
-			if (c.GetHashCode()!=window_code)
+			if (c.GetHashCode()!=card_code)
 			{
 				c.Deselect();
 			}

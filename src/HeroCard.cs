@@ -218,11 +218,11 @@ public class HeroCard : MonoBehaviour
                     // the price.
                     if (Player.Instance.Level >= FirstSlot.NeedLevel)
                     {
-                        string ByuSlotKey = Enums.LabelType.Label_BuySlot.ToString();
+                        string BuySlotKey = Enums.LabelType.Label_BuySlot.ToString();
 
-                        string ByuSlotText = TextController.Instance.getText(ByuSlotKey);
+                        string BuySlotString = TextController.Instance.getText(BuySlotKey);
 
-                        BuySlotText.text = TextController.MakeEnter(ByuSlotText);
+                        BuySlotText.text = TextController.MakeEnter(BuySlotString);
 
                         SlotPrice.text = string.Empty + FirstSlot.NeedGold;
 

@@ -185,26 +185,26 @@ public class HeroPanel : MonoBehaviour {
 		int j = 0;
 		if(Interface.InterfaceMode == InterfaceMode.InGameHero) {
 			if(Player.Instance != null) {
-				foreach(var a in CardList) {
+				foreach(var card in CardList) {
 					// j advances only when a hero is placed, so a card that gets state 0 leaves
 					// that hero for the next card.
 					TempHero = Player.Instance.getHeroAtIndex(j);
 					if (TempHero != null) {
 						if(TempHero.isChoosen){
-							a.SetHero(TempHero);
-							a.SetState(1);
+							card.SetHero(TempHero);
+							card.SetState(1);
 							j++;
 						}
-						else if((a.Index + 1) > Player.Instance.FirstSlotsCount){
-							a.SetHero(TempHero);
-							a.SetState(2);
+						else if((card.Index + 1) > Player.Instance.FirstSlotsCount){
+							card.SetHero(TempHero);
+							card.SetState(2);
 							j++;
 						}
-						else a.SetState(0);
-					}else a.SetState(0);
+						else card.SetState(0);
+					}else card.SetState(0);
 					// Index is rewritten after it is read, so the slot test above uses the value
 					// set on the previous refresh.
-					a.Index = i;
+					card.Index = i;
 					i++;
 				}
 				MainController.TrainingAvaliable = TrainingController.Instance.IsTrainingsAvaliable();

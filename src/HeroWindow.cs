@@ -150,9 +150,9 @@ public class HeroWindow : MonoBehaviour
                         LevelButton.SetActive(true);
 
                         // The price is for the next level, e.g. Level 7 shows the cost of level 8.
-                        int LevelCost = BalanceController.Instance.GetLevelPrice(CurrentHero.BasicClass, CurrentHero.Level + 1);
+                        int Price = BalanceController.Instance.GetLevelPrice(CurrentHero.BasicClass, CurrentHero.Level + 1);
 
-                        this.LevelCost.text = LevelCost.ToString();
+                        this.LevelCost.text = Price.ToString();
                     }
                     else
                     {
@@ -235,13 +235,13 @@ public class HeroWindow : MonoBehaviour
         OldInt = CurrentHero.Intellect;
 
         // Same price lookup as the one shown on the level button.
-        int LevelCost = BalanceController.Instance.GetLevelPrice(CurrentHero.BasicClass, CurrentHero.Level + 1);
+        int Price = BalanceController.Instance.GetLevelPrice(CurrentHero.BasicClass, CurrentHero.Level + 1);
 
 
 
 
 
-        if (LevelCost <= Player.Instance.Gold)
+        if (Price <= Player.Instance.Gold)
         {
             CurrentHero.BuyLevel();
 
@@ -255,7 +255,7 @@ public class HeroWindow : MonoBehaviour
         else
         {
             // Shows only the missing gold, e.g. cost 500 with 320 gold shows 180.
-            int NeedGold = LevelCost - Player.Instance.Gold;
+            int NeedGold = Price - Player.Instance.Gold;
 
             Interface.Instance.ShowNeedResource(NeedGold, ResourceType.Gold);
         }

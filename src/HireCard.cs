@@ -60,9 +60,9 @@ public class HireCard : ListMember {
 		CurrentHire = hs;
 		if(CurrentHire!=null)
 		{
-			GeneralUpgrade tup = null;
-			// tup is set to the upgrade needed to unlock this hire type, when there is one.
-			if (ScienceController.Instance.IsHireUnlocked((int)hs.ID, out tup))
+			GeneralUpgrade upgrade = null;
+			// upgrade is set to the one needed to unlock this hire type, when there is one.
+			if (ScienceController.Instance.IsHireUnlocked((int)hs.ID, out upgrade))
 			{
 				Unlocked = true;
 				Back.material = null;
@@ -83,9 +83,9 @@ public class HireCard : ListMember {
 				LockedState.SetActive(true);
 
 				// With no required upgrade known, the label keeps its previous text.
-				if(tup != null)
+				if(upgrade != null)
 				{
-					NeedScienceLabel.text = TextController.Instance.getText(tup.Name);
+					NeedScienceLabel.text = TextController.Instance.getText(upgrade.Name);
 				}
 			}
 			

@@ -149,20 +149,20 @@ public class Hero : IComparable<Hero>
             try
             {
                 SkillBranch br = BalanceController.Instance.GetSkillBranch((int)BasicType);
-                BonusEffect a_bonus = null;
+                BonusEffect skill_bonus = null;
                 // The local player reads TotalEffect, anyone else TotalEffectOpponent, so the same
                 // branch gives different bonuses per side.
                 if (UserID == Player.Instance.PlayerID)
                 {
-                    a_bonus = br.TotalEffect;
+                    skill_bonus = br.TotalEffect;
                 }
                 else
                 {
-                    a_bonus = br.TotalEffectOpponent;
+                    skill_bonus = br.TotalEffectOpponent;
                 }
-                for (int i = 0; i < a_bonus.GetCount(); i++)
+                for (int i = 0; i < skill_bonus.GetCount(); i++)
                 {
-                    StatNode node = a_bonus.GetEffectAtIndex(i);
+                    StatNode node = skill_bonus.GetEffectAtIndex(i);
                     float val = GetParameter((int)node.ID);
                     // Only positive skill values are added; zero or negative entries leave the
                     // parameter unchanged.
@@ -480,19 +480,19 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
                         // Percent bonuses are skipped here; only flat ones add to the stat.
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -527,18 +527,18 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -571,18 +571,18 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -746,11 +746,11 @@ public class Hero : IComparable<Hero>
 	{
 		get
         {
-			float tmp = AttackPower * (float)CritMultiplicator;
+			float crit_attack = AttackPower * (float)CritMultiplicator;
 
 			float parameterk = 1 + GetParameter (8);
 
-			float result = tmp * parameterk;
+			float result = crit_attack * parameterk;
 
 			return (int)result;
 		}

@@ -88,10 +88,10 @@ public class TeamManager : MonoBehaviour {
                     {
                         PageCount = 1;
                     }
-                    int someHP = 0;
+                    int teamHP = 0;
                     foreach (Hero teamHero in Player.Instance.GetBattleHeroes())
                     {
-                        someHP += teamHero.Health;
+                        teamHP += teamHero.Health;
                     }
                     // First hero index for this page, e.g. page 2 starts at 12; cards past the end
                     // of the hero list are hidden.
@@ -115,7 +115,7 @@ public class TeamManager : MonoBehaviour {
                         j++;
                     }
                     // The label counts every team hero, on whichever page they are shown.
-                    TotalHP = someHP;
+                    TotalHP = teamHP;
                     HealthPoints.text = TotalHP.ToString();
 
                     int currentTeamCount = Player.Instance.getTeamCount();
@@ -303,19 +303,19 @@ public class TeamManager : MonoBehaviour {
     {
         if (CurrrentHero != null)
         {
-            bool flag = true;
+            bool canSell = true;
 
             // Selling is blocked if it would empty the team or the hero list.
             if (((bool)CurrrentHero.isChoosen) && (Player.Instance.getTeamCount() <= 1))
             {
-                flag = false;
+                canSell = false;
             }
             if (Player.Instance.getHeroesCount() <= 1)
             {
-                flag = false;
+                canSell = false;
             }
 
-            if (flag)
+            if (canSell)
             {
                 ShowConfirmSell(CurrrentHero);
             }

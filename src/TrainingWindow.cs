@@ -195,26 +195,26 @@ public class TrainingWindow : MonoBehaviour {
             {
                 PaidPanel.SetActive(true);
             }
-            int Training = (int)stat.TrainingID;
+            int trainingID = (int)stat.TrainingID;
             Hero hero = Interface.Instance.SelectedHero;
             if (hero != null)
             {
-                int d = 1;
+                int descNumber = 1;
                 // The description text varies by hero type: types 1-2 use text 1, 3-4 use 2, any
                 // other uses 3.
                 if ((int)hero.BasicType == (int)Enums.BasicTypes.Warrior || (int)hero.BasicType == (int)Enums.BasicTypes.Tanker)
                 {
-                    d = 1;
+                    descNumber = 1;
                 }
                 else if ((int)hero.BasicType == (int)Enums.BasicTypes.Healer || (int)hero.BasicType == (int)Enums.BasicTypes.Additional)
                 {
-                    d = 2;
+                    descNumber = 2;
                 }
                 else
                 {
-                    d = 3;
+                    descNumber = 3;
                 }
-                string idstring = "Training" + Training + ".Description" + d;
+                string idstring = "Training" + trainingID + ".Description" + descNumber;
                 string textPart = TextController.Instance.getText("Label_Training");
                 string baseString = TextController.Instance.getText(idstring);
                 DescLabel.text = textPart + " " + baseString;

@@ -24,9 +24,9 @@ public class UseConfirm : WarningWindow {
     /// <summary>
     /// The bonus is cut toward zero before display, so 2.9 shows as "+2".
     /// </summary>
-    public void SetInfo(string n, int statID, float bonus)
+    public void SetInfo(string message, int statID, float bonus)
     {
-        Message.text = n;
+        Message.text = message;
         int result =  (int)bonus;        
         BasicStat current = BalanceController.Instance.GetStat(statID);        
         StatName.text = TextController.Instance.getText(current.Name);
