@@ -73,21 +73,21 @@ public class Inventory : MonoBehaviour
         {
             foreach (var data in AllClothOld)
             {
-                foreach (var ItemOnHero in data.Value.itemsOnHero)
+                foreach (var copy in data.Value.itemsOnHero)
                 {
                     // ExistOld keeps one worn copy from being applied twice; the break stops after
                     // the first match, so each item adds at most one bonus per hero per pass.
-                    if (hero.ID == ItemOnHero.Value.heroID && !ExistOld.ContainsValue(ItemOnHero.Value))
+                    if (hero.ID == copy.Value.heroID && !ExistOld.ContainsValue(copy.Value))
                     {
-                        bool Procent = false;
+                        bool InPercent = false;
                         // Stat IDs above 7 are percentage bonuses, the same rule StatValueString
                         // uses for display.
                         if (data.Value.ItemStatID > 7)
                         {
-                            Procent = true;
+                            InPercent = true;
                         }
-                        InventoryItems.Instance.SetClothBonuses(data.Value.ItemStatID, hero, data.Value.ItemStatValue, Procent, true, OnlineBuffer.Instance.ClothAtUnit[data.Key]);
-                        ExistOld.Add(ItemOnHero.Key, data.Value.itemsOnHero[ItemOnHero.Key]);
+                        InventoryItems.Instance.SetClothBonuses(data.Value.ItemStatID, hero, data.Value.ItemStatValue, InPercent, true, OnlineBuffer.Instance.ClothAtUnit[data.Key]);
+                        ExistOld.Add(copy.Key, data.Value.itemsOnHero[copy.Key]);
                         break;
                     }
                 }
@@ -97,9 +97,9 @@ public class Inventory : MonoBehaviour
 
     public void ClearAllButtons()
     {
-        foreach (var temp in ClothContainers)
+        foreach (var container in ClothContainers)
         {
-            temp.SetActiveCloseLabel(false);
+            container.SetActiveCloseLabel(false);
         }
     }
 

@@ -62,13 +62,13 @@ public class InventoryItems : MemberList
         for (int i = 0; i < CardList.Count; i++)
         {
             Item item = OnlineBuffer.Instance.itemsDB[i];
-            ItemSlot n = CardList[i].GetComponent<ItemSlot>();
-            n.IsInventoryItem = true;
-            n.setParams(item);
+            ItemSlot slot = CardList[i].GetComponent<ItemSlot>();
+            slot.IsInventoryItem = true;
+            slot.setParams(item);
             // itemLevel is 1-based; a level of 0 or one above ItemLevels.Length throws here.
             CardList[i].transform.SetParent(Inventory.Instance.ItemLevels[item.itemLevel - 1].ItemsPoint.transform);
             CardList[i].transform.localScale = Vector3.one;
-            OnlineBuffer.Instance.itemsDB[i].ItemCell = n;
+            OnlineBuffer.Instance.itemsDB[i].ItemCell = slot;
         }
         // Every card is hidden first, and UpdateItems then shows only the owned ones.
         ClearItems();
@@ -94,10 +94,10 @@ public class InventoryItems : MemberList
         }
         for (int i = 0; i < Inventory.Instance.ItemLevels.Length; i++)
         {
-            ItemsCreatePlace temp = Inventory.Instance.ItemLevels[i];
-            temp.gameObject.SetActive(false);
-            temp.Count = 0;
-            temp.SetSize();
+            ItemsCreatePlace place = Inventory.Instance.ItemLevels[i];
+            place.gameObject.SetActive(false);
+            place.Count = 0;
+            place.SetSize();
         }
     }
 
@@ -126,9 +126,9 @@ public class InventoryItems : MemberList
             {
                 int id = Equip[i];
                 Item item = OnlineBuffer.Instance.itemsDB[id];
-                ItemSlot n = CardList[id].GetComponent<ItemSlot>();
-                n.IsInventoryItem = true;
-                n.setParams(item);
+                ItemSlot slot = CardList[id].GetComponent<ItemSlot>();
+                slot.IsInventoryItem = true;
+                slot.setParams(item);
                 ItemsCreatePlace level = Inventory.Instance.ItemLevels[item.itemLevel - 1];
                 level.gameObject.SetActive(true);
                 // Each owned item adds one to its level group count, which then picks the group
@@ -178,10 +178,10 @@ public class InventoryItems : MemberList
         {
             return;
         }
-        ClothBonus temp;
-        temp = new ClothBonus();
-        temp.BonusValue = BonusValue;
-        temp.InPersent = InPercent;
+        ClothBonus bonus;
+        bonus = new ClothBonus();
+        bonus.BonusValue = BonusValue;
+        bonus.InPersent = InPercent;
         if (Add)
         {
             // The hero's item ID list gains or loses the item with its bonus.
@@ -191,13 +191,13 @@ public class InventoryItems : MemberList
             }
             if (!CurrentHero.ClothBonuses.ContainsKey(StatID))
             {
-                List<ClothBonus> temp1 = new List<ClothBonus>();
-                temp1.Add(temp);
-                CurrentHero.ClothBonuses.Add(StatID, temp1);
+                List<ClothBonus> bonuses = new List<ClothBonus>();
+                bonuses.Add(bonus);
+                CurrentHero.ClothBonuses.Add(StatID, bonuses);
             }
             else
             {
-                CurrentHero.ClothBonuses[StatID].Add(temp);
+                CurrentHero.ClothBonuses[StatID].Add(bonus);
             }
         }
         else
@@ -210,9 +210,9 @@ public class InventoryItems : MemberList
             {
                 // The new ClothBonus instance is compared with Contains, so the result depends on
                 // how ClothBonus defines equality.
-                if (CurrentHero.ClothBonuses[StatID].Contains(temp))
+                if (CurrentHero.ClothBonuses[StatID].Contains(bonus))
                 {
-                    CurrentHero.ClothBonuses[StatID].Remove(temp);
+                    CurrentHero.ClothBonuses[StatID].Remove(bonus);
                 }
 
                 if (CurrentHero.ClothBonuses[StatID].Count == 0)
@@ -258,20 +258,20 @@ public class InventoryItems : MemberList
     /// </summary>
     public void OpenHelpWindow(bool ClothHelpPanel = false, Item ClothItem = null, int SlotID = 0)
     {
-        Item temp = null;
+        Item item = null;
         if (!ClothHelpPanel)
         {
             HelpPanel.SetActive(true);
-            temp = SelectedMember.GetComponent<ItemSlot>().MyItem;
-            ItemsHelpWindow.Instance.SetData(temp);
+            item = SelectedMember.GetComponent<ItemSlot>().MyItem;
+            ItemsHelpWindow.Instance.SetData(item);
         }
         else
         {
             Inventory.Instance.ClothInfoPanel.SetActive(true);
             if (ClothItem != null)
             {
-                temp = ClothItem;
-                InfoWindow.Instance.SetData(temp, SlotID);
+                item = ClothItem;
+                InfoWindow.Instance.SetData(item, SlotID);
             }
         }
     }

@@ -9,7 +9,7 @@ public class ItemLevelController : MonoBehaviour
     int[] sizeConst;
 
     public ItemSlot[] items;
-    private List<Item> itemLevel = new List<Item>();
+    private List<Item> levelItems = new List<Item>();
     public Text levelLabel;
 
     public LayoutElement layout;
@@ -27,7 +27,7 @@ public class ItemLevelController : MonoBehaviour
         {
             if (OnlineBuffer.Instance.itemsDB[i].itemLevel == level)
             {
-                itemLevel.Add(OnlineBuffer.Instance.itemsDB[i]);
+                levelItems.Add(OnlineBuffer.Instance.itemsDB[i]);
             }
         }
     }
@@ -40,11 +40,11 @@ public class ItemLevelController : MonoBehaviour
             int id = transform.GetSiblingIndex() * items.Length + i;
             // Assumes the level has at least as many items as there are slots; a shorter list
             // throws.
-            bool state = itemLevel[i].isExist();
+            bool state = levelItems[i].isExist();
             items[i].gameObject.SetActive(state);
             if (state)
             {
-                items[i].setParams(itemLevel[i]);
+                items[i].setParams(levelItems[i]);
                 counter++;
             }
         }
@@ -60,9 +60,9 @@ public class ItemLevelController : MonoBehaviour
     /// </summary>
     public ItemSlot getSlot(int id)
     {
-        for (int i = 0; i < itemLevel.Count; i++)
+        for (int i = 0; i < levelItems.Count; i++)
         {
-            if (itemLevel[i].itemID == id)
+            if (levelItems[i].itemID == id)
             {
                 return items[i];
             }

@@ -19,13 +19,13 @@ public class ItemsHelpWindow : MonoBehaviour
     public void SetData(Item MyItem)
     {
         Hero CurrentHero = ProfileItems.Instance.SelectedMember.GetComponent<MiniProfile>().MyHero;
-        float PowerLabel = CurrentHero.Strength, AgilityLab = CurrentHero.Agility, IntellectLab = CurrentHero.Intellect;
+        float power = CurrentHero.Strength, agility = CurrentHero.Agility, intellect = CurrentHero.Intellect;
         ClearData(CurrentHero);
         if (MyItem.ItemStatID == 3)
         {
-            PowerLabel += Mathf.RoundToInt(MyItem.ItemStatValue);
-            AgilityLab += Mathf.RoundToInt(MyItem.ItemStatValue);
-            IntellectLab += Mathf.RoundToInt(MyItem.ItemStatValue);
+            power += Mathf.RoundToInt(MyItem.ItemStatValue);
+            agility += Mathf.RoundToInt(MyItem.ItemStatValue);
+            intellect += Mathf.RoundToInt(MyItem.ItemStatValue);
 
             PoweLabel.color = Color.green;
             AgilityLabel.color = Color.green;
@@ -33,9 +33,9 @@ public class ItemsHelpWindow : MonoBehaviour
         }
         // A "+" prefix appears only when the value differs from the base stat. It then shows the
         // new total, not the bonus.
-        PoweLabel.text = PowerLabel == CurrentHero.Strength ? ": " + PowerLabel.ToString() : ": +" + PowerLabel.ToString();
-        AgilityLabel.text = AgilityLab == CurrentHero.Agility ? ": " + AgilityLab.ToString() : ": +" + AgilityLab.ToString();
-        IntellectLabel.text = IntellectLab == CurrentHero.Intellect ? ": " + IntellectLab.ToString() : ": +" + IntellectLab.ToString();
+        PoweLabel.text = power == CurrentHero.Strength ? ": " + power.ToString() : ": +" + power.ToString();
+        AgilityLabel.text = agility == CurrentHero.Agility ? ": " + agility.ToString() : ": +" + agility.ToString();
+        IntellectLabel.text = intellect == CurrentHero.Intellect ? ": " + intellect.ToString() : ": +" + intellect.ToString();
         NameLabel.text = MyItem.Name;
         Description.text = MyItem.Description;
         HelpClosePanel.SetActive(true);

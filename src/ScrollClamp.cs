@@ -19,7 +19,7 @@ public class ScrollClamp : MonoBehaviour
 
     public Transform SlideObject;
 
-    private Transform MyTranform;
+    private Transform MyTransform;
 
     private Transform FirstCard;
 
@@ -34,7 +34,7 @@ public class ScrollClamp : MonoBehaviour
     {
         // The horizontal branch of ScrollStart uses this, so that branch must not run before
         // Start.
-        MyTranform = this.transform;
+        MyTransform = this.transform;
 
 	}
 
@@ -74,7 +74,7 @@ public class ScrollClamp : MonoBehaviour
 
             Lim *= -Lim;
 
-            MyTranform.position = new Vector3(Mathf.Clamp(MyTranform.position.x, Mathf.Min(Lim, -2.7f), -2.7f), MyTranform.position.y);
+            MyTransform.position = new Vector3(Mathf.Clamp(MyTransform.position.x, Mathf.Min(Lim, -2.7f), -2.7f), MyTransform.position.y);
 
             Debug.Log(Lim);
         }

@@ -26,7 +26,7 @@ public class SkillFilter : MonoBehaviour
     public void UpdateCount()
     {
         // CountData is zero-based while SkillID is not, so SkillID 1 reads entry 0.
-        string c  = System.Math.Round(SkillID>7 ? System.Convert.ToSingle( InventoryItems.Instance.CountData[SkillID-1]) *100f: System.Convert.ToSingle(InventoryItems.Instance.CountData[SkillID-1]), 2)  .ToString();
-        CountLabel.text = SkillID>7 ? c+"%" : c;    
+        string count  = System.Math.Round(SkillID>7 ? System.Convert.ToSingle( InventoryItems.Instance.CountData[SkillID-1]) *100f: System.Convert.ToSingle(InventoryItems.Instance.CountData[SkillID-1]), 2)  .ToString();
+        CountLabel.text = SkillID>7 ? count+"%" : count;    
     }
 }

@@ -24,10 +24,10 @@ public class TrainingPointShop : MonoBehaviour
         int id = 1;
         foreach(TrainingPointCard card in CardList)
         {
-            var item = BalanceController.Instance.getTrainingPack(id);
-            if(item != null)
+            var pack = BalanceController.Instance.getTrainingPack(id);
+            if(pack != null)
             {
-                card.SetInfo( (int)item.Points, (int)item.Price);
+                card.SetInfo( (int)pack.Points, (int)pack.Price);
                 id++;
             }
         }
