@@ -189,7 +189,7 @@ public class BattleScienceWindow : MonoBehaviour
         SkillName.text = TextController.Instance.getText(CurrentBranch.SpellName);
         LevelLabel.text = TextController.Instance.getText(Enums.LabelType.Label_Lvl.ToString()) + ": " + CurrentBranch.Level;
         PriceLabel.text = nextSkill.NeedDust.ToString();
-        string iconText = string.Empty;
+        string description = string.Empty;
 
         // With no choice made (neither 1 nor 2), the long description is left empty and the icon
         // is unchanged.
@@ -205,24 +205,24 @@ public class BattleScienceWindow : MonoBehaviour
             }
 
 
-            iconText = TextController.Instance.getText(CurrentBranch.DescLeftLong);
+            description = TextController.Instance.getText(CurrentBranch.DescLeftLong);
 
-            iconText = iconText.Replace("<x>", CurrentSkill.Spell1.ActivationPrice.ToString());
-            iconText = iconText.Replace("<t>", CurrentSkill.Spell1.TargetNumber.ToString());
-            iconText = iconText.Replace("<a>", nextSkill.Spell1.ActivationPrice.ToString());
+            description = description.Replace("<x>", CurrentSkill.Spell1.ActivationPrice.ToString());
+            description = description.Replace("<t>", CurrentSkill.Spell1.TargetNumber.ToString());
+            description = description.Replace("<a>", nextSkill.Spell1.ActivationPrice.ToString());
             // Each full stop becomes a paragraph break, applied before damage is inserted so
             // Fireball's decimal point is not split.
-            iconText = iconText.Replace(".", ".\n\n");
+            description = description.Replace(".", ".\n\n");
             if (CurrentBranch.BranchID != Enums.BattleSpellType.Fireball)
             {
-                iconText = iconText.Replace("<y>", CurrentSkill.Spell1.Damage.ToString());
-                iconText = iconText.Replace("<b>", nextSkill.Spell1.Damage.ToString());
+                description = description.Replace("<y>", CurrentSkill.Spell1.Damage.ToString());
+                description = description.Replace("<b>", nextSkill.Spell1.Damage.ToString());
             }
             else
             {
                 // Fireball damage is divided by 1000 for display, so 1500 reads 1.5.
-                iconText = iconText.Replace("<y>", ((int)CurrentSkill.Spell1.Damage / 1000f).ToString());
-                iconText = iconText.Replace("<b>", ((int)nextSkill.Spell1.Damage / 1000f).ToString());
+                description = description.Replace("<y>", ((int)CurrentSkill.Spell1.Damage / 1000f).ToString());
+                description = description.Replace("<b>", ((int)nextSkill.Spell1.Damage / 1000f).ToString());
             }
         }
         else if (choice == 2)
@@ -235,27 +235,27 @@ public class BattleScienceWindow : MonoBehaviour
                 Icon.sprite = icon2;
                 Icon.SetNativeSize();
             }
-            iconText = TextController.Instance.getText(CurrentBranch.DescRightLong);
+            description = TextController.Instance.getText(CurrentBranch.DescRightLong);
 
-            iconText = iconText.Replace("<x>", CurrentSkill.Spell2.ActivationPrice.ToString());
-            iconText = iconText.Replace("<t>", CurrentSkill.Spell2.TargetNumber.ToString());
-            iconText = iconText.Replace("<a>", nextSkill.Spell2.ActivationPrice.ToString());
-            iconText = iconText.Replace(".", ".\n\n");
+            description = description.Replace("<x>", CurrentSkill.Spell2.ActivationPrice.ToString());
+            description = description.Replace("<t>", CurrentSkill.Spell2.TargetNumber.ToString());
+            description = description.Replace("<a>", nextSkill.Spell2.ActivationPrice.ToString());
+            description = description.Replace(".", ".\n\n");
             if (CurrentBranch.BranchID != Enums.BattleSpellType.Fireball)
             {
-                iconText = iconText.Replace("<y>", CurrentSkill.Spell2.Damage.ToString());
-                iconText = iconText.Replace("<b>", nextSkill.Spell2.Damage.ToString());
+                description = description.Replace("<y>", CurrentSkill.Spell2.Damage.ToString());
+                description = description.Replace("<b>", nextSkill.Spell2.Damage.ToString());
             }
             else
             {
-                iconText = iconText.Replace("<y>", ((int)CurrentSkill.Spell2.Damage / 1000f).ToString());
-                iconText = iconText.Replace("<b>", ((int)nextSkill.Spell2.Damage / 1000f).ToString());
+                description = description.Replace("<y>", ((int)CurrentSkill.Spell2.Damage / 1000f).ToString());
+                description = description.Replace("<b>", ((int)nextSkill.Spell2.Damage / 1000f).ToString());
             }
         }
 
 
 
-        SkillDesc1.text = iconText;
+        SkillDesc1.text = description;
 
     }
 

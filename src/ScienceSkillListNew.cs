@@ -202,8 +202,8 @@ public class ScienceSkillListNew : MonoBehaviour
 		BonusEffect skillEffect=CurrentSkills.skill1.GetEffect();
 		if(skillEffect.GetCount()>0)
 		{
-			int effect=skillEffect.EffectIDList[0];
-			StatNode node=skillEffect.GetEffect(effect);
+			int effectID=skillEffect.EffectIDList[0];
+			StatNode node=skillEffect.GetEffect(effectID);
 			
 			BasicStat stat=BalanceController.Instance.GetStat(node.ID);
 			string text=TextController.Instance.getText(stat.Descr);
@@ -219,8 +219,8 @@ public class ScienceSkillListNew : MonoBehaviour
 		skillEffect=CurrentSkills.skill2.GetEffect();
 		if(skillEffect.GetCount()>0)
 		{
-			int effect=skillEffect.EffectIDList[0];
-			StatNode node=skillEffect.GetEffect(effect);
+			int effectID=skillEffect.EffectIDList[0];
+			StatNode node=skillEffect.GetEffect(effectID);
 			
 			BasicStat stat=BalanceController.Instance.GetStat(node.ID);
 			string text=TextController.Instance.getText(stat.Descr);
@@ -254,7 +254,7 @@ public class ScienceSkillListNew : MonoBehaviour
 			// This always holds, because k counts the same list.
 			if(k<CardList.Count)
 			{
-			bool flag=false;
+			bool opened=false;
 			
 			int progress= (int)branch.Progress;
 			
@@ -266,7 +266,7 @@ public class ScienceSkillListNew : MonoBehaviour
 			// value is the next one to unlock.
 			if(progress>k)
 			{
-				flag=true;
+				opened=true;
 			}
 			
 			// Card k holds skills 2k and 2k+1, so card 2 holds skills 4 and 5.
@@ -284,7 +284,7 @@ public class ScienceSkillListNew : MonoBehaviour
 			}
 			
 			card.setSkills(upUpgrade,downUpgrade);
-			card.setState(flag,(bool)upUpgrade.Upgraded,(bool)downUpgrade.Upgraded);
+			card.setState(opened,(bool)upUpgrade.Upgraded,(bool)downUpgrade.Upgraded);
 			}
 			k++;
 		}
@@ -314,10 +314,10 @@ public class ScienceSkillListNew : MonoBehaviour
 		}
 	}
 	
-	public void pressOnSkill(SkillButton butt)
+	public void pressOnSkill(SkillButton button)
 	{
-		if(butt.CurrentSkill.Upgraded==false)
-		ServerController.Instance.ChoiceUnitScience((int)butt.CurrentSkill.DynamicID);
+		if(button.CurrentSkill.Upgraded==false)
+		ServerController.Instance.ChoiceUnitScience((int)button.CurrentSkill.DynamicID);
 	}
 	
 	public void UpdateAllCards()

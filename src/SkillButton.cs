@@ -41,11 +41,11 @@ public class SkillButton : ButtonState
 	{
 		CurrentSkill=skill;
 		// If no icon is found, the sprite and material stay as they were.
-		Sprite im=Storage.Instance.GetSkillIcon((int)skill.ID);
+		Sprite icon=Storage.Instance.GetSkillIcon((int)skill.ID);
 		
-		if(im!=null)
+		if(icon!=null)
 		{
-			Icon.sprite=im;
+			Icon.sprite=icon;
 			Icon.SetNativeSize();
 			
 			// The material is chosen by the current tree, 1 to 5. Any other value leaves the

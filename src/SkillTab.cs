@@ -18,9 +18,9 @@ public class SkillTab : ButtonState {
 		BackImage=GetComponent<Image>();
 	}
 
-	public void SetName(string m)
+	public void SetName(string text)
 	{
-		TabText.text=m;
+		TabText.text=text;
 	}
 	
 	public void Press()

@@ -26,8 +26,8 @@ public class StatCard : MonoBehaviour
 		{
 			StatName.text=TextController.Instance.getText(CurrentBranch.Name).ToUpper();
 			// TotalBonus is a fraction added to a base of 100. A TotalBonus of 0.25 shows +125 %.
-			float level=100+(float)CurrentBranch.TotalBonus*100;
-			BonusLabel.text="+"+level+" %";
+			float bonus=100+(float)CurrentBranch.TotalBonus*100;
+			BonusLabel.text="+"+bonus+" %";
 			// Progress indexes the next upgrade. When it returns null, the last next-bonus and
 			// price texts stay on screen.
 			CurrentUpgrade=CurrentBranch.GetUpgrade((int)CurrentBranch.Progress);

@@ -170,11 +170,11 @@ public class TrainingStats
 	public string Name;
 	public Stats StatList;
 
-	public TrainingStats( int id, string n, int sciece_id, int tp, int gold, int gems, int train_level, Stats stats )
+	public TrainingStats( int id, string n, int science_id, int tp, int gold, int gems, int train_level, Stats stats )
 	{
 		TrainingID = id;
 		Name = n;
-		RequiredScienceID = sciece_id;
+		RequiredScienceID = science_id;
 		TrainingPoints = tp;
 		GoldPrice = gold;
 		CrystalPrice = gems;

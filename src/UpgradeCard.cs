@@ -103,11 +103,11 @@ public class UpgradeCard : MonoBehaviour
 		}
     }
 	
-	public void ApplyGlow(Image im)
+	public void ApplyGlow(Image glow)
 	{
-		im.transform.SetParent(BackImage.transform);
-		im.transform.localPosition=new Vector3(-4,0,0);
-		im.gameObject.SetActive(true);
+		glow.transform.SetParent(BackImage.transform);
+		glow.transform.localPosition=new Vector3(-4,0,0);
+		glow.gameObject.SetActive(true);
 	}
 	
 	public void Reset()
