@@ -260,7 +260,7 @@ public class TeamManager : MonoBehaviour {
             {
                 // A hero already upgraded by feeding cannot be a target; the choice stays open so
                 // another card can be tapped.
-                if (!(bool)hero.ConsumeUpgraded)
+                if (!hero.ConsumeUpgraded)
                 {
                     if (hero.ID != PickedHeroID)
                     {
@@ -306,7 +306,7 @@ public class TeamManager : MonoBehaviour {
             bool canSell = true;
 
             // Selling is blocked if it would empty the team or the hero list.
-            if (((bool)CurrrentHero.isChoosen) && (Player.Instance.getTeamCount() <= 1))
+            if ((CurrrentHero.isChoosen) && (Player.Instance.getTeamCount() <= 1))
             {
                 canSell = false;
             }
