@@ -115,7 +115,7 @@ public class Hero : IComparable<Hero>
                 // BasicStats count inclusive.
                 for (int key = 5; key <= BalanceController.Instance.BasicStats.Count; key++)
                 {
-                    SetParameter(key, (float)0);
+                    SetParameter(key, 0);
                 }
                 
 
@@ -149,20 +149,20 @@ public class Hero : IComparable<Hero>
             try
             {
                 SkillBranch br = BalanceController.Instance.GetSkillBranch((int)BasicType);
-                BonusEffect a_bonus = null;
+                BonusEffect skill_bonus = null;
                 // The local player reads TotalEffect, anyone else TotalEffectOpponent, so the same
                 // branch gives different bonuses per side.
                 if (UserID == Player.Instance.PlayerID)
                 {
-                    a_bonus = br.TotalEffect;
+                    skill_bonus = br.TotalEffect;
                 }
                 else
                 {
-                    a_bonus = br.TotalEffectOpponent;
+                    skill_bonus = br.TotalEffectOpponent;
                 }
-                for (int i = 0; i < a_bonus.GetCount(); i++)
+                for (int i = 0; i < skill_bonus.GetCount(); i++)
                 {
-                    StatNode node = a_bonus.GetEffectAtIndex(i);
+                    StatNode node = skill_bonus.GetEffectAtIndex(i);
                     float val = GetParameter((int)node.ID);
                     // Only positive skill values are added; zero or negative entries leave the
                     // parameter unchanged.
@@ -301,8 +301,7 @@ public class Hero : IComparable<Hero>
         // Throws if RarityStats has not been loaded yet, since it is not checked for null here.
         if (!RarityStats.MaxRarity)
         {
-            RareBonus reb = BalanceController.Instance.GetNextRarity(RarityID);
-            return reb;
+            return BalanceController.Instance.GetNextRarity(RarityID);
         }
         return null;
     }
@@ -386,7 +385,7 @@ public class Hero : IComparable<Hero>
 			return HeroParameters [id];
 		}
 
-		return (float)0;
+		return 0;
 	}
 
 	/// <summary>
@@ -481,19 +480,19 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
                         // Percent bonuses are skipped here; only flat ones add to the stat.
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -528,18 +527,18 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -572,18 +571,18 @@ public class Hero : IComparable<Hero>
             {
                 res = val * (1.0f + br.OpponentBonus);
             }
-            int[] tmp = { 3 };
-            for (int g = 0; g < tmp.Length; g++)
+            int[] cloth_types = { 3 };
+            for (int g = 0; g < cloth_types.Length; g++)
             {
-                if (ClothBonuses.ContainsKey(tmp[g]))
+                if (ClothBonuses.ContainsKey(cloth_types[g]))
                 {
-                    for (int c = 0; c < ClothBonuses[tmp[g]].Count; c++)
+                    for (int c = 0; c < ClothBonuses[cloth_types[g]].Count; c++)
                     {
-                        if (ClothBonuses[tmp[g]][c].InPersent)
+                        if (ClothBonuses[cloth_types[g]][c].InPersent)
                         {
                             continue;
                         }
-                        res += Mathf.RoundToInt(ClothBonuses[tmp[g]][c].BonusValue);
+                        res += Mathf.RoundToInt(ClothBonuses[cloth_types[g]][c].BonusValue);
                     }
                 }
             }
@@ -747,11 +746,11 @@ public class Hero : IComparable<Hero>
 	{
 		get
         {
-			float tmp = AttackPower * (float)CritMultiplicator;
+			float crit_attack = AttackPower * (float)CritMultiplicator;
 
 			float parameterk = 1 + GetParameter (8);
 
-			float result = tmp * parameterk;
+			float result = crit_attack * parameterk;
 
 			return (int)result;
 		}
@@ -762,8 +761,7 @@ public class Hero : IComparable<Hero>
 		get
         {
             // Adds only the first type 11 equipment bonus; an empty list for that key would throw.
-            float v = GetParameter(14) + (ClothBonuses.ContainsKey(11) ? ClothBonuses[11][0].BonusValue : 0);
-            return v;
+            return GetParameter(14) + (ClothBonuses.ContainsKey(11) ? ClothBonuses[11][0].BonusValue : 0);
 		}
 		set
 		{
@@ -890,7 +888,7 @@ public class Hero : IComparable<Hero>
             }
         }
 
-        if (BasicType == 4 || BasicType == 5)
+        if (BasicType == (int)Enums.BasicTypes.Additional || BasicType == (int)Enums.BasicTypes.Mage)
         {
             atk_pow *= RangeAtkKooficient;
         }
@@ -985,23 +983,23 @@ public class Hero : IComparable<Hero>
             Data.BasicClass = value;
             if (value == 1 || value == 10)
             {
-                BasicType = 1;
+                BasicType = (int)Enums.BasicTypes.Warrior;
             }
             else if (value == 2 || value == 9)
             {
-                BasicType = 2;
+                BasicType = (int)Enums.BasicTypes.Tanker;
             }
             else if (value == 3 || value == 8)
             {
-                BasicType = 3;
+                BasicType = (int)Enums.BasicTypes.Healer;
             }
             else if (value == 4 || value == 7)
             {
-                BasicType = 4;
+                BasicType = (int)Enums.BasicTypes.Additional;
             }
             else if (value == 5 || value == 6)
             {
-                BasicType = 5;
+                BasicType = (int)Enums.BasicTypes.Mage;
             }
 
             if (value == 4 || value == 6 || value == 8 || value == 9 || value == 10)
@@ -1149,8 +1147,7 @@ public class Hero : IComparable<Hero>
 
     public string GetHeroObject()
     {
-        string obj = JsonConvert.SerializeObject(this.Data, Formatting.Indented);
-        return obj;
+        return JsonConvert.SerializeObject(this.Data, Formatting.Indented);
     }
     public void SetHeroData(string json_text)
     {
@@ -1250,8 +1247,7 @@ public class Hero : IComparable<Hero>
 
     public Branch GetBasicClass()
     {
-        Branch res = BalanceController.Instance.getBranch(BasicClass);
-        return res;
+        return BalanceController.Instance.getBranch(BasicClass);
     }
 
     public int CompareTo(Hero other)

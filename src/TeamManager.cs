@@ -88,10 +88,10 @@ public class TeamManager : MonoBehaviour {
                     {
                         PageCount = 1;
                     }
-                    int someHP = 0;
+                    int teamHP = 0;
                     foreach (Hero teamHero in Player.Instance.GetBattleHeroes())
                     {
-                        someHP += teamHero.Health;
+                        teamHP += teamHero.Health;
                     }
                     // First hero index for this page, e.g. page 2 starts at 12; cards past the end
                     // of the hero list are hidden.
@@ -115,7 +115,7 @@ public class TeamManager : MonoBehaviour {
                         j++;
                     }
                     // The label counts every team hero, on whichever page they are shown.
-                    TotalHP = someHP;
+                    TotalHP = teamHP;
                     HealthPoints.text = TotalHP.ToString();
 
                     int currentTeamCount = Player.Instance.getTeamCount();
@@ -197,12 +197,12 @@ public class TeamManager : MonoBehaviour {
         // server call.
         ServerController.Instance.SellHero(CurrrentHero.ID);
         CloseButtons();
-        Interface.Instance.CloseMessageWindow(3);        
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);        
     }
 
     public void CancelSell()
     {
-        Interface.Instance.CloseMessageWindow(3);
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
         CloseButtons();
     }
 
@@ -242,7 +242,7 @@ public class TeamManager : MonoBehaviour {
 
     public void ShowConfirmSell(Hero hero)
     {
-        PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(3);
+        PurchaseConfirm confirm = (PurchaseConfirm)Interface.Instance.GetMessageWindow(MessageType.PurchaseConfirm);
         int price = BalanceController.Instance.GetHeroSellPrice(hero);
         confirm.SetInfo(hero.FullName, price);
         Interface.Instance.ShowMessageWindow(confirm);
@@ -260,7 +260,7 @@ public class TeamManager : MonoBehaviour {
             {
                 // A hero already upgraded by feeding cannot be a target; the choice stays open so
                 // another card can be tapped.
-                if (!(bool)hero.ConsumeUpgraded)
+                if (!hero.ConsumeUpgraded)
                 {
                     if (hero.ID != PickedHeroID)
                     {
@@ -274,7 +274,7 @@ public class TeamManager : MonoBehaviour {
                 {
                     string message = TextController.Instance.getText("msg.consume.1");
                     message = TextController.MakeEnterByTag(message);
-                    Interface.Instance.ShowMessageWindow(1, message);
+                    Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
                 }
             }
             else
@@ -303,19 +303,19 @@ public class TeamManager : MonoBehaviour {
     {
         if (CurrrentHero != null)
         {
-            bool flag = true;
+            bool canSell = true;
 
             // Selling is blocked if it would empty the team or the hero list.
-            if (((bool)CurrrentHero.isChoosen) && (Player.Instance.getTeamCount() <= 1))
+            if ((CurrrentHero.isChoosen) && (Player.Instance.getTeamCount() <= 1))
             {
-                flag = false;
+                canSell = false;
             }
             if (Player.Instance.getHeroesCount() <= 1)
             {
-                flag = false;
+                canSell = false;
             }
 
-            if (flag)
+            if (canSell)
             {
                 ShowConfirmSell(CurrrentHero);
             }
@@ -323,7 +323,7 @@ public class TeamManager : MonoBehaviour {
             {
                 Debug.Log("You can't sell last hero");
                 string message = TextController.Instance.getText("msg.team.2");
-                Interface.Instance.ShowMessageWindow(1, message);
+                Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
                 CloseButtons();
             }         
         }
@@ -335,7 +335,7 @@ public class TeamManager : MonoBehaviour {
         if (Player.Instance.getHeroesCount() <= 1)
         {
             string message = TextController.Instance.getText("msg.team.3");
-            Interface.Instance.ShowMessageWindow(1, message);
+            Interface.Instance.ShowMessageWindow((int)Enums.WindowCode.UserInfoMessage, message);
             CloseButtons();
         }
         else
@@ -426,7 +426,7 @@ public class TeamManager : MonoBehaviour {
         CloseButtons();
         Interface.Instance.CloseTeamWindow();
         // Also closes the sell and feed dialogs so none stays open over another screen.
-        Interface.Instance.CloseMessageWindow(3);
+        Interface.Instance.CloseMessageWindow(MessageType.PurchaseConfirm);
         Interface.Instance.CloseMessageWindow(4);
     }
 }

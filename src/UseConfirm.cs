@@ -24,13 +24,12 @@ public class UseConfirm : WarningWindow {
     /// <summary>
     /// The bonus is cut toward zero before display, so 2.9 shows as "+2".
     /// </summary>
-    public void SetInfo(string n, int statID, float bonus)
+    public void SetInfo(string message, int statID, float bonus)
     {
-        Message.text = n;
+        Message.text = message;
         int result =  (int)bonus;        
         BasicStat current = BalanceController.Instance.GetStat(statID);        
-        string stat_name = TextController.Instance.getText(current.Name);
-        StatName.text = stat_name;
+        StatName.text = TextController.Instance.getText(current.Name);
         EffectLabel.text = "+"+result.ToString();
 
         Sprite icon = Storage.Instance.GetStatIcon(statID);
