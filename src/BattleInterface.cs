@@ -214,7 +214,7 @@ public class BattleInterface : MonoBehaviour {
             BG = BackgroundWinterPrefab;
         }
 
-        GameObject obj = (GameObject)Instantiate(BG, Vector3.zero, Quaternion.identity);
+        GameObject obj = Instantiate(BG, Vector3.zero, Quaternion.identity);
         obj.transform.SetParent(BackgroundRoot);
         obj.transform.localScale = BG.transform.localScale;
     }
@@ -302,7 +302,7 @@ public class BattleInterface : MonoBehaviour {
 
         GameObject obj = null;
         if (type == MsgType.Crit) {
-            obj = (GameObject)Instantiate(InfoLabelPrefab, pos, Quaternion.identity);
+            obj = Instantiate(InfoLabelPrefab, pos, Quaternion.identity);
             obj.GetComponent<DamageLabel>().SetText(text);
             if (hero.TeamID == 0) {
                 obj.GetComponent<DamageLabel>().SetColor(CritColor1);
@@ -310,7 +310,7 @@ public class BattleInterface : MonoBehaviour {
                 obj.GetComponent<DamageLabel>().SetColor(CritColor2);
             }
         } else {
-            obj = (GameObject)Instantiate(MissLabel, pos, Quaternion.identity);
+            obj = Instantiate(MissLabel, pos, Quaternion.identity);
             obj.GetComponent<DamageLabel>().SetText(text);
         }
 
@@ -326,7 +326,7 @@ public class BattleInterface : MonoBehaviour {
 
     public void ShowIDLabel(HeroAI hero) {
         Vector2 pos = hero.transform.position;
-        GameObject obj = (GameObject)Instantiate(InfoLabel3D, pos, Quaternion.identity);
+        GameObject obj = Instantiate(InfoLabel3D, pos, Quaternion.identity);
         obj.GetComponent<DamageLabel>().SetText(hero.ID.ToString());
         obj.GetComponent<DamageLabel>().dynamic = false;
         obj.GetComponent<DamageLabel>().SetColor(Color.green);
@@ -338,7 +338,7 @@ public class BattleInterface : MonoBehaviour {
 
     public GameObject ShowHPLine(HeroAI hero) {
         Vector2 pos = hero.transform.position;
-        GameObject obj = (GameObject)Instantiate(HealthLinePrefab, pos, Quaternion.identity);
+        GameObject obj = Instantiate(HealthLinePrefab, pos, Quaternion.identity);
         obj.transform.SetParent(hero.transform);
         obj.transform.localPosition = new Vector2(0f, 3.5f);
 
@@ -563,7 +563,7 @@ public class BattleInterface : MonoBehaviour {
         Vector2 target = src;
         Vector2 target_pos = src;
 
-        CurrentSpell = (GameObject)Instantiate(SpellInfo.SpellPrefab, target_pos, Quaternion.identity);
+        CurrentSpell = Instantiate(SpellInfo.SpellPrefab, target_pos, Quaternion.identity);
         MagicSpell spell = CurrentSpell.GetComponent<MagicSpell>();
         if (SpellInfo.PlayerAttack) {
             spell.SetMagicStat(CurrentMagic);
@@ -855,7 +855,7 @@ public class BattleInterface : MonoBehaviour {
 
                 Vector2 pos = LeftProfilePos;
                 pos.x += FriendlyProfiles.Count * ProfileOffset;
-                GameObject obj = (GameObject)Instantiate(FriendProfilePrefab, pos, Quaternion.identity);
+                GameObject obj = Instantiate(FriendProfilePrefab, pos, Quaternion.identity);
                 obj.transform.SetParent(CharacterPanel.transform);
 
                 if (!ReserveHero) {
@@ -916,7 +916,7 @@ public class BattleInterface : MonoBehaviour {
                 // Enemy cards are turned 180 degrees about Y so that they face the friendly side.
                 spawnRot.eulerAngles = new Vector3(0f, 180f, 0f);
 
-                GameObject obj = (GameObject)Instantiate(EnemyProfilePrefab, pos, spawnRot);
+                GameObject obj = Instantiate(EnemyProfilePrefab, pos, spawnRot);
                 obj.transform.SetParent(CharacterPanel.transform);
 
                 if (!ReserveHero) {

@@ -159,7 +159,7 @@ public class BattleStorage : MonoBehaviour
         var sound = GetSound(key);
         if (sound != null)
         {
-            var obj = (GameObject)Instantiate(sound,Vector2.zero,Quaternion.identity);
+            var obj = Instantiate(sound,Vector2.zero,Quaternion.identity);
             obj.GetComponent<AudioSource>().volume = MainController.SoundVolume;
             SoundPool.Add(obj);
             obj.transform.SetParent(SoundRoot);
@@ -196,7 +196,7 @@ public class BattleStorage : MonoBehaviour
         var sound = MusicList[sound_id];
         if (sound != null)
         {
-            var obj = (GameObject)Instantiate(sound,Vector2.zero,Quaternion.identity);
+            var obj = Instantiate(sound,Vector2.zero,Quaternion.identity);
             MusicSource = obj.GetComponent<AudioSource>();
             MusicSource.volume = MainController.MusicVolume;
             obj.transform.SetParent(SoundRoot);

@@ -168,7 +168,7 @@ public class ClanWarIsland : MonoBehaviour {
             if (FireParticles == null) {
 
                 FireBuildingID = mo2.CityID;
-                FireParticles = (GameObject)Instantiate(WarFire, mo2.transform.position, Quaternion.identity);
+                FireParticles = Instantiate(WarFire, mo2.transform.position, Quaternion.identity);
                 FireParticles.transform.SetParent(mo2.transform);
                 FireParticles.transform.localPosition = WarFire.transform.localPosition;
                 FireParticles.transform.localScale = WarFire.transform.localScale;
@@ -293,7 +293,7 @@ public class ClanWarIsland : MonoBehaviour {
                         hinfo.HexType = UnityEngine.Random.Range(0, 20);
                     }
                     GameObject myhex = MapController.Instance.GetClanMapHex(hinfo.HexType);
-                    GameObject tilenew = (GameObject)Instantiate(myhex, spawnpos, myhex.transform.rotation);
+                    GameObject tilenew = Instantiate(myhex, spawnpos, myhex.transform.rotation);
 
 
                     Vector3 new_spawn_pos = spawnpos;
@@ -351,7 +351,7 @@ public class ClanWarIsland : MonoBehaviour {
                         // Placed on the hex's world position, 0.38 lower, so the building sits on
                         // the tile.
                         Vector3 pos = new Vector3(hex_model.transform.position.x, hex_model.transform.position.y - 0.38f, 0);
-                        GameObject go2 = (GameObject)GameObject.Instantiate(go, pos, Quaternion.identity);
+                        GameObject go2 = GameObject.Instantiate(go, pos, Quaternion.identity);
                         go2.transform.SetParent(MapRootObject.transform);
                         go2.transform.localScale = Vector3.one;
                         ClanBuilding cb = go2.GetComponent<ClanBuilding>();

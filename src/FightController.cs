@@ -967,7 +967,7 @@ public class FightController : MonoBehaviour
             looking_dir = -1;
         }
 
-        GameObject newHero = (GameObject)Instantiate(NewHero, init_position, rotation);
+        GameObject newHero = Instantiate(NewHero, init_position, rotation);
         newHero.transform.SetParent(AnimationParent);
         (newHero.GetComponent<AnimationContainer>()).SetAnimLayer(looking_dir, layer);
        

@@ -167,7 +167,7 @@ public class HeroAI : MonoBehaviour
 	{
 		Vector3 to = target.transform.localPosition;
 		Vector3 from = IsRanged && heal <= 0f ? transform.localPosition : to;
-		GameObject obj = (GameObject)Instantiate(BattleStorage.Instance.GetWeapon(weapon), from, Quaternion.identity);
+		GameObject obj = Instantiate(BattleStorage.Instance.GetWeapon(weapon), from, Quaternion.identity);
 		obj.transform.SetParent(FightController.Instance.AnimationParent);
 		obj.transform.localPosition = from;
 		Weapon w = obj.GetComponent<Weapon>();

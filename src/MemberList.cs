@@ -92,7 +92,7 @@ public class MemberList : MonoBehaviour
 			count = 0;
 		while (CardList.Count < count)
 		{
-			GameObject obj = Instantiate(CardPrefab) as GameObject;
+			GameObject obj = Instantiate(CardPrefab);
 			obj.transform.SetParent(SlideObject.transform);
 			obj.transform.localScale = Vector3.one;
 			CardList.Add(obj.GetComponent<ListMember>());

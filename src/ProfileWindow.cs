@@ -348,7 +348,7 @@ public class ProfileWindow : MonoBehaviour {
 			
 			if(i+1 > listSize)
 			{				
-				GameObject obj = Instantiate(CardPrefab, pos, Quaternion.identity) as GameObject;	
+				GameObject obj = Instantiate(CardPrefab, pos, Quaternion.identity);	
 				obj.transform.SetParent(SlideObject.transform);
 				obj.transform.localScale = Vector3.one;
                 obj.transform.localPosition = pos;

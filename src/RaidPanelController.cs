@@ -31,7 +31,7 @@ public class RaidPanelController : MonoBehaviour
             RaidsInfo raid = raids[i];
             if (!raid.checkUserRaid(raid.Difficulty))
                 continue;
-            GameObject obj = (GameObject)Instantiate(RaidCardPrefab, RaidRoot.position + new Vector3(CardOffset * raidCards.Count, 0, 0), Quaternion.identity);
+            GameObject obj = Instantiate(RaidCardPrefab, RaidRoot.position + new Vector3(CardOffset * raidCards.Count, 0, 0), Quaternion.identity);
             obj.transform.SetParent(RaidRoot);
             obj.SetActive(true);
             RaidCard card = obj.GetComponent<RaidCard>();
@@ -52,7 +52,7 @@ public class RaidPanelController : MonoBehaviour
         Dictionary<int, PersonalRaidUser> members = IsClan ? OnlineBuffer.Instance.RaidsClanMembers : OnlineBuffer.Instance.RaidsPersonalMembers;
         foreach (KeyValuePair<int, PersonalRaidUser> member in members)
         {
-            GameObject obj = (GameObject)Instantiate(MemberCardPrefab, MemberRoot.position - new Vector3(0, CardOffset * memberCards.Count, 0), Quaternion.identity);
+            GameObject obj = Instantiate(MemberCardPrefab, MemberRoot.position - new Vector3(0, CardOffset * memberCards.Count, 0), Quaternion.identity);
             obj.transform.SetParent(MemberRoot);
             obj.SetActive(true);
             obj.GetComponent<RaidMemberCard>().setCard(member.Value, IsClan);

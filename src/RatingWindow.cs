@@ -171,7 +171,7 @@ public class RatingWindow : MemberList
 		for (int i=0; i<messages.Count; i++)
 		{
 			JSONNode data = messages[i];
-			GameObject child = Instantiate(CardPrefab, pos.position - correct, Quaternion.identity) as GameObject;
+			GameObject child = Instantiate(CardPrefab, pos.position - correct, Quaternion.identity);
 			child.transform.SetParent(SlideObject.transform);
 			child.transform.localScale = Vector3.one;
 			RatingCard card = child.GetComponent<RatingCard>();

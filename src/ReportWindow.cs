@@ -44,7 +44,7 @@ public class ReportWindow : MonoBehaviour
 			BattleStatistic info = BattleController.Instance.GetAnalytic(i, 0);
 			if (info != null)
 			{
-				GameObject cardObj = Instantiate(CardPrefab, PlayerCardPos.position, CardPrefab.transform.rotation) as GameObject;
+				GameObject cardObj = Instantiate(CardPrefab, PlayerCardPos.position, CardPrefab.transform.rotation);
 				cardObj.transform.SetParent(PlayerCardPos);
 				cardObj.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 				cardObj.GetComponent<ReportCard>().SetInfo(info, FirstHero);
@@ -57,7 +57,7 @@ public class ReportWindow : MonoBehaviour
 			BattleStatistic info = BattleController.Instance.GetAnalytic(i, 1);
 			if (info != null)
 			{
-				GameObject cardObj = Instantiate(CardPrefab, EnemyCardPos.position, CardPrefab.transform.rotation) as GameObject;
+				GameObject cardObj = Instantiate(CardPrefab, EnemyCardPos.position, CardPrefab.transform.rotation);
 				cardObj.transform.SetParent(EnemyCardPos);
 				cardObj.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 				cardObj.GetComponent<ReportCard>().SetInfo(info, FirstEnemyHero);

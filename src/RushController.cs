@@ -111,7 +111,7 @@ public class RushController : MonoBehaviour
         foreach (Hero hero in OnlineBuffer.Instance.EnemyTeam)
         {
             BattleIcon icon = Storage.Instance.GetRushHeroMiniIcon(hero.BasicClass);
-            GameObject obj = (GameObject)Instantiate(icon.gameObject, HeroRoot.position, Quaternion.identity);
+            GameObject obj = Instantiate(icon.gameObject, HeroRoot.position, Quaternion.identity);
             obj.transform.SetParent(HeroRoot);
             obj.GetComponent<RushHeroCard>().SetLevel(hero.Level);
             Cards.Add(obj);
@@ -130,7 +130,7 @@ public class RushController : MonoBehaviour
         HistoryEmptyLabel.SetActive(story.Count == 0);
         foreach (RushFight fight in story)
         {
-            GameObject obj = (GameObject)Instantiate(HistoryCardPrefab, HistoryRoot.position, Quaternion.identity);
+            GameObject obj = Instantiate(HistoryCardPrefab, HistoryRoot.position, Quaternion.identity);
             obj.transform.SetParent(HistoryRoot);
             obj.SetActive(true);
             string clan = string.Empty;

@@ -32,7 +32,7 @@ public class RushRatingWindow : MonoBehaviour
         for (int i = 0; i < usersList.Count; i++)
         {
             JSONNode data = usersList[i];
-            GameObject obj = (GameObject)Instantiate(CardPrefab, SlideObject.position - new Vector3(0, CardHeight * i, 0), Quaternion.identity);
+            GameObject obj = Instantiate(CardPrefab, SlideObject.position - new Vector3(0, CardHeight * i, 0), Quaternion.identity);
             obj.transform.SetParent(SlideObject);
             obj.SetActive(true);
             RushRatingCard card = obj.GetComponent<RushRatingCard>();

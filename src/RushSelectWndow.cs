@@ -60,11 +60,11 @@ public class RushSelectWndow : MonoBehaviour
             // A positive is_win picks the revenge card, otherwise the reflected-attack card.
             if (fight.is_win>0)
             {
-                newCard = (GameObject)Instantiate(CardRevenge, CardInitPosition.localPosition, Quaternion.identity);
+                newCard = Instantiate(CardRevenge, CardInitPosition.localPosition, Quaternion.identity);
             }
             else
             {
-                newCard = (GameObject)Instantiate(CardReflected, CardInitPosition.localPosition, Quaternion.identity);              
+                newCard = Instantiate(CardReflected, CardInitPosition.localPosition, Quaternion.identity);              
                 
             }
             newCard.transform.SetParent(CardInitPosition);
@@ -102,11 +102,11 @@ public class RushSelectWndow : MonoBehaviour
                     // icons from earlier calls.
                     if (Cards.Count > 0)
                     {
-                        heroIcon = GameObject.Instantiate(icon.gameObject, card.LeftPoint.position + delta * i, Quaternion.identity) as GameObject;
+                        heroIcon = GameObject.Instantiate(icon.gameObject, card.LeftPoint.position + delta * i, Quaternion.identity);
                     }
                     else
                     {
-                        heroIcon = GameObject.Instantiate(icon.gameObject, card.LeftPoint.position, Quaternion.identity) as GameObject;
+                        heroIcon = GameObject.Instantiate(icon.gameObject, card.LeftPoint.position, Quaternion.identity);
                     }
                     heroIcon.GetComponent<RushHeroCard>().SetLevel(fight.AttackerHeroes[i].Level);
                     heroIcon.transform.SetParent(card.LeftPoint.parent.transform);

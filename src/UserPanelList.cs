@@ -27,7 +27,7 @@ public class UserPanelList : MonoBehaviour
         {
             if (hero == null)
                 continue;
-            GameObject obj = (GameObject)Instantiate(HeroCardPrefab, HeroRoot.position + new Vector3(CardOffset * cards.Count, 0, 0), Quaternion.identity);
+            GameObject obj = Instantiate(HeroCardPrefab, HeroRoot.position + new Vector3(CardOffset * cards.Count, 0, 0), Quaternion.identity);
             obj.transform.SetParent(HeroRoot);
             obj.SetActive(true);
             obj.GetComponent<Image>().sprite = Storage.Instance.GetHeroMiniIcon(hero.BasicClass);
