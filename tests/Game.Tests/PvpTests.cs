@@ -79,7 +79,8 @@ public class PvpTests
             ServerController.Instance.JoinTournament();
             EngineHost.Settle();
             Assert.Equal(2, LeagueController.TournamentState);
-            Assert.InRange(LeagueController.Instance.GetLeagueTimer(), 86390, 86400);
+            // The server's clock is the wall clock and the client counts engine time from login: a second either way.
+            Assert.InRange(LeagueController.Instance.GetLeagueTimer(), 86390, 86401);
 
             Tournament["end_time"] = OnlineBuffer.ServerTime - 1;
             Model["trophies"] = 250;
