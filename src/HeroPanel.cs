@@ -134,6 +134,7 @@ public class HeroPanel : MonoBehaviour {
 
 	public void Load() {
 		if(Player.Instance != null) {
+			Player.Instance.SortHeroes();
 			Loaded = true;
 			CancelInvoke("UpdatePanel");
 			LoadCards ();

@@ -73,6 +73,18 @@ public class HeroTests
     {
         using (GameRun run = Start())
         {
+            // The battle's results sort the heroes by power; back on the strip the team leads again.
+            Interface.Instance.openQuestWindow();
+            EngineHost.Settle();
+            QuestWindow.Instance.OnMemberSelect(QuestWindow.Instance.CardList[0]);
+            QuestStartWindow.Instance.Engage();
+            Assert.True(GameRun.FightToEnd());
+            EngineHost.Settle();
+            Assert.Equal(1, (int)MainController.BattleResult);
+            Interface.Instance.ResultWindow.GetComponent<VictoryWindow>().Close();
+            EngineHost.Settle();
+            Assert.True(HeroPanel.Instance.CardList[0].CurrentHero.isChoosen);
+
             HeroCard bench = HeroPanel.Instance.CardList.First(c => c.CurrentHero != null && !c.CurrentHero.isChoosen);
             bench.ToTeam();
             Assert.False(Sent(run, "unit_team_add"));
